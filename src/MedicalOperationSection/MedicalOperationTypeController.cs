@@ -1,0 +1,17 @@
+using ClinicService.MedicalOperationSection;
+using DraleTecCore.Models.MedicalOperationSection;
+using DraleTecModel.MedicalOperationSection;
+
+namespace ClinicServer.Controllers.MedicalOperationSection;
+
+/// <summary>
+/// Lookup controller whose actions all come from the system lookup base class; only the service is
+/// wired here.
+/// </summary>
+public class MedicalOperationTypeController : ApiBaseSystemLookupController<MedicalOperationType, MedicalOperationTypeViewModel, IMedicalOperationTypeService>
+{
+    public MedicalOperationTypeController(IMedicalOperationTypeService service)
+    {
+        ser = service;
+    }
+}

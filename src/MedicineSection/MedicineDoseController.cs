@@ -1,0 +1,33 @@
+using ClinicModel.MedicineSection;
+using ClinicServer.Middlewares;
+using ClinicService.MedicineSection;
+using DraleTecCore.Enums.Table;
+using DraleTecModel.MedicineSection;
+using Microsoft.AspNetCore.Mvc;
+
+namespace ClinicServer.Controllers.MedicineSection
+{
+    /// <summary>
+    /// Medicine dose lookup on the shared business controller base.
+    /// </summary>
+    public class MedicineDoseController : ApiBaseBusinessController<MedicineDose, MedicineDoseViewModel,
+        IMedicineDoseService>
+    {
+        public MedicineDoseController(IMedicineDoseService service) : base()
+        {
+            this.ser = service;
+        }
+        [HttpGet("Search")]
+        [Authorization(PermissionTypeEnum.Select)]
+        public async Task<IActionResult> Search([FromQuery] string q)
+        {
+            // Search is scoped by clinic and user, like the other Search endpoints.
+            var result = await ser.Search(q, ClinicId, ClinicUserId);
+            List<MedicineDoseViewModel> model = result;
+            // Only a null result becomes 400; no matches give an empty 200 list.
+            if (model == null)
+                return BadRequest();
+            return Ok(model);
+        }
+    }
+}
