@@ -1,7 +1,7 @@
 using ClinicModel.ClinicSection;
 using ClinicService.ClinicSection;
 using ClinicServer.Middlewares;
-using HealthyPlusCommonHelper.HealthyPlusFile.Services;
+using DraleTecCommonHelper.DraleTecFile.Services;
 using HealthyPlusCore.Enums.Table;
 using Microsoft.AspNetCore.Mvc;
 

@@ -1,10 +1,9 @@
 using ClinicModel.ClinicUserSection;
 using ClinicServer.Middlewares;
 using ClinicService.ClinicUserSection;
-using DraleTecCore.Enums.Table;
-using DraleTecCore.Helper;
-using DraleTecCore.Models.Security;
-using DraleTecModel.ClinicUserSection;
+using HealthyPlusCore.Enums.Table;
+using HealthyPlusCore.Models.Security;
+using HealthyPlusModel.ClinicUserSection;
 using Microsoft.AspNetCore.Mvc;
 
 namespace ClinicServer.Controllers.ClinicUserSection

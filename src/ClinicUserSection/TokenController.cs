@@ -1,5 +1,5 @@
 using ClinicService.ClinicUserSection;
-using DraleTecCore.Models.Security;
+using HealthyPlusCore.Models.Security;
 using Microsoft.AspNetCore.Mvc;
 
 namespace ClinicServer.Controllers.ClinicUserSection

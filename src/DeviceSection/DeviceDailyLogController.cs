@@ -3,9 +3,9 @@ using ClinicServer.Middlewares;
 using ClinicService.DeviceSection;
 using DraleTecCommonHelper;
 using DraleTecCommonHelper.DraleTecFile.Services;
-using DraleTecCore.Enums;
-using DraleTecCore.Enums.Table;
-using DraleTecModel.DeviceSection;
+using HealthyPlusCore.Enums;
+using HealthyPlusCore.Enums.Table;
+using HealthyPlusModel.DeviceSection;
 using Microsoft.AspNetCore.Mvc;
 
 namespace ClinicServer.Controllers.DeviceSection
@@ -299,7 +299,7 @@ namespace ClinicServer.Controllers.DeviceSection
                 return BadRequest();
             }
             // The storage services take a patient file model, so the log id travels in PatientId.
-            DraleTecCore.Models.PatientSection.PatientFileViewModel patientFileViewModel = new DraleTecCore.Models.PatientSection.PatientFileViewModel()
+            HealthyPlusCore.Models.PatientSection.PatientFileViewModel patientFileViewModel = new HealthyPlusCore.Models.PatientSection.PatientFileViewModel()
             {
                 BackupPath = result.BackupPath,
                 PatientId = result.DeviceDailyLogId,
@@ -332,7 +332,7 @@ namespace ClinicServer.Controllers.DeviceSection
         /// </summary>
         private async Task<DeviceDailyLogAttachment> UploadAttachmentFile(int deviceDailyLogId, DeviceDailyLogReadingTypeEnum readingType, IFormFile file)
         {
-            var generalConfig = commonService.ClinicConfigSync<DraleTecCore.Models.ClinicSection.ClinicConfig.GeneralConfig>(ClinicId, ClinicConfigTypeEnum.General);
+            var generalConfig = commonService.ClinicConfigSync<HealthyPlusCore.Models.ClinicSection.ClinicConfig.GeneralConfig>(ClinicId, ClinicConfigTypeEnum.General);
             if (generalConfig == null || !generalConfig.StorageProvider.HasValue)
             {
                 return null;

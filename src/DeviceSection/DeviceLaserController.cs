@@ -2,8 +2,8 @@ using ClinicModel.DeviceSection;
 using ClinicServer.Middlewares;
 using ClinicService.DeviceSection;
 using DraleTecCommonHelper.DraleTecFile.Services;
-using DraleTecCore.Enums.Table;
-using DraleTecModel.DeviceSection;
+using HealthyPlusCore.Enums.Table;
+using HealthyPlusModel.DeviceSection;
 using Microsoft.AspNetCore.Mvc;
 
 namespace ClinicServer.Controllers.DeviceSection

@@ -1,8 +1,8 @@
 using ClinicModel.DrugPriceSection;
 using ClinicServer.Middlewares;
 using ClinicService.DrugPriceSection;
-using DraleTecCore.Enums.Table;
-using DraleTecCore.Models;
+using HealthyPlusCore.Enums.Table;
+using HealthyPlusCore.Models;
 using Microsoft.AspNetCore.Mvc;
 
 namespace ClinicServer.Controllers.DrugPriceSection;

@@ -1,8 +1,8 @@
 using ClinicService.DrugSection;
 using ClinicModel.DrugSection;
 using ClinicServer.Middlewares;
-using DraleTecModel.DrugSection;
-using DraleTecCore.Enums.Table;
+using HealthyPlusModel.DrugSection;
+using HealthyPlusCore.Enums.Table;
 using Microsoft.AspNetCore.Mvc;
 
 namespace ClinicServer.Controllers.DrugSection;

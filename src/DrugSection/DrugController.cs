@@ -4,9 +4,9 @@ using ClinicServer.Middlewares;
 using ClinicService.DrugPriceSection;
 using ClinicService.DrugSection;
 using DraleTecCommonHelper.DraleTecFile.Services;
-using DraleTecCore.Enums.Table;
-using DraleTecCore.Models;
-using DraleTecModel.DrugSection;
+using HealthyPlusCore.Enums.Table;
+using HealthyPlusCore.Models;
+using HealthyPlusModel.DrugSection;
 using Microsoft.AspNetCore.Mvc;
 
 namespace ClinicServer.Controllers.DrugSection;

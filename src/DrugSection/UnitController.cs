@@ -1,8 +1,8 @@
 using ClinicModel.DrugSection;
 using ClinicServer.Middlewares;
 using ClinicService.DrugSection;
-using DraleTecCore.Enums.Table;
-using DraleTecModel.DrugSection;
+using HealthyPlusCore.Enums.Table;
+using HealthyPlusModel.DrugSection;
 using Microsoft.AspNetCore.Mvc;
 
 namespace ClinicServer.Controllers.DrugSection;

@@ -1,6 +1,6 @@
 using ClinicModel.ExpenseSection;
 using ClinicService.ExpenseSection;
-using DraleTecModel.ExpenseSection;
+using HealthyPlusModel.ExpenseSection;
 using Microsoft.AspNetCore.Mvc;
 
 namespace ClinicServer.Controllers.ExpenseSection;

@@ -1,8 +1,8 @@
 using ClinicService.ExpenseSection;
 using ClinicModel.ExpenseSection;
 using DraleTecCommonHelper.DraleTecFile.Services;
-using DraleTecModel.ExpenseSection;
-using DraleTecCore.Enums.Table;
+using HealthyPlusModel.ExpenseSection;
+using HealthyPlusCore.Enums.Table;
 using Microsoft.AspNetCore.Mvc;
 using ClinicServer.Middlewares;
 

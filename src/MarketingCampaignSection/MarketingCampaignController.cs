@@ -2,7 +2,7 @@ using ClinicModel.MarketingCampaignSection;
 using ClinicService.MarketingCampaignSection;
 using ClinicServer;
 using ClinicServer.Middlewares;
-using DraleTecCore.Enums.Table;
+using HealthyPlusCore.Enums.Table;
 using Microsoft.AspNetCore.Mvc;
 
 namespace ClinicServer.Controllers.MarketingCampaignSection;
@@ -277,7 +277,7 @@ public class MarketingCampaignController : ApiBaseController
         try
         {
             var result = await _service.PreviewAudience(model, ClinicId, ClinicUserId);
-            return Ok(new DraleTecModel.ResponseResult<int>(result));
+            return Ok(new HealthyPlusModel.ResponseResult<int>(result));
         }
         catch (Exception ex)
         {

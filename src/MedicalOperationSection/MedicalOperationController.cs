@@ -1,8 +1,8 @@
 using ClinicServer.Middlewares;
 using ClinicService.MedicalOperationSection;
-using DraleTecCore.Enums.Table;
-using DraleTecCore.Models;
-using DraleTecCore.Models.MedicalOperationSection;
+using HealthyPlusCore.Enums.Table;
+using HealthyPlusCore.Models;
+using HealthyPlusCore.Models.MedicalOperationSection;
 using Microsoft.AspNetCore.Mvc;
 
 namespace ClinicServer.Controllers.MedicalOperationSection;

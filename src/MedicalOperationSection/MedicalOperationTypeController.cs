@@ -1,6 +1,6 @@
 using ClinicService.MedicalOperationSection;
-using DraleTecCore.Models.MedicalOperationSection;
-using DraleTecModel.MedicalOperationSection;
+using HealthyPlusCore.Models.MedicalOperationSection;
+using HealthyPlusModel.MedicalOperationSection;
 
 namespace ClinicServer.Controllers.MedicalOperationSection;
 

@@ -3,10 +3,10 @@ using ClinicServer.Middlewares;
 using ClinicService.MedicalStaffSection;
 using ExcelDataReader;
 using DraleTecCommonHelper.DraleTecFile.Services;
-using DraleTecCore.Enums.Table;
-using DraleTecCore.Models;
-using DraleTecCore.Models.MedicalStaffSection;
-using DraleTecModel.MedicalStaffSection;
+using HealthyPlusCore.Enums.Table;
+using HealthyPlusCore.Models;
+using HealthyPlusCore.Models.MedicalStaffSection;
+using HealthyPlusModel.MedicalStaffSection;
 using Microsoft.AspNetCore.Mvc;
 
 namespace ClinicServer.Controllers.MedicalStaffSection

@@ -1,9 +1,9 @@
 using ClinicModel.MedicalStaffSection;
 using ClinicServer.Middlewares;
 using ClinicService.MedicalStaffSection;
-using DraleTecCore.Enums.Table;
-using DraleTecCore.Models;
-using DraleTecModel.MedicalStaffSection;
+using HealthyPlusCore.Enums.Table;
+using HealthyPlusCore.Models;
+using HealthyPlusModel.MedicalStaffSection;
 using Microsoft.AspNetCore.Mvc;
 
 

@@ -1,10 +1,10 @@
 using ClinicService.MedicineSection;
 using ClinicService.OperationRecordSection.Prescription;
-using DraleTecCore.Enums.Common;
+using HealthyPlusCore.Enums.Common;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 using ClinicServer.Middlewares;
-using DraleTecCore.Enums.Table;
+using HealthyPlusCore.Enums.Table;
 
 namespace ClinicServer.Controllers.MedicineSection
 {

@@ -1,8 +1,8 @@
 using ClinicModel.MedicineSection;
 using ClinicServer.Middlewares;
 using ClinicService.MedicineSection;
-using DraleTecCore.Enums.Table;
-using DraleTecModel.MedicineSection;
+using HealthyPlusCore.Enums.Table;
+using HealthyPlusModel.MedicineSection;
 using Microsoft.AspNetCore.Mvc;
 
 namespace ClinicServer.Controllers.MedicineSection

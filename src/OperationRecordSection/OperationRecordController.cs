@@ -4,12 +4,11 @@ using ClinicServer.Middlewares;
 using ClinicService.OperationRecordSection;
 using ClinicService.OperationRecordSection.Prescription;
 using Microsoft.AspNetCore.Mvc;
-using DraleTecCore.Enums.Table;
+using HealthyPlusCore.Enums.Table;
 using DraleTecCommonHelper.DraleTecFile.Services;
-using DraleTecModel.OperationRecordSection;
-using DraleTecModel.OperationSection;
-using Microsoft.Data.SqlClient;
-using DraleTecCore.Enums.Binder;
+using HealthyPlusModel.OperationRecordSection;
+using HealthyPlusModel.OperationSection;
+using HealthyPlusCore.Enums.Binder;
 
 namespace ClinicServer.Controllers.OperationRecordSection
 {

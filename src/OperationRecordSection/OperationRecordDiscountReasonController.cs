@@ -1,9 +1,9 @@
 using ClinicModel.OperationRecordSection;
 using ClinicService.OperationRecordSection;
 using Microsoft.AspNetCore.Mvc;
-using DraleTecCore.Enums.Table;
+using HealthyPlusCore.Enums.Table;
 using DraleTecCommonHelper.DraleTecFile.Services;
-using DraleTecModel.OperationRecordSection;
+using HealthyPlusModel.OperationRecordSection;
 
 namespace ClinicServer.Controllers.OperationRecordSection
 {

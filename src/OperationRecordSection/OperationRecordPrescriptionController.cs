@@ -3,7 +3,7 @@ using ClinicModel.OperationRecordSection;
 using ClinicService.OperationRecordSection.Prescription;
 using DraleTecCommonHelper.DraleTecFile.Services;
 using Microsoft.AspNetCore.Mvc;
-using DraleTecCore.Enums.Table;
+using HealthyPlusCore.Enums.Table;
 
 namespace ClinicServer.Controllers.OperationRecordSection
 {

@@ -2,11 +2,11 @@ using ClinicModel.OperationRecordSection;
 using ClinicServer.Middlewares;
 using ClinicService.OperationRecordSection;
 using ClinicService.OperationSection;
-using DraleTecModel.DoctorsPaymentsSection;
+using HealthyPlusModel.DoctorsPaymentsSection;
 using Microsoft.AspNetCore.Mvc;
-using DraleTecCore.Enums.Table;
+using HealthyPlusCore.Enums.Table;
 using DraleTecCommonHelper.DraleTecFile.Services;
-using DraleTecModel.OperationRecordSection;
+using HealthyPlusModel.OperationRecordSection;
 
 namespace ClinicServer.Controllers.OperationRecordSection
 {

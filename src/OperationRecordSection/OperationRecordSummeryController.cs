@@ -3,9 +3,9 @@ using ClinicServer.Middlewares;
 using ClinicService.OperationRecordSection;
 using ClinicService.OperationSection;
 using Microsoft.AspNetCore.Mvc;
-using DraleTecCore.Enums.Table;
-using DraleTecCore.Models;
-using DraleTecModel.OperationRecordSection;
+using HealthyPlusCore.Enums.Table;
+using HealthyPlusCore.Models;
+using HealthyPlusModel.OperationRecordSection;
 
 namespace ClinicServer.Controllers.OperationRecordSection
 {

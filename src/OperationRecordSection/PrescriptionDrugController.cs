@@ -1,8 +1,8 @@
 using ClinicModel.OperationRecordSection;
 using ClinicServer.Middlewares;
 using ClinicService.OperationRecordSection.Prescription;
-using DraleTecCore.Enums.Table;
-using DraleTecModel.OperationRecordSection.Prescription;
+using HealthyPlusCore.Enums.Table;
+using HealthyPlusModel.OperationRecordSection.Prescription;
 using Microsoft.AspNetCore.Mvc;
 
 namespace ClinicServer.Controllers.OperationRecordSection

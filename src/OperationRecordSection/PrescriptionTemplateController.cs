@@ -1,7 +1,7 @@
 using ClinicModel.OperationRecordSection;
 using ClinicServer.Middlewares;
 using ClinicService.OperationRecordSection.Prescription;
-using DraleTecCore.Enums.Table;
+using HealthyPlusCore.Enums.Table;
 using Microsoft.AspNetCore.Mvc;
 
 namespace ClinicServer.Controllers.OperationRecordSection

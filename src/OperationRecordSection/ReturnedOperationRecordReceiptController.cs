@@ -1,5 +1,5 @@
 using ClinicService.OperationRecordSection;
-using DraleTecModel.OperationRecordSection;
+using HealthyPlusModel.OperationRecordSection;
 using ClinicModel.OperationRecordSection;
 using Microsoft.AspNetCore.Mvc;
 

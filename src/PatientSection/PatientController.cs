@@ -1,9 +1,8 @@
 using ClinicModel.PatientSection;
-using ClinicServer.Controllers.Base;
 using ClinicServer.Middlewares;
 using ClinicService.PatientSection;
 using ExcelDataReader;
-using HealthyPlusCommonHelper.HealthyPlusFile.Services;
+using DraleTecCommonHelper.DraleTecFile.Services;
 using HealthyPlusCore.Enums.Table;
 using HealthyPlusCore.Models;
 using HealthyPlusCore.Models.PatientSection;

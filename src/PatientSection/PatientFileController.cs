@@ -4,11 +4,11 @@ using ClinicService.PatientSection;
 using DraleTecCommonHelper;
 using DraleTecCommonHelper.DraleTecFile.Models;
 using DraleTecCommonHelper.DraleTecFile.Services;
-using DraleTecCore.Enums;
-using DraleTecCore.Enums.Table;
-using DraleTecCore.Models;
-using DraleTecCore.Models.ClinicSection.ClinicConfig;
-using DraleTecCore.Models.PatientSection;
+using HealthyPlusCore.Enums;
+using HealthyPlusCore.Enums.Table;
+using HealthyPlusCore.Models;
+using HealthyPlusCore.Models.ClinicSection.ClinicConfig;
+using HealthyPlusCore.Models.PatientSection;
 using Microsoft.AspNetCore.Mvc;
 
 namespace ClinicServer.Controllers.PatientSection

@@ -1,8 +1,8 @@
 using ClinicModel.PatientSection;
 using ClinicServer.Middlewares;
 using ClinicService.PatientSection;
-using DraleTecCore.Enums.Table;
-using DraleTecModel.PatientSection;
+using HealthyPlusCore.Enums.Table;
+using HealthyPlusModel.PatientSection;
 using Microsoft.AspNetCore.Mvc;
 
 namespace ClinicServer.Controllers.PatientSection

@@ -1,9 +1,9 @@
 using ClinicModel.StaffSection;
 using ClinicServer.Middlewares;
 using ClinicService.StaffSection;
-using DraleTecCore.Enums.Table;
-using DraleTecCore.Models;
-using DraleTecModel.StaffSection;
+using HealthyPlusCore.Enums.Table;
+using HealthyPlusCore.Models;
+using HealthyPlusModel.StaffSection;
 using Microsoft.AspNetCore.Mvc;
 
 namespace ClinicServer.Controllers.StaffSection

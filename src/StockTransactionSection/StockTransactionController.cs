@@ -5,7 +5,7 @@ using HealthyPlusCore.Enums.Table;
 using HealthyPlusCore.Models;
 using ClinicServer.Middlewares;
 using Microsoft.AspNetCore.Mvc;
-using HealthyPlusCommonHelper.HealthyPlusFile.Services;
+using DraleTecCommonHelper.DraleTecFile.Services;
 using HealthyPlusCore.Enums.Reports;
 
 namespace ClinicServer.Controllers.StockTransactionSection

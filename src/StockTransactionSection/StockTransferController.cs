@@ -1,14 +1,12 @@
-using ClinicModel.AccountSection;
 using ClinicModel.StockTransactionSection;
 using ClinicModel.StockTransactionSection.Sales;
 using ClinicServer.Middlewares;
-using ClinicService.AccountSection;
 using ClinicService.StockTransactionSection;
 using HealthyPlusCore.Enums.Table;
 using HealthyPlusCore.Mapper;
 using HealthyPlusModel.StockTransactionSection;
 using Microsoft.AspNetCore.Mvc;
-using ApiBaseBusinessController = HealthyPlusPost.Post.Controllers.ApiBaseBusinessController<
+using ApiBaseBusinessController = ClinicServer.Controllers.ApiBaseBusinessController<
     HealthyPlusModel.StockTransactionSection.StockTransfer,
     ClinicModel.StockTransactionSection.StockTransferViewModel,
     ClinicService.StockTransactionSection.IStockTransferService>;

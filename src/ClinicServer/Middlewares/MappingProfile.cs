@@ -1,5 +1,4 @@
 using AutoMapper;
-using Chronicle.Model.Mongo;
 using ClinicModel.BookingSection;
 using ClinicModel.BundleSection;
 using ClinicModel.ClinicSection;
@@ -8,10 +7,7 @@ using ClinicModel.DeviceSection;
 using ClinicModel.DrugSection;
 using ClinicModel.ExpenseSection;
 using ClinicModel.LoyaltySection;
-using ClinicModel.MedicalOperationSection.AntenatalSection;
 using ClinicModel.MedicalOperationSection.CosmeticSection;
-using ClinicModel.MedicalOperationSection.InfertilitySection;
-using ClinicModel.MedicalOperationSection.InfertilitySection.Lookup;
 using ClinicModel.MedicalRepSection;
 using ClinicModel.MedicalStaffSection;
 using ClinicModel.MedicineSection;

@@ -1,6 +1,6 @@
 using ClinicService.MedicalOperationSection.CosmeticSection;
-using DraleTecCore.Models.MedicalOperationSection.CosmeticSection;
-using DraleTecModel.MedicalOperationSection.CosmeticSection;
+using HealthyPlusCore.Models.MedicalOperationSection.CosmeticSection;
+using HealthyPlusModel.MedicalOperationSection.CosmeticSection;
 using Microsoft.AspNetCore.Mvc;
 
 namespace ClinicServer.Controllers.MedicalOperationSection.CosmeticSection;

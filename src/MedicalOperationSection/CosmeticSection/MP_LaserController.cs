@@ -1,8 +1,8 @@
 using ClinicServer.Middlewares;
 using ClinicService.MedicalOperationSection.CosmeticSection;
-using DraleTecCore.Enums.Table;
-using DraleTecCore.Models.MedicalOperationSection.CosmeticSection;
-using DraleTecModel.MedicalOperationSection.CosmeticSection;
+using HealthyPlusCore.Enums.Table;
+using HealthyPlusCore.Models.MedicalOperationSection.CosmeticSection;
+using HealthyPlusModel.MedicalOperationSection.CosmeticSection;
 using Microsoft.AspNetCore.Mvc;
 
 namespace ClinicServer.Controllers.MedicalOperationSection.CosmeticSection;

@@ -1,8 +1,8 @@
 using ClinicServer.Middlewares;
 using DraleTecCommonHelper.MedicalOperationSection.InjectionMap;
-using DraleTecCore.Enums;
-using DraleTecCore.Enums.Table;
-using DraleTecCore.Models.MedicalOperationSection.InjectionMap;
+using HealthyPlusCore.Enums;
+using HealthyPlusCore.Enums.Table;
+using HealthyPlusCore.Models.MedicalOperationSection.InjectionMap;
 using Microsoft.AspNetCore.Mvc;
 
 namespace ClinicServer.Controllers.MedicalOperationSection.InjectionMap;

@@ -2,9 +2,9 @@ using ClinicModel.PatientSection.PatientBundleSection;
 using ClinicServer.Middlewares;
 using ClinicService.PatientSection.PatientBundleSection;
 using DraleTecCommonHelper.DraleTecFile.Services;
-using DraleTecCore.Enums.Table;
-using DraleTecCore.Models.PatientSection.PatientBundleSection;
-using DraleTecModel.PatientSection.PatientBundleSection;
+using HealthyPlusCore.Enums.Table;
+using HealthyPlusCore.Models.PatientSection.PatientBundleSection;
+using HealthyPlusModel.PatientSection.PatientBundleSection;
 using Microsoft.AspNetCore.Mvc;
 
 namespace ClinicServer.Controllers.PatientSection.PatientBundleSection

@@ -2,9 +2,9 @@ using ClinicModel.PatientSection;
 using ClinicModel.PatientSection.PatientPackageSection;
 using ClinicServer.Middlewares;
 using ClinicService.PatientSection.PatientPackageSection;
-using DraleTecCore.Enums.Table;
-using DraleTecCore.Models.PatientSection.PatientBundleSection;
-using DraleTecModel.PatientSection.PatientPackageSection;
+using HealthyPlusCore.Enums.Table;
+using HealthyPlusCore.Models.PatientSection.PatientBundleSection;
+using HealthyPlusModel.PatientSection.PatientPackageSection;
 using Microsoft.AspNetCore.Mvc;
 
 namespace ClinicServer.Controllers.PatientSection.PatientPackageSection

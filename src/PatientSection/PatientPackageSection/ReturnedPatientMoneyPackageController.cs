@@ -1,6 +1,6 @@
 using ClinicModel.PatientSection.PatientPackageSection;
 using ClinicService.PatientSection.PatientPackageSection;
-using DraleTecModel.PatientSection.PatientPackageSection;
+using HealthyPlusModel.PatientSection.PatientPackageSection;
 using Microsoft.AspNetCore.Mvc;
 
 namespace ClinicServer.Controllers.PatientSection.PatientPackageSection

@@ -1,11 +1,11 @@
 using ClinicModel.StockTransactionSection.Invoice;
 using ClinicServer.Middlewares;
-using DraleTecCore.Helpers;
-using DraleTecCore.Models;
+using HealthyPlusCore.Helpers;
+using HealthyPlusCore.Models;
 using Microsoft.AspNetCore.Mvc;
-using DraleTecModel.StockTransactionSection.Invoice;
+using HealthyPlusModel.StockTransactionSection.Invoice;
 using ClinicService.StockTransactionSection.Invoice;
-using DraleTecCore.Enums.Table;
+using HealthyPlusCore.Enums.Table;
 
 namespace ClinicServer.Controllers.StockTransactionSection.Invoice
 {

@@ -1,8 +1,8 @@
 using ClinicModel.StockTransactionSection.Invoice;
 using ClinicServer.Middlewares;
-using DraleTecCore.Enums.Table;
-using DraleTecCore.Models;
-using DraleTecModel.StockTransactionSection.Invoice;
+using HealthyPlusCore.Enums.Table;
+using HealthyPlusCore.Models;
+using HealthyPlusModel.StockTransactionSection.Invoice;
 using Microsoft.AspNetCore.Mvc;
 
 namespace ClinicServer.Controllers.StockTransactionSection.Invoice

@@ -1,7 +1,5 @@
-using ClinicModel.AccountSection;
 using ClinicModel.StockTransactionSection.Sales;
 using ClinicServer.Middlewares;
-using ClinicService.AccountSection;
 using ClinicService.StockTransactionSection.Sales;
 using HealthyPlusCore.Enums.Table;
 using HealthyPlusCore.Mapper;

@@ -1,9 +1,7 @@
-using ClinicModel.AccountSection;
 using ClinicModel.StockTransactionSection.Sales;
 using ClinicServer.Middlewares;
-using ClinicService.AccountSection;
 using ClinicService.StockTransactionSection.Sales;
-using HealthyPlusCommonHelper.HealthyPlusFile.Services;
+using DraleTecCommonHelper.DraleTecFile.Services;
 using HealthyPlusCore.Constants;
 using HealthyPlusCore.Enums.Table;
 using HealthyPlusCore.Mapper;
@@ -11,7 +9,7 @@ using HealthyPlusModel.StockTransactionSection.Sales;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.WebUtilities;
 using System.Web;
-using ApiBaseBusinessController = HealthyPlusPost.Post.Controllers.ApiBaseBusinessController<
+using ApiBaseBusinessController = ClinicServer.Controllers.ApiBaseBusinessController<
     HealthyPlusModel.StockTransactionSection.Sales.SalesBill,
     ClinicModel.StockTransactionSection.Sales.SalesBillViewModel,
     ClinicService.StockTransactionSection.Sales.ISalesBillService>;

@@ -1,9 +1,7 @@
-using ClinicModel.AccountSection;
 using ClinicModel.StockTransactionSection.Sales;
 using ClinicServer.Middlewares;
-using ClinicService.AccountSection;
 using ClinicService.StockTransactionSection.Sales;
-using HealthyPlusCommonHelper.HealthyPlusFile.Services;
+using DraleTecCommonHelper.DraleTecFile.Services;
 using HealthyPlusCore.Constants;
 using HealthyPlusCore.Enums.Table;
 using HealthyPlusCore.Helpers;

@@ -1,0 +1,5 @@
+namespace ClinicModel.BookingSection
+{
+    public class BookingSearchModel { }
+    public class BookingViewModel { }
+}

@@ -1,0 +1,6 @@
+namespace ClinicModel.BundleSection
+{
+    public class BundleItemViewModel { }
+    public class BundleSearchModel { }
+    public class BundleViewModel { }
+}

@@ -1,0 +1,4 @@
+namespace ClinicModel.DoctorsPaymentSection
+{
+    public class RefundFullProcedureModel { }
+}

@@ -1,0 +1,4 @@
+namespace ClinicModel.DrugPriceSection
+{
+    public class UpdateDrugUnitPriceModel { }
+}

@@ -1,0 +1,5 @@
+namespace ClinicModel.LoyaltySection
+{
+    public class LoyaltyOperationCategoryRateViewModel { }
+    public class RedeemLoyaltyViewModel { }
+}

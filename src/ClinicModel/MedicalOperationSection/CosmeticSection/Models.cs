@@ -1,0 +1,6 @@
+namespace ClinicModel.MedicalOperationSection.CosmeticSection
+{
+    public class CosmeticProcedureFollowupViewModel { }
+    public class MP_CosmeticProcedureViewModel { }
+    public class MP_LaserViewModel { }
+}

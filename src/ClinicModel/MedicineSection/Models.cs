@@ -1,0 +1,4 @@
+namespace ClinicModel.MedicineSection
+{
+    public class MedicineDoseViewModel { }
+}

@@ -1,0 +1,4 @@
+namespace ClinicModel.OperationRecordSection.Prescription
+{
+    public class OperationRecordPrescriptionItemViewModel { }
+}

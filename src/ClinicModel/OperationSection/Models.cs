@@ -1,0 +1,4 @@
+namespace ClinicModel.OperationSection
+{
+    public class OperationDrugViewModel { }
+}

@@ -1,0 +1,7 @@
+namespace ClinicModel.PatientSection.PatientPackageSection
+{
+    public class PatientMoneyPackageSearchModel { }
+    public class PatientMoneyPackageViewModel { }
+    public class PayWithPackageViewModel { }
+    public class ReturnedPatientMoneyPackageViewModel { }
+}

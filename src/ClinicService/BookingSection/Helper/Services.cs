@@ -1,0 +1,5 @@
+namespace ClinicService.BookingSection.Helper
+{
+    public interface IBookingHelper { }
+    public class BookingHelper : IBookingHelper { }
+}

@@ -1,0 +1,5 @@
+namespace ClinicService.BundleSection
+{
+    public interface IBundleService { }
+    public class BundleService : IBundleService { }
+}

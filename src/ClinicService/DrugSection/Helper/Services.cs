@@ -1,0 +1,5 @@
+namespace ClinicService.DrugSection.Helper
+{
+    public interface IDrugHelper { }
+    public class DrugHelper : IDrugHelper { }
+}

@@ -1,0 +1,17 @@
+using AutoMapper;
+using ClinicModel.ExpenseSection;
+using HealthyPlusCore;
+using HealthyPlusModel;
+using HealthyPlusModel.ExpenseSection;
+
+namespace ClinicService.ExpenseSection
+{
+    public interface IExpenseCategoryService : IBaseBusinessService<ExpenseCategory, ExpenseCategoryViewModel>
+    {
+    }
+    public interface IExpenseService { }
+    public class ExpenseCategoryService(ClinicDbContext db, IMapper mapper) : BaseBusinessService<ExpenseCategory, ExpenseCategoryViewModel>(db, mapper), IExpenseCategoryService
+    {
+    }
+    public class ExpenseService : IExpenseService { }
+}

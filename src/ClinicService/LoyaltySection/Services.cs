@@ -1,0 +1,5 @@
+namespace ClinicService.LoyaltySection
+{
+    public interface ILoyaltyService { }
+    public class LoyaltyService : ILoyaltyService { }
+}

@@ -1,0 +1,5 @@
+namespace ClinicService.ManagementReportSection
+{
+    public interface IManagementReportService { }
+    public class ManagementReportService : IManagementReportService { }
+}

@@ -1,0 +1,5 @@
+namespace ClinicService.PatientSection.PatientBundleSection.Helper
+{
+    public interface IPatientBundleHelper { }
+    public class PatientBundleHelper : IPatientBundleHelper { }
+}

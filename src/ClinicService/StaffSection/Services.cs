@@ -1,0 +1,5 @@
+namespace ClinicService.StaffSection
+{
+    public interface IStaffService { }
+    public class StaffService : IStaffService { }
+}

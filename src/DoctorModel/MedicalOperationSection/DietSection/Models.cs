@@ -1,0 +1,4 @@
+namespace DoctorModel.MedicalOperationSection.DietSection
+{
+    public class MP_DietHistoryViewModel { }
+}

@@ -1,0 +1,5 @@
+namespace DraleTecCommonHelper.BookingSection
+{
+    public interface IBookingCommonHelper { }
+    public class BookingCommonHelper : IBookingCommonHelper { }
+}

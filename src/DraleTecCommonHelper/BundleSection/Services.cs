@@ -1,0 +1,5 @@
+namespace DraleTecCommonHelper.BundleSection
+{
+    public interface IBundleCommonHelper { }
+    public class BundleCommonHelper : IBundleCommonHelper { }
+}

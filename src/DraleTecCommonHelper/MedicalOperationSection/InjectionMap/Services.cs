@@ -1,0 +1,5 @@
+namespace DraleTecCommonHelper.MedicalOperationSection.InjectionMap
+{
+    public interface IInjectionMapCommonHelper { }
+    public class InjectionMapCommonHelper : IInjectionMapCommonHelper { }
+}

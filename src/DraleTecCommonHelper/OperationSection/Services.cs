@@ -1,0 +1,5 @@
+namespace DraleTecCommonHelper.OperationSection
+{
+    public interface IOperationCommonHelper { }
+    public class OperationCommonHelper : IOperationCommonHelper { }
+}

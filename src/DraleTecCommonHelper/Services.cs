@@ -1,0 +1,5 @@
+namespace DraleTecCommonHelper
+{
+    public interface IMessageHelper { }
+    public class MessageHelper : IMessageHelper { }
+}

@@ -1,0 +1,5 @@
+namespace DraleTecCommonHelper.StockConsumptionSection
+{
+    public interface IStockConsumptionCommonHelper { }
+    public class StockConsumptionCommonHelper : IStockConsumptionCommonHelper { }
+}

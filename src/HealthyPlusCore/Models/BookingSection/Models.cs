@@ -1,0 +1,8 @@
+namespace HealthyPlusCore.Models.BookingSection
+{
+    public class BookingStatusViewModel
+    {
+        public int BookingStatusId { get; set; }
+        public string Name { get; set; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace HealthyPlusCore.Models.MedicalOperationSection.InjectionMap
+{
+    public class PatientInjectionMarkSearchModel { }
+    public class SaveDietHistoryBodyZonesModel { }
+    public class SavePatientInjectionMarksModel { }
+}

@@ -1,0 +1,5 @@
+namespace HealthyPlusCore.Models
+{
+    public class ParseClinicalNoteRequest { }
+    public class SuggestSearchModel { }
+}

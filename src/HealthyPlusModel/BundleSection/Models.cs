@@ -1,0 +1,5 @@
+namespace HealthyPlusModel.BundleSection
+{
+    public class Bundle { }
+    public class BundleItem { }
+}

@@ -1,0 +1,4 @@
+namespace HealthyPlusModel.LoyaltySection
+{
+    public class LoyaltyOperationCategoryRate { }
+}

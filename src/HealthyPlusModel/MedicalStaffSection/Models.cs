@@ -1,0 +1,17 @@
+using HealthyPlusModel.OperationSection;
+
+namespace HealthyPlusModel.MedicalStaffSection
+{
+    public class Doctor { }
+    public class DoctorMoneyTransaction { }
+    public class DoctorOperationRatio
+    {
+        public Operation Operation { get; set; }
+        public OperationCategory OperationCategory { get; set; }
+    }
+    public class DoctorOperationTime { }
+    public class DoctorWorkingTime { }
+    public class DoctorWorkingTimeException { }
+    public class Nurse { }
+    public class SV_DoctorMoneyTransaction { }
+}

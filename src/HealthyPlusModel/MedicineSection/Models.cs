@@ -1,0 +1,4 @@
+namespace HealthyPlusModel.MedicineSection
+{
+    public class MedicineDose { }
+}

@@ -1,0 +1,14 @@
+namespace HealthyPlusModel.OperationSection
+{
+    public class Operation
+    {
+        public string Name { get; set; }
+    }
+    public class OperationCategory
+    {
+        public int OperationCategoryId { get; set; }
+        public int ClinicId { get; set; }
+        public string Name { get; set; }
+    }
+    public class OperationDrug { }
+}

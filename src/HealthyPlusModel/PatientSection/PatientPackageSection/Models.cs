@@ -1,0 +1,5 @@
+namespace HealthyPlusModel.PatientSection.PatientPackageSection
+{
+    public class PatientMoneyPackage { }
+    public class ReturnedPatientMoneyPackage { }
+}

@@ -1,0 +1,4 @@
+namespace HealthyPlusModel.StaffSection
+{
+    public class Staff { }
+}

@@ -1,0 +1,7 @@
+namespace HealthyPlusModel.StockTransactionSection.Invoice
+{
+    public class PurchaseInvoice { }
+    public class PurchaseInvoiceItem { }
+    public class ReturnedPurchaseInvoice { }
+    public class ReturnedPurchaseInvoiceItem { }
+}

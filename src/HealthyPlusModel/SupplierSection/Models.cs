@@ -1,0 +1,7 @@
+namespace HealthyPlusModel.SupplierSection
+{
+    public class Supplier { }
+    public class SupplierBankCheck { }
+    public class SupplierCompany { }
+    public class SupplierMoneyTransaction { }
+}

@@ -1,0 +1,9 @@
+#!/usr/bin/env bash
+# Starts on this machine what the server and its tests need: PostgreSQL (with the "clinic" role
+# of src/appsettings.json) and the stand-ins kept in stubs/. Returns once they answer.
+set -e
+cd "$(dirname "$0")"
+command -v pg_ctlcluster >/dev/null || (apt-get update -qq && apt-get install -y -qq postgresql >/dev/null)
+pg_ctlcluster 15 main start 2>/dev/null || true
+until pg_isready -h 127.0.0.1 -q; do sleep 1; done
+su postgres -c "psql -tAc \"SELECT 1 FROM pg_roles WHERE rolname = 'clinic'\" | grep -q 1 || psql -qc \"CREATE ROLE clinic LOGIN SUPERUSER PASSWORD 'clinic'\""
