@@ -1,4 +1,5 @@
 using AutoMapper;
+using HealthyPlusCore.Models;
 using HealthyPlusModel;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore.ChangeTracking;
@@ -102,6 +103,13 @@ namespace HealthyPlusCore
                 return false;
             }
             return true;
+        }
+
+        protected async Task<SearchResponseViewModel> Page(IQueryable<TEntity> query, BaseSearchModel model)
+        {
+            var page = Math.Max(model.Page, 1);
+            var items = await query.Skip((page - 1) * model.RecordPerPage).Take(model.RecordPerPage).ToListAsync();
+            return new SearchResponseViewModel { Data = mapper.Map<List<TViewModel>>(items), Total = await query.CountAsync() };
         }
 
         protected static void Stamp(EntityEntry entry, string prefix, string clinicUserId)

@@ -35,7 +35,12 @@ namespace HealthyPlusModel
             var clinic = new Clinic { Name = seed["ClinicName"] };
             Add(clinic);
             SaveChanges();
-            Add(new ClinicBranch { ClinicId = clinic.ClinicId, Name = seed["BranchName"] });
+            var branch = new ClinicBranch { ClinicId = clinic.ClinicId, Name = seed["BranchName"] };
+            Add(branch);
+            SaveChanges();
+            Add(new ClinicLocker { ClinicId = clinic.ClinicId, ClinicBranchId = branch.ClinicBranchId, Name = seed["LockerName"] });
+            Add(new ClinicStock { ClinicId = clinic.ClinicId, ClinicBranchId = branch.ClinicBranchId, Name = seed["StockName"] });
+            Add(new ClinicRoom { ClinicId = clinic.ClinicId, ClinicBranchId = branch.ClinicBranchId, Name = seed["RoomName"] });
             var admin = new ClinicUser
             {
                 ClinicUserId = Guid.NewGuid().ToString(),

@@ -27,7 +27,47 @@ namespace HealthyPlusModel.ClinicSection
         public string Value { get; set; }
     }
     public class ClinicBranchOperationBalance { }
-    public class ClinicMoneyTransaction { }
-    public class ClinicRoom { }
-    public class ClinicStock { }
+    /// <summary>
+    /// One movement of cash into (positive Amount) or out of (negative Amount) a locker, made by the
+    /// document its TransactionType and SourceId name.
+    /// </summary>
+    public class ClinicMoneyTransaction
+    {
+        public int ClinicMoneyTransactionId { get; set; }
+        public int ClinicId { get; set; }
+        public int ClinicBranchId { get; set; }
+        public int ClinicLockerId { get; set; }
+        public ClinicLocker ClinicLocker { get; set; }
+        public MoneyTransactionTypeEnum TransactionType { get; set; }
+        public int? SourceId { get; set; }
+        public decimal Amount { get; set; }
+        public PaymentMethodEnum PaymentMethod { get; set; }
+        public DateTime Date { get; set; }
+        public string Note { get; set; }
+        public string CreatedId { get; set; }
+        public DateTime CreatedDate { get; set; }
+        public string ModifiedId { get; set; }
+        public DateTime? ModifiedDate { get; set; }
+    }
+    public class ClinicLocker
+    {
+        public int ClinicLockerId { get; set; }
+        public int ClinicId { get; set; }
+        public int ClinicBranchId { get; set; }
+        public string Name { get; set; }
+    }
+    public class ClinicRoom
+    {
+        public int ClinicRoomId { get; set; }
+        public int ClinicId { get; set; }
+        public int ClinicBranchId { get; set; }
+        public string Name { get; set; }
+    }
+    public class ClinicStock
+    {
+        public int ClinicStockId { get; set; }
+        public int ClinicId { get; set; }
+        public int ClinicBranchId { get; set; }
+        public string Name { get; set; }
+    }
 }

@@ -1,7 +1,5 @@
 namespace ClinicService.ClinicSection.Helper
 {
     public interface IBranchOperationBalanceHelper { }
-    public interface IMoneyTransactionHelper { }
     public class BranchOperationBalanceHelper : IBranchOperationBalanceHelper { }
-    public class MoneyTransactionHelper : IMoneyTransactionHelper { }
 }
