@@ -2,7 +2,12 @@ using HealthyPlusModel.OperationSection;
 
 namespace HealthyPlusModel.MedicalStaffSection
 {
-    public class Doctor { }
+    public class Doctor
+    {
+        public int DoctorId { get; set; }
+        public int ClinicId { get; set; }
+        public string Name { get; set; }
+    }
     public class DoctorMoneyTransaction { }
     public class DoctorOperationRatio
     {

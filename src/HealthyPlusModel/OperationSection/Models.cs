@@ -2,7 +2,11 @@ namespace HealthyPlusModel.OperationSection
 {
     public class Operation
     {
+        public int OperationId { get; set; }
+        public int ClinicId { get; set; }
         public string Name { get; set; }
+        public int OperationCategoryId { get; set; }
+        public decimal Price { get; set; }
     }
     public class OperationCategory
     {

@@ -5,8 +5,10 @@ namespace HealthyPlusModel.PatientSection
 {
     public class Patient
     {
-        public int? CompanyId { get; set; }
+        public int PatientId { get; set; }
+        public int ClinicId { get; set; }
         public string FullName { get; set; }
+        public int? CompanyId { get; set; }
     }
     public class PatientFile { }
     public class PatientMoneyTransaction { }

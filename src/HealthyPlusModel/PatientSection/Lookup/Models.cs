@@ -1,6 +1,11 @@
 namespace HealthyPlusModel.PatientSection.Lookup
 {
-    public class Company { }
+    public class Company
+    {
+        public int CompanyId { get; set; }
+        public int ClinicId { get; set; }
+        public string Name { get; set; }
+    }
     public class CompanyMoneyTransaction { }
     public class Occupation
     {
