@@ -9,9 +9,7 @@ namespace ClinicService.OperationSection
     public interface IOperationCategoryService : IBaseBusinessService<OperationCategory, OperationCategoryViewModel>
     {
     }
-    public interface IOperationService { }
     public class OperationCategoryService(ClinicDbContext db, IMapper mapper) : BaseBusinessService<OperationCategory, OperationCategoryViewModel>(db, mapper), IOperationCategoryService
     {
     }
-    public class OperationService : IOperationService { }
 }

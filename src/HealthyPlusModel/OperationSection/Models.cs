@@ -7,6 +7,9 @@ namespace HealthyPlusModel.OperationSection
         public string Name { get; set; }
         public int OperationCategoryId { get; set; }
         public decimal Price { get; set; }
+        public int? DefaultDuration { get; set; }
+        public bool IsLock { get; set; }
+        public List<OperationDrug> OperationDrugs { get; set; }
     }
     public class OperationCategory
     {
@@ -14,5 +17,12 @@ namespace HealthyPlusModel.OperationSection
         public int ClinicId { get; set; }
         public string Name { get; set; }
     }
-    public class OperationDrug { }
+    public class OperationDrug
+    {
+        public int OperationDrugId { get; set; }
+        public int OperationId { get; set; }
+        public int DrugId { get; set; }
+        public int DrugUnitId { get; set; }
+        public decimal Quantity { get; set; }
+    }
 }

@@ -1,5 +1,0 @@
-namespace ClinicService.LoyaltySection
-{
-    public interface ILoyaltyService { }
-    public class LoyaltyService : ILoyaltyService { }
-}
