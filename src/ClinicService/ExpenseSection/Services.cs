@@ -9,9 +9,7 @@ namespace ClinicService.ExpenseSection
     public interface IExpenseCategoryService : IBaseBusinessService<ExpenseCategory, ExpenseCategoryViewModel>
     {
     }
-    public interface IExpenseService { }
     public class ExpenseCategoryService(ClinicDbContext db, IMapper mapper) : BaseBusinessService<ExpenseCategory, ExpenseCategoryViewModel>(db, mapper), IExpenseCategoryService
     {
     }
-    public class ExpenseService : IExpenseService { }
 }

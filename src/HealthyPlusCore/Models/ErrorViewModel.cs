@@ -1,0 +1,7 @@
+namespace HealthyPlusCore.Models
+{
+    public class ErrorViewModel<T>(T message)
+    {
+        public T Message { get; set; } = message;
+    }
+}
