@@ -22,7 +22,7 @@ namespace ClinicService.DrugPriceSection
     {
         protected override IQueryable<Drug> Query(int clinicId)
         {
-            return base.Query(clinicId).Include(d => d.DrugUnit);
+            return base.Query(clinicId).Include(d => d.DrugUnit.OrderBy(u => u.DrugUnitId));
         }
 
         public override Task<DrugViewModel> Insert(DrugViewModel model, int clinicId, string clinicUserId)
@@ -37,6 +37,7 @@ namespace ClinicService.DrugPriceSection
             if (drug == null)
                 return null;
             var units = drug.DrugUnit;
+            drug.DrugUnit = null;
             mapper.Map(model, drug);
             drug.DrugUnit = units;
             units.RemoveAll(u => !model.DrugUnit.Any(m => m.DrugUnitId == u.DrugUnitId));

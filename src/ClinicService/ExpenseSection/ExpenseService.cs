@@ -6,6 +6,7 @@ using HealthyPlusCore;
 using HealthyPlusCore.Enums;
 using HealthyPlusCore.Models;
 using HealthyPlusModel;
+using HealthyPlusModel.ClinicSection;
 using HealthyPlusModel.ExpenseSection;
 using Microsoft.EntityFrameworkCore;
 
@@ -42,7 +43,8 @@ namespace ClinicService.ExpenseSection
 
         private async Task<ExpenseViewModel> Save(ExpenseViewModel model, int clinicId, Func<Task<ExpenseViewModel>> save, string clinicUserId)
         {
-            if (!await db.Set<ExpenseCategory>().AnyAsync(c => c.ExpenseCategoryId == model.ExpenseCategoryId && c.ClinicId == clinicId))
+            if (!await db.Set<ExpenseCategory>().AnyAsync(c => c.ExpenseCategoryId == model.ExpenseCategoryId && c.ClinicId == clinicId)
+                || !await db.Set<ClinicBranch>().AnyAsync(b => b.ClinicBranchId == model.ClinicBranchId && b.ClinicId == clinicId))
                 return null;
             await using var transaction = await db.Database.BeginTransactionAsync();
             var saved = await save();
