@@ -120,6 +120,10 @@ namespace ClinicServer.Middlewares
             CreateMap<NurseViewModel, Nurse>().ReverseMap();
 
             CreateMap<StaffViewModel, Staff>().ReverseMap();
+            CreateMap<StaffLedgerEntry, StaffLedgerEntryViewModel>();
+            CreateMap<StaffPayPeriod, StaffPayPeriodViewModel>();
+            CreateMap<StaffPayPeriodSummary, StaffMonthSummaryViewModel>();
+            CreateMap<StaffInstallmentPlan, StaffInstallmentPlanViewModel>();
 
             CreateMap<DoctorMoneyTransaction, DoctorMoneyTransactionViewModel>().ReverseMap();
             CreateMap<SV_DoctorMoneyTransactionViewModel, SV_DoctorMoneyTransaction>().ReverseMap();

@@ -1,5 +1,0 @@
-namespace ClinicService.StaffSection
-{
-    public interface IStaffService { }
-    public class StaffService : IStaffService { }
-}
