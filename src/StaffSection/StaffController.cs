@@ -148,6 +148,7 @@ namespace ClinicServer.Controllers.StaffSection
 
 
         [HttpGet]
+        [Route("{staffPayPeriodId}")]
         [Authorization(PermissionTypeEnum.Select)]
         public async Task<IActionResult> GetPayPeriodSummaries(int staffPayPeriodId)
         {
