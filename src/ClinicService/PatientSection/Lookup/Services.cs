@@ -6,10 +6,7 @@ using HealthyPlusModel.PatientSection.Lookup;
 
 namespace ClinicService.PatientSection.Lookup
 {
-    public interface ICompaniesStatisticsHelper { }
-    public interface ICompanyMoneyTransactionService { }
     public interface ICompanyMoneyTransactionSyncHelper { }
-    public interface ICompanyService { }
     public interface IOccupationService : IBaseBusinessService<Occupation, OccupationViewModel>
     {
     }
@@ -19,10 +16,7 @@ namespace ClinicService.PatientSection.Lookup
     public interface ISurnameService : IBaseBusinessService<Surname, SurnameViewModel>
     {
     }
-    public class CompaniesStatisticsHelper : ICompaniesStatisticsHelper { }
-    public class CompanyMoneyTransactionService : ICompanyMoneyTransactionService { }
     public class CompanyMoneyTransactionSyncHelper : ICompanyMoneyTransactionSyncHelper { }
-    public class CompanyService : ICompanyService { }
     public class OccupationService(ClinicDbContext db, IMapper mapper) : BaseBusinessService<Occupation, OccupationViewModel>(db, mapper), IOccupationService
     {
     }

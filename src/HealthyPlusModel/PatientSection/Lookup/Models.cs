@@ -1,3 +1,5 @@
+using HealthyPlusCore.Enums;
+
 namespace HealthyPlusModel.PatientSection.Lookup
 {
     public class Company
@@ -6,7 +8,23 @@ namespace HealthyPlusModel.PatientSection.Lookup
         public int ClinicId { get; set; }
         public string Name { get; set; }
     }
-    public class CompanyMoneyTransaction { }
+    public class CompanyMoneyTransaction
+    {
+        public int CompanyMoneyTransactionId { get; set; }
+        public int ClinicId { get; set; }
+        public int ClinicBranchId { get; set; }
+        public int? ClinicLockerId { get; set; }
+        public int CompanyId { get; set; }
+        public Company Company { get; set; }
+        public PaymentMethodEnum PaymentMethod { get; set; }
+        public decimal Amount { get; set; }
+        public DateTime Date { get; set; }
+        public string Note { get; set; }
+        public string CreatedId { get; set; }
+        public DateTime CreatedDate { get; set; }
+        public string ModifiedId { get; set; }
+        public DateTime? ModifiedDate { get; set; }
+    }
     public class Occupation
     {
         public int OccupationId { get; set; }
