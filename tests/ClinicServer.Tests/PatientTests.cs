@@ -14,11 +14,16 @@ public class PatientTests(ApiFactory factory)
     private async Task<(HttpClient, int)> Patient(string name, int? companyId = null)
     {
         var client = await factory.SignIn();
-        var patient = await (await client.PostAsJsonAsync("/Patient/insert", new { fullName = name, mobile = "01" + name.Length, companyId })).Json();
-        return (client, patient.GetProperty("patientId").GetInt32());
+        return (client, (await (await client.PostAsJsonAsync("/Patient/insert", new { fullName = name, companyId })).Json()).GetProperty("patientId").GetInt32());
     }
 
-    private int Branch() => factory.Db(db => db.Set<ClinicBranch>().First().ClinicBranchId);
+    private Task<HttpResponseMessage> Pay(HttpClient client, string action, object body)
+    {
+        var json = JsonSerializer.SerializeToNode(body).AsObject();
+        json["clinicBranchId"] ??= factory.Db(db => db.Set<ClinicBranch>().First().ClinicBranchId);
+        json["date"] = DateTime.Now;
+        return action.EndsWith("edit") || action.EndsWith("refund") ? client.PutAsJsonAsync("/" + action, json) : client.PostAsJsonAsync("/" + action, json);
+    }
 
     private decimal[] Cash(MoneyTransactionTypeEnum type, int sourceId) => factory.Db(db =>
         db.Set<ClinicMoneyTransaction>().Where(t => t.TransactionType == type && t.SourceId == sourceId).Select(t => t.Amount).ToArray());
@@ -29,27 +34,26 @@ public class PatientTests(ApiFactory factory)
         return db.SaveChanges();
     });
 
+    private static JsonElement Row(JsonElement page) => page.GetProperty("data")[0];
+
     [Fact]
     public async Task Patients_SearchAndSearchByTerm()
     {
         var (client, id) = await Patient("Searchable Sara");
-        var page = await (await client.PostAsJsonAsync("/Patient/Search", new { fullName = "searchable", page = 1, recordPerPage = 5 })).Json();
-        Assert.Equal(id, page.GetProperty("data")[0].GetProperty("patientId").GetInt32());
+        Assert.Equal(id, Row(await (await client.PostAsJsonAsync("/Patient/Search", new { fullName = "searchable" })).Json()).GetProperty("patientId").GetInt32());
         var (_, other) = await Patient("Other Omar");
         var picked = await (await client.GetAsync($"/Patient/SearchByTerm?term=SARA&includeIds={other}")).Json();
-        Assert.Equal(new[] { id, other }, picked.EnumerateArray().Select(p => p.GetProperty("patientId").GetInt32()).Order().ToArray());
+        Assert.Equal([id, other], picked.EnumerateArray().Select(p => p.GetProperty("patientId").GetInt32()).Order());
     }
 
     [Fact]
     public async Task UploadPatientFile_InsertsEveryRowAndRefusesOtherFiles()
     {
         var client = await factory.SignIn();
-        var xlsx = Xlsx.Build(["Name", "Mobile", "Gender", "Email", "Mobile2", "Address", "Note"], ["Imported Ivy", "1001234567", "2", "ivy@x.io", "", "Cairo", "vip"]);
+        var xlsx = Xlsx.Build(["Name", "Mobile", "Gender", "Email", "Mobile2", "Note"], ["Ivy", "1001234567", "2", "ivy@x.io", "", "vip"]);
         HttpContent Form(string name) => new MultipartFormDataContent { { new ByteArrayContent(xlsx), "File", name } };
-        var res = await (await client.PostAsync("/Patient/UploadPatientFile", Form("p.xlsx"))).Json();
-        Assert.Equal("+201001234567", res[0].GetProperty("mobile").GetString());
-        Assert.Equal(2, res[0].GetProperty("genderId").GetInt32());
-        Assert.Equal("vip", res[0].GetProperty("note").GetString());
+        var p = (await (await client.PostAsync("/Patient/UploadPatientFile", Form("p.xlsx"))).Json())[0];
+        Assert.Equal(("+201001234567", 2, "vip"), (p.GetProperty("mobile").GetString(), p.GetProperty("genderId").GetInt32(), p.GetProperty("note").GetString()));
         Assert.Equal(HttpStatusCode.BadRequest, (await client.PostAsync("/Patient/UploadPatientFile", Form("p.csv"))).StatusCode);
     }
 
@@ -63,8 +67,7 @@ public class PatientTests(ApiFactory factory)
         var ids = (await (await client.PostAsJsonAsync("/Patient/InactivePatient", period)).Json()).GetProperty("data").EnumerateArray().Select(p => p.GetProperty("patientId").GetInt32());
         Assert.Contains(idle, ids);
         Assert.DoesNotContain(visited, ids);
-        var file = await client.PostAsJsonAsync("/Patient/ExportInactivePatientReport", period);
-        Assert.Contains("Idle Ian", await file.Content.ReadAsStringAsync());
+        Assert.Contains("Idle Ian", await (await client.PostAsJsonAsync("/Patient/ExportInactivePatientReport", period)).Content.ReadAsStringAsync());
     }
 
     [Fact]
@@ -72,15 +75,14 @@ public class PatientTests(ApiFactory factory)
     {
         var (client, id) = await Patient("Summed Sam");
         Bill(id, DateTime.Now);
-        foreach (var (method, amount) in new[] { (0, 50), (1, 30) })
-            Assert.True((await client.PostAsJsonAsync("/PatientMoneyTransaction/paymoney", new { patientId = id, amount, paymentMethod = method, clinicBranchId = Branch(), date = DateTime.Now })).IsSuccessStatusCode);
-        (await client.PutAsJsonAsync("/PatientMoneyTransaction/refund", new { patientId = id, amount = 5, clinicBranchId = Branch(), date = DateTime.Now })).EnsureSuccessStatusCode();
+        (await Pay(client, "PatientMoneyTransaction/paymoney", new { patientId = id, amount = 50 })).EnsureSuccessStatusCode();
+        (await Pay(client, "PatientMoneyTransaction/paymoney", new { patientId = id, amount = 30, paymentMethod = 1 })).EnsureSuccessStatusCode();
+        (await Pay(client, "PatientMoneyTransaction/refund", new { patientId = id, amount = 5 })).EnsureSuccessStatusCode();
         var s = await (await client.GetAsync($"/Patient/Summery/{id}")).Json();
         Assert.Equal([50m, 30m, 90m, 5m, -15m, 1m], new[] { "paidCash", "paidVisa", "finalCost", "finalReturned", "money", "numberOfSalesBill" }.Select(p => s.GetProperty(p).GetDecimal()));
-        var all = await (await client.PostAsJsonAsync("/Patient/AllPatientsSummery", new { fullName = "summed sam" })).Json();
-        Assert.Equal(-15m, all.GetProperty("data")[0].GetProperty("money").GetDecimal());
-        var report = await (await client.PostAsJsonAsync("/Patient/PatientsSummeryReport", new { fullName = "summed sam" })).Content.ReadAsStringAsync();
-        Assert.Contains("<td>Overdue Receivables</td><td>-15", report);
+        var search = new { fullName = "summed sam" };
+        Assert.Equal(-15m, Row(await (await client.PostAsJsonAsync("/Patient/AllPatientsSummery", search)).Json()).GetProperty("money").GetDecimal());
+        Assert.Contains("<td>Overdue Receivables</td><td>-15", await (await client.PostAsJsonAsync("/Patient/PatientsSummeryReport", search)).Content.ReadAsStringAsync());
     }
 
     [Fact]
@@ -88,12 +90,13 @@ public class PatientTests(ApiFactory factory)
     {
         var (client, first) = await Patient("Login Lina");
         var (_, second) = await Patient("Login Lana");
-        (await client.PostAsJsonAsync("/Patient/SetLoginCreditional", new { patientId = first, userName = "lina", password = "p1" })).EnsureSuccessStatusCode();
-        Assert.Equal(HttpStatusCode.BadRequest, (await client.PostAsJsonAsync("/Patient/SetLoginCreditional", new { patientId = second, userName = "lina", password = "p2" })).StatusCode);
-        (await client.PostAsJsonAsync("/Patient/ChangePassword", new { patientId = first, password = "p3" })).EnsureSuccessStatusCode();
+        Task<HttpResponseMessage> Post(string action, int patientId) => client.PostAsJsonAsync("/Patient/" + action, new { patientId, userName = "lina", password = "p1" });
+        (await Post("SetLoginCreditional", first)).EnsureSuccessStatusCode();
+        Assert.Equal(HttpStatusCode.BadRequest, (await Post("SetLoginCreditional", second)).StatusCode);
+        (await Post("ChangePassword", first)).EnsureSuccessStatusCode();
         (await client.GetAsync($"/Patient/DeletePatientUser/{first}")).EnsureSuccessStatusCode();
-        Assert.Equal(HttpStatusCode.BadRequest, (await client.PostAsJsonAsync("/Patient/ChangePassword", new { patientId = first, password = "p4" })).StatusCode);
-        (await client.PostAsJsonAsync("/Patient/SetLoginCreditional", new { patientId = second, userName = "lina", password = "p2" })).EnsureSuccessStatusCode();
+        Assert.Equal(HttpStatusCode.BadRequest, (await Post("ChangePassword", first)).StatusCode);
+        (await Post("SetLoginCreditional", second)).EnsureSuccessStatusCode();
     }
 
     [Theory]
@@ -102,46 +105,42 @@ public class PatientTests(ApiFactory factory)
     public async Task Notes_GetByPatientIdNamesTheirWriters(string controller)
     {
         var (client, id) = await Patient("Noted Nour");
-        var note = await (await client.PostAsJsonAsync($"/{controller}/insert", new { patientId = id, note = "first" })).Json();
         var key = char.ToLower(controller[0]) + controller[1..] + "Id";
-        (await client.PutAsJsonAsync($"/{controller}/edit", new Dictionary<string, object> { [key] = note.GetProperty(key).GetInt32(), ["patientId"] = id, ["note"] = "second" })).EnsureSuccessStatusCode();
-        var notes = await (await client.GetAsync($"/{controller}/getbypatientid/{id}")).Json();
-        Assert.Equal(("second", "Administrator", "Administrator"), (notes[0].GetProperty("note").GetString(), notes[0].GetProperty("createdName").GetString(), notes[0].GetProperty("modifiedName").GetString()));
+        var note = (await (await client.PostAsJsonAsync($"/{controller}/insert", new { patientId = id, note = "first" })).Json()).GetProperty(key).GetInt32();
+        (await client.PutAsJsonAsync($"/{controller}/edit", new Dictionary<string, object> { [key] = note, ["patientId"] = id, ["note"] = "second" })).EnsureSuccessStatusCode();
+        var n = (await (await client.GetAsync($"/{controller}/getbypatientid/{id}")).Json())[0];
+        Assert.Equal(("second", "Administrator", "Administrator"), (n.GetProperty("note").GetString(), n.GetProperty("createdName").GetString(), n.GetProperty("modifiedName").GetString()));
     }
 
     [Fact]
-    public async Task PatientMoney_EditSearchDeleteAndRefundLimit()
+    public async Task PatientMoney_EditKeepsTheTypeDeleteUndoesCashRefundIsCapped()
     {
         var (client, id) = await Patient("Paying Pia");
-        (await client.PostAsJsonAsync("/PatientMoneyTransaction/paymoney", new { patientId = id, amount = 40, clinicBranchId = Branch(), date = DateTime.Now })).EnsureSuccessStatusCode();
-        var search = new { patientId = id, transactionType = MoneyTransactionTypeEnum.PatientPayment };
-        var pay = (await (await client.PostAsJsonAsync("/PatientMoneyTransaction/Search", search)).Json()).GetProperty("data")[0];
-        var payId = pay.GetProperty("patientMoneyTransactionId").GetInt32();
-        (await client.PutAsJsonAsync("/PatientMoneyTransaction/edit", new { patientMoneyTransactionId = payId, patientId = id, amount = 60, transactionType = 2, clinicBranchId = Branch(), date = DateTime.Now })).Json();
-        Assert.Equal([60m], Cash(MoneyTransactionTypeEnum.PatientPayment, payId));
-        Assert.Equal(HttpStatusCode.BadRequest, (await client.PutAsJsonAsync("/PatientMoneyTransaction/refund", new { patientId = id, amount = 61, clinicBranchId = Branch(), date = DateTime.Now })).StatusCode);
-        (await client.PutAsJsonAsync("/PatientMoneyTransaction/refund", new { patientId = id, amount = 60, clinicBranchId = Branch(), date = DateTime.Now })).EnsureSuccessStatusCode();
-        var refund = (await (await client.PostAsJsonAsync("/PatientMoneyTransaction/Search", new { patientId = id, transactionType = MoneyTransactionTypeEnum.PatientRefund })).Json()).GetProperty("data")[0];
-        Assert.Equal([-60m], Cash(MoneyTransactionTypeEnum.PatientRefund, refund.GetProperty("patientMoneyTransactionId").GetInt32()));
-        (await client.DeleteAsync($"/PatientMoneyTransaction/delete/{payId}")).EnsureSuccessStatusCode();
-        Assert.Empty(Cash(MoneyTransactionTypeEnum.PatientPayment, payId));
-        Assert.Equal(HttpStatusCode.BadRequest, (await client.PostAsJsonAsync("/PatientMoneyTransaction/paymoney", new { patientId = id, amount = 5, clinicBranchId = 9999, date = DateTime.Now })).StatusCode);
+        (await Pay(client, "PatientMoneyTransaction/paymoney", new { patientId = id, amount = 40 })).EnsureSuccessStatusCode();
+        async Task<int> Find(MoneyTransactionTypeEnum type) => Row(await (await client.PostAsJsonAsync("/PatientMoneyTransaction/Search", new { patientId = id, transactionType = type })).Json()).GetProperty("patientMoneyTransactionId").GetInt32();
+        var pay = await Find(MoneyTransactionTypeEnum.PatientPayment);
+        (await Pay(client, "PatientMoneyTransaction/edit", new { patientMoneyTransactionId = pay, amount = 60, transactionType = 2 })).EnsureSuccessStatusCode();
+        Assert.Equal([60m], Cash(MoneyTransactionTypeEnum.PatientPayment, pay));
+        Assert.Equal(HttpStatusCode.BadRequest, (await Pay(client, "PatientMoneyTransaction/refund", new { patientId = id, amount = 61 })).StatusCode);
+        (await Pay(client, "PatientMoneyTransaction/refund", new { patientId = id, amount = 60 })).EnsureSuccessStatusCode();
+        Assert.Equal([-60m], Cash(MoneyTransactionTypeEnum.PatientRefund, await Find(MoneyTransactionTypeEnum.PatientRefund)));
+        (await client.DeleteAsync($"/PatientMoneyTransaction/delete/{pay}")).EnsureSuccessStatusCode();
+        Assert.Empty(Cash(MoneyTransactionTypeEnum.PatientPayment, pay));
+        Assert.Equal(HttpStatusCode.BadRequest, (await Pay(client, "PatientMoneyTransaction/paymoney", new { patientId = id, amount = 5, clinicBranchId = 9999 })).StatusCode);
     }
 
     [Fact]
-    public async Task Companies_StatisticsOweWhatTheirPatientsCostLessWhatTheyPaid()
+    public async Task Companies_OweWhatIsChargedToThemLessWhatTheyPaid()
     {
         var client = await factory.SignIn();
         var company = (await (await client.PostAsJsonAsync("/Company/insert", new { name = "Insurer" })).Json()).GetProperty("companyId").GetInt32();
-        var (_, id) = await Patient("Covered Cora", company);
-        Bill(id, DateTime.Now, company);
-        var paid = await (await client.PostAsJsonAsync("/CompanyMoneyTransaction/insert", new { companyId = company, amount = 70, clinicBranchId = Branch(), date = DateTime.Now })).Json();
+        Bill((await Patient("Covered Cora", company)).Item2, DateTime.Now, company);
+        var paid = await (await Pay(client, "CompanyMoneyTransaction/insert", new { companyId = company, amount = 70 })).Json();
         Assert.Equal([70m], Cash(MoneyTransactionTypeEnum.CompanyPayment, paid.GetProperty("companyMoneyTransactionId").GetInt32()));
-        var stats = await (await client.PostAsJsonAsync("/Company/CompaniesStatistics", new { companyId = company })).Json();
-        var row = stats.GetProperty("data")[0];
+        var row = Row(await (await client.PostAsJsonAsync("/Company/CompaniesStatistics", new { companyId = company })).Json());
         Assert.Equal([1m, 90m, 70m, 20m], new[] { "patientsCount", "owed", "paid", "remaining" }.Select(p => row.GetProperty(p).GetDecimal()));
-        var period = await (await client.PostAsJsonAsync("/CompanyMoneyTransaction/Statistics", new { companyId = company, to = "2000-01-01" })).Json();
-        Assert.Equal(0m, period[0].GetProperty("owed").GetDecimal());
+        var before = await (await client.PostAsJsonAsync("/CompanyMoneyTransaction/Statistics", new { companyId = company, to = "2000-01-01" })).Json();
+        Assert.Equal(0m, before[0].GetProperty("owed").GetDecimal());
         Assert.Equal(1, (await (await client.PostAsJsonAsync("/CompanyMoneyTransaction/Search", new { companyId = company })).Json()).GetProperty("total").GetInt32());
     }
 }

@@ -5,23 +5,22 @@ using HealthyPlusModel;
 using HealthyPlusModel.PatientSection;
 using Microsoft.EntityFrameworkCore;
 
-namespace ClinicService.PatientSection
+namespace ClinicService.PatientSection;
+
+public interface IPatientNoteService : IBaseBusinessService<PatientNote, PatientNoteViewModel>
 {
-    public interface IPatientNoteService : IBaseBusinessService<PatientNote, PatientNoteViewModel>
+    Task<List<PatientNoteViewModel>> GetByPatientId(int patientId, int clinicId);
+}
+
+public class PatientNoteService(ClinicDbContext db, IMapper mapper) : BaseBusinessService<PatientNote, PatientNoteViewModel>(db, mapper), IPatientNoteService
+{
+    protected override IQueryable<PatientNote> Query(int clinicId)
     {
-        Task<List<PatientNoteViewModel>> GetByPatientId(int patientId, int clinicId);
+        return base.Query(clinicId).Include(n => n.Created).Include(n => n.Modified);
     }
 
-    public class PatientNoteService(ClinicDbContext db, IMapper mapper) : BaseBusinessService<PatientNote, PatientNoteViewModel>(db, mapper), IPatientNoteService
+    public async Task<List<PatientNoteViewModel>> GetByPatientId(int patientId, int clinicId)
     {
-        protected override IQueryable<PatientNote> Query(int clinicId)
-        {
-            return base.Query(clinicId).Include(n => n.Created).Include(n => n.Modified);
-        }
-
-        public async Task<List<PatientNoteViewModel>> GetByPatientId(int patientId, int clinicId)
-        {
-            return mapper.Map<List<PatientNoteViewModel>>(await Query(clinicId).Where(n => n.PatientId == patientId).OrderByDescending(n => n.CreatedDate).ToListAsync());
-        }
+        return mapper.Map<List<PatientNoteViewModel>>(await Query(clinicId).Where(n => n.PatientId == patientId).OrderByDescending(n => n.CreatedDate).ToListAsync());
     }
 }

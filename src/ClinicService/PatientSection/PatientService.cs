@@ -12,156 +12,155 @@ using HealthyPlusModel.StockTransactionSection.Sales;
 using Microsoft.AspNetCore.Identity;
 using Microsoft.EntityFrameworkCore;
 
-namespace ClinicService.PatientSection
+namespace ClinicService.PatientSection;
+
+public interface IPatientService : IBaseBusinessService<Patient, PatientViewModel>
 {
-    public interface IPatientService : IBaseBusinessService<Patient, PatientViewModel>
+    Task<List<PatientViewModel>> InsertList(List<PatientViewModel> models, int clinicId, string clinicUserId);
+    Task<SearchResponseViewModel> Search(PatientSearchModel model, int clinicId);
+    Task<List<PatientViewModel>> SearchByTerm(string term, string includeIds, int clinicId, string clinicUserId);
+    Task<SearchResponseViewModel> InactivePatient(InactivePatientSearchModel model, int clinicId, string clinicUserId);
+    Task<string> ExportInactivePatientReport(InactivePatientSearchModel model, int clinicId, string clinicUserId, string lang);
+    Task<PatientSummaryViewModel> PatientSummary(int patientId, int clinicId, string clinicUserId);
+    Task<SearchResponseViewModel> PatientSummary(PatientSummarySearchModel model, int clinicId, string clinicUserId);
+    Task<bool> SetLoginCreditional(SetPatientLoginCreditional model, int clinicId, string clinicUserId);
+    Task<bool> ChangePassword(ChangePatientLoginCreditional model, int clinicId, string clinicUserId);
+    Task<bool> DeletePatientUser(int patientId, int clinicId, string clinicUserId);
+}
+
+public class PatientService(ClinicDbContext db, IMapper mapper, IFileHelper fileHelper) : BaseBusinessService<Patient, PatientViewModel>(db, mapper), IPatientService
+{
+    private static readonly PasswordHasher<Patient> Hasher = new();
+
+    public async Task<List<PatientViewModel>> InsertList(List<PatientViewModel> models, int clinicId, string clinicUserId)
     {
-        Task<List<PatientViewModel>> InsertList(List<PatientViewModel> models, int clinicId, string clinicUserId);
-        Task<SearchResponseViewModel> Search(PatientSearchModel model, int clinicId);
-        Task<List<PatientViewModel>> SearchByTerm(string term, string includeIds, int clinicId, string clinicUserId);
-        Task<SearchResponseViewModel> InactivePatient(InactivePatientSearchModel model, int clinicId, string clinicUserId);
-        Task<string> ExportInactivePatientReport(InactivePatientSearchModel model, int clinicId, string clinicUserId, string lang);
-        Task<PatientSummaryViewModel> PatientSummary(int patientId, int clinicId, string clinicUserId);
-        Task<SearchResponseViewModel> PatientSummary(PatientSummarySearchModel model, int clinicId, string clinicUserId);
-        Task<bool> SetLoginCreditional(SetPatientLoginCreditional model, int clinicId, string clinicUserId);
-        Task<bool> ChangePassword(ChangePatientLoginCreditional model, int clinicId, string clinicUserId);
-        Task<bool> DeletePatientUser(int patientId, int clinicId, string clinicUserId);
+        var patients = mapper.Map<List<Patient>>(models);
+        foreach (var patient in patients)
+        {
+            patient.PatientId = 0;
+            patient.ClinicId = clinicId;
+            patient.CreatedId = clinicUserId;
+            patient.CreatedDate = DateTime.Now;
+        }
+        db.AddRange(patients);
+        await db.SaveChangesAsync();
+        return mapper.Map<List<PatientViewModel>>(patients);
     }
 
-    public class PatientService(ClinicDbContext db, IMapper mapper, IFileHelper fileHelper) : BaseBusinessService<Patient, PatientViewModel>(db, mapper), IPatientService
+    public Task<SearchResponseViewModel> Search(PatientSearchModel model, int clinicId)
     {
-        private static readonly PasswordHasher<Patient> Hasher = new();
+        var name = model.FullName?.ToLower();
+        var query = Query(clinicId).Where(p => (name == null || p.FullName.ToLower().Contains(name))
+            && (model.Mobile == null || p.Mobile.Contains(model.Mobile)) && (model.CompanyId == null || p.CompanyId == model.CompanyId));
+        return Page(query.OrderByDescending(p => p.PatientId), model);
+    }
 
-        public async Task<List<PatientViewModel>> InsertList(List<PatientViewModel> models, int clinicId, string clinicUserId)
+    public async Task<List<PatientViewModel>> SearchByTerm(string term, string includeIds, int clinicId, string clinicUserId)
+    {
+        var ids = (includeIds ?? "").Split(',', StringSplitOptions.RemoveEmptyEntries).Select(i => int.TryParse(i, out var id) ? id : 0).ToList();
+        term = term?.ToLower() ?? "";
+        var found = await Query(clinicId).Where(p => p.FullName.ToLower().Contains(term) || p.Mobile.Contains(term)).OrderBy(p => p.FullName).Take(20).ToListAsync();
+        var included = await Query(clinicId).Where(p => ids.Contains(p.PatientId)).ToListAsync();
+        return mapper.Map<List<PatientViewModel>>(included.Concat(found).DistinctBy(p => p.PatientId).ToList());
+    }
+
+    private IQueryable<Patient> Inactive(InactivePatientSearchModel model, int clinicId)
+    {
+        var from = model.From.Date;
+        var to = model.To.Date.AddDays(1);
+        return Query(clinicId)
+            .Where(p => !db.Set<OperationRecord>().Any(r => r.PatientId == p.PatientId && r.Date >= from && r.Date < to)
+                && !db.Set<SalesBill>().Any(b => b.PatientId == p.PatientId && b.Date >= from && b.Date < to))
+            .OrderBy(p => p.FullName);
+    }
+
+    public Task<SearchResponseViewModel> InactivePatient(InactivePatientSearchModel model, int clinicId, string clinicUserId)
+    {
+        return Page(Inactive(model, clinicId), model);
+    }
+
+    public async Task<string> ExportInactivePatientReport(InactivePatientSearchModel model, int clinicId, string clinicUserId, string lang)
+    {
+        var patients = await Inactive(model, clinicId).ToListAsync();
+        return await fileHelper.WriteReport("InactivePatients.xls", ["Patient Name", "Mobile", "Email"], patients.Select(p => new object[] { p.FullName, p.Mobile, p.Email }));
+    }
+
+    public async Task<PatientSummaryViewModel> PatientSummary(int patientId, int clinicId, string clinicUserId)
+    {
+        var patient = await Find(patientId, clinicId);
+        return patient == null ? null : (await Summaries([patient]))[0];
+    }
+
+    public async Task<SearchResponseViewModel> PatientSummary(PatientSummarySearchModel model, int clinicId, string clinicUserId)
+    {
+        var name = model.FullName?.ToLower();
+        var query = Query(clinicId).Where(p => name == null || p.FullName.ToLower().Contains(name)).OrderBy(p => p.FullName).ThenBy(p => p.PatientId);
+        var patients = await query.Skip((Math.Max(model.Page, 1) - 1) * model.RecordPerPage).Take(model.RecordPerPage).ToListAsync();
+        return new SearchResponseViewModel { Data = await Summaries(patients), Total = await query.CountAsync() };
+    }
+
+    private async Task<List<PatientSummaryViewModel>> Summaries(List<Patient> patients)
+    {
+        var ids = patients.Select(p => p.PatientId).ToList();
+        var records = await db.Set<OperationRecord>().Where(r => ids.Contains(r.PatientId)).GroupBy(r => r.PatientId)
+            .Select(g => new { g.Key, Cost = g.Sum(r => r.Price - r.Discount), Count = g.Count() }).ToDictionaryAsync(g => g.Key);
+        var bills = await db.Set<SalesBill>().Where(b => ids.Contains(b.PatientId)).GroupBy(b => b.PatientId)
+            .Select(g => new { g.Key, Cost = g.Sum(b => b.Total - b.Discount), Count = g.Count() }).ToDictionaryAsync(g => g.Key);
+        var money = await db.Set<PatientMoneyTransaction>().Where(t => ids.Contains(t.PatientId)).GroupBy(t => new { t.PatientId, t.TransactionType, t.PaymentMethod })
+            .Select(g => new { g.Key, Amount = g.Sum(t => t.Amount) }).ToListAsync();
+        return patients.Select(p =>
         {
-            var patients = mapper.Map<List<Patient>>(models);
-            foreach (var patient in patients)
+            decimal Sum(MoneyTransactionTypeEnum type, PaymentMethodEnum? method) => money
+                .Where(m => m.Key.PatientId == p.PatientId && m.Key.TransactionType == type && (method == null || m.Key.PaymentMethod == method)).Sum(m => m.Amount);
+            var record = records.GetValueOrDefault(p.PatientId);
+            var bill = bills.GetValueOrDefault(p.PatientId);
+            var summary = new PatientSummaryViewModel
             {
-                patient.PatientId = 0;
-                patient.ClinicId = clinicId;
-                patient.CreatedId = clinicUserId;
-                patient.CreatedDate = DateTime.Now;
-            }
-            db.AddRange(patients);
-            await db.SaveChangesAsync();
-            return mapper.Map<List<PatientViewModel>>(patients);
-        }
+                PatientId = p.PatientId,
+                FullName = p.FullName,
+                PatientMobile = p.Mobile,
+                PaidCash = Sum(MoneyTransactionTypeEnum.PatientPayment, PaymentMethodEnum.Cash),
+                PaidVisa = Sum(MoneyTransactionTypeEnum.PatientPayment, PaymentMethodEnum.Visa),
+                FinalReturned = Sum(MoneyTransactionTypeEnum.PatientRefund, null),
+                FinalCost = (record?.Cost ?? 0) + (bill?.Cost ?? 0),
+                NumberOfOperationRecords = record?.Count ?? 0,
+                NumberOfSalesBill = bill?.Count ?? 0
+            };
+            summary.Money = summary.PaidCash + summary.PaidVisa - summary.FinalReturned - summary.FinalCost;
+            return summary;
+        }).ToList();
+    }
 
-        public Task<SearchResponseViewModel> Search(PatientSearchModel model, int clinicId)
-        {
-            var name = model.FullName?.ToLower();
-            var query = Query(clinicId).Where(p => (name == null || p.FullName.ToLower().Contains(name))
-                && (model.Mobile == null || p.Mobile.Contains(model.Mobile)) && (model.CompanyId == null || p.CompanyId == model.CompanyId));
-            return Page(query.OrderByDescending(p => p.PatientId), model);
-        }
+    public async Task<bool> SetLoginCreditional(SetPatientLoginCreditional model, int clinicId, string clinicUserId)
+    {
+        var patient = await Find(model.PatientId, clinicId);
+        if (patient == null || string.IsNullOrWhiteSpace(model.UserName) || string.IsNullOrEmpty(model.Password)
+            || await db.Set<Patient>().AnyAsync(p => p.UserName == model.UserName && p.PatientId != model.PatientId))
+            return false;
+        patient.UserName = model.UserName;
+        return await SavePassword(patient, model.Password, clinicUserId);
+    }
 
-        public async Task<List<PatientViewModel>> SearchByTerm(string term, string includeIds, int clinicId, string clinicUserId)
-        {
-            var ids = (includeIds ?? "").Split(',', StringSplitOptions.RemoveEmptyEntries).Select(i => int.TryParse(i, out var id) ? id : 0).ToList();
-            term = term?.ToLower() ?? "";
-            var found = await Query(clinicId).Where(p => p.FullName.ToLower().Contains(term) || p.Mobile.Contains(term)).OrderBy(p => p.FullName).Take(20).ToListAsync();
-            var included = await Query(clinicId).Where(p => ids.Contains(p.PatientId)).ToListAsync();
-            return mapper.Map<List<PatientViewModel>>(included.Concat(found).DistinctBy(p => p.PatientId).ToList());
-        }
+    public async Task<bool> ChangePassword(ChangePatientLoginCreditional model, int clinicId, string clinicUserId)
+    {
+        var patient = await Find(model.PatientId, clinicId);
+        return patient?.UserName != null && !string.IsNullOrEmpty(model.Password) && await SavePassword(patient, model.Password, clinicUserId);
+    }
 
-        private IQueryable<Patient> Inactive(InactivePatientSearchModel model, int clinicId)
-        {
-            var from = model.From.Date;
-            var to = model.To.Date.AddDays(1);
-            return Query(clinicId)
-                .Where(p => !db.Set<OperationRecord>().Any(r => r.PatientId == p.PatientId && r.Date >= from && r.Date < to)
-                    && !db.Set<SalesBill>().Any(b => b.PatientId == p.PatientId && b.Date >= from && b.Date < to))
-                .OrderBy(p => p.FullName);
-        }
+    public async Task<bool> DeletePatientUser(int patientId, int clinicId, string clinicUserId)
+    {
+        var patient = await Find(patientId, clinicId);
+        if (patient == null)
+            return false;
+        patient.UserName = null;
+        return await SavePassword(patient, null, clinicUserId);
+    }
 
-        public Task<SearchResponseViewModel> InactivePatient(InactivePatientSearchModel model, int clinicId, string clinicUserId)
-        {
-            return Page(Inactive(model, clinicId), model);
-        }
-
-        public async Task<string> ExportInactivePatientReport(InactivePatientSearchModel model, int clinicId, string clinicUserId, string lang)
-        {
-            var patients = await Inactive(model, clinicId).ToListAsync();
-            return await fileHelper.WriteReport("InactivePatients.xls", ["Patient Name", "Mobile", "Email"], patients.Select(p => new object[] { p.FullName, p.Mobile, p.Email }));
-        }
-
-        public async Task<PatientSummaryViewModel> PatientSummary(int patientId, int clinicId, string clinicUserId)
-        {
-            var patient = await Find(patientId, clinicId);
-            return patient == null ? null : (await Summaries([patient]))[0];
-        }
-
-        public async Task<SearchResponseViewModel> PatientSummary(PatientSummarySearchModel model, int clinicId, string clinicUserId)
-        {
-            var name = model.FullName?.ToLower();
-            var query = Query(clinicId).Where(p => name == null || p.FullName.ToLower().Contains(name)).OrderBy(p => p.FullName).ThenBy(p => p.PatientId);
-            var patients = await query.Skip((Math.Max(model.Page, 1) - 1) * model.RecordPerPage).Take(model.RecordPerPage).ToListAsync();
-            return new SearchResponseViewModel { Data = await Summaries(patients), Total = await query.CountAsync() };
-        }
-
-        private async Task<List<PatientSummaryViewModel>> Summaries(List<Patient> patients)
-        {
-            var ids = patients.Select(p => p.PatientId).ToList();
-            var records = await db.Set<OperationRecord>().Where(r => ids.Contains(r.PatientId)).GroupBy(r => r.PatientId)
-                .Select(g => new { g.Key, Cost = g.Sum(r => r.Price - r.Discount), Count = g.Count() }).ToDictionaryAsync(g => g.Key);
-            var bills = await db.Set<SalesBill>().Where(b => ids.Contains(b.PatientId)).GroupBy(b => b.PatientId)
-                .Select(g => new { g.Key, Cost = g.Sum(b => b.Total - b.Discount), Count = g.Count() }).ToDictionaryAsync(g => g.Key);
-            var money = await db.Set<PatientMoneyTransaction>().Where(t => ids.Contains(t.PatientId)).GroupBy(t => new { t.PatientId, t.TransactionType, t.PaymentMethod })
-                .Select(g => new { g.Key, Amount = g.Sum(t => t.Amount) }).ToListAsync();
-            return patients.Select(p =>
-            {
-                decimal Sum(MoneyTransactionTypeEnum type, PaymentMethodEnum? method) => money
-                    .Where(m => m.Key.PatientId == p.PatientId && m.Key.TransactionType == type && (method == null || m.Key.PaymentMethod == method)).Sum(m => m.Amount);
-                var record = records.GetValueOrDefault(p.PatientId);
-                var bill = bills.GetValueOrDefault(p.PatientId);
-                var summary = new PatientSummaryViewModel
-                {
-                    PatientId = p.PatientId,
-                    FullName = p.FullName,
-                    PatientMobile = p.Mobile,
-                    PaidCash = Sum(MoneyTransactionTypeEnum.PatientPayment, PaymentMethodEnum.Cash),
-                    PaidVisa = Sum(MoneyTransactionTypeEnum.PatientPayment, PaymentMethodEnum.Visa),
-                    FinalReturned = Sum(MoneyTransactionTypeEnum.PatientRefund, null),
-                    FinalCost = (record?.Cost ?? 0) + (bill?.Cost ?? 0),
-                    NumberOfOperationRecords = record?.Count ?? 0,
-                    NumberOfSalesBill = bill?.Count ?? 0
-                };
-                summary.Money = summary.PaidCash + summary.PaidVisa - summary.FinalReturned - summary.FinalCost;
-                return summary;
-            }).ToList();
-        }
-
-        public async Task<bool> SetLoginCreditional(SetPatientLoginCreditional model, int clinicId, string clinicUserId)
-        {
-            var patient = await Find(model.PatientId, clinicId);
-            if (patient == null || string.IsNullOrWhiteSpace(model.UserName) || string.IsNullOrEmpty(model.Password)
-                || await db.Set<Patient>().AnyAsync(p => p.UserName == model.UserName && p.PatientId != model.PatientId))
-                return false;
-            patient.UserName = model.UserName;
-            return await SavePassword(patient, model.Password, clinicUserId);
-        }
-
-        public async Task<bool> ChangePassword(ChangePatientLoginCreditional model, int clinicId, string clinicUserId)
-        {
-            var patient = await Find(model.PatientId, clinicId);
-            return patient?.UserName != null && !string.IsNullOrEmpty(model.Password) && await SavePassword(patient, model.Password, clinicUserId);
-        }
-
-        public async Task<bool> DeletePatientUser(int patientId, int clinicId, string clinicUserId)
-        {
-            var patient = await Find(patientId, clinicId);
-            if (patient == null)
-                return false;
-            patient.UserName = null;
-            return await SavePassword(patient, null, clinicUserId);
-        }
-
-        private async Task<bool> SavePassword(Patient patient, string password, string clinicUserId)
-        {
-            patient.PasswordHash = password == null ? null : Hasher.HashPassword(patient, password);
-            Stamp(db.Entry(patient), "Modified", clinicUserId);
-            await db.SaveChangesAsync();
-            return true;
-        }
+    private async Task<bool> SavePassword(Patient patient, string password, string clinicUserId)
+    {
+        patient.PasswordHash = password == null ? null : Hasher.HashPassword(patient, password);
+        Stamp(db.Entry(patient), "Modified", clinicUserId);
+        await db.SaveChangesAsync();
+        return true;
     }
 }

@@ -7,57 +7,56 @@ using HealthyPlusModel.PatientSection.Lookup;
 using HealthyPlusModel.StockTransactionSection.Sales;
 using Microsoft.EntityFrameworkCore;
 
-namespace ClinicService.PatientSection.Lookup
+namespace ClinicService.PatientSection.Lookup;
+
+public interface ICompaniesStatisticsHelper
 {
-    public interface ICompaniesStatisticsHelper
+    Task<CompaniesStatisticsViewModel> AllCompaniesStatistics(CompanySummarySearchModel model, int clinicId);
+    Task<List<CompanySummaryViewModel>> Statistics(CompanyMoneyTransactionsSearchModel model, int clinicId);
+}
+
+/// <summary>
+/// Per company: its patients, what it owes for the operation records and sales bills charged to it
+/// in the period, what it paid in the period and the rest.
+/// </summary>
+public class CompaniesStatisticsHelper(ClinicDbContext db) : ICompaniesStatisticsHelper
+{
+    public async Task<CompaniesStatisticsViewModel> AllCompaniesStatistics(CompanySummarySearchModel model, int clinicId)
     {
-        Task<CompaniesStatisticsViewModel> AllCompaniesStatistics(CompanySummarySearchModel model, int clinicId);
-        Task<List<CompanySummaryViewModel>> Statistics(CompanyMoneyTransactionsSearchModel model, int clinicId);
+        var rows = Rows(model, clinicId);
+        var page = Math.Max(model.Page, 1);
+        return new CompaniesStatisticsViewModel
+        {
+            Data = Remaining(await rows.Skip((page - 1) * model.RecordPerPage).Take(model.RecordPerPage).ToListAsync()),
+            Count = await rows.CountAsync()
+        };
     }
 
-    /// <summary>
-    /// Per company: its patients, what it owes for the operation records and sales bills charged to it
-    /// in the period, what it paid in the period and the rest.
-    /// </summary>
-    public class CompaniesStatisticsHelper(ClinicDbContext db) : ICompaniesStatisticsHelper
+    public async Task<List<CompanySummaryViewModel>> Statistics(CompanyMoneyTransactionsSearchModel model, int clinicId)
     {
-        public async Task<CompaniesStatisticsViewModel> AllCompaniesStatistics(CompanySummarySearchModel model, int clinicId)
-        {
-            var rows = Rows(model, clinicId);
-            var page = Math.Max(model.Page, 1);
-            return new CompaniesStatisticsViewModel
+        return Remaining(await Rows(model, clinicId).ToListAsync());
+    }
+
+    private static List<CompanySummaryViewModel> Remaining(List<CompanySummaryViewModel> rows)
+    {
+        rows.ForEach(r => r.Remaining = r.Owed - r.Paid);
+        return rows;
+    }
+
+    private IQueryable<CompanySummaryViewModel> Rows(CompanyMoneyTransactionsSearchModel model, int clinicId)
+    {
+        var from = model.From;
+        var to = model.To?.Date.AddDays(1);
+        return db.Set<Company>().Where(c => c.ClinicId == clinicId && (model.CompanyId == null || c.CompanyId == model.CompanyId))
+            .OrderBy(c => c.Name).ThenBy(c => c.CompanyId)
+            .Select(c => new CompanySummaryViewModel
             {
-                Data = Remaining(await rows.Skip((page - 1) * model.RecordPerPage).Take(model.RecordPerPage).ToListAsync()),
-                Count = await rows.CountAsync()
-            };
-        }
-
-        public async Task<List<CompanySummaryViewModel>> Statistics(CompanyMoneyTransactionsSearchModel model, int clinicId)
-        {
-            return Remaining(await Rows(model, clinicId).ToListAsync());
-        }
-
-        private static List<CompanySummaryViewModel> Remaining(List<CompanySummaryViewModel> rows)
-        {
-            rows.ForEach(r => r.Remaining = r.Owed - r.Paid);
-            return rows;
-        }
-
-        private IQueryable<CompanySummaryViewModel> Rows(CompanyMoneyTransactionsSearchModel model, int clinicId)
-        {
-            var from = model.From;
-            var to = model.To?.Date.AddDays(1);
-            return db.Set<Company>().Where(c => c.ClinicId == clinicId && (model.CompanyId == null || c.CompanyId == model.CompanyId))
-                .OrderBy(c => c.Name).ThenBy(c => c.CompanyId)
-                .Select(c => new CompanySummaryViewModel
-                {
-                    CompanyId = c.CompanyId,
-                    Name = c.Name,
-                    PatientsCount = db.Set<Patient>().Count(p => p.CompanyId == c.CompanyId),
-                    Owed = db.Set<OperationRecord>().Where(r => r.CompanyId == c.CompanyId && (from == null || r.Date >= from) && (to == null || r.Date < to)).Sum(r => r.Price - r.Discount)
-                        + db.Set<SalesBill>().Where(b => b.CompanyId == c.CompanyId && (from == null || b.Date >= from) && (to == null || b.Date < to)).Sum(b => b.Total - b.Discount),
-                    Paid = db.Set<CompanyMoneyTransaction>().Where(t => t.CompanyId == c.CompanyId && (from == null || t.Date >= from) && (to == null || t.Date < to)).Sum(t => t.Amount)
-                });
-        }
+                CompanyId = c.CompanyId,
+                Name = c.Name,
+                PatientsCount = db.Set<Patient>().Count(p => p.CompanyId == c.CompanyId),
+                Owed = db.Set<OperationRecord>().Where(r => r.CompanyId == c.CompanyId && (from == null || r.Date >= from) && (to == null || r.Date < to)).Sum(r => r.Price - r.Discount)
+                    + db.Set<SalesBill>().Where(b => b.CompanyId == c.CompanyId && (from == null || b.Date >= from) && (to == null || b.Date < to)).Sum(b => b.Total - b.Discount),
+                Paid = db.Set<CompanyMoneyTransaction>().Where(t => t.CompanyId == c.CompanyId && (from == null || t.Date >= from) && (to == null || t.Date < to)).Sum(t => t.Amount)
+            });
     }
 }

@@ -4,13 +4,12 @@ using HealthyPlusCore;
 using HealthyPlusModel;
 using HealthyPlusModel.PatientSection.Lookup;
 
-namespace ClinicService.PatientSection.Lookup
-{
-    public interface ICompanyService : IBaseBusinessService<Company, CompanyViewModel>
-    {
-    }
+namespace ClinicService.PatientSection.Lookup;
 
-    public class CompanyService(ClinicDbContext db, IMapper mapper) : BaseBusinessService<Company, CompanyViewModel>(db, mapper), ICompanyService
-    {
-    }
+public interface ICompanyService : IBaseBusinessService<Company, CompanyViewModel>
+{
+}
+
+public class CompanyService(ClinicDbContext db, IMapper mapper) : BaseBusinessService<Company, CompanyViewModel>(db, mapper), ICompanyService
+{
 }
