@@ -1,6 +1,7 @@
 using System.Net;
 using System.Net.Http.Json;
 using System.Text.Json;
+using static HealthyPlusCore.Enums.MoneyTransactionTypeEnum;
 using HealthyPlusCore.Enums;
 using HealthyPlusModel.ClinicSection;
 using HealthyPlusModel.StockTransactionSection.Sales;
@@ -14,7 +15,7 @@ public class PatientTests(ApiFactory factory)
     private async Task<(HttpClient, int)> Patient(string name, int? companyId = null)
     {
         var client = await factory.SignIn();
-        return (client, (await (await client.PostAsJsonAsync("/Patient/insert", new { fullName = name, companyId })).Json()).GetProperty("patientId").GetInt32());
+        return (client, (await Post(client, "/Patient/insert", new { fullName = name, companyId })).GetProperty("patientId").GetInt32());
     }
 
     private Task<HttpResponseMessage> Pay(HttpClient client, string action, object body)
@@ -34,13 +35,15 @@ public class PatientTests(ApiFactory factory)
         return db.SaveChanges();
     });
 
+    private static async Task<JsonElement> Post(HttpClient client, string path, object body) => await (await client.PostAsJsonAsync(path, body)).Json();
+
     private static JsonElement Row(JsonElement page) => page.GetProperty("data")[0];
 
     [Fact]
     public async Task Patients_SearchAndSearchByTerm()
     {
         var (client, id) = await Patient("Searchable Sara");
-        Assert.Equal(id, Row(await (await client.PostAsJsonAsync("/Patient/Search", new { fullName = "searchable" })).Json()).GetProperty("patientId").GetInt32());
+        Assert.Equal(id, Row(await Post(client, "/Patient/Search", new { fullName = "searchable" })).GetProperty("patientId").GetInt32());
         var (_, other) = await Patient("Other Omar");
         var picked = await (await client.GetAsync($"/Patient/SearchByTerm?term=SARA&includeIds={other}")).Json();
         Assert.Equal([id, other], picked.EnumerateArray().Select(p => p.GetProperty("patientId").GetInt32()).Order());
@@ -64,7 +67,7 @@ public class PatientTests(ApiFactory factory)
         var (_, visited) = await Patient("Visited Vera");
         Bill(visited, new DateTime(2024, 3, 10, 15, 0, 0));
         var period = new { from = "2024-03-01", to = "2024-03-10", recordPerPage = 1000 };
-        var ids = (await (await client.PostAsJsonAsync("/Patient/InactivePatient", period)).Json()).GetProperty("data").EnumerateArray().Select(p => p.GetProperty("patientId").GetInt32());
+        var ids = (await Post(client, "/Patient/InactivePatient", period)).GetProperty("data").EnumerateArray().Select(p => p.GetProperty("patientId").GetInt32());
         Assert.Contains(idle, ids);
         Assert.DoesNotContain(visited, ids);
         Assert.Contains("Idle Ian", await (await client.PostAsJsonAsync("/Patient/ExportInactivePatientReport", period)).Content.ReadAsStringAsync());
@@ -81,7 +84,7 @@ public class PatientTests(ApiFactory factory)
         var s = await (await client.GetAsync($"/Patient/Summery/{id}")).Json();
         Assert.Equal([50m, 30m, 90m, 5m, -15m, 1m], new[] { "paidCash", "paidVisa", "finalCost", "finalReturned", "money", "numberOfSalesBill" }.Select(p => s.GetProperty(p).GetDecimal()));
         var search = new { fullName = "summed sam" };
-        Assert.Equal(-15m, Row(await (await client.PostAsJsonAsync("/Patient/AllPatientsSummery", search)).Json()).GetProperty("money").GetDecimal());
+        Assert.Equal(-15m, Row(await Post(client, "/Patient/AllPatientsSummery", search)).GetProperty("money").GetDecimal());
         Assert.Contains("<td>Overdue Receivables</td><td>-15", await (await client.PostAsJsonAsync("/Patient/PatientsSummeryReport", search)).Content.ReadAsStringAsync());
     }
 
@@ -90,13 +93,13 @@ public class PatientTests(ApiFactory factory)
     {
         var (client, first) = await Patient("Login Lina");
         var (_, second) = await Patient("Login Lana");
-        Task<HttpResponseMessage> Post(string action, int patientId) => client.PostAsJsonAsync("/Patient/" + action, new { patientId, userName = "lina", password = "p1" });
-        (await Post("SetLoginCreditional", first)).EnsureSuccessStatusCode();
-        Assert.Equal(HttpStatusCode.BadRequest, (await Post("SetLoginCreditional", second)).StatusCode);
-        (await Post("ChangePassword", first)).EnsureSuccessStatusCode();
+        Task<HttpResponseMessage> Login(string action, int patientId) => client.PostAsJsonAsync("/Patient/" + action, new { patientId, userName = "lina", password = "p1" });
+        (await Login("SetLoginCreditional", first)).EnsureSuccessStatusCode();
+        Assert.Equal(HttpStatusCode.BadRequest, (await Login("SetLoginCreditional", second)).StatusCode);
+        (await Login("ChangePassword", first)).EnsureSuccessStatusCode();
         (await client.GetAsync($"/Patient/DeletePatientUser/{first}")).EnsureSuccessStatusCode();
-        Assert.Equal(HttpStatusCode.BadRequest, (await Post("ChangePassword", first)).StatusCode);
-        (await Post("SetLoginCreditional", second)).EnsureSuccessStatusCode();
+        Assert.Equal(HttpStatusCode.BadRequest, (await Login("ChangePassword", first)).StatusCode);
+        (await Login("SetLoginCreditional", second)).EnsureSuccessStatusCode();
     }
 
     [Theory]
@@ -106,7 +109,7 @@ public class PatientTests(ApiFactory factory)
     {
         var (client, id) = await Patient("Noted Nour");
         var key = char.ToLower(controller[0]) + controller[1..] + "Id";
-        var note = (await (await client.PostAsJsonAsync($"/{controller}/insert", new { patientId = id, note = "first" })).Json()).GetProperty(key).GetInt32();
+        var note = (await Post(client, $"/{controller}/insert", new { patientId = id, note = "first" })).GetProperty(key).GetInt32();
         (await client.PutAsJsonAsync($"/{controller}/edit", new Dictionary<string, object> { [key] = note, ["patientId"] = id, ["note"] = "second" })).EnsureSuccessStatusCode();
         var n = (await (await client.GetAsync($"/{controller}/getbypatientid/{id}")).Json())[0];
         Assert.Equal(("second", "Administrator", "Administrator"), (n.GetProperty("note").GetString(), n.GetProperty("createdName").GetString(), n.GetProperty("modifiedName").GetString()));
@@ -117,15 +120,16 @@ public class PatientTests(ApiFactory factory)
     {
         var (client, id) = await Patient("Paying Pia");
         (await Pay(client, "PatientMoneyTransaction/paymoney", new { patientId = id, amount = 40 })).EnsureSuccessStatusCode();
-        async Task<int> Find(MoneyTransactionTypeEnum type) => Row(await (await client.PostAsJsonAsync("/PatientMoneyTransaction/Search", new { patientId = id, transactionType = type })).Json()).GetProperty("patientMoneyTransactionId").GetInt32();
-        var pay = await Find(MoneyTransactionTypeEnum.PatientPayment);
+        async Task<int> Find(MoneyTransactionTypeEnum type) => Row(await Post(client, "/PatientMoneyTransaction/Search", new { patientId = id, transactionType = type })).GetProperty("patientMoneyTransactionId").GetInt32();
+        var pay = await Find(PatientPayment);
         (await Pay(client, "PatientMoneyTransaction/edit", new { patientMoneyTransactionId = pay, amount = 60, transactionType = 2 })).EnsureSuccessStatusCode();
-        Assert.Equal([60m], Cash(MoneyTransactionTypeEnum.PatientPayment, pay));
+        Assert.Equal([60m], Cash(PatientPayment, pay));
         Assert.Equal(HttpStatusCode.BadRequest, (await Pay(client, "PatientMoneyTransaction/refund", new { patientId = id, amount = 61 })).StatusCode);
         (await Pay(client, "PatientMoneyTransaction/refund", new { patientId = id, amount = 60 })).EnsureSuccessStatusCode();
-        Assert.Equal([-60m], Cash(MoneyTransactionTypeEnum.PatientRefund, await Find(MoneyTransactionTypeEnum.PatientRefund)));
+        Assert.Equal([-60m], Cash(PatientRefund, await Find(PatientRefund)));
         (await client.DeleteAsync($"/PatientMoneyTransaction/delete/{pay}")).EnsureSuccessStatusCode();
-        Assert.Empty(Cash(MoneyTransactionTypeEnum.PatientPayment, pay));
+        Assert.Equal(HttpStatusCode.BadRequest, (await client.DeleteAsync($"/Patient/delete/{id}")).StatusCode);
+        Assert.Empty(Cash(PatientPayment, pay));
         Assert.Equal(HttpStatusCode.BadRequest, (await Pay(client, "PatientMoneyTransaction/paymoney", new { patientId = id, amount = 5, clinicBranchId = 9999 })).StatusCode);
     }
 
@@ -133,14 +137,20 @@ public class PatientTests(ApiFactory factory)
     public async Task Companies_OweWhatIsChargedToThemLessWhatTheyPaid()
     {
         var client = await factory.SignIn();
-        var company = (await (await client.PostAsJsonAsync("/Company/insert", new { name = "Insurer" })).Json()).GetProperty("companyId").GetInt32();
+        var company = (await Post(client, "/Company/insert", new { name = "Insurer" })).GetProperty("companyId").GetInt32();
         Bill((await Patient("Covered Cora", company)).Item2, DateTime.Now, company);
-        var paid = await (await Pay(client, "CompanyMoneyTransaction/insert", new { companyId = company, amount = 70 })).Json();
-        Assert.Equal([70m], Cash(MoneyTransactionTypeEnum.CompanyPayment, paid.GetProperty("companyMoneyTransactionId").GetInt32()));
-        var row = Row(await (await client.PostAsJsonAsync("/Company/CompaniesStatistics", new { companyId = company })).Json());
+        (await client.PutAsJsonAsync("/Company/edit", new { companyId = company, name = "Insurer 2" })).EnsureSuccessStatusCode();
+        Assert.Equal("Insurer 2", (await (await client.GetAsync($"/Company/getbyid/{company}")).Json()).GetProperty("name").GetString());
+        factory.CreateUser("no-company", "pw");
+        Assert.Equal(HttpStatusCode.Forbidden, (await (await factory.SignIn("no-company", "pw")).GetAsync("/Company/getall")).StatusCode);
+        var paid = (await (await Pay(client, "CompanyMoneyTransaction/insert", new { companyId = company, amount = 70 })).Json()).GetProperty("companyMoneyTransactionId").GetInt32();
+        Assert.Equal([70m], Cash(CompanyPayment, paid));
+        var row = Row(await Post(client, "/Company/CompaniesStatistics", new { companyId = company }));
         Assert.Equal([1m, 90m, 70m, 20m], new[] { "patientsCount", "owed", "paid", "remaining" }.Select(p => row.GetProperty(p).GetDecimal()));
-        var before = await (await client.PostAsJsonAsync("/CompanyMoneyTransaction/Statistics", new { companyId = company, to = "2000-01-01" })).Json();
+        var before = await Post(client, "/CompanyMoneyTransaction/Statistics", new { companyId = company, to = "2000-01-01" });
         Assert.Equal(0m, before[0].GetProperty("owed").GetDecimal());
-        Assert.Equal(1, (await (await client.PostAsJsonAsync("/CompanyMoneyTransaction/Search", new { companyId = company })).Json()).GetProperty("total").GetInt32());
+        Assert.Equal(1, (await Post(client, "/CompanyMoneyTransaction/Search", new { companyId = company })).GetProperty("total").GetInt32());
+        (await client.DeleteAsync($"/CompanyMoneyTransaction/delete/{paid}")).EnsureSuccessStatusCode();
+        Assert.Empty(Cash(CompanyPayment, paid));
     }
 }

@@ -1,6 +1,7 @@
 using HealthyPlusCore.Enums;
 using HealthyPlusModel.ClinicSection;
 using HealthyPlusModel.ClinicUserSection;
+using Microsoft.EntityFrameworkCore;
 
 namespace HealthyPlusModel.PatientSection
 {
@@ -35,6 +36,7 @@ namespace HealthyPlusModel.PatientSection
         public int ClinicBranchId { get; set; }
         public int? ClinicLockerId { get; set; }
         public int PatientId { get; set; }
+        [DeleteBehavior(DeleteBehavior.Restrict)]
         public Patient Patient { get; set; }
         public MoneyTransactionTypeEnum TransactionType { get; set; }
         public PaymentMethodEnum PaymentMethod { get; set; }

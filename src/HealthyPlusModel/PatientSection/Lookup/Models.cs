@@ -1,4 +1,5 @@
 using HealthyPlusCore.Enums;
+using Microsoft.EntityFrameworkCore;
 
 namespace HealthyPlusModel.PatientSection.Lookup
 {
@@ -15,6 +16,7 @@ namespace HealthyPlusModel.PatientSection.Lookup
         public int ClinicBranchId { get; set; }
         public int? ClinicLockerId { get; set; }
         public int CompanyId { get; set; }
+        [DeleteBehavior(DeleteBehavior.Restrict)]
         public Company Company { get; set; }
         public PaymentMethodEnum PaymentMethod { get; set; }
         public decimal Amount { get; set; }
