@@ -4,6 +4,7 @@ using System.Text.Json;
 using static HealthyPlusCore.Enums.MoneyTransactionTypeEnum;
 using HealthyPlusCore.Enums;
 using HealthyPlusModel.ClinicSection;
+using HealthyPlusModel.OperationRecordSection;
 using HealthyPlusModel.StockTransactionSection.Sales;
 using Xunit;
 
@@ -78,14 +79,15 @@ public class PatientTests(ApiFactory factory)
     {
         var (client, id) = await Patient("Summed Sam");
         Bill(id, DateTime.Now);
+        factory.Db(db => db.Add(new OperationRecord { ClinicId = 1, ClinicBranchId = 1, PatientId = id, Operation = new() { ClinicId = 1, Name = "op" }, Price = 40, Discount = 5 }).Context.SaveChanges());
         (await Pay(client, "PatientMoneyTransaction/paymoney", new { patientId = id, amount = 50 })).EnsureSuccessStatusCode();
         (await Pay(client, "PatientMoneyTransaction/paymoney", new { patientId = id, amount = 30, paymentMethod = 1 })).EnsureSuccessStatusCode();
         (await Pay(client, "PatientMoneyTransaction/refund", new { patientId = id, amount = 5 })).EnsureSuccessStatusCode();
         var s = await (await client.GetAsync($"/Patient/Summery/{id}")).Json();
-        Assert.Equal([50m, 30m, 90m, 5m, -15m, 1m], new[] { "paidCash", "paidVisa", "finalCost", "finalReturned", "money", "numberOfSalesBill" }.Select(p => s.GetProperty(p).GetDecimal()));
+        Assert.Equal([50m, 30m, 125m, 5m, -50m, 1m, 1m], new[] { "paidCash", "paidVisa", "finalCost", "finalReturned", "money", "numberOfSalesBill", "numberOfOperationRecords" }.Select(p => s.GetProperty(p).GetDecimal()));
         var search = new { fullName = "summed sam" };
-        Assert.Equal(-15m, Row(await Post(client, "/Patient/AllPatientsSummery", search)).GetProperty("money").GetDecimal());
-        Assert.Contains("<td>Overdue Receivables</td><td>-15", await (await client.PostAsJsonAsync("/Patient/PatientsSummeryReport", search)).Content.ReadAsStringAsync());
+        Assert.Equal(-50m, Row(await Post(client, "/Patient/AllPatientsSummery", search)).GetProperty("money").GetDecimal());
+        Assert.Contains("<td>Overdue Receivables</td><td>-50", await (await client.PostAsJsonAsync("/Patient/PatientsSummeryReport", search)).Content.ReadAsStringAsync());
     }
 
     [Fact]

@@ -87,48 +87,35 @@ public class PatientService(ClinicDbContext db, IMapper mapper, IFileHelper file
 
     public async Task<PatientSummaryViewModel> PatientSummary(int patientId, int clinicId, string clinicUserId)
     {
-        var patient = await Find(patientId, clinicId);
-        return patient == null ? null : (await Summaries([patient]))[0];
+        return (await Summaries(Query(clinicId).Where(p => p.PatientId == patientId))).FirstOrDefault();
     }
 
     public async Task<SearchResponseViewModel> PatientSummary(PatientSummarySearchModel model, int clinicId, string clinicUserId)
     {
         var name = model.FullName?.ToLower();
-        var query = Query(clinicId).Where(p => name == null || p.FullName.ToLower().Contains(name)).OrderBy(p => p.FullName).ThenBy(p => p.PatientId);
-        var patients = await query.Skip((Math.Max(model.Page, 1) - 1) * model.RecordPerPage).Take(model.RecordPerPage).ToListAsync();
-        return new SearchResponseViewModel { Data = await Summaries(patients), Total = await query.CountAsync() };
+        var query = Query(clinicId).Where(p => name == null || p.FullName.ToLower().Contains(name));
+        var page = query.OrderBy(p => p.FullName).ThenBy(p => p.PatientId).Skip((Math.Max(model.Page, 1) - 1) * model.RecordPerPage).Take(model.RecordPerPage);
+        return new SearchResponseViewModel { Data = await Summaries(page), Total = await query.CountAsync() };
     }
 
-    private async Task<List<PatientSummaryViewModel>> Summaries(List<Patient> patients)
+    private async Task<List<PatientSummaryViewModel>> Summaries(IQueryable<Patient> patients)
     {
-        var ids = patients.Select(p => p.PatientId).ToList();
-        var records = await db.Set<OperationRecord>().Where(r => ids.Contains(r.PatientId)).GroupBy(r => r.PatientId)
-            .Select(g => new { g.Key, Cost = g.Sum(r => r.Price - r.Discount), Count = g.Count() }).ToDictionaryAsync(g => g.Key);
-        var bills = await db.Set<SalesBill>().Where(b => ids.Contains(b.PatientId)).GroupBy(b => b.PatientId)
-            .Select(g => new { g.Key, Cost = g.Sum(b => b.Total - b.Discount), Count = g.Count() }).ToDictionaryAsync(g => g.Key);
-        var money = await db.Set<PatientMoneyTransaction>().Where(t => ids.Contains(t.PatientId)).GroupBy(t => new { t.PatientId, t.TransactionType, t.PaymentMethod })
-            .Select(g => new { g.Key, Amount = g.Sum(t => t.Amount) }).ToListAsync();
-        return patients.Select(p =>
+        var money = db.Set<PatientMoneyTransaction>();
+        var rows = await patients.Select(p => new PatientSummaryViewModel
         {
-            decimal Sum(MoneyTransactionTypeEnum type, PaymentMethodEnum? method) => money
-                .Where(m => m.Key.PatientId == p.PatientId && m.Key.TransactionType == type && (method == null || m.Key.PaymentMethod == method)).Sum(m => m.Amount);
-            var record = records.GetValueOrDefault(p.PatientId);
-            var bill = bills.GetValueOrDefault(p.PatientId);
-            var summary = new PatientSummaryViewModel
-            {
-                PatientId = p.PatientId,
-                FullName = p.FullName,
-                PatientMobile = p.Mobile,
-                PaidCash = Sum(MoneyTransactionTypeEnum.PatientPayment, PaymentMethodEnum.Cash),
-                PaidVisa = Sum(MoneyTransactionTypeEnum.PatientPayment, PaymentMethodEnum.Visa),
-                FinalReturned = Sum(MoneyTransactionTypeEnum.PatientRefund, null),
-                FinalCost = (record?.Cost ?? 0) + (bill?.Cost ?? 0),
-                NumberOfOperationRecords = record?.Count ?? 0,
-                NumberOfSalesBill = bill?.Count ?? 0
-            };
-            summary.Money = summary.PaidCash + summary.PaidVisa - summary.FinalReturned - summary.FinalCost;
-            return summary;
-        }).ToList();
+            PatientId = p.PatientId,
+            FullName = p.FullName,
+            PatientMobile = p.Mobile,
+            PaidCash = money.Where(t => t.PatientId == p.PatientId && t.TransactionType == MoneyTransactionTypeEnum.PatientPayment && t.PaymentMethod == PaymentMethodEnum.Cash).Sum(t => t.Amount),
+            PaidVisa = money.Where(t => t.PatientId == p.PatientId && t.TransactionType == MoneyTransactionTypeEnum.PatientPayment && t.PaymentMethod == PaymentMethodEnum.Visa).Sum(t => t.Amount),
+            FinalReturned = money.Where(t => t.PatientId == p.PatientId && t.TransactionType == MoneyTransactionTypeEnum.PatientRefund).Sum(t => t.Amount),
+            FinalCost = db.Set<OperationRecord>().Where(r => r.PatientId == p.PatientId).Sum(r => r.Price - r.Discount)
+                + db.Set<SalesBill>().Where(b => b.PatientId == p.PatientId).Sum(b => b.Total - b.Discount),
+            NumberOfOperationRecords = db.Set<OperationRecord>().Count(r => r.PatientId == p.PatientId),
+            NumberOfSalesBill = db.Set<SalesBill>().Count(b => b.PatientId == p.PatientId)
+        }).ToListAsync();
+        rows.ForEach(s => s.Money = s.PaidCash + s.PaidVisa - s.FinalReturned - s.FinalCost);
+        return rows;
     }
 
     public async Task<bool> SetLoginCreditional(SetPatientLoginCreditional model, int clinicId, string clinicUserId)

@@ -1,5 +1,4 @@
 using ClinicModel.PatientSection.Lookup;
-using HealthyPlusCore.Models;
 using HealthyPlusModel;
 using HealthyPlusModel.OperationRecordSection;
 using HealthyPlusModel.PatientSection;
@@ -23,31 +22,15 @@ public class CompaniesStatisticsHelper(ClinicDbContext db) : ICompaniesStatistic
 {
     public async Task<CompaniesStatisticsViewModel> AllCompaniesStatistics(CompanySummarySearchModel model, int clinicId)
     {
-        var rows = Rows(model, clinicId);
-        var page = Math.Max(model.Page, 1);
-        return new CompaniesStatisticsViewModel
-        {
-            Data = Remaining(await rows.Skip((page - 1) * model.RecordPerPage).Take(model.RecordPerPage).ToListAsync()),
-            Count = await rows.CountAsync()
-        };
+        var rows = await Statistics(model, clinicId);
+        return new CompaniesStatisticsViewModel { Data = rows.Skip((Math.Max(model.Page, 1) - 1) * model.RecordPerPage).Take(model.RecordPerPage).ToList(), Count = rows.Count };
     }
 
     public async Task<List<CompanySummaryViewModel>> Statistics(CompanyMoneyTransactionsSearchModel model, int clinicId)
     {
-        return Remaining(await Rows(model, clinicId).ToListAsync());
-    }
-
-    private static List<CompanySummaryViewModel> Remaining(List<CompanySummaryViewModel> rows)
-    {
-        rows.ForEach(r => r.Remaining = r.Owed - r.Paid);
-        return rows;
-    }
-
-    private IQueryable<CompanySummaryViewModel> Rows(CompanyMoneyTransactionsSearchModel model, int clinicId)
-    {
         var from = model.From;
         var to = model.To?.Date.AddDays(1);
-        return db.Set<Company>().Where(c => c.ClinicId == clinicId && (model.CompanyId == null || c.CompanyId == model.CompanyId))
+        var rows = await db.Set<Company>().Where(c => c.ClinicId == clinicId && (model.CompanyId == null || c.CompanyId == model.CompanyId))
             .OrderBy(c => c.Name).ThenBy(c => c.CompanyId)
             .Select(c => new CompanySummaryViewModel
             {
@@ -57,6 +40,8 @@ public class CompaniesStatisticsHelper(ClinicDbContext db) : ICompaniesStatistic
                 Owed = db.Set<OperationRecord>().Where(r => r.CompanyId == c.CompanyId && (from == null || r.Date >= from) && (to == null || r.Date < to)).Sum(r => r.Price - r.Discount)
                     + db.Set<SalesBill>().Where(b => b.CompanyId == c.CompanyId && (from == null || b.Date >= from) && (to == null || b.Date < to)).Sum(b => b.Total - b.Discount),
                 Paid = db.Set<CompanyMoneyTransaction>().Where(t => t.CompanyId == c.CompanyId && (from == null || t.Date >= from) && (to == null || t.Date < to)).Sum(t => t.Amount)
-            });
+            }).ToListAsync();
+        rows.ForEach(r => r.Remaining = r.Owed - r.Paid);
+        return rows;
     }
 }
