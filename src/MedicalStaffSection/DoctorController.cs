@@ -5,7 +5,6 @@ using ExcelDataReader;
 using DraleTecCommonHelper.DraleTecFile.Services;
 using HealthyPlusCore.Enums.Table;
 using HealthyPlusCore.Models;
-using HealthyPlusCore.Models.MedicalStaffSection;
 using HealthyPlusModel.MedicalStaffSection;
 using Microsoft.AspNetCore.Mvc;
 

@@ -19,6 +19,7 @@ namespace HealthyPlusModel.OperationRecordSection
         public DateTime Date { get; set; }
         public decimal Price { get; set; }
         public decimal Discount { get; set; }
+        public decimal DoctorRatio { get; set; }
     }
     public class OperationRecordConsumable { }
     public class OperationRecordDiscountReason

@@ -7,6 +7,7 @@ namespace HealthyPlusModel.OperationSection
         public string Name { get; set; }
         public int OperationCategoryId { get; set; }
         public decimal Price { get; set; }
+        public int Duration { get; set; }
     }
     public class OperationCategory
     {
