@@ -123,8 +123,8 @@ namespace ClinicServer.Controllers.MedicalStaffSection
             }
             catch (Exception e)
             {
-                // The exception object itself is serialized as the 400 body.
-                return BadRequest(e);
+                // The exception message is the 400 body.
+                return BadRequest(e.Message);
 
             }
         }
