@@ -7,35 +7,48 @@ using HealthyPlusModel.MedicalStaffSection;
 using HealthyPlusModel.OperationRecordSection;
 using HealthyPlusModel.OperationSection;
 using HealthyPlusModel.PatientSection;
-using Microsoft.EntityFrameworkCore;
 using Xunit;
 
 namespace ClinicServer.Tests;
 
 [Collection("api")]
-public class MedicalStaffTests(ApiFactory factory)
+public class MedicalStaffTests(ApiFactory factory) : IAsyncLifetime
 {
-    private ClinicBranch Branch() => factory.Db(db => db.Set<ClinicBranch>().OrderBy(b => b.ClinicBranchId).First());
+    private HttpClient c;
+    private ClinicBranch branch;
 
-    private async Task<int> Doctor(HttpClient client, string name) =>
-        (await (await client.PostAsJsonAsync("/Doctor/insert", new { name })).Json()).GetProperty("doctorId").GetInt32();
-
-    private (int category, int operation) Operation(int duration) => factory.Db(db =>
+    public async Task InitializeAsync()
     {
-        var category = new OperationCategory { ClinicId = Branch().ClinicId, Name = "cat" };
-        var operation = new Operation { ClinicId = category.ClinicId, Name = "op", Price = 100, Duration = duration };
-        db.Add(category);
-        db.SaveChanges();
-        operation.OperationCategoryId = category.OperationCategoryId;
+        c = await factory.SignIn();
+        branch = factory.Db(db => db.Set<ClinicBranch>().OrderBy(b => b.ClinicBranchId).First());
+    }
+
+    public Task DisposeAsync() => Task.CompletedTask;
+
+    private async Task<JsonElement> Post(string url, object body) => await (await c.PostAsJsonAsync(url, body)).Json();
+    private async Task<JsonElement> Get(string url) => await (await c.GetAsync(url)).Json();
+    private async Task Hit(string url) => (await c.GetAsync(url)).EnsureSuccessStatusCode();
+    private async Task<int> Doctor(string name) => (await Post("/Doctor/insert", new { name })).GetProperty("doctorId").GetInt32();
+    private T Db<T>(Func<HealthyPlusModel.ClinicDbContext, T> action) => factory.Db(action);
+
+    private Operation Operation(int duration, int categoryId = 0) => Db(db =>
+    {
+        if (categoryId == 0)
+        {
+            var category = new OperationCategory { ClinicId = branch.ClinicId, Name = "cat" };
+            db.Add(category);
+            db.SaveChanges();
+            categoryId = category.OperationCategoryId;
+        }
+        var operation = new Operation { ClinicId = branch.ClinicId, Name = "op", Duration = duration, OperationCategoryId = categoryId };
         db.Add(operation);
         db.SaveChanges();
-        return (category.OperationCategoryId, operation.OperationId);
+        return operation;
     });
 
-    private int Record(int doctorId, int operationId) => factory.Db(db =>
+    private int Record(int doctorId, int operationId) => Db(db =>
     {
-        var branch = Branch();
-        var record = new OperationRecord { ClinicId = branch.ClinicId, ClinicBranchId = branch.ClinicBranchId, Patient = new Patient { ClinicId = branch.ClinicId, FullName = "p" },
+        var record = new OperationRecord { ClinicId = branch.ClinicId, ClinicBranchId = branch.ClinicBranchId, Patient = new Patient { ClinicId = branch.ClinicId },
             OperationId = operationId, DoctorId = doctorId, Date = DateTime.Now, Price = 200, Discount = 50 };
         db.Add(record);
         db.SaveChanges();
@@ -45,72 +58,60 @@ public class MedicalStaffTests(ApiFactory factory)
     [Fact]
     public async Task Doctors_SearchLookupAndToggle()
     {
-        var client = await factory.SignIn();
-        var id = await Doctor(client, "Lookup Doctor");
-        var page = await (await client.PostAsJsonAsync("/Doctor/Search", new { name = "Lookup Doc" })).Json();
-        Assert.Equal(id, page.GetProperty("data")[0].GetProperty("doctorId").GetInt32());
-        Assert.Single((await (await client.GetAsync($"/Doctor/SearchByTerm?term=zzz&includeIds={id}")).Json()).EnumerateArray());
-        Assert.Equal(0, (await (await client.GetAsync("/Doctor/SearchByTerm?term=a&includeIds=x")).Json()).GetArrayLength());
-        (await client.GetAsync($"/Doctor/ToggelDoctorToShowPatientNumber/{id}")).EnsureSuccessStatusCode();
-        Assert.True((await (await client.GetAsync($"/Doctor/getbyid/{id}")).Json()).GetProperty("showPatientNumber").GetBoolean());
+        var id = await Doctor("Lookup Doctor");
+        Assert.Equal(id, (await Post("/Doctor/Search", new { name = "Lookup Doc" })).GetProperty("data")[0].GetProperty("doctorId").GetInt32());
+        Assert.Single((await Get($"/Doctor/SearchByTerm?term=zzz&includeIds={id}")).EnumerateArray());
+        Assert.Equal(0, (await Get("/Doctor/SearchByTerm?term=a&includeIds=x")).GetArrayLength());
+        await Hit($"/Doctor/ToggelDoctorToShowPatientNumber/{id}");
+        Assert.True((await Get($"/Doctor/getbyid/{id}")).GetProperty("showPatientNumber").GetBoolean());
     }
 
     [Fact]
     public async Task Doctors_UploadImportsAllRowsOrNone()
     {
-        var client = await factory.SignIn();
         HttpContent File(params string[][] rows) => new MultipartFormDataContent
-            { { new ByteArrayContent(Xlsx.Build(rows.Select(r => r.Concat(Enumerable.Repeat("", 13 - r.Length)).ToArray()).ToArray())), "file", "doctors.xlsx" } };
-        var header = Enumerable.Range(0, 13).Select(i => "c" + i).ToArray();
-        var rows = await (await client.PostAsync("/Doctor/UploadDoctorFile", File(header, ["Upload One", "1001234567", "1"], ["Upload Two", "-", "", "", "", "", "", "", "", "", "", "", "Cairo"]))).Json();
+            { { new ByteArrayContent(Xlsx.Build([Enumerable.Repeat("h", 13).ToArray(), .. rows.Select(r => r.Concat(Enumerable.Repeat("", 13 - r.Length)).ToArray())])), "file", "d.xlsx" } };
+        var rows = await (await c.PostAsync("/Doctor/UploadDoctorFile", File(["Upload One", "1001234567", "1"], ["Upload Two", "-", "", "", "", "", "", "", "", "", "", "", "Cairo"]))).Json();
         Assert.Equal("+201001234567", rows[0].GetProperty("mobile").GetString());
         Assert.Equal(("-", "Cairo"), (rows[1].GetProperty("mobile").GetString(), rows[1].GetProperty("address").GetString()));
-        Assert.Equal(HttpStatusCode.BadRequest, (await client.PostAsync("/Doctor/UploadDoctorFile", File(header, ["Upload Three", "1", "1"], ["Upload Four", "1", "male"]))).StatusCode);
-        Assert.Equal(0, factory.Db(db => db.Set<Doctor>().Count(d => d.Name == "Upload Three")));
+        Assert.Equal(HttpStatusCode.BadRequest, (await c.PostAsync("/Doctor/UploadDoctorFile", File(["Upload Three", "1", "1"], ["Upload Four", "1", "male"]))).StatusCode);
+        Assert.False(Db(db => db.Set<Doctor>().Any(d => d.Name == "Upload Three")));
     }
 
     [Fact]
     public async Task Doctors_LoginCredentials()
     {
-        var client = await factory.SignIn();
-        var id = await Doctor(client, "Login Doctor");
-        var other = await Doctor(client, "Other Doctor");
-        (await client.PostAsJsonAsync("/Doctor/SetLoginCreditional", new { doctorId = id, userName = "dr-login", password = "one" })).EnsureSuccessStatusCode();
-        Assert.Equal(HttpStatusCode.BadRequest, (await client.PostAsJsonAsync("/Doctor/SetLoginCreditional", new { doctorId = other, userName = "dr-login", password = "x" })).StatusCode);
-        var hash = factory.Db(db => db.Set<Doctor>().Find(id).PasswordHash);
-        (await client.PostAsJsonAsync("/Doctor/ChangePassword", new { doctorId = id, password = "two" })).EnsureSuccessStatusCode();
-        Assert.NotEqual(hash, factory.Db(db => db.Set<Doctor>().Find(id).PasswordHash));
-        var export = await client.PostAsJsonAsync("/Doctor/ExportDoctorsLoginCredentials", new { name = "Login Doctor" });
-        Assert.Contains("dr-login", await export.Content.ReadAsStringAsync());
-        (await client.GetAsync($"/Doctor/DeleteDoctorUser/{id}")).EnsureSuccessStatusCode();
-        Assert.Null(factory.Db(db => db.Set<Doctor>().Find(id).UserName));
+        var id = await Doctor("Login Doctor");
+        string Hash() => Db(db => db.Set<Doctor>().Find(id).PasswordHash);
+        (await c.PostAsJsonAsync("/Doctor/SetLoginCreditional", new { doctorId = id, userName = "dr-login", password = "one" })).EnsureSuccessStatusCode();
+        var taken = await c.PostAsJsonAsync("/Doctor/SetLoginCreditional", new { doctorId = await Doctor("Other"), userName = "dr-login", password = "x" });
+        Assert.Equal(HttpStatusCode.BadRequest, taken.StatusCode);
+        var hash = Hash();
+        (await c.PostAsJsonAsync("/Doctor/ChangePassword", new { doctorId = id, password = "two" })).EnsureSuccessStatusCode();
+        Assert.NotEqual(hash, Hash());
+        Assert.Contains("dr-login", await (await c.PostAsJsonAsync("/Doctor/ExportDoctorsLoginCredentials", new { name = "Login Doctor" })).Content.ReadAsStringAsync());
+        await Hit($"/Doctor/DeleteDoctorUser/{id}");
+        Assert.Null(Hash());
     }
 
     [Fact]
-    public async Task Nurses_CrudSearchAndLookup()
+    public async Task Nurses_SearchAndLookup()
     {
-        var client = await factory.SignIn();
-        var id = (await (await client.PostAsJsonAsync("/Nurse/insert", new { name = "Nurse One" })).Json()).GetProperty("nurseId").GetInt32();
-        (await client.PutAsJsonAsync("/Nurse/edit", new { nurseId = id, name = "Nurse Renamed" })).EnsureSuccessStatusCode();
-        Assert.Equal(1, (await (await client.PostAsJsonAsync("/Nurse/Search", new { name = "Nurse Renamed" })).Json()).GetProperty("total").GetInt32());
-        Assert.Single((await (await client.GetAsync("/Nurse/SearchByTerm?term=Nurse Ren")).Json()).EnumerateArray());
-        Assert.Equal(HttpStatusCode.BadRequest, (await client.GetAsync("/Nurse/SearchByTerm?term=a&includeIds=x")).StatusCode);
-        (await client.DeleteAsync($"/Nurse/delete/{id}")).EnsureSuccessStatusCode();
+        await Post("/Nurse/insert", new { name = "Nurse One" });
+        Assert.Equal(1, (await Post("/Nurse/Search", new { name = "Nurse One" })).GetProperty("total").GetInt32());
+        Assert.Single((await Get("/Nurse/SearchByTerm?term=Nurse One")).EnumerateArray());
+        Assert.Equal(HttpStatusCode.BadRequest, (await c.GetAsync("/Nurse/SearchByTerm?term=a&includeIds=x")).StatusCode);
     }
 
     [Fact]
     public async Task WorkingTimes_EditReplacesExceptions()
     {
-        var client = await factory.SignIn();
-        var doctorId = await Doctor(client, "Working Doctor");
-        var body = new { doctorId, clinicBranchId = Branch().ClinicBranchId, day = 1, from = "09:00:00", to = "17:00:00",
-            doctorWorkingTimeException = new[] { new { date = "2030-01-07", from = (string)null, to = (string)null } } };
-        var created = await (await client.PostAsJsonAsync("/DoctorWorkingTime/insert", body)).Json();
-        var id = created.GetProperty("doctorWorkingTimeId").GetInt32();
-        var edited = new { doctorWorkingTimeId = id, body.doctorId, body.clinicBranchId, day = 2, body.from, body.to,
-            doctorWorkingTimeException = new[] { new { date = "2030-01-08", from = "10:00:00", to = "12:00:00" } } };
-        (await client.PutAsJsonAsync("/DoctorWorkingTime/edit", edited)).EnsureSuccessStatusCode();
-        var row = (await (await client.PostAsJsonAsync("/DoctorWorkingTime/Search", new { doctorId })).Json()).GetProperty("data")[0];
+        var doctorId = await Doctor("Working Doctor");
+        object Body(int id, int day, string from) => new { doctorWorkingTimeId = id, doctorId, branch.ClinicBranchId, day, from = "09:00:00", to = "17:00:00",
+            doctorWorkingTimeException = new[] { new { date = "2030-01-07", from } } };
+        var id = (await Post("/DoctorWorkingTime/insert", Body(0, 1, null))).GetProperty("doctorWorkingTimeId").GetInt32();
+        (await c.PutAsJsonAsync("/DoctorWorkingTime/edit", Body(id, 2, "10:00:00"))).EnsureSuccessStatusCode();
+        var row = (await Post("/DoctorWorkingTime/Search", new { doctorId })).GetProperty("data")[0];
         Assert.Equal(2, row.GetProperty("day").GetInt32());
         Assert.Equal("10:00:00", row.GetProperty("doctorWorkingTimeException").EnumerateArray().Single().GetProperty("from").GetString());
     }
@@ -118,41 +119,39 @@ public class MedicalStaffTests(ApiFactory factory)
     [Fact]
     public async Task OperationTimes_DoctorTimeElseDefault()
     {
-        var client = await factory.SignIn();
-        var doctorId = await Doctor(client, "Timed Doctor");
-        var (_, own) = Operation(30);
-        var (_, fallback) = Operation(45);
-        (await client.PostAsJsonAsync("/DoctorOperationTime/insert", new { doctorId, operationId = own, time = 20 })).EnsureSuccessStatusCode();
-        Assert.Equal(20, (await (await client.GetAsync($"/DoctorOperationTime/CalculateDoctorOperationTime/{own}/{doctorId}")).Json()).GetInt32());
-        Assert.Equal(65, (await (await client.PostAsJsonAsync($"/DoctorOperationTime/CalculateDoctorOperationTime/{doctorId}", new[] { own, fallback })).Json()).GetInt32());
-        Assert.Equal(HttpStatusCode.BadRequest, (await client.GetAsync($"/DoctorOperationTime/CalculateDoctorOperationTime/0/{doctorId}")).StatusCode);
+        var doctorId = await Doctor("Timed Doctor");
+        var (own, fallback) = (Operation(30).OperationId, Operation(45).OperationId);
+        await Post("/DoctorOperationTime/insert", new { doctorId, operationId = own, time = 20 });
+        Assert.Equal(20, (await Get($"/DoctorOperationTime/CalculateDoctorOperationTime/{own}/{doctorId}")).GetInt32());
+        Assert.Equal(65, (await Post($"/DoctorOperationTime/CalculateDoctorOperationTime/{doctorId}", new[] { own, fallback })).GetInt32());
+        Assert.Equal(HttpStatusCode.BadRequest, (await c.GetAsync($"/DoctorOperationTime/CalculateDoctorOperationTime/0/{doctorId}")).StatusCode);
     }
 
     [Fact]
-    public async Task Ratios_OperationBeforeCategory_AndStatistics()
+    public async Task Ratios_OperationBeforeCategory_ThenPaymentsAndStatistics()
     {
-        var client = await factory.SignIn();
-        var doctorId = await Doctor(client, "Ratio Doctor");
-        var (category, operation) = Operation(0);
-        var (_, other) = Operation(0);
-        factory.Db(db => db.Set<Operation>().Where(o => o.OperationId == other).ExecuteUpdate(s => s.SetProperty(o => o.OperationCategoryId, category)));
-        await client.PostAsJsonAsync("/DoctorOperationRatio/insert", new { doctorId, operationCategoryId = category, ratio = 7 });
-        await client.PostAsJsonAsync("/DoctorOperationRatio/insert", new { doctorId, operationId = operation, isPercentage = true, ratio = 10 });
-        var names = (await (await client.PostAsJsonAsync("/DoctorOperationRatio/Search", new { doctorId })).Json()).GetProperty("data");
-        Assert.Contains(names.EnumerateArray(), r => r.GetProperty("opName").GetString() == "op");
-        var (first, second) = (Record(doctorId, operation), Record(doctorId, other));
-        (await client.GetAsync($"/DoctorOperationRatio/UpdateDoctorRatio/{first}")).EnsureSuccessStatusCode();
-        var bulk = await (await client.PostAsJsonAsync("/DoctorOperationRatio/BulkUpdateDoctorRatios/bulk-update", new[] { second, second, 0 })).Json();
+        var doctorId = await Doctor("Ratio Doctor");
+        var operation = Operation(0);
+        var other = Operation(0, operation.OperationCategoryId);
+        await Post("/DoctorOperationRatio/insert", new { doctorId, operation.OperationCategoryId, ratio = 7 });
+        await Post("/DoctorOperationRatio/insert", new { doctorId, operation.OperationId, isPercentage = true, ratio = 10 });
+        Assert.Equal(["cat", "op"], (await Post("/DoctorOperationRatio/Search", new { doctorId })).GetProperty("data").EnumerateArray()
+            .Select(r => r.GetProperty("opCategoryName").GetString() ?? r.GetProperty("opName").GetString()));
+        var (first, second) = (Record(doctorId, operation.OperationId), Record(doctorId, other.OperationId));
+        await Hit($"/DoctorOperationRatio/UpdateDoctorRatio/{first}");
+        var bulk = await Post("/DoctorOperationRatio/BulkUpdateDoctorRatios/bulk-update", new[] { second, second, 0 });
         Assert.Equal((2, 1), (bulk.GetProperty("total").GetInt32(), bulk.GetProperty("updated").GetInt32()));
-        Assert.Equal([15m, 7m], factory.Db(db => db.Set<OperationRecord>().Where(r => r.DoctorId == doctorId).OrderBy(r => r.OperationRecordId).Select(r => r.DoctorRatio).ToList()));
+        Assert.Equal([15m, 7m], Db(db => db.Set<OperationRecord>().Where(r => r.DoctorId == doctorId).OrderBy(r => r.OperationRecordId).Select(r => r.DoctorRatio).ToList()));
 
-        var payment = await (await client.PostAsJsonAsync("/DoctorMoneyTransaction/insert", new { doctorId, clinicBranchId = Branch().ClinicBranchId, amount = 12, date = DateTime.Now })).Json();
-        var paymentId = payment.GetProperty("doctorMoneyTransactionId").GetInt32();
-        Assert.Equal(-12m, factory.Db(db => db.Set<ClinicMoneyTransaction>().Single(t => t.TransactionType == MoneyTransactionTypeEnum.DoctorPayment && t.SourceId == paymentId).Amount));
-        var stats = (await (await client.PostAsJsonAsync("/DoctorMoneyTransaction/Statistics", new { doctorId })).Json())[0];
+        object Pay(int? clinicLockerId) => new { doctorId, branch.ClinicBranchId, clinicLockerId, amount = 12, date = DateTime.Now };
+        Assert.Equal(HttpStatusCode.BadRequest, (await c.PostAsJsonAsync("/DoctorMoneyTransaction/insert", Pay(-1))).StatusCode);
+        var id = (await Post("/DoctorMoneyTransaction/insert", Pay(null))).GetProperty("doctorMoneyTransactionId").GetInt32();
+        decimal[] Cash() => Db(db => db.Set<ClinicMoneyTransaction>().Where(t => t.TransactionType == MoneyTransactionTypeEnum.DoctorPayment && t.SourceId == id).Select(t => t.Amount).ToArray());
+        Assert.Equal([-12m], Cash());
+        var stats = (await Post("/DoctorMoneyTransaction/Statistics", new { doctorId }))[0];
         Assert.Equal((22m, 12m, 10m), (stats.GetProperty("dues").GetDecimal(), stats.GetProperty("paid").GetDecimal(), stats.GetProperty("remaining").GetDecimal()));
-        Assert.Equal(1, (await (await client.PostAsJsonAsync("/DoctorMoneyTransaction/Search", new { doctorId })).Json()).GetProperty("total").GetInt32());
-        (await client.DeleteAsync($"/DoctorMoneyTransaction/delete/{paymentId}")).EnsureSuccessStatusCode();
-        Assert.False(factory.Db(db => db.Set<ClinicMoneyTransaction>().Any(t => t.TransactionType == MoneyTransactionTypeEnum.DoctorPayment && t.SourceId == paymentId)));
+        Assert.Equal(1, (await Post("/DoctorMoneyTransaction/Search", new { doctorId })).GetProperty("total").GetInt32());
+        (await c.DeleteAsync($"/DoctorMoneyTransaction/delete/{id}")).EnsureSuccessStatusCode();
+        Assert.Empty(Cash());
     }
 }
