@@ -5,7 +5,6 @@ using ExcelDataReader;
 using DraleTecCommonHelper.DraleTecFile.Services;
 using HealthyPlusCore.Enums.Table;
 using HealthyPlusCore.Models;
-using HealthyPlusCore.Models.MedicalStaffSection;
 using HealthyPlusModel.MedicalStaffSection;
 using Microsoft.AspNetCore.Mvc;
 
@@ -124,8 +123,8 @@ namespace ClinicServer.Controllers.MedicalStaffSection
             }
             catch (Exception e)
             {
-                // The exception object itself is serialized as the 400 body.
-                return BadRequest(e);
+                // The exception message is the 400 body.
+                return BadRequest(e.Message);
 
             }
         }
