@@ -141,7 +141,7 @@ public class PatientController : ApiBaseBusinessController<Patient, PatientViewM
         }
         catch (Exception e)
         {
-            return BadRequest(e);
+            return BadRequest(e.Message);
         }
     }
     [HttpPost]
