@@ -7,3 +7,10 @@ command -v pg_ctlcluster >/dev/null || (apt-get update -qq && apt-get install -y
 pg_ctlcluster 15 main start 2>/dev/null || true
 until pg_isready -h 127.0.0.1 -q; do sleep 1; done
 su postgres -c "psql -tAc \"SELECT 1 FROM pg_roles WHERE rolname = 'clinic'\" | grep -q 1 || psql -qc \"CREATE ROLE clinic LOGIN SUPERUSER PASSWORD 'clinic'\""
+
+# Messaging gateway stand-in (stubs/gateway.py) on the port of Gateway:BaseUrl.
+mkdir -p data
+if ! curl -s -o /dev/null http://127.0.0.1:5091/messages; then
+    nohup python3 gateway.py 5091 > data/gateway.log 2>&1 &
+    until curl -s -o /dev/null http://127.0.0.1:5091/messages; do sleep 0.2; done
+fi
