@@ -1,6 +1,5 @@
 using ClinicService.MedicineSection;
 using ClinicService.OperationRecordSection.Prescription;
-using HealthyPlusCore.Enums.Common;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 using ClinicServer.Middlewares;

@@ -1,4 +1,8 @@
 namespace ClinicModel.MedicineSection
 {
-    public class MedicineDoseViewModel { }
+    public class MedicineDoseViewModel
+    {
+        public int MedicineDoseId { get; set; }
+        public string Name { get; set; }
+    }
 }

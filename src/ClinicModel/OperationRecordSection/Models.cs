@@ -1,3 +1,5 @@
+using ClinicModel.OperationRecordSection.Prescription;
+
 namespace ClinicModel.OperationRecordSection
 {
     public class OperationFollowUpMessageTemplateViewModel { }
@@ -9,7 +11,12 @@ namespace ClinicModel.OperationRecordSection
         public string Name { get; set; }
     }
     public class OperationRecordDrugViewModel { }
-    public class OperationRecordPrescriptionViewModel { }
+    public class OperationRecordPrescriptionViewModel
+    {
+        public int OperationRecordId { get; set; }
+        public string Notes { get; set; }
+        public List<OperationRecordPrescriptionItemViewModel> Items { get; set; } = new();
+    }
     public class OperationRecordReceiptViewModel { }
     public class OperationRecordSearchModel { }
     public class OperationRecordStatisticsSearchModel { }
@@ -18,8 +25,19 @@ namespace ClinicModel.OperationRecordSection
     {
         public int? PatientCompanyId { get; set; }
     }
-    public class PrescriptionDrugViewModel { }
-    public class PrescriptionTemplateViewModel { }
+    public class PrescriptionDrugViewModel
+    {
+        public int PrescriptionDrugId { get; set; }
+        public string Name { get; set; }
+        public string Form { get; set; }
+        public string Strength { get; set; }
+    }
+    public class PrescriptionTemplateViewModel
+    {
+        public int PrescriptionTemplateId { get; set; }
+        public string Name { get; set; }
+        public List<PrescriptionTemplateItemViewModel> Items { get; set; } = new();
+    }
     public class ReturnedOperationRecordReceiptViewModel { }
     public class ScheduleOperationFollowUpMessageModel { }
 }

@@ -262,6 +262,8 @@ namespace ClinicServer.Middlewares
             CreateMap<MedicineDoseViewModel, MedicineDose>().ReverseMap();
             CreateMap<OperationRecordPrescriptionViewModel, OperationRecordPrescription>().ReverseMap();
             CreateMap<OperationRecordPrescriptionItemViewModel, OperationRecordPrescriptionItem>().ReverseMap();
+            CreateMap<PrescriptionTemplateViewModel, PrescriptionTemplate>().ReverseMap();
+            CreateMap<PrescriptionTemplateItemViewModel, PrescriptionTemplateItem>().ReverseMap();
             //Sales
 
             CreateMap<SalesBill, SalesBillViewModel>()
