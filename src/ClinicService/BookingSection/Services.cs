@@ -6,11 +6,9 @@ using HealthyPlusModel.BookingSection;
 
 namespace ClinicService.BookingSection
 {
-    public interface IBookingService { }
     public interface IBookingStatusService : IBaseSystemLookupService<BookingStatus, BookingStatusViewModel>
     {
     }
-    public class BookingService : IBookingService { }
     public class BookingStatusService(ClinicDbContext db, IMapper mapper) : BaseSystemLookupService<BookingStatus, BookingStatusViewModel>(db, mapper), IBookingStatusService
     {
     }

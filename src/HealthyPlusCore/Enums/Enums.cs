@@ -4,6 +4,7 @@ namespace HealthyPlusCore.Enums
     public enum ClinicConfigTypeEnum { General }
     public enum FileStorageProviderEnum { Azure, AWS, GoogleDrive, AmazonWebServices = AWS }
     public enum PaymentMethodEnum { Cash, Visa }
+    public enum BookingStatusEnum { Booked = 1, Confirmed, Arrived, Done, Cancelled }
     public enum MoneyTransactionTypeEnum
     {
         Manual,

@@ -1,5 +1,0 @@
-namespace ClinicService.BookingSection.Helper
-{
-    public interface IBookingHelper { }
-    public class BookingHelper : IBookingHelper { }
-}

@@ -1,5 +1,0 @@
-namespace DraleTecCommonHelper
-{
-    public interface IMessageHelper { }
-    public class MessageHelper : IMessageHelper { }
-}
