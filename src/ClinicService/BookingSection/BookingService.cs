@@ -38,6 +38,7 @@ namespace ClinicService.BookingSection
 
         public override async Task<BookingViewModel> Insert(BookingViewModel model, int clinicId, string clinicUserId)
         {
+            model.BookingId = 0;
             if (model.BookingStatusId == 0)
                 model.BookingStatusId = (int)BookingStatusEnum.Booked;
             if (model.ReservationNumber == 0)
