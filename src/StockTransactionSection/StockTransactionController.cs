@@ -6,7 +6,6 @@ using HealthyPlusCore.Models;
 using ClinicServer.Middlewares;
 using Microsoft.AspNetCore.Mvc;
 using DraleTecCommonHelper.DraleTecFile.Services;
-using HealthyPlusCore.Enums.Reports;
 
 namespace ClinicServer.Controllers.StockTransactionSection
 {

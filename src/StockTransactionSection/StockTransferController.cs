@@ -3,7 +3,6 @@ using ClinicModel.StockTransactionSection.Sales;
 using ClinicServer.Middlewares;
 using ClinicService.StockTransactionSection;
 using HealthyPlusCore.Enums.Table;
-using HealthyPlusCore.Mapper;
 using HealthyPlusModel.StockTransactionSection;
 using Microsoft.AspNetCore.Mvc;
 using ApiBaseBusinessController = ClinicServer.Controllers.ApiBaseBusinessController<

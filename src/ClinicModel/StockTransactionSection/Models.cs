@@ -1,17 +1,87 @@
+using HealthyPlusCore.Enums;
+using HealthyPlusCore.Models;
+
 namespace ClinicModel.StockTransactionSection
 {
     public class OrderRequestItemViewModel { }
     public class OrderRequestViewModel { }
     public class StockDocumentClassificationViewModel { }
-    public class StockIncomingItemViewModel { }
-    public class StockIncomingSearchModel { }
-    public class StockIncomingViewModel { }
-    public class StockOutcomingItemViewModel { }
-    public class StockOutcomingSearchModel { }
-    public class StockOutcomingViewModel { }
-    public class StockTransactionReportSearchModel { }
-    public class StockTransferItemViewModel { }
-    public class StockTransferSearchModel { }
-    public class StockTransferViewModel { }
-    public class TotalWithdrawalsSearchModel { }
+    public class StockItemViewModel
+    {
+        public int DrugUnitId { get; set; }
+        public decimal Quantity { get; set; }
+    }
+    public class StockIncomingItemViewModel : StockItemViewModel { }
+    public class StockOutcomingItemViewModel : StockItemViewModel { }
+    public class StockTransferItemViewModel : StockItemViewModel { }
+    public class StockIncomingViewModel
+    {
+        public int StockIncomingId { get; set; }
+        public int ClinicStockId { get; set; }
+        public DateTime Date { get; set; }
+        public string Note { get; set; }
+        public List<StockIncomingItemViewModel> StockIncomingItem { get; set; } = new();
+    }
+    public class StockOutcomingViewModel
+    {
+        public int StockOutcomingId { get; set; }
+        public int ClinicStockId { get; set; }
+        public DateTime Date { get; set; }
+        public string Note { get; set; }
+        public List<StockOutcomingItemViewModel> StockOutcomingItem { get; set; } = new();
+    }
+    public class StockTransferViewModel
+    {
+        public int StockTransferId { get; set; }
+        public int FromClinicStockId { get; set; }
+        public int ToClinicStockId { get; set; }
+        public bool IsExternal { get; set; }
+        public StockTransferStatusEnum Status { get; set; }
+        public DateTime Date { get; set; }
+        public string Note { get; set; }
+        public List<StockTransferItemViewModel> StockTransferItem { get; set; } = new();
+    }
+    public class StockSearchModel : BaseSearchModel
+    {
+        public DateTime? DateFrom { get; set; }
+        public DateTime? DateTo { get; set; }
+        public int? ClinicStockId { get; set; }
+    }
+    public class StockIncomingSearchModel : StockSearchModel { }
+    public class StockOutcomingSearchModel : StockSearchModel { }
+    public class StockTransferSearchModel : StockSearchModel { }
+    public class TotalWithdrawalsSearchModel : StockSearchModel
+    {
+        public int? DrugId { get; set; }
+    }
+    public class StockTransactionReportSearchModel : TotalWithdrawalsSearchModel
+    {
+        public int? ClinicBranchId { get; set; }
+        public int? DrugUnitId { get; set; }
+    }
+    public class StockDrugViewModel
+    {
+        public int? ClinicStockId { get; set; }
+        public string ClinicStockName { get; set; }
+        public int DrugId { get; set; }
+        public string DrugName { get; set; }
+        public int DrugUnitId { get; set; }
+        public string UnitName { get; set; }
+        public decimal Quantity { get; set; }
+    }
+    public class StocksBalanceViewModel
+    {
+        public int ClinicStockId { get; set; }
+        public string ClinicStockName { get; set; }
+        public decimal Quantity { get; set; }
+        public decimal Value { get; set; }
+    }
+    public class StockTransactionLogViewModel : StockDrugViewModel
+    {
+        public int StockTransactionId { get; set; }
+        public StockTransactionTypeEnum TransactionType { get; set; }
+        public int SourceId { get; set; }
+        public DateTime Date { get; set; }
+        public decimal Balance { get; set; }
+    }
 }

@@ -4,6 +4,8 @@ namespace HealthyPlusCore.Enums
     public enum ClinicConfigTypeEnum { General }
     public enum FileStorageProviderEnum { Azure, AWS, GoogleDrive, AmazonWebServices = AWS }
     public enum PaymentMethodEnum { Cash, Visa }
+    public enum StockTransactionTypeEnum { StockIncoming, StockOutcoming, StockTransfer, PurchaseInvoice, ReturnedPurchaseInvoice }
+    public enum StockTransferStatusEnum { Pending, Accepted, Rejected }
     public enum MoneyTransactionTypeEnum
     {
         Manual,

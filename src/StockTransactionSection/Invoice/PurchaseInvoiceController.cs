@@ -1,6 +1,5 @@
 using ClinicModel.StockTransactionSection.Invoice;
 using ClinicServer.Middlewares;
-using HealthyPlusCore.Helpers;
 using HealthyPlusCore.Models;
 using Microsoft.AspNetCore.Mvc;
 using HealthyPlusModel.StockTransactionSection.Invoice;

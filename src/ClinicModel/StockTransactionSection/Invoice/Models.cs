@@ -1,9 +1,39 @@
+using ClinicModel.StockTransactionSection;
+
 namespace ClinicModel.StockTransactionSection.Invoice
 {
-    public class PurchaseInvoiceItemViewModel { }
-    public class PurchaseInvoiceSearchModel { }
-    public class PurchaseInvoiceViewModel { }
-    public class ReturnedPurchaseInvoiceItemViewModel { }
-    public class ReturnedPurchaseInvoiceSearchModel { }
-    public class ReturnedPurchaseInvoiceViewModel { }
+    public class PurchaseInvoiceItemViewModel : StockItemViewModel
+    {
+        public int PurchaseInvoiceItemId { get; set; }
+        public decimal Price { get; set; }
+        public decimal ReturnableQuantity { get; set; }
+    }
+    public class PurchaseInvoiceSearchModel : StockSearchModel { }
+    public class PurchaseInvoiceViewModel
+    {
+        public int PurchaseInvoiceId { get; set; }
+        public int ClinicBranchId { get; set; }
+        public int ClinicStockId { get; set; }
+        public int Code { get; set; }
+        public DateTime Date { get; set; }
+        public string Note { get; set; }
+        public decimal Total { get; set; }
+        public List<PurchaseInvoiceItemViewModel> PurchaseInvoiceItem { get; set; } = new();
+    }
+    public class ReturnedPurchaseInvoiceItemViewModel : StockItemViewModel
+    {
+        public int PurchaseInvoiceItemId { get; set; }
+        public decimal Price { get; set; }
+    }
+    public class ReturnedPurchaseInvoiceSearchModel : StockSearchModel { }
+    public class ReturnedPurchaseInvoiceViewModel
+    {
+        public int ReturnedPurchaseInvoiceId { get; set; }
+        public int PurchaseInvoiceId { get; set; }
+        public int ClinicStockId { get; set; }
+        public DateTime Date { get; set; }
+        public string Note { get; set; }
+        public decimal Total { get; set; }
+        public List<ReturnedPurchaseInvoiceItemViewModel> ReturnedPurchaseInvoiceItem { get; set; } = new();
+    }
 }

@@ -1,0 +1,100 @@
+using ClinicModel.StockTransactionSection;
+using DraleTecCommonHelper.DraleTecFile.Services;
+using HealthyPlusModel;
+using HealthyPlusModel.StockTransactionSection;
+using Microsoft.EntityFrameworkCore;
+
+namespace ClinicService.StockTransactionSection
+{
+    public interface IStockTransactionReportService
+    {
+        Task<List<StockDrugViewModel>> ActualStockDrug(StockTransactionReportSearchModel model, int clinicId, string clinicUserId);
+        Task<string> ExportActualStockDrug(StockTransactionReportSearchModel model, int clinicId, string clinicUserId, string language);
+        Task<List<StocksBalanceViewModel>> StocksBalance(StockTransactionReportSearchModel model, int clinicId, string clinicUserId);
+        Task<List<StockTransactionLogViewModel>> StockTransactionLog(StockTransactionReportSearchModel model, int clinicId, string clinicUserId);
+        Task<string> ExportStockTransactionLog(StockTransactionReportSearchModel model, int clinicId, string clinicUserId, string language);
+    }
+
+    public class StockTransactionReportService(ClinicDbContext db, IFileHelper fileHelper) : IStockTransactionReportService
+    {
+        private IQueryable<StockBalance> Balances(StockTransactionReportSearchModel model, int clinicId)
+        {
+            return db.Set<StockBalance>().Where(b => b.ClinicId == clinicId && (model.ClinicStockId == null || b.ClinicStockId == model.ClinicStockId)
+                && (model.ClinicBranchId == null || b.ClinicStock.ClinicBranchId == model.ClinicBranchId)
+                && (model.DrugId == null || b.DrugUnit.DrugId == model.DrugId) && (model.DrugUnitId == null || b.DrugUnitId == model.DrugUnitId));
+        }
+
+        public async Task<List<StockDrugViewModel>> ActualStockDrug(StockTransactionReportSearchModel model, int clinicId, string clinicUserId)
+        {
+            return await Balances(model, clinicId).OrderBy(b => b.ClinicStock.Name).ThenBy(b => b.DrugUnit.Drug.Name).ThenBy(b => b.DrugUnitId)
+                .Select(b => new StockDrugViewModel
+                {
+                    ClinicStockId = b.ClinicStockId,
+                    ClinicStockName = b.ClinicStock.Name,
+                    DrugId = b.DrugUnit.DrugId,
+                    DrugName = b.DrugUnit.Drug.Name,
+                    DrugUnitId = b.DrugUnitId,
+                    UnitName = b.DrugUnit.Unit.Name,
+                    Quantity = b.Quantity
+                }).ToListAsync();
+        }
+
+        public async Task<List<StocksBalanceViewModel>> StocksBalance(StockTransactionReportSearchModel model, int clinicId, string clinicUserId)
+        {
+            return await Balances(model, clinicId).GroupBy(b => new { b.ClinicStockId, b.ClinicStock.Name }).OrderBy(g => g.Key.Name)
+                .Select(g => new StocksBalanceViewModel
+                {
+                    ClinicStockId = g.Key.ClinicStockId,
+                    ClinicStockName = g.Key.Name,
+                    Quantity = g.Sum(b => b.Quantity),
+                    Value = g.Sum(b => b.Quantity * b.DrugUnit.Price)
+                }).ToListAsync();
+        }
+
+        /// <summary>Movements in date order; the running balance of each stock and drug unit counts every earlier movement, also those before DateFrom.</summary>
+        public async Task<List<StockTransactionLogViewModel>> StockTransactionLog(StockTransactionReportSearchModel model, int clinicId, string clinicUserId)
+        {
+            var moves = await db.Set<StockTransaction>()
+                .Where(t => t.ClinicId == clinicId && (model.ClinicStockId == null || t.ClinicStockId == model.ClinicStockId)
+                    && (model.ClinicBranchId == null || t.ClinicStock.ClinicBranchId == model.ClinicBranchId)
+                    && (model.DrugId == null || t.DrugUnit.DrugId == model.DrugId) && (model.DrugUnitId == null || t.DrugUnitId == model.DrugUnitId)
+                    && (model.DateTo == null || t.Date <= model.DateTo))
+                .OrderBy(t => t.Date).ThenBy(t => t.StockTransactionId)
+                .Select(t => new StockTransactionLogViewModel
+                {
+                    StockTransactionId = t.StockTransactionId,
+                    TransactionType = t.TransactionType,
+                    SourceId = t.SourceId,
+                    Date = t.Date,
+                    ClinicStockId = t.ClinicStockId,
+                    ClinicStockName = t.ClinicStock.Name,
+                    DrugId = t.DrugUnit.DrugId,
+                    DrugName = t.DrugUnit.Drug.Name,
+                    DrugUnitId = t.DrugUnitId,
+                    UnitName = t.DrugUnit.Unit.Name,
+                    Quantity = t.Quantity
+                }).ToListAsync();
+            var balances = new Dictionary<(int?, int), decimal>();
+            foreach (var move in moves)
+                move.Balance = balances[(move.ClinicStockId, move.DrugUnitId)] = balances.GetValueOrDefault((move.ClinicStockId, move.DrugUnitId)) + move.Quantity;
+            return moves.Where(m => model.DateFrom == null || m.Date >= model.DateFrom).ToList();
+        }
+
+        public async Task<string> ExportActualStockDrug(StockTransactionReportSearchModel model, int clinicId, string clinicUserId, string language)
+        {
+            var headers = language == "ar" ? new[] { "المخزن", "الصنف", "الوحدة", "الكمية" } : new[] { "Stock", "Drug", "Unit", "Quantity" };
+            var rows = (await ActualStockDrug(model, clinicId, clinicUserId)).Select(r => new object[] { r.ClinicStockName, r.DrugName, r.UnitName, r.Quantity });
+            return await fileHelper.WriteReport("ActualStockDrug.xls", headers, rows);
+        }
+
+        public async Task<string> ExportStockTransactionLog(StockTransactionReportSearchModel model, int clinicId, string clinicUserId, string language)
+        {
+            var headers = language == "ar"
+                ? new[] { "التاريخ", "الحركة", "رقم المستند", "المخزن", "الصنف", "الوحدة", "الكمية", "الرصيد" }
+                : new[] { "Date", "Movement", "Document", "Stock", "Drug", "Unit", "Quantity", "Balance" };
+            var rows = (await StockTransactionLog(model, clinicId, clinicUserId))
+                .Select(r => new object[] { r.Date.ToString("yyyy-MM-dd"), r.TransactionType, r.SourceId, r.ClinicStockName, r.DrugName, r.UnitName, r.Quantity, r.Balance });
+            return await fileHelper.WriteReport("StockTransactionLog.xls", headers, rows);
+        }
+    }
+}
