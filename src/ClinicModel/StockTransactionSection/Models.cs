@@ -6,6 +6,12 @@ namespace ClinicModel.StockTransactionSection
     public class OrderRequestItemViewModel { }
     public class OrderRequestViewModel { }
     public class StockDocumentClassificationViewModel { }
+    public class StockDocumentViewModel
+    {
+        public int ClinicStockId { get; set; }
+        public DateTime Date { get; set; }
+        public string Note { get; set; }
+    }
     public class StockItemViewModel
     {
         public int DrugUnitId { get; set; }
@@ -14,20 +20,14 @@ namespace ClinicModel.StockTransactionSection
     public class StockIncomingItemViewModel : StockItemViewModel { }
     public class StockOutcomingItemViewModel : StockItemViewModel { }
     public class StockTransferItemViewModel : StockItemViewModel { }
-    public class StockIncomingViewModel
+    public class StockIncomingViewModel : StockDocumentViewModel
     {
         public int StockIncomingId { get; set; }
-        public int ClinicStockId { get; set; }
-        public DateTime Date { get; set; }
-        public string Note { get; set; }
         public List<StockIncomingItemViewModel> StockIncomingItem { get; set; } = new();
     }
-    public class StockOutcomingViewModel
+    public class StockOutcomingViewModel : StockDocumentViewModel
     {
         public int StockOutcomingId { get; set; }
-        public int ClinicStockId { get; set; }
-        public DateTime Date { get; set; }
-        public string Note { get; set; }
         public List<StockOutcomingItemViewModel> StockOutcomingItem { get; set; } = new();
     }
     public class StockTransferViewModel
@@ -61,24 +61,16 @@ namespace ClinicModel.StockTransactionSection
     }
     public class StockDrugViewModel
     {
-        public int? ClinicStockId { get; set; }
+        public int ClinicStockId { get; set; }
         public string ClinicStockName { get; set; }
-        public int DrugId { get; set; }
         public string DrugName { get; set; }
         public int DrugUnitId { get; set; }
         public string UnitName { get; set; }
-        public decimal Quantity { get; set; }
-    }
-    public class StocksBalanceViewModel
-    {
-        public int ClinicStockId { get; set; }
-        public string ClinicStockName { get; set; }
         public decimal Quantity { get; set; }
         public decimal Value { get; set; }
     }
     public class StockTransactionLogViewModel : StockDrugViewModel
     {
-        public int StockTransactionId { get; set; }
         public StockTransactionTypeEnum TransactionType { get; set; }
         public int SourceId { get; set; }
         public DateTime Date { get; set; }

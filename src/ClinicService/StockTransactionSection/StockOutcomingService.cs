@@ -24,17 +24,15 @@ namespace ClinicService.StockTransactionSection
             return model.StockOutcomingItem.Select(i => (model.ClinicStockId, (StockItemViewModel)i, false));
         }
 
-        public async Task<List<StockDrugViewModel>> TotalWithdrawals(TotalWithdrawalsSearchModel model, int clinicId, string clinicUserId)
+        public Task<List<StockDrugViewModel>> TotalWithdrawals(TotalWithdrawalsSearchModel model, int clinicId, string clinicUserId)
         {
-            var query = from o in db.Set<StockOutcoming>()
-                        from i in o.StockOutcomingItem
-                        join u in db.Set<HealthyPlusModel.DrugSection.DrugUnit>() on i.DrugUnitId equals u.DrugUnitId
-                        where o.ClinicId == clinicId && (model.DateFrom == null || o.Date >= model.DateFrom) && (model.DateTo == null || o.Date <= model.DateTo)
-                            && (model.ClinicStockId == null || o.ClinicStockId == model.ClinicStockId) && (model.DrugId == null || u.DrugId == model.DrugId)
-                        group i.Quantity by new { u.DrugId, DrugName = u.Drug.Name, u.DrugUnitId, UnitName = u.Unit.Name } into g
-                        orderby g.Key.DrugName, g.Key.DrugUnitId
-                        select new StockDrugViewModel { DrugId = g.Key.DrugId, DrugName = g.Key.DrugName, DrugUnitId = g.Key.DrugUnitId, UnitName = g.Key.UnitName, Quantity = g.Sum() };
-            return await query.ToListAsync();
+            return db.Set<StockTransaction>()
+                .Where(t => t.ClinicId == clinicId && t.TransactionType == StockTransactionTypeEnum.StockOutcoming && (model.DateFrom == null || t.Date >= model.DateFrom)
+                    && (model.DateTo == null || t.Date <= model.DateTo) && (model.ClinicStockId == null || t.ClinicStockId == model.ClinicStockId)
+                    && (model.DrugId == null || t.DrugUnit.DrugId == model.DrugId))
+                .GroupBy(t => new { t.DrugUnitId, DrugName = t.DrugUnit.Drug.Name, UnitName = t.DrugUnit.Unit.Name }).OrderBy(g => g.Key.DrugName)
+                .Select(g => new StockDrugViewModel { DrugName = g.Key.DrugName, DrugUnitId = g.Key.DrugUnitId, UnitName = g.Key.UnitName, Quantity = -g.Sum(t => t.Quantity) })
+                .ToListAsync();
         }
     }
 }

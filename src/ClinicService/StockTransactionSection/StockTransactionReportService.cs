@@ -10,7 +10,7 @@ namespace ClinicService.StockTransactionSection
     {
         Task<List<StockDrugViewModel>> ActualStockDrug(StockTransactionReportSearchModel model, int clinicId, string clinicUserId);
         Task<string> ExportActualStockDrug(StockTransactionReportSearchModel model, int clinicId, string clinicUserId, string language);
-        Task<List<StocksBalanceViewModel>> StocksBalance(StockTransactionReportSearchModel model, int clinicId, string clinicUserId);
+        Task<List<StockDrugViewModel>> StocksBalance(StockTransactionReportSearchModel model, int clinicId, string clinicUserId);
         Task<List<StockTransactionLogViewModel>> StockTransactionLog(StockTransactionReportSearchModel model, int clinicId, string clinicUserId);
         Task<string> ExportStockTransactionLog(StockTransactionReportSearchModel model, int clinicId, string clinicUserId, string language);
     }
@@ -24,25 +24,25 @@ namespace ClinicService.StockTransactionSection
                 && (model.DrugId == null || b.DrugUnit.DrugId == model.DrugId) && (model.DrugUnitId == null || b.DrugUnitId == model.DrugUnitId));
         }
 
-        public async Task<List<StockDrugViewModel>> ActualStockDrug(StockTransactionReportSearchModel model, int clinicId, string clinicUserId)
+        public Task<List<StockDrugViewModel>> ActualStockDrug(StockTransactionReportSearchModel model, int clinicId, string clinicUserId)
         {
-            return await Balances(model, clinicId).OrderBy(b => b.ClinicStock.Name).ThenBy(b => b.DrugUnit.Drug.Name).ThenBy(b => b.DrugUnitId)
+            return Balances(model, clinicId).OrderBy(b => b.ClinicStock.Name).ThenBy(b => b.DrugUnit.Drug.Name).ThenBy(b => b.DrugUnitId)
                 .Select(b => new StockDrugViewModel
                 {
                     ClinicStockId = b.ClinicStockId,
                     ClinicStockName = b.ClinicStock.Name,
-                    DrugId = b.DrugUnit.DrugId,
                     DrugName = b.DrugUnit.Drug.Name,
                     DrugUnitId = b.DrugUnitId,
                     UnitName = b.DrugUnit.Unit.Name,
-                    Quantity = b.Quantity
+                    Quantity = b.Quantity,
+                    Value = b.Quantity * b.DrugUnit.Price
                 }).ToListAsync();
         }
 
-        public async Task<List<StocksBalanceViewModel>> StocksBalance(StockTransactionReportSearchModel model, int clinicId, string clinicUserId)
+        public Task<List<StockDrugViewModel>> StocksBalance(StockTransactionReportSearchModel model, int clinicId, string clinicUserId)
         {
-            return await Balances(model, clinicId).GroupBy(b => new { b.ClinicStockId, b.ClinicStock.Name }).OrderBy(g => g.Key.Name)
-                .Select(g => new StocksBalanceViewModel
+            return Balances(model, clinicId).GroupBy(b => new { b.ClinicStockId, b.ClinicStock.Name }).OrderBy(g => g.Key.Name)
+                .Select(g => new StockDrugViewModel
                 {
                     ClinicStockId = g.Key.ClinicStockId,
                     ClinicStockName = g.Key.Name,
@@ -51,7 +51,7 @@ namespace ClinicService.StockTransactionSection
                 }).ToListAsync();
         }
 
-        /// <summary>Movements in date order; the running balance of each stock and drug unit counts every earlier movement, also those before DateFrom.</summary>
+        /// <summary>The running balance of each stock and drug unit also counts the movements before DateFrom.</summary>
         public async Task<List<StockTransactionLogViewModel>> StockTransactionLog(StockTransactionReportSearchModel model, int clinicId, string clinicUserId)
         {
             var moves = await db.Set<StockTransaction>()
@@ -62,19 +62,17 @@ namespace ClinicService.StockTransactionSection
                 .OrderBy(t => t.Date).ThenBy(t => t.StockTransactionId)
                 .Select(t => new StockTransactionLogViewModel
                 {
-                    StockTransactionId = t.StockTransactionId,
                     TransactionType = t.TransactionType,
                     SourceId = t.SourceId,
                     Date = t.Date,
                     ClinicStockId = t.ClinicStockId,
                     ClinicStockName = t.ClinicStock.Name,
-                    DrugId = t.DrugUnit.DrugId,
                     DrugName = t.DrugUnit.Drug.Name,
                     DrugUnitId = t.DrugUnitId,
                     UnitName = t.DrugUnit.Unit.Name,
                     Quantity = t.Quantity
                 }).ToListAsync();
-            var balances = new Dictionary<(int?, int), decimal>();
+            var balances = new Dictionary<(int, int), decimal>();
             foreach (var move in moves)
                 move.Balance = balances[(move.ClinicStockId, move.DrugUnitId)] = balances.GetValueOrDefault((move.ClinicStockId, move.DrugUnitId)) + move.Quantity;
             return moves.Where(m => model.DateFrom == null || m.Date >= model.DateFrom).ToList();
@@ -82,8 +80,8 @@ namespace ClinicService.StockTransactionSection
 
         public async Task<string> ExportActualStockDrug(StockTransactionReportSearchModel model, int clinicId, string clinicUserId, string language)
         {
-            var headers = language == "ar" ? new[] { "المخزن", "الصنف", "الوحدة", "الكمية" } : new[] { "Stock", "Drug", "Unit", "Quantity" };
-            var rows = (await ActualStockDrug(model, clinicId, clinicUserId)).Select(r => new object[] { r.ClinicStockName, r.DrugName, r.UnitName, r.Quantity });
+            var headers = language == "ar" ? new[] { "المخزن", "الصنف", "الوحدة", "الكمية", "القيمة" } : new[] { "Stock", "Drug", "Unit", "Quantity", "Value" };
+            var rows = (await ActualStockDrug(model, clinicId, clinicUserId)).Select(r => new object[] { r.ClinicStockName, r.DrugName, r.UnitName, r.Quantity, r.Value });
             return await fileHelper.WriteReport("ActualStockDrug.xls", headers, rows);
         }
 

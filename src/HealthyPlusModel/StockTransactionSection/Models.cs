@@ -8,45 +8,37 @@ namespace HealthyPlusModel.StockTransactionSection
     public class OrderRequest { }
     public class OrderRequestItem { }
     public class StockDocumentClassification { }
-    public class StockIncoming
+    public abstract class StockDocument
     {
-        public int StockIncomingId { get; set; }
         public int ClinicId { get; set; }
         public int ClinicStockId { get; set; }
         public DateTime Date { get; set; }
         public string Note { get; set; }
-        public List<StockIncomingItem> StockIncomingItem { get; set; } = new();
-        public string CreatedId { get; set; }
-        public DateTime CreatedDate { get; set; }
-        public string ModifiedId { get; set; }
-        public DateTime? ModifiedDate { get; set; }
     }
-    public class StockIncomingItem
+    public abstract class StockItem
+    {
+        public int DrugUnitId { get; set; }
+        public decimal Quantity { get; set; }
+    }
+    public class StockIncoming : StockDocument
+    {
+        public int StockIncomingId { get; set; }
+        public List<StockIncomingItem> StockIncomingItem { get; set; } = new();
+    }
+    public class StockIncomingItem : StockItem
     {
         public int StockIncomingItemId { get; set; }
         public int StockIncomingId { get; set; }
-        public int DrugUnitId { get; set; }
-        public decimal Quantity { get; set; }
     }
-    public class StockOutcoming
+    public class StockOutcoming : StockDocument
     {
         public int StockOutcomingId { get; set; }
-        public int ClinicId { get; set; }
-        public int ClinicStockId { get; set; }
-        public DateTime Date { get; set; }
-        public string Note { get; set; }
         public List<StockOutcomingItem> StockOutcomingItem { get; set; } = new();
-        public string CreatedId { get; set; }
-        public DateTime CreatedDate { get; set; }
-        public string ModifiedId { get; set; }
-        public DateTime? ModifiedDate { get; set; }
     }
-    public class StockOutcomingItem
+    public class StockOutcomingItem : StockItem
     {
         public int StockOutcomingItemId { get; set; }
         public int StockOutcomingId { get; set; }
-        public int DrugUnitId { get; set; }
-        public decimal Quantity { get; set; }
     }
     public class StockTransfer
     {
@@ -59,20 +51,13 @@ namespace HealthyPlusModel.StockTransactionSection
         public DateTime Date { get; set; }
         public string Note { get; set; }
         public List<StockTransferItem> StockTransferItem { get; set; } = new();
-        public string CreatedId { get; set; }
-        public DateTime CreatedDate { get; set; }
-        public string ModifiedId { get; set; }
-        public DateTime? ModifiedDate { get; set; }
     }
-    public class StockTransferItem
+    public class StockTransferItem : StockItem
     {
         public int StockTransferItemId { get; set; }
         public int StockTransferId { get; set; }
-        public int DrugUnitId { get; set; }
-        public decimal Quantity { get; set; }
     }
 
-    /// <summary>Quantity on hand of one drug unit in one clinic stock.</summary>
     public class StockBalance
     {
         public int StockBalanceId { get; set; }
@@ -99,6 +84,5 @@ namespace HealthyPlusModel.StockTransactionSection
         public decimal Quantity { get; set; }
         public DateTime Date { get; set; }
         public string CreatedId { get; set; }
-        public DateTime CreatedDate { get; set; }
     }
 }

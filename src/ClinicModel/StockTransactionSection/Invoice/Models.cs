@@ -9,14 +9,11 @@ namespace ClinicModel.StockTransactionSection.Invoice
         public decimal ReturnableQuantity { get; set; }
     }
     public class PurchaseInvoiceSearchModel : StockSearchModel { }
-    public class PurchaseInvoiceViewModel
+    public class PurchaseInvoiceViewModel : StockDocumentViewModel
     {
         public int PurchaseInvoiceId { get; set; }
         public int ClinicBranchId { get; set; }
-        public int ClinicStockId { get; set; }
         public int Code { get; set; }
-        public DateTime Date { get; set; }
-        public string Note { get; set; }
         public decimal Total { get; set; }
         public List<PurchaseInvoiceItemViewModel> PurchaseInvoiceItem { get; set; } = new();
     }
@@ -26,13 +23,10 @@ namespace ClinicModel.StockTransactionSection.Invoice
         public decimal Price { get; set; }
     }
     public class ReturnedPurchaseInvoiceSearchModel : StockSearchModel { }
-    public class ReturnedPurchaseInvoiceViewModel
+    public class ReturnedPurchaseInvoiceViewModel : StockDocumentViewModel
     {
         public int ReturnedPurchaseInvoiceId { get; set; }
         public int PurchaseInvoiceId { get; set; }
-        public int ClinicStockId { get; set; }
-        public DateTime Date { get; set; }
-        public string Note { get; set; }
         public decimal Total { get; set; }
         public List<ReturnedPurchaseInvoiceItemViewModel> ReturnedPurchaseInvoiceItem { get; set; } = new();
     }

@@ -65,8 +65,7 @@ namespace ClinicService.StockTransactionSection.Helper
                 DrugUnitId = drugUnitId,
                 Quantity = quantity,
                 Date = date,
-                CreatedId = clinicUserId,
-                CreatedDate = DateTime.Now
+                CreatedId = clinicUserId
             });
             await db.SaveChangesAsync();
             return true;
