@@ -18,8 +18,6 @@ namespace ClinicService.StockTransactionSection
     public abstract class StockDocumentService<TEntity, TViewModel, TSearch>(ClinicDbContext db, IMapper mapper, IStockTransactionHelper stock, StockTransactionTypeEnum type)
         : BaseBusinessService<TEntity, TViewModel>(db, mapper) where TEntity : class where TSearch : StockSearchModel
     {
-        protected readonly IStockTransactionHelper stock = stock;
-
         protected abstract IEnumerable<(int ClinicStockId, StockItemViewModel Item, bool In)> Moves(TViewModel model);
 
         protected virtual Task<bool> Prepare(TViewModel model, int clinicId)
