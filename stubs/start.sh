@@ -14,3 +14,9 @@ if ! curl -s -o /dev/null http://127.0.0.1:5091/messages; then
     nohup python3 gateway.py 5091 > data/gateway.log 2>&1 &
     until curl -s -o /dev/null http://127.0.0.1:5091/messages; do sleep 0.2; done
 fi
+
+# Clinical note AI stand-in (stubs/clinical_note_ai.py) on the port of ClinicalNoteAi:BaseUrl.
+if ! curl -s -o /dev/null http://127.0.0.1:5097/; then
+    nohup python3 clinical_note_ai.py 5097 > data/clinical_note_ai.log 2>&1 &
+    until curl -s -o /dev/null http://127.0.0.1:5097/; do sleep 0.2; done
+fi

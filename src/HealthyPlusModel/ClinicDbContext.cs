@@ -6,6 +6,7 @@ using HealthyPlusModel.BookingSection;
 using HealthyPlusModel.ClinicSection;
 using HealthyPlusModel.ClinicUserSection;
 using HealthyPlusModel.MedicalOperationSection;
+using HealthyPlusModel.MedicalOperationSection.InjectionMap;
 using Microsoft.AspNetCore.Identity;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Configuration;
@@ -62,6 +63,7 @@ namespace HealthyPlusModel
             });
             AddRange(seed.GetSection("BookingStatuses").Get<string[]>().Select(name => new BookingStatus { Name = name }));
             AddRange(seed.GetSection("MedicalOperationTypes").Get<string[]>().Select(name => new MedicalOperationType { Name = name }));
+            AddRange(seed.GetSection("BodyZones").Get<string[]>().Select(name => new BodyZone { Name = name }));
             SaveChanges();
         }
     }

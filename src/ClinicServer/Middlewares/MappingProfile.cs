@@ -32,6 +32,7 @@ using HealthyPlusCore.Models.MedicalOperationSection.AntenatalSection;
 using HealthyPlusCore.Models.MedicalOperationSection.CosmeticSection;
 using HealthyPlusCore.Models.MedicalOperationSection.InfertilitySection;
 using HealthyPlusCore.Models.MedicalOperationSection.InfertilitySection.Lookup;
+using HealthyPlusCore.Models.MedicalOperationSection.InjectionMap;
 using HealthyPlusCore.Models.OperationSection;
 using HealthyPlusCore.Models.PatientSection;
 using HealthyPlusCore.Models.Security;
@@ -48,6 +49,9 @@ using HealthyPlusModel.MedicalOperationSection.AntenatalSection;
 using HealthyPlusModel.MedicalOperationSection.CosmeticSection;
 using HealthyPlusModel.MedicalOperationSection.InfertilitySection;
 using HealthyPlusModel.MedicalOperationSection.InfertilitySection.Lookup;
+using HealthyPlusModel.MedicalOperationSection.InjectionMap;
+using HealthyPlusModel.MedicalOperationSection.DietSection;
+using DoctorModel.MedicalOperationSection.DietSection;
 using HealthyPlusModel.MedicalRepSection;
 using HealthyPlusModel.MedicalStaffSection;
 using HealthyPlusModel.MedicineSection;
@@ -456,6 +460,13 @@ namespace ClinicServer.Middlewares
 
             CreateMap<MedicalOperationType, MedicalOperationTypeViewModel>().ReverseMap();
             CreateMap<MedicalOperation, MedicalOperationViewModel>().ReverseMap();
+            CreateMap<MP_DietHistoryViewModel, MP_DietHistory>()
+                .ForMember(dest => dest.MedicalOperation, opt => opt.Ignore())
+                .ForMember(dest => dest.MedicalOperationId, opt => opt.Ignore());
+            CreateMap<MP_DietHistory, MP_DietHistoryViewModel>();
+            CreateMap<MP_DietHistoryFollowupViewModel, MP_DietHistoryFollowup>().ReverseMap();
+            CreateMap<BodyZone, BodyZoneViewModel>();
+            CreateMap<PatientInjectionMarkViewModel, PatientInjectionMark>().ReverseMap();
 
 
         }

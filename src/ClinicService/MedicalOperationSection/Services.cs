@@ -6,13 +6,9 @@ using HealthyPlusModel.MedicalOperationSection;
 
 namespace ClinicService.MedicalOperationSection
 {
-    public interface IClinicalNoteAiParser { }
-    public interface IMedicalOperationService { }
     public interface IMedicalOperationTypeService : IBaseSystemLookupService<MedicalOperationType, MedicalOperationTypeViewModel>
     {
     }
-    public class ClinicalNoteAiParser : IClinicalNoteAiParser { }
-    public class MedicalOperationService : IMedicalOperationService { }
     public class MedicalOperationTypeService(ClinicDbContext db, IMapper mapper) : BaseSystemLookupService<MedicalOperationType, MedicalOperationTypeViewModel>(db, mapper), IMedicalOperationTypeService
     {
     }

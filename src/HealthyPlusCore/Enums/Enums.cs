@@ -4,6 +4,8 @@ namespace HealthyPlusCore.Enums
     public enum ClinicConfigTypeEnum { General }
     public enum FileStorageProviderEnum { Azure, AWS, GoogleDrive, AmazonWebServices = AWS }
     public enum PaymentMethodEnum { Cash, Visa }
+    public enum UserTypeEnum { ClinicUser }
+    public enum MedicalOperationTypeEnum { Cosmetic = 1, Laser, AntenatalCare, DietHistory, FollowUpInfertility, InfertilitySheet }
     public enum MoneyTransactionTypeEnum
     {
         Manual,

@@ -1,5 +1,19 @@
 namespace HealthyPlusCore.Models
 {
-    public class ParseClinicalNoteRequest { }
-    public class SuggestSearchModel { }
+    public class ParseClinicalNoteRequest
+    {
+        public string Note { get; set; }
+    }
+    public class ParseClinicalNoteResponse
+    {
+        public string Complaint { get; set; }
+        public string Diagnosis { get; set; }
+        public string Treatment { get; set; }
+        public string Note { get; set; }
+    }
+    public class SuggestSearchModel
+    {
+        public string Field { get; set; }
+        public string Term { get; set; }
+    }
 }

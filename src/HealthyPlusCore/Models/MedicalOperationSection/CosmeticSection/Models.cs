@@ -1,5 +1,14 @@
+using ClinicModel.MedicalOperationSection.CosmeticSection;
+
 namespace HealthyPlusCore.Models.MedicalOperationSection.CosmeticSection
 {
-    public class MP_CosmeticProcedurePageModel { }
-    public class MP_LaserPageModel { }
+    public class MP_CosmeticProcedurePageModel : MedicalOperationPageModel<CosmeticProcedureFollowupViewModel>
+    {
+        public MP_CosmeticProcedureViewModel CosmeticProcedure { get; set; }
+    }
+    public class MP_LaserPageModel
+    {
+        public MedicalOperationViewModel MedicalOperation { get; set; }
+        public MP_LaserViewModel Laser { get; set; }
+    }
 }

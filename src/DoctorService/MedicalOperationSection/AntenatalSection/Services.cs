@@ -1,5 +1,0 @@
-namespace DoctorService.MedicalOperationSection.AntenatalSection
-{
-    public interface IMP_AntenatalCareService { }
-    public class MP_AntenatalCareService : IMP_AntenatalCareService { }
-}

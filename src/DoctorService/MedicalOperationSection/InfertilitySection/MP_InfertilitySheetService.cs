@@ -1,0 +1,18 @@
+using AutoMapper;
+using DraleTecCommonHelper.MedicalOperationSection;
+using HealthyPlusCore.Enums;
+using HealthyPlusCore.Interface;
+using HealthyPlusCore.Models.MedicalOperationSection.InfertilitySection;
+using HealthyPlusModel.MedicalOperationSection.InfertilitySection;
+using HealthyPlusModel;
+
+namespace DoctorService.MedicalOperationSection.InfertilitySection;
+
+public interface IMP_InfertilitySheetService : IBaseMedicalFollowupService<MP_InfertilitySheet, MP_InfertilitySheetFolliculometryViewModel, MP_InfertilitySheetPageModel>
+{
+}
+
+public class MP_InfertilitySheetService(ClinicDbContext db, IMapper mapper, IMedicalOperationCommonHelper helper)
+    : BaseMedicalFollowupService<MP_InfertilitySheet, MP_InfertilitySheetFolliculometry, MP_InfertilitySheetFolliculometryViewModel, MP_InfertilitySheetPageModel>(db, mapper, helper, MedicalOperationTypeEnum.InfertilitySheet), IMP_InfertilitySheetService
+{
+}

@@ -1,5 +1,0 @@
-namespace DraleTecCommonHelper.MedicalOperationSection.InjectionMap
-{
-    public interface IInjectionMapCommonHelper { }
-    public class InjectionMapCommonHelper : IInjectionMapCommonHelper { }
-}

@@ -1,5 +1,0 @@
-namespace DraleTecCommonHelper.MedicalOperationSection
-{
-    public interface IMedicalOperationCommonHelper { }
-    public class MedicalOperationCommonHelper : IMedicalOperationCommonHelper { }
-}
