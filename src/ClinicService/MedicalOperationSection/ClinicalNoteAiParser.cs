@@ -17,7 +17,9 @@ public class ClinicalNoteAiParser(IHttpClientFactory factory) : IClinicalNoteAiP
 {
     public async Task<ParseClinicalNoteResponse> Parse(string note)
     {
-        var response = await factory.CreateClient("ClinicalNoteAiParser").PostAsJsonAsync("parse", new { note });
+        var content = JsonContent.Create(new { note });
+        await content.LoadIntoBufferAsync();
+        var response = await factory.CreateClient("ClinicalNoteAiParser").PostAsync("parse", content);
         if (!response.IsSuccessStatusCode)
             throw new InvalidOperationException((await response.Content.ReadFromJsonAsync<JsonElement>()).GetProperty("error").GetString());
         return await response.Content.ReadFromJsonAsync<ParseClinicalNoteResponse>();
