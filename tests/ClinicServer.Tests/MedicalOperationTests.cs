@@ -11,52 +11,50 @@ public class MedicalOperationTests(ApiFactory factory)
 {
     private HttpClient client;
 
-    private async Task<HttpResponseMessage> Send(string method, string url, object body = null) =>
-        await client.SendAsync(new HttpRequestMessage(new HttpMethod(method), url) { Content = body == null ? null : JsonContent.Create(body) });
+    private Task<HttpResponseMessage> Send(string method, string url, object body = null) =>
+        client.SendAsync(new(new HttpMethod(method), url) { Content = body == null ? null : JsonContent.Create(body) });
 
     private async Task<JsonElement> Call(string method, string url, object body = null) => await (await Send(method, url, body)).Json();
 
+    private async Task<HttpStatusCode> Status(string method, string url, object body = null) => (await Send(method, url, body)).StatusCode;
+
     private int Patient(int clinicId = 1) => factory.Db(db =>
     {
-        var patient = new Patient { ClinicId = clinicId, FullName = "P" };
+        var patient = new Patient { ClinicId = clinicId };
         db.Add(patient);
         db.SaveChanges();
         return patient.PatientId;
     });
 
-    private static object Op(int patientId, int id = 0, string diagnosis = null) => new { medicalOperationId = id, clinicBranchId = 1, patientId, date = DateTime.Today, diagnosis };
+    private static object Op(int patientId, int id = 0, string diagnosis = null) => new { medicalOperationId = id, patientId, diagnosis };
 
     private static int Id(JsonElement page) => page.GetProperty("medicalOperation").GetProperty("medicalOperationId").GetInt32();
 
     [Fact]
-    public async Task FollowupPages_KeepVisits_AndRefuseForeignRecords()
+    public async Task FollowupPages_KeepTheirVisits_AndRefuseForeignOnes()
     {
         client = await factory.SignIn();
         var patientId = Patient();
-        var techniqueId = (await Call("POST", "/MP_FollowUpInfertilityTechnique/insert", new { name = "ICSI" })).GetProperty("mP_FollowUpInfertilityTechniqueId").GetInt32();
         foreach (var (name, key) in new[] { ("MP_AntenatalCare", "mP_AntenatalCareVisitId"), ("MP_FollowUpInfertility", "mP_FollowUpInfertilityVisitId"), ("MP_InfertilitySheet", "mP_InfertilitySheetFolliculometryId"), ("MP_DietHistory", "mP_DietHistoryFollowupId") })
         {
-            var visit = new { date = DateTime.Today, note = "a", techniqueIds = new[] { techniqueId } };
+            var visit = new { note = "a", techniqueIds = new[] { 3, 7 } };
             var page = await Call("POST", $"/api/{name}/Insert", new { medicalOperation = Op(patientId), followup = new[] { visit, visit } });
-            var id = Id(page);
-            var visits = page.GetProperty("followup").EnumerateArray().Select(v => v.GetProperty(key).GetInt32()).ToArray();
-            Assert.Equal(id, Id(await Call("GET", $"/api/{name}/{id}")));
-
-            var edited = await Call("PUT", $"/api/{name}/Edit", new { medicalOperation = Op(patientId, id, "done"), followup = new object[] { new Dictionary<string, object> { [key] = visits[0], ["date"] = DateTime.Today }, visit }, followup_Deleted = new[] { visits[1] } });
-            Assert.Equal("done", edited.GetProperty("medicalOperation").GetProperty("diagnosis").GetString());
+            var (id, visits) = (Id(page), page.GetProperty("followup").EnumerateArray().Select(v => v.GetProperty(key).GetInt32()).ToArray());
+            var kept = new Dictionary<string, object> { [key] = visits[0] };
+            var edited = await Call("PUT", $"/api/{name}/Edit", new { medicalOperation = Op(patientId, id, "done"), followup = new object[] { kept, visit }, followup_Deleted = new[] { visits[1] } });
             var ids = edited.GetProperty("followup").EnumerateArray().Select(v => v.GetProperty(key).GetInt32()).ToArray();
             Assert.True(ids.Length == 2 && ids[0] == visits[0] && ids[1] > visits[1]);
+            Assert.Equal("done", (await Call("GET", $"/api/{name}/{id}")).GetProperty("medicalOperation").GetProperty("diagnosis").GetString());
             if (name == "MP_FollowUpInfertility")
-                Assert.Equal(techniqueId, edited.GetProperty("followup")[1].GetProperty("techniqueIds")[0].GetInt32());
+                Assert.Equal(7, edited.GetProperty("followup")[1].GetProperty("techniqueIds")[1].GetInt32());
 
-            var foreignVisit = new Dictionary<string, object> { [key] = 999999 };
-            Assert.Equal(HttpStatusCode.BadRequest, (await Send("PUT", $"/api/{name}/Edit", new { medicalOperation = Op(patientId, id), followup = new[] { foreignVisit } })).StatusCode);
-            Assert.Equal(HttpStatusCode.BadRequest, (await Send("POST", $"/api/{name}/Insert", new { medicalOperation = Op(Patient(2)) })).StatusCode);
+            kept[key] = 999999;
+            Assert.Equal(HttpStatusCode.BadRequest, await Status("PUT", $"/api/{name}/Edit", new { medicalOperation = Op(patientId, id), followup = new[] { kept } }));
+            Assert.Equal(HttpStatusCode.BadRequest, await Status("POST", $"/api/{name}/Insert", new { medicalOperation = Op(Patient(2)) }));
             (await Send("DELETE", $"/api/{name}/Delete/{id}")).EnsureSuccessStatusCode();
-            Assert.Equal(HttpStatusCode.NotFound, (await Send("GET", $"/api/{name}/GetById/{id}")).StatusCode);
+            Assert.Equal(HttpStatusCode.NotFound, await Status("GET", $"/api/{name}/GetById/{id}"));
         }
-        var refused = await Send("POST", "/api/MP_DietHistory/Insert", new { followup = Array.Empty<object>() });
-        Assert.Contains("MedicalOperation is null", await refused.Content.ReadAsStringAsync());
+        Assert.Contains("MedicalOperation is null", await (await Send("POST", "/api/MP_DietHistory/Insert", new { })).Content.ReadAsStringAsync());
     }
 
     [Fact]
@@ -64,20 +62,19 @@ public class MedicalOperationTests(ApiFactory factory)
     {
         client = await factory.SignIn();
         var patientId = Patient();
-        var tag = Guid.NewGuid().ToString("N")[..8];
-        await Call("POST", "/api/MP_AntenatalCare/Insert", new { medicalOperation = Op(patientId, diagnosis: "Anemia " + tag) });
-        var last = Id(await Call("POST", "/api/MP_AntenatalCare/Insert", new { medicalOperation = Op(patientId, diagnosis: "Anemia " + tag) }));
+        var diagnosis = "Anemia " + Guid.NewGuid();
+        await Call("POST", "/api/MP_AntenatalCare/Insert", new { medicalOperation = Op(patientId, diagnosis: diagnosis) });
+        var last = Id(await Call("POST", "/api/MP_AntenatalCare/Insert", new { medicalOperation = Op(patientId, diagnosis: diagnosis) }));
 
-        var found = await Call("POST", "/MedicalOperation/Search", new { patientId, medicalOperationTypeId = 3 });
-        Assert.Equal(2, found.GetProperty("total").GetInt32());
-        Assert.Equal(["Anemia " + tag], (await Call("POST", "/MedicalOperation/SuggestByTerm", new { field = "Diagnosis", term = "ANEMIA " + tag })).EnumerateArray().Select(v => v.GetString()));
-        Assert.Equal(HttpStatusCode.BadRequest, (await Send("POST", "/MedicalOperation/SuggestByTerm", new { field = "CreatedId", term = "" })).StatusCode);
+        Assert.Equal(2, (await Call("POST", "/MedicalOperation/Search", new { patientId, medicalOperationTypeId = 3 })).GetProperty("total").GetInt32());
+        Assert.Equal(diagnosis, (await Call("POST", "/MedicalOperation/SuggestByTerm", new { field = "Diagnosis", term = diagnosis.ToUpper() })).EnumerateArray().Single().GetString());
+        Assert.Equal(HttpStatusCode.BadRequest, await Status("POST", "/MedicalOperation/SuggestByTerm", new { field = "CreatedId" }));
         Assert.Equal(last, (await Call("GET", $"/MedicalOperation/CheckPreviousMedicalOperation/3/{patientId}")).GetProperty("medicalOperationId").GetInt32());
-        Assert.Equal(HttpStatusCode.NotFound, (await Send("GET", $"/MedicalOperation/CheckPreviousMedicalOperation/2/{patientId}")).StatusCode);
+        Assert.Equal(HttpStatusCode.NotFound, await Status("GET", $"/MedicalOperation/CheckPreviousMedicalOperation/2/{patientId}"));
     }
 
     [Fact]
-    public async Task ParseClinicalNote_FillsFieldsFromTheAiAnswer_AndPassesItsRefusalOn()
+    public async Task ParseClinicalNote_TakesTheAiAnswer_AndPassesItsRefusalOn()
     {
         client = await factory.SignIn();
         var parsed = await Call("POST", "/MedicalOperation/ParseClinicalNote", new { note = "Anxious. C/O: acne. Dx: acne vulgaris. Plan: peel" });
@@ -87,25 +84,24 @@ public class MedicalOperationTests(ApiFactory factory)
     }
 
     [Fact]
-    public async Task CosmeticAndLaser_PagesRoundTrip()
+    public async Task CosmeticAndLaserPages_RoundTrip()
     {
         client = await factory.SignIn();
         var patientId = Patient();
-        var page = await Call("POST", "/MP_CosmeticProcedures/insert", new { medicalOperation = Op(patientId), cosmeticProcedure = new { procedure = "Botox", units = 20 }, followup = new[] { new { result = "good" } } });
+        var page = await Call("POST", "/MP_CosmeticProcedures/insert", new { medicalOperation = Op(patientId), cosmeticProcedure = new { procedure = "Botox" }, followup = new[] { new { note = "good" } } });
         var id = Id(page);
         Assert.Equal("Botox", (await Call("GET", $"/MP_CosmeticProcedures/View/{id}")).GetProperty("cosmeticProcedure").GetProperty("procedure").GetString());
-        var edited = await Call("PUT", "/MP_CosmeticProcedures/edit", new { medicalOperation = Op(patientId, id), cosmeticProcedure = new { procedure = "Filler" }, followup_Deleted = new[] { page.GetProperty("followup")[0].GetProperty("mP_CosmeticProcedureFollowupId").GetInt32() } });
-        Assert.Equal(0, edited.GetProperty("followup").GetArrayLength());
+        var deleted = new[] { page.GetProperty("followup")[0].GetProperty("mP_CosmeticProcedureFollowupId").GetInt32() };
+        Assert.Empty((await Call("PUT", "/MP_CosmeticProcedures/edit", new { medicalOperation = Op(patientId, id), followup_Deleted = deleted })).GetProperty("followup").EnumerateArray());
         (await Send("DELETE", $"/MP_CosmeticProcedures/delete/{id}")).EnsureSuccessStatusCode();
-        Assert.Equal(HttpStatusCode.NotFound, (await Send("GET", $"/MP_CosmeticProcedures/getbyid/{id}")).StatusCode);
+        Assert.Equal(HttpStatusCode.NotFound, await Status("GET", $"/MP_CosmeticProcedures/getbyid/{id}"));
 
-        id = Id(await Call("POST", "/MP_Laser/insert", new { medicalOperation = Op(patientId), laser = new { area = "Legs", shots = 300 } }));
-        await Call("PUT", "/MP_Laser/edit", new { medicalOperation = Op(patientId, id), laser = new { area = "Arms", shots = 250 } });
-        var sessions = await Call("GET", $"/MP_Laser/getbypatientid/{patientId}");
-        Assert.Equal("Arms", sessions.EnumerateArray().Single().GetProperty("laser").GetProperty("area").GetString());
-        Assert.Equal(HttpStatusCode.BadRequest, (await Send("DELETE", $"/MP_CosmeticProcedures/delete/{id}")).StatusCode);
+        id = Id(await Call("POST", "/MP_Laser/insert", new { medicalOperation = Op(patientId), laser = new { area = "Legs" } }));
+        await Call("PUT", "/MP_Laser/edit", new { medicalOperation = Op(patientId, id), laser = new { area = "Arms" } });
+        Assert.Equal("Arms", (await Call("GET", $"/MP_Laser/getbypatientid/{patientId}")).EnumerateArray().Single().GetProperty("laser").GetProperty("area").GetString());
+        Assert.Equal(HttpStatusCode.BadRequest, await Status("DELETE", $"/MP_CosmeticProcedures/delete/{id}"));
         (await Send("DELETE", $"/MP_Laser/delete/{id}")).EnsureSuccessStatusCode();
-        Assert.Equal(HttpStatusCode.BadRequest, (await Send("GET", $"/MP_Laser/View/{id}")).StatusCode);
+        Assert.Equal(HttpStatusCode.BadRequest, await Status("GET", $"/MP_Laser/View/{id}"));
     }
 
     [Fact]
@@ -114,32 +110,33 @@ public class MedicalOperationTests(ApiFactory factory)
         client = await factory.SignIn();
         var patientId = Patient();
         var id = Id(await Call("POST", "/MP_CosmeticProcedures/insert", new { medicalOperation = Op(patientId) }));
-        var zones = (await Call("GET", "/MedicalOperation/GetBodyZones")).EnumerateArray().Select(z => z.GetProperty("bodyZoneId").GetInt32()).ToArray();
-        var mark = new { bodyZoneId = zones[0], x = 0.4m, y = 0.2m, product = "Botox", units = 4m };
+        var zone = (await Call("GET", "/MedicalOperation/GetBodyZones"))[0].GetProperty("bodyZoneId").GetInt32();
+        var mark = new { bodyZoneId = zone, x = 0.4m, y = 0.2m, units = 4m };
         await Call("POST", "/MedicalOperation/SavePatientInjectionMarks", new { medicalOperationId = id, marks = new[] { mark, mark } });
         await Call("POST", "/MedicalOperation/SavePatientInjectionMarks", new { medicalOperationId = id, marks = new[] { mark } });
         Assert.Equal(1, (await Call("GET", $"/MedicalOperation/GetInjectionMarksByMedicalOperation/{id}")).GetArrayLength());
         Assert.Equal(id, (await Call("POST", "/MedicalOperation/GetPatientInjectionMarks", new { patientId }))[0].GetProperty("medicalOperationId").GetInt32());
-        Assert.Equal(HttpStatusCode.BadRequest, (await Send("POST", "/MedicalOperation/SavePatientInjectionMarks", new { medicalOperationId = id, marks = new[] { new { bodyZoneId = 999999 } } })).StatusCode);
+        Assert.Equal(HttpStatusCode.BadRequest, await Status("POST", "/MedicalOperation/SavePatientInjectionMarks", new { medicalOperationId = id, marks = new[] { new { bodyZoneId = 999999 } } }));
 
-        await Call("POST", "/MedicalOperation/SaveDietHistoryBodyZones", new { medicalOperationId = id, bodyZoneIds = new[] { zones[^1], zones[^1] } });
-        Assert.Equal(zones[^1], (await Call("GET", $"/MedicalOperation/GetDietHistoryBodyZones/{id}")).EnumerateArray().Single().GetProperty("bodyZoneId").GetInt32());
-        Assert.Equal(HttpStatusCode.BadRequest, (await Send("GET", "/MedicalOperation/GetDietHistoryBodyZones/999999")).StatusCode);
+        await Call("POST", "/MedicalOperation/SaveDietHistoryBodyZones", new { medicalOperationId = id, bodyZoneIds = new[] { zone, zone } });
+        Assert.Equal(zone, (await Call("GET", $"/MedicalOperation/GetDietHistoryBodyZones/{id}")).EnumerateArray().Single().GetProperty("bodyZoneId").GetInt32());
+        Assert.Equal(HttpStatusCode.BadRequest, await Status("GET", "/MedicalOperation/GetDietHistoryBodyZones/999999"));
     }
 
     [Fact]
-    public async Task InfertilityLookups_Crud_AndAnInUseOneIsKept()
+    public async Task InfertilityLookups_Crud_AndAVisitKeepsItsLookup()
     {
         client = await factory.SignIn();
-        foreach (var name in new[] { "Operation", "Technique", "TransferType" })
+        foreach (var name in new[] { "Technique", "Operation", "TransferType" })
         {
-            var url = "/MP_FollowUpInfertility" + name;
-            var id = (await Call("POST", url + "/insert", new { name = "A" })).GetProperty($"mP_FollowUpInfertility{name}Id").GetInt32();
-            await Call("PUT", url + "/edit", new Dictionary<string, object> { [$"mP_FollowUpInfertility{name}Id"] = id, ["name"] = "B" });
+            var (url, key) = ("/MP_FollowUpInfertility" + name, $"mP_FollowUpInfertility{name}Id");
+            var id = (await Call("POST", url + "/insert", new { name = "A" })).GetProperty(key).GetInt32();
+            await Call("PUT", url + "/edit", new Dictionary<string, object> { [key] = id, ["name"] = "B" });
             Assert.Contains((await Call("GET", url + "/getall")).EnumerateArray(), l => l.GetProperty("name").GetString() == "B");
-            if (name != "Technique")
-                await Call("POST", "/api/MP_FollowUpInfertility/Insert", new { medicalOperation = Op(Patient()), followup = new[] { new Dictionary<string, object> { [$"mP_FollowUpInfertility{name}Id"] = id } } });
-            Assert.Equal(name == "Technique" ? HttpStatusCode.OK : HttpStatusCode.BadRequest, (await Send("DELETE", $"{url}/delete/{id}")).StatusCode);
+            var used = name != "Technique";
+            if (used)
+                await Call("POST", "/api/MP_FollowUpInfertility/Insert", new { medicalOperation = Op(Patient()), followup = new[] { new Dictionary<string, object> { [key] = id } } });
+            Assert.Equal(used ? HttpStatusCode.BadRequest : HttpStatusCode.OK, await Status("DELETE", $"{url}/delete/{id}"));
         }
     }
 }

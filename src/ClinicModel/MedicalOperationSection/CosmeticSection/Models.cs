@@ -4,22 +4,18 @@ namespace ClinicModel.MedicalOperationSection.CosmeticSection
     {
         public int MP_CosmeticProcedureFollowupId { get; set; }
         public DateTime Date { get; set; }
-        public string Result { get; set; }
         public string Note { get; set; }
     }
     public class MP_CosmeticProcedureViewModel
     {
         public string Procedure { get; set; }
         public string Area { get; set; }
-        public string Product { get; set; }
         public decimal? Units { get; set; }
     }
     public class MP_LaserViewModel
     {
         public string Area { get; set; }
         public decimal? Fluence { get; set; }
-        public decimal? SpotSize { get; set; }
-        public decimal? PulseWidth { get; set; }
         public int? Shots { get; set; }
     }
 }

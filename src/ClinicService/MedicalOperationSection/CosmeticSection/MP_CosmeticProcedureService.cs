@@ -1,6 +1,5 @@
 using AutoMapper;
 using ClinicModel.MedicalOperationSection.CosmeticSection;
-using DraleTecCommonHelper.MedicalOperationSection;
 using HealthyPlusCore.Enums;
 using HealthyPlusCore.Interface;
 using HealthyPlusCore.Models.MedicalOperationSection.CosmeticSection;
@@ -13,8 +12,8 @@ public interface IMP_CosmeticProcedureService : IBaseMedicalFollowupService<MP_C
 {
 }
 
-public class MP_CosmeticProcedureService(ClinicDbContext db, IMapper mapper, IMedicalOperationCommonHelper helper)
-    : BaseMedicalFollowupService<MP_CosmeticProcedure, MP_CosmeticProcedureFollowup, CosmeticProcedureFollowupViewModel, MP_CosmeticProcedurePageModel>(db, mapper, helper, MedicalOperationTypeEnum.Cosmetic), IMP_CosmeticProcedureService
+public class MP_CosmeticProcedureService(ClinicDbContext db, IMapper mapper)
+    : BaseMedicalFollowupService<MP_CosmeticProcedure, MP_CosmeticProcedureFollowup, CosmeticProcedureFollowupViewModel, MP_CosmeticProcedurePageModel>(db, mapper, MedicalOperationTypeEnum.Cosmetic), IMP_CosmeticProcedureService
 {
     protected override MP_CosmeticProcedurePageModel ToPage(MP_CosmeticProcedure entity) => new() { CosmeticProcedure = mapper.Map<MP_CosmeticProcedureViewModel>(entity) };
 

@@ -7,7 +7,6 @@ namespace DoctorModel.MedicalOperationSection.DietSection
         public int MP_DietHistoryFollowupId { get; set; }
         public DateTime Date { get; set; }
         public decimal? Weight { get; set; }
-        public decimal? Waist { get; set; }
         public string Note { get; set; }
     }
     public class MP_DietHistoryViewModel : MedicalOperationPageModel<MP_DietHistoryFollowupViewModel>
@@ -16,6 +15,5 @@ namespace DoctorModel.MedicalOperationSection.DietSection
         public decimal? Height { get; set; }
         public decimal? Weight { get; set; }
         public decimal? TargetWeight { get; set; }
-        public string Diet { get; set; }
     }
 }

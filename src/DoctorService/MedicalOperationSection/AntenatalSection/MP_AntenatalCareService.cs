@@ -1,5 +1,4 @@
 using AutoMapper;
-using DraleTecCommonHelper.MedicalOperationSection;
 using HealthyPlusCore.Enums;
 using HealthyPlusCore.Interface;
 using HealthyPlusCore.Models.MedicalOperationSection.AntenatalSection;
@@ -12,7 +11,7 @@ public interface IMP_AntenatalCareService : IBaseMedicalFollowupService<MP_Anten
 {
 }
 
-public class MP_AntenatalCareService(ClinicDbContext db, IMapper mapper, IMedicalOperationCommonHelper helper)
-    : BaseMedicalFollowupService<MP_AntenatalCare, MP_AntenatalCareVisit, MP_AntenatalCareVisitViewModel, MP_AntenatalCarePageModel>(db, mapper, helper, MedicalOperationTypeEnum.AntenatalCare), IMP_AntenatalCareService
+public class MP_AntenatalCareService(ClinicDbContext db, IMapper mapper)
+    : BaseMedicalFollowupService<MP_AntenatalCare, MP_AntenatalCareVisit, MP_AntenatalCareVisitViewModel, MP_AntenatalCarePageModel>(db, mapper, MedicalOperationTypeEnum.AntenatalCare), IMP_AntenatalCareService
 {
 }

@@ -1,5 +1,4 @@
 using AutoMapper;
-using DraleTecCommonHelper.MedicalOperationSection;
 using HealthyPlusCore.Enums;
 using HealthyPlusCore.Interface;
 using DoctorModel.MedicalOperationSection.DietSection;
@@ -12,7 +11,7 @@ public interface IMP_DietHistoryService : IBaseMedicalFollowupService<MP_DietHis
 {
 }
 
-public class MP_DietHistoryService(ClinicDbContext db, IMapper mapper, IMedicalOperationCommonHelper helper)
-    : BaseMedicalFollowupService<MP_DietHistory, MP_DietHistoryFollowup, MP_DietHistoryFollowupViewModel, MP_DietHistoryViewModel>(db, mapper, helper, MedicalOperationTypeEnum.DietHistory), IMP_DietHistoryService
+public class MP_DietHistoryService(ClinicDbContext db, IMapper mapper)
+    : BaseMedicalFollowupService<MP_DietHistory, MP_DietHistoryFollowup, MP_DietHistoryFollowupViewModel, MP_DietHistoryViewModel>(db, mapper, MedicalOperationTypeEnum.DietHistory), IMP_DietHistoryService
 {
 }

@@ -1,5 +1,4 @@
 using AutoMapper;
-using DraleTecCommonHelper.MedicalOperationSection;
 using HealthyPlusCore.Enums;
 using HealthyPlusCore.Interface;
 using HealthyPlusCore.Models.MedicalOperationSection.InfertilitySection;
@@ -12,7 +11,7 @@ public interface IMP_FollowUpInfertilityService : IBaseMedicalFollowupService<MP
 {
 }
 
-public class MP_FollowUpInfertilityService(ClinicDbContext db, IMapper mapper, IMedicalOperationCommonHelper helper)
-    : BaseMedicalFollowupService<MP_FollowUpInfertility, MP_FollowUpInfertilityVisit, MP_FollowUpInfertilityVisitViewModel, MP_FollowUpInfertilityPageModel>(db, mapper, helper, MedicalOperationTypeEnum.FollowUpInfertility), IMP_FollowUpInfertilityService
+public class MP_FollowUpInfertilityService(ClinicDbContext db, IMapper mapper)
+    : BaseMedicalFollowupService<MP_FollowUpInfertility, MP_FollowUpInfertilityVisit, MP_FollowUpInfertilityVisitViewModel, MP_FollowUpInfertilityPageModel>(db, mapper, MedicalOperationTypeEnum.FollowUpInfertility), IMP_FollowUpInfertilityService
 {
 }

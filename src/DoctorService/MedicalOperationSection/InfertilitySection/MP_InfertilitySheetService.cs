@@ -1,5 +1,4 @@
 using AutoMapper;
-using DraleTecCommonHelper.MedicalOperationSection;
 using HealthyPlusCore.Enums;
 using HealthyPlusCore.Interface;
 using HealthyPlusCore.Models.MedicalOperationSection.InfertilitySection;
@@ -12,7 +11,7 @@ public interface IMP_InfertilitySheetService : IBaseMedicalFollowupService<MP_In
 {
 }
 
-public class MP_InfertilitySheetService(ClinicDbContext db, IMapper mapper, IMedicalOperationCommonHelper helper)
-    : BaseMedicalFollowupService<MP_InfertilitySheet, MP_InfertilitySheetFolliculometry, MP_InfertilitySheetFolliculometryViewModel, MP_InfertilitySheetPageModel>(db, mapper, helper, MedicalOperationTypeEnum.InfertilitySheet), IMP_InfertilitySheetService
+public class MP_InfertilitySheetService(ClinicDbContext db, IMapper mapper)
+    : BaseMedicalFollowupService<MP_InfertilitySheet, MP_InfertilitySheetFolliculometry, MP_InfertilitySheetFolliculometryViewModel, MP_InfertilitySheetPageModel>(db, mapper, MedicalOperationTypeEnum.InfertilitySheet), IMP_InfertilitySheetService
 {
 }

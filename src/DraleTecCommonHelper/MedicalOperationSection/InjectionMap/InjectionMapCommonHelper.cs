@@ -19,8 +19,8 @@ public interface IInjectionMapCommonHelper
 }
 
 /// <summary>
-/// Marks and zones of a medical operation of the clinic; a save replaces the operation's previous
-/// ones and is refused for an unknown zone.
+/// Injection marks and diet zones of a medical operation of the clinic; a save replaces the
+/// operation's earlier ones and is refused for an unknown zone.
 /// </summary>
 public class InjectionMapCommonHelper(ClinicDbContext db, IMapper mapper) : IInjectionMapCommonHelper
 {
@@ -29,15 +29,25 @@ public class InjectionMapCommonHelper(ClinicDbContext db, IMapper mapper) : IInj
         return db.Set<MedicalOperation>().AnyAsync(m => m.MedicalOperationId == medicalOperationId && m.ClinicId == clinicId);
     }
 
-    private async Task<bool> ZonesExist(List<int> ids)
+    private async Task<bool> Replace<T>(int medicalOperationId, IEnumerable<T> rows) where T : class
     {
-        ids = ids.Distinct().ToList();
-        return await db.Set<BodyZone>().CountAsync(z => ids.Contains(z.BodyZoneId)) == ids.Count;
+        db.RemoveRange(db.Set<T>().Where(r => EF.Property<int>(r, "MedicalOperationId") == medicalOperationId));
+        db.AddRange(rows);
+        try
+        {
+            await db.SaveChangesAsync();
+        }
+        catch (DbUpdateException)
+        {
+            return false;
+        }
+        return true;
     }
 
-    private IQueryable<PatientInjectionMark> Marks(int clinicId)
+    private async Task<List<PatientInjectionMarkViewModel>> Marks(Func<IQueryable<PatientInjectionMark>, IQueryable<PatientInjectionMark>> filter, int clinicId)
     {
-        return db.Set<PatientInjectionMark>().Where(m => m.ClinicId == clinicId).OrderByDescending(m => m.CreatedDate).ThenBy(m => m.PatientInjectionMarkId);
+        return mapper.Map<List<PatientInjectionMarkViewModel>>(await filter(db.Set<PatientInjectionMark>().Where(m => m.ClinicId == clinicId))
+            .OrderByDescending(m => m.CreatedDate).ThenBy(m => m.PatientInjectionMarkId).ToListAsync());
     }
 
     public async Task<List<BodyZoneViewModel>> GetAllZones()
@@ -45,54 +55,33 @@ public class InjectionMapCommonHelper(ClinicDbContext db, IMapper mapper) : IInj
         return mapper.Map<List<BodyZoneViewModel>>(await db.Set<BodyZone>().OrderBy(z => z.BodyZoneId).ToListAsync());
     }
 
-    public async Task<List<PatientInjectionMarkViewModel>> GetMarksByPatient(PatientInjectionMarkSearchModel model, int clinicId)
+    public Task<List<PatientInjectionMarkViewModel>> GetMarksByPatient(PatientInjectionMarkSearchModel model, int clinicId)
     {
-        return mapper.Map<List<PatientInjectionMarkViewModel>>(await Marks(clinicId)
-            .Where(m => m.MedicalOperation.PatientId == model.PatientId && (model.BodyZoneId == null || m.BodyZoneId == model.BodyZoneId)).ToListAsync());
+        return Marks(q => q.Where(m => m.MedicalOperation.PatientId == model.PatientId && (model.BodyZoneId == null || m.BodyZoneId == model.BodyZoneId)), clinicId);
     }
 
     public async Task<List<PatientInjectionMarkViewModel>> GetMarksByMedicalOperation(int medicalOperationId, int clinicId)
     {
-        if (!await Exists(medicalOperationId, clinicId))
-            return null;
-        return mapper.Map<List<PatientInjectionMarkViewModel>>(await Marks(clinicId).Where(m => m.MedicalOperationId == medicalOperationId).ToListAsync());
+        return await Exists(medicalOperationId, clinicId) ? await Marks(q => q.Where(m => m.MedicalOperationId == medicalOperationId), clinicId) : null;
     }
 
     public async Task<bool> SaveMarksForMedicalOperation(SavePatientInjectionMarksModel model, int clinicId, string clinicUserId, UserTypeEnum userType)
     {
-        var marks = model.Marks ?? [];
-        if (!await Exists(model.MedicalOperationId, clinicId) || !await ZonesExist(marks.Select(m => m.BodyZoneId).ToList()))
-            return false;
-        db.RemoveRange(db.Set<PatientInjectionMark>().Where(m => m.MedicalOperationId == model.MedicalOperationId));
-        foreach (var mark in mapper.Map<List<PatientInjectionMark>>(marks))
-        {
-            mark.MedicalOperationId = model.MedicalOperationId;
-            mark.ClinicId = clinicId;
-            mark.CreatedId = clinicUserId;
-            mark.CreatedUserType = userType;
-            mark.CreatedDate = DateTime.Now;
-            db.Add(mark);
-        }
-        await db.SaveChangesAsync();
-        return true;
+        var marks = mapper.Map<List<PatientInjectionMark>>(model.Marks ?? []);
+        foreach (var mark in marks)
+            (mark.MedicalOperationId, mark.ClinicId, mark.CreatedId, mark.CreatedUserType, mark.CreatedDate) = (model.MedicalOperationId, clinicId, clinicUserId, userType, DateTime.Now);
+        return await Exists(model.MedicalOperationId, clinicId) && await Replace(model.MedicalOperationId, marks);
     }
 
     public async Task<List<BodyZoneViewModel>> GetDietZones(int medicalOperationId, int clinicId)
     {
-        if (!await Exists(medicalOperationId, clinicId))
-            return null;
-        return mapper.Map<List<BodyZoneViewModel>>(await db.Set<DietHistoryBodyZone>().Where(z => z.MedicalOperationId == medicalOperationId)
-            .OrderBy(z => z.BodyZoneId).Select(z => z.BodyZone).ToListAsync());
+        return await Exists(medicalOperationId, clinicId) ? mapper.Map<List<BodyZoneViewModel>>(await db.Set<DietHistoryBodyZone>()
+            .Where(z => z.MedicalOperationId == medicalOperationId).OrderBy(z => z.BodyZoneId).Select(z => z.BodyZone).ToListAsync()) : null;
     }
 
     public async Task<bool> SaveDietZones(SaveDietHistoryBodyZonesModel model, int clinicId)
     {
-        var ids = (model.BodyZoneIds ?? []).Distinct().ToList();
-        if (!await Exists(model.MedicalOperationId, clinicId) || !await ZonesExist(ids))
-            return false;
-        db.RemoveRange(db.Set<DietHistoryBodyZone>().Where(z => z.MedicalOperationId == model.MedicalOperationId));
-        db.AddRange(ids.Select(id => new DietHistoryBodyZone { ClinicId = clinicId, MedicalOperationId = model.MedicalOperationId, BodyZoneId = id }));
-        await db.SaveChangesAsync();
-        return true;
+        var zones = (model.BodyZoneIds ?? []).Distinct().Select(id => new DietHistoryBodyZone { ClinicId = clinicId, MedicalOperationId = model.MedicalOperationId, BodyZoneId = id });
+        return await Exists(model.MedicalOperationId, clinicId) && await Replace(model.MedicalOperationId, zones);
     }
 }

@@ -6,10 +6,8 @@ namespace HealthyPlusModel.MedicalOperationSection.AntenatalSection
     {
         public int MP_AntenatalCareId { get; set; }
         public DateTime? LastMenstrualPeriod { get; set; }
-        public DateTime? ExpectedDeliveryDate { get; set; }
         public int? Gravida { get; set; }
         public int? Para { get; set; }
-        public string BloodGroup { get; set; }
     }
     public class MP_AntenatalCareVisit : MedicalOperationPage
     {
@@ -18,7 +16,6 @@ namespace HealthyPlusModel.MedicalOperationSection.AntenatalSection
         public int? GestationalWeeks { get; set; }
         public decimal? Weight { get; set; }
         public string BloodPressure { get; set; }
-        public int? FetalHeartRate { get; set; }
         public string Note { get; set; }
     }
 }

@@ -6,14 +6,12 @@ namespace HealthyPlusModel.MedicalOperationSection.DietSection
         public decimal? Height { get; set; }
         public decimal? Weight { get; set; }
         public decimal? TargetWeight { get; set; }
-        public string Diet { get; set; }
     }
     public class MP_DietHistoryFollowup : MedicalOperationPage
     {
         public int MP_DietHistoryFollowupId { get; set; }
         public DateTime Date { get; set; }
         public decimal? Weight { get; set; }
-        public decimal? Waist { get; set; }
         public string Note { get; set; }
     }
 }

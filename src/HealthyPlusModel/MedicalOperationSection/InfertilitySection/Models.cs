@@ -8,7 +8,6 @@ namespace HealthyPlusModel.MedicalOperationSection.InfertilitySection
         public int MP_FollowUpInfertilityId { get; set; }
         public string InfertilityType { get; set; }
         public int? InfertilityYears { get; set; }
-        public string HusbandName { get; set; }
     }
     public class MP_FollowUpInfertilityVisit : MedicalOperationPage
     {
@@ -31,7 +30,6 @@ namespace HealthyPlusModel.MedicalOperationSection.InfertilitySection
     {
         public int MP_InfertilitySheetFolliculometryId { get; set; }
         public DateTime Date { get; set; }
-        public int? CycleDay { get; set; }
         public decimal? Endometrium { get; set; }
         public string RightOvary { get; set; }
         public string LeftOvary { get; set; }

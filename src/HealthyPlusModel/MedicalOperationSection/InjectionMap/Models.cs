@@ -19,7 +19,6 @@ namespace HealthyPlusModel.MedicalOperationSection.InjectionMap
         public decimal Y { get; set; }
         public string Product { get; set; }
         public decimal? Units { get; set; }
-        public string Note { get; set; }
         public string CreatedId { get; set; }
         public UserTypeEnum CreatedUserType { get; set; }
         public DateTime CreatedDate { get; set; }

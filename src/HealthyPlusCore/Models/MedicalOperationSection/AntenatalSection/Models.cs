@@ -9,15 +9,12 @@ namespace HealthyPlusCore.Models.MedicalOperationSection.AntenatalSection
         public int? GestationalWeeks { get; set; }
         public decimal? Weight { get; set; }
         public string BloodPressure { get; set; }
-        public int? FetalHeartRate { get; set; }
         public string Note { get; set; }
     }
     public class MP_AntenatalCarePageModel : MedicalOperationPageModel<MP_AntenatalCareVisitViewModel>
     {
         public DateTime? LastMenstrualPeriod { get; set; }
-        public DateTime? ExpectedDeliveryDate { get; set; }
         public int? Gravida { get; set; }
         public int? Para { get; set; }
-        public string BloodGroup { get; set; }
     }
 }

@@ -6,9 +6,8 @@ namespace HealthyPlusCore.Models.MedicalOperationSection.CosmeticSection
     {
         public MP_CosmeticProcedureViewModel CosmeticProcedure { get; set; }
     }
-    public class MP_LaserPageModel
+    public class MP_LaserPageModel : MedicalOperationPageModel
     {
-        public MedicalOperationViewModel MedicalOperation { get; set; }
         public MP_LaserViewModel Laser { get; set; }
     }
 }

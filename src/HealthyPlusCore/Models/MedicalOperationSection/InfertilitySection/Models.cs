@@ -15,7 +15,6 @@ namespace HealthyPlusCore.Models.MedicalOperationSection.InfertilitySection
     {
         public int MP_InfertilitySheetFolliculometryId { get; set; }
         public DateTime Date { get; set; }
-        public int? CycleDay { get; set; }
         public decimal? Endometrium { get; set; }
         public string RightOvary { get; set; }
         public string LeftOvary { get; set; }
@@ -24,7 +23,6 @@ namespace HealthyPlusCore.Models.MedicalOperationSection.InfertilitySection
     {
         public string InfertilityType { get; set; }
         public int? InfertilityYears { get; set; }
-        public string HusbandName { get; set; }
     }
     public class MP_InfertilitySheetPageModel : MedicalOperationPageModel<MP_InfertilitySheetFolliculometryViewModel>
     {

@@ -13,7 +13,6 @@ namespace HealthyPlusCore.Models.MedicalOperationSection.InjectionMap
         public decimal Y { get; set; }
         public string Product { get; set; }
         public decimal? Units { get; set; }
-        public string Note { get; set; }
         public DateTime CreatedDate { get; set; }
     }
     public class PatientInjectionMarkSearchModel

@@ -1,0 +1,5 @@
+namespace DraleTecCommonHelper.MedicalOperationSection
+{
+    public interface IMedicalOperationCommonHelper { }
+    public class MedicalOperationCommonHelper : IMedicalOperationCommonHelper { }
+}
