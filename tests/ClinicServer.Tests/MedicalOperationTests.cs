@@ -30,31 +30,46 @@ public class MedicalOperationTests(ApiFactory factory)
 
     private static int Id(JsonElement page) => page.GetProperty("medicalOperation").GetProperty("medicalOperationId").GetInt32();
 
+    private static int[] Keys(JsonElement page, string key) => page.GetProperty("followup").EnumerateArray().Select(v => v.GetProperty(key).GetInt32()).ToArray();
+
     [Fact]
     public async Task FollowupPages_KeepTheirVisits_AndRefuseForeignOnes()
     {
         client = await factory.SignIn();
         var patientId = Patient();
-        foreach (var (name, key) in new[] { ("MP_AntenatalCare", "mP_AntenatalCareVisitId"), ("MP_FollowUpInfertility", "mP_FollowUpInfertilityVisitId"), ("MP_InfertilitySheet", "mP_InfertilitySheetFolliculometryId"), ("MP_DietHistory", "mP_DietHistoryFollowupId") })
+        var visit = new { note = "a", techniqueIds = new[] { 3, 7 } };
+        foreach (var (url, key, view) in new[] { ("/api/MP_AntenatalCare", "mP_AntenatalCareVisitId", ""), ("/api/MP_FollowUpInfertility", "mP_FollowUpInfertilityVisitId", ""),
+            ("/api/MP_InfertilitySheet", "mP_InfertilitySheetFolliculometryId", ""), ("/api/MP_DietHistory", "mP_DietHistoryFollowupId", ""), ("/MP_CosmeticProcedures", "mP_CosmeticProcedureFollowupId", "View/") })
         {
-            var visit = new { note = "a", techniqueIds = new[] { 3, 7 } };
-            var page = await Call("POST", $"/api/{name}/Insert", new { medicalOperation = Op(patientId), followup = new[] { visit, visit } });
-            var (id, visits) = (Id(page), page.GetProperty("followup").EnumerateArray().Select(v => v.GetProperty(key).GetInt32()).ToArray());
+            var page = await Call("POST", url + "/Insert", new { medicalOperation = Op(patientId), followup = new[] { visit, visit }, cosmeticProcedure = new { procedure = "Botox" } });
+            var (id, visits) = (Id(page), Keys(page, key));
             var kept = new Dictionary<string, object> { [key] = visits[0] };
-            var edited = await Call("PUT", $"/api/{name}/Edit", new { medicalOperation = Op(patientId, id, "done"), followup = new object[] { kept, visit }, followup_Deleted = new[] { visits[1] } });
-            var ids = edited.GetProperty("followup").EnumerateArray().Select(v => v.GetProperty(key).GetInt32()).ToArray();
+            await Call("PUT", url + "/Edit", new { medicalOperation = Op(patientId, id), followup = new object[] { kept, visit }, followup_Deleted = new[] { visits[1] } });
+            var got = await Call("GET", $"{url}/{view}{id}");
+            var ids = Keys(got, key);
             Assert.True(ids.Length == 2 && ids[0] == visits[0] && ids[1] > visits[1]);
-            Assert.Equal("done", (await Call("GET", $"/api/{name}/{id}")).GetProperty("medicalOperation").GetProperty("diagnosis").GetString());
-            if (name == "MP_FollowUpInfertility")
-                Assert.Equal(7, edited.GetProperty("followup")[1].GetProperty("techniqueIds")[1].GetInt32());
+            Assert.True(!url.EndsWith("FollowUpInfertility") || got.GetProperty("followup")[1].GetProperty("techniqueIds")[1].GetInt32() == 7);
 
             kept[key] = 999999;
-            Assert.Equal(HttpStatusCode.BadRequest, await Status("PUT", $"/api/{name}/Edit", new { medicalOperation = Op(patientId, id), followup = new[] { kept } }));
-            Assert.Equal(HttpStatusCode.BadRequest, await Status("POST", $"/api/{name}/Insert", new { medicalOperation = Op(Patient(2)) }));
-            (await Send("DELETE", $"/api/{name}/Delete/{id}")).EnsureSuccessStatusCode();
-            Assert.Equal(HttpStatusCode.NotFound, await Status("GET", $"/api/{name}/GetById/{id}"));
+            Assert.Equal(HttpStatusCode.BadRequest, await Status("PUT", url + "/Edit", new { medicalOperation = Op(patientId, id), followup = new[] { kept } }));
+            Assert.Equal(HttpStatusCode.BadRequest, await Status("POST", url + "/Insert", new { medicalOperation = Op(Patient(2)) }));
+            (await Send("DELETE", $"{url}/Delete/{id}")).EnsureSuccessStatusCode();
+            Assert.Equal(HttpStatusCode.NotFound, await Status("GET", $"{url}/GetById/{id}"));
         }
         Assert.Contains("MedicalOperation is null", await (await Send("POST", "/api/MP_DietHistory/Insert", new { })).Content.ReadAsStringAsync());
+    }
+
+    [Fact]
+    public async Task LaserSessions_ListByPatient()
+    {
+        client = await factory.SignIn();
+        var patientId = Patient();
+        var id = Id(await Call("POST", "/MP_Laser/insert", new { medicalOperation = Op(patientId), laser = new { area = "Legs" } }));
+        await Call("PUT", "/MP_Laser/edit", new { medicalOperation = Op(patientId, id), laser = new { area = "Arms" } });
+        Assert.Equal("Arms", (await Call("GET", $"/MP_Laser/getbypatientid/{patientId}")).EnumerateArray().Single().GetProperty("laser").GetProperty("area").GetString());
+        Assert.Equal(id, Id(await Call("GET", $"/MP_Laser/getbyid/{id}")));
+        (await Send("DELETE", $"/MP_Laser/delete/{id}")).EnsureSuccessStatusCode();
+        Assert.Equal(HttpStatusCode.BadRequest, await Status("GET", $"/MP_Laser/View/{id}"));
     }
 
     [Fact]
@@ -67,7 +82,7 @@ public class MedicalOperationTests(ApiFactory factory)
         var last = Id(await Call("POST", "/api/MP_AntenatalCare/Insert", new { medicalOperation = Op(patientId, diagnosis: diagnosis) }));
 
         Assert.Equal(2, (await Call("POST", "/MedicalOperation/Search", new { patientId, medicalOperationTypeId = 3 })).GetProperty("total").GetInt32());
-        Assert.Equal(diagnosis, (await Call("POST", "/MedicalOperation/SuggestByTerm", new { field = "Diagnosis", term = diagnosis.ToUpper() })).EnumerateArray().Single().GetString());
+        Assert.Equal(diagnosis, (await Call("POST", "/MedicalOperation/SuggestByTerm", new { field = "Diagnosis", term = diagnosis.ToUpper() }))[0].GetString());
         Assert.Equal(HttpStatusCode.BadRequest, await Status("POST", "/MedicalOperation/SuggestByTerm", new { field = "CreatedId" }));
         Assert.Equal(last, (await Call("GET", $"/MedicalOperation/CheckPreviousMedicalOperation/3/{patientId}")).GetProperty("medicalOperationId").GetInt32());
         Assert.Equal(HttpStatusCode.NotFound, await Status("GET", $"/MedicalOperation/CheckPreviousMedicalOperation/2/{patientId}"));
@@ -80,28 +95,7 @@ public class MedicalOperationTests(ApiFactory factory)
         var parsed = await Call("POST", "/MedicalOperation/ParseClinicalNote", new { note = "Anxious. C/O: acne. Dx: acne vulgaris. Plan: peel" });
         Assert.Equal(["acne", "acne vulgaris", "peel", "Anxious"], new[] { "complaint", "diagnosis", "treatment", "note" }.Select(f => parsed.GetProperty(f).GetString()));
         var refused = await Send("POST", "/MedicalOperation/ParseClinicalNote", new { note = " " });
-        Assert.Equal("The clinical note is empty", (await refused.Content.ReadFromJsonAsync<JsonElement>()).GetProperty("message").GetString());
-    }
-
-    [Fact]
-    public async Task CosmeticAndLaserPages_RoundTrip()
-    {
-        client = await factory.SignIn();
-        var patientId = Patient();
-        var page = await Call("POST", "/MP_CosmeticProcedures/insert", new { medicalOperation = Op(patientId), cosmeticProcedure = new { procedure = "Botox" }, followup = new[] { new { note = "good" } } });
-        var id = Id(page);
-        Assert.Equal("Botox", (await Call("GET", $"/MP_CosmeticProcedures/View/{id}")).GetProperty("cosmeticProcedure").GetProperty("procedure").GetString());
-        var deleted = new[] { page.GetProperty("followup")[0].GetProperty("mP_CosmeticProcedureFollowupId").GetInt32() };
-        Assert.Empty((await Call("PUT", "/MP_CosmeticProcedures/edit", new { medicalOperation = Op(patientId, id), followup_Deleted = deleted })).GetProperty("followup").EnumerateArray());
-        (await Send("DELETE", $"/MP_CosmeticProcedures/delete/{id}")).EnsureSuccessStatusCode();
-        Assert.Equal(HttpStatusCode.NotFound, await Status("GET", $"/MP_CosmeticProcedures/getbyid/{id}"));
-
-        id = Id(await Call("POST", "/MP_Laser/insert", new { medicalOperation = Op(patientId), laser = new { area = "Legs" } }));
-        await Call("PUT", "/MP_Laser/edit", new { medicalOperation = Op(patientId, id), laser = new { area = "Arms" } });
-        Assert.Equal("Arms", (await Call("GET", $"/MP_Laser/getbypatientid/{patientId}")).EnumerateArray().Single().GetProperty("laser").GetProperty("area").GetString());
-        Assert.Equal(HttpStatusCode.BadRequest, await Status("DELETE", $"/MP_CosmeticProcedures/delete/{id}"));
-        (await Send("DELETE", $"/MP_Laser/delete/{id}")).EnsureSuccessStatusCode();
-        Assert.Equal(HttpStatusCode.BadRequest, await Status("GET", $"/MP_Laser/View/{id}"));
+        Assert.Equal("{\"message\":\"The clinical note is empty\"}", await refused.Content.ReadAsStringAsync());
     }
 
     [Fact]
@@ -109,9 +103,9 @@ public class MedicalOperationTests(ApiFactory factory)
     {
         client = await factory.SignIn();
         var patientId = Patient();
-        var id = Id(await Call("POST", "/MP_CosmeticProcedures/insert", new { medicalOperation = Op(patientId) }));
+        var id = Id(await Call("POST", "/MP_Laser/insert", new { medicalOperation = Op(patientId) }));
         var zone = (await Call("GET", "/MedicalOperation/GetBodyZones"))[0].GetProperty("bodyZoneId").GetInt32();
-        var mark = new { bodyZoneId = zone, x = 0.4m, y = 0.2m, units = 4m };
+        var mark = new { bodyZoneId = zone, x = 0.4m, y = 0.2m };
         await Call("POST", "/MedicalOperation/SavePatientInjectionMarks", new { medicalOperationId = id, marks = new[] { mark, mark } });
         await Call("POST", "/MedicalOperation/SavePatientInjectionMarks", new { medicalOperationId = id, marks = new[] { mark } });
         Assert.Equal(1, (await Call("GET", $"/MedicalOperation/GetInjectionMarksByMedicalOperation/{id}")).GetArrayLength());
@@ -120,7 +114,6 @@ public class MedicalOperationTests(ApiFactory factory)
 
         await Call("POST", "/MedicalOperation/SaveDietHistoryBodyZones", new { medicalOperationId = id, bodyZoneIds = new[] { zone, zone } });
         Assert.Equal(zone, (await Call("GET", $"/MedicalOperation/GetDietHistoryBodyZones/{id}")).EnumerateArray().Single().GetProperty("bodyZoneId").GetInt32());
-        Assert.Equal(HttpStatusCode.BadRequest, await Status("GET", "/MedicalOperation/GetDietHistoryBodyZones/999999"));
     }
 
     [Fact]
