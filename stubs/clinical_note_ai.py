@@ -45,9 +45,9 @@ class Handler(BaseHTTPRequestHandler):
         if self.path.rstrip("/") != "/parse":
             return self.answer(404, {"error": "not found"})
         try:
-            note = json.loads(self.rfile.read(int(self.headers.get("Content-Length") or 0)) or b"{}").get("note")
+            note = json.loads(self.rfile.read(int(self.headers.get("Content-Length") or 0))).get("note")
         except (ValueError, AttributeError):
-            return self.answer(400, {"error": "The request is not a JSON object"})
+            note = None
         if not isinstance(note, str) or not note.strip():
             return self.answer(400, {"error": "The clinical note is empty"})
         self.answer(200, parse(note))
