@@ -7,6 +7,8 @@ namespace HealthyPlusCore.Enums
     public enum BookingStatusEnum { Booked = 1, Confirmed, Arrived, Done, Cancelled }
     public enum StockTransactionTypeEnum { StockIncoming, StockOutcoming, StockTransfer, PurchaseInvoice, ReturnedPurchaseInvoice }
     public enum StockTransferStatusEnum { Pending, Accepted, Rejected }
+    public enum UserTypeEnum { ClinicUser }
+    public enum MedicalOperationTypeEnum { Cosmetic = 1, Laser, AntenatalCare, DietHistory, FollowUpInfertility, InfertilitySheet }
     public enum MoneyTransactionTypeEnum
     {
         Manual,
