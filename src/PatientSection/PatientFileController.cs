@@ -243,8 +243,7 @@ namespace ClinicServer.Controllers.PatientSection
                 return BadRequest();
             }
 
-            // The provider is taken from the clinic's current config, not from the file record, so
-            // a file uploaded under an earlier provider is not deleted here.
+            config.StorageProvider = getRes.FileStorageProviderId;
             if (config.StorageProvider == FileStorageProviderEnum.Azure && !string.IsNullOrEmpty(getRes.BackupPath))
             {
                 deleteFile = await azureService.DeleteFile(getRes.PatientId, getRes.BackupPath, partType, ClinicId);

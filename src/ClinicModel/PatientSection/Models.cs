@@ -8,8 +8,12 @@ namespace ClinicModel.PatientSection
         public int PatientId { get; set; }
         public string Password { get; set; }
     }
-    public class PatientFileSearchModel { }
-    public class PatientFileViewModel { }
+    public class PatientFileSearchModel : BaseSearchModel
+    {
+        public int? PatientId { get; set; }
+        public int? OperationRecordId { get; set; }
+        public string Name { get; set; }
+    }
     public class PatientMoneyTransactionSearchModel : BaseSearchModel
     {
         public int? PatientId { get; set; }

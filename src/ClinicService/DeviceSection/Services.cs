@@ -6,13 +6,9 @@ using HealthyPlusModel.DeviceSection;
 
 namespace ClinicService.DeviceSection
 {
-    public interface IDeviceDailyLogService { }
-    public interface IDeviceLaserService { }
     public interface IDeviceService : IBaseBusinessService<Device, DeviceViewModel>
     {
     }
-    public class DeviceDailyLogService : IDeviceDailyLogService { }
-    public class DeviceLaserService : IDeviceLaserService { }
     public class DeviceService(ClinicDbContext db, IMapper mapper) : BaseBusinessService<Device, DeviceViewModel>(db, mapper), IDeviceService
     {
     }

@@ -6,11 +6,9 @@ using HealthyPlusModel.PatientSection;
 
 namespace ClinicService.PatientSection
 {
-    public interface IPatientFileService { }
     public interface IPatientVisaTypeService : IBaseBusinessService<PatientVisaType, PatientVisaTypeViewModel>
     {
     }
-    public class PatientFileService : IPatientFileService { }
     public class PatientVisaTypeService(ClinicDbContext db, IMapper mapper) : BaseBusinessService<PatientVisaType, PatientVisaTypeViewModel>(db, mapper), IPatientVisaTypeService
     {
     }

@@ -28,7 +28,22 @@ namespace HealthyPlusModel.PatientSection
         public string ModifiedId { get; set; }
         public DateTime? ModifiedDate { get; set; }
     }
-    public class PatientFile { }
+    public class PatientFile
+    {
+        public int PatientFileId { get; set; }
+        public int ClinicId { get; set; }
+        public int PatientId { get; set; }
+        public int? OperationRecordId { get; set; }
+        public string Name { get; set; }
+        public string Path { get; set; }
+        public string BackupPath { get; set; }
+        public FileStorageProviderEnum? FileStorageProviderId { get; set; }
+        public long FileSize { get; set; }
+        public string CreatedId { get; set; }
+        public DateTime CreatedDate { get; set; }
+        public string ModifiedId { get; set; }
+        public DateTime? ModifiedDate { get; set; }
+    }
     public class PatientMoneyTransaction
     {
         public int PatientMoneyTransactionId { get; set; }

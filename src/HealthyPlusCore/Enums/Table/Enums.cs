@@ -40,6 +40,7 @@ namespace HealthyPlusCore.Enums.Table
         Patient,
         PatientBundleItemTransfer,
         PatientBundlePayment,
+        PatientFile,
         PatientMoneyPackage,
         PatientMoneyTransaction,
         PatientNote,

@@ -1,4 +1,4 @@
-using ClinicModel.PatientSection;
+using HealthyPlusCore.Models.PatientSection;
 
 namespace HealthyPlusCore.Models.MedicalOperationSection
 {

@@ -1,9 +1,23 @@
+using HealthyPlusCore.Enums;
+
 namespace HealthyPlusCore.Models.PatientSection
 {
     public class InactivePatientSearchModel : BaseSearchModel
     {
         public DateTime From { get; set; }
         public DateTime To { get; set; }
+    }
+    public class PatientFileViewModel
+    {
+        public int? PatientFileId { get; set; }
+        public int PatientId { get; set; }
+        public int? OperationRecordId { get; set; }
+        public string Name { get; set; }
+        public string Path { get; set; }
+        public string BackupPath { get; set; }
+        public FileStorageProviderEnum? FileStorageProviderId { get; set; }
+        public long FileSize { get; set; }
+        public DateTime CreatedDate { get; set; }
     }
     public class PatientSearchModel : BaseSearchModel
     {

@@ -1,0 +1,161 @@
+using AutoMapper;
+using ClinicModel.DeviceSection;
+using HealthyPlusCore;
+using HealthyPlusCore.Enums;
+using HealthyPlusCore.Models;
+using HealthyPlusModel;
+using HealthyPlusModel.DeviceSection;
+using Microsoft.EntityFrameworkCore;
+
+namespace ClinicService.DeviceSection
+{
+    public interface IDeviceDailyLogService : IBaseBusinessService<DeviceDailyLog, DeviceDailyLogViewModel>
+    {
+        Task<List<DeviceDailyLogDashboardItem>> GetDashboard(DeviceDailyLogDashboardModel model, int clinicId, string clinicUserId);
+        Task<SearchResponseViewModel> Search(DeviceDailyLogSearchModel model, int clinicId, string clinicUserId);
+        Task<DeviceDailyLogDayDetailViewModel> GetDayDetail(int id, int clinicId, string clinicUserId);
+        Task<int> GetPendingIssuesCount(int clinicId);
+        Task<DeviceDailyLogViewModel> InsertOpeningReading(int deviceId, DateTime logDate, long reading, bool isLate, bool isInferred, string notes, int clinicId, string clinicUserId);
+        Task<DeviceDailyLogViewModel> InsertClosingReading(int deviceDailyLogId, long reading, string notes, int clinicId, string clinicUserId);
+        Task<DeviceDailyLogViewModel> ResolveVariance(ResolveVarianceModel model, int clinicId, string clinicUserId);
+        Task<DeviceDailyLogAttachment> AddAttachment(int deviceDailyLogId, DeviceDailyLogReadingTypeEnum readingType, string path, string backupPath,
+            FileStorageProviderEnum provider, string fileName, long fileSize, int clinicId, string clinicUserId);
+        Task<DeviceDailyLogAttachment> GetAttachmentById(int id, int clinicId, string clinicUserId);
+    }
+
+    /// <summary>
+    /// A device's day: the opening reading opens it; the closing reading compares the meter's advance
+    /// with the laser shots recorded for that device and day, and a variance stays pending until resolved.
+    /// </summary>
+    public class DeviceDailyLogService(ClinicDbContext db, IMapper mapper) : BaseBusinessService<DeviceDailyLog, DeviceDailyLogViewModel>(db, mapper), IDeviceDailyLogService
+    {
+        protected override IQueryable<DeviceDailyLog> Query(int clinicId) => base.Query(clinicId).Include(l => l.Device);
+
+        public async Task<List<DeviceDailyLogDashboardItem>> GetDashboard(DeviceDailyLogDashboardModel model, int clinicId, string clinicUserId)
+        {
+            var day = (model.Date ?? DateTime.Today).Date;
+            var logs = await Query(clinicId).Where(l => l.LogDate == day).ToListAsync();
+            var devices = await db.Set<Device>().Where(d => d.ClinicId == clinicId).OrderBy(d => d.Name).ToListAsync();
+            return devices.Select(d => new DeviceDailyLogDashboardItem
+            {
+                DeviceId = d.DeviceId,
+                DeviceName = d.Name,
+                Log = mapper.Map<DeviceDailyLogViewModel>(logs.FirstOrDefault(l => l.DeviceId == d.DeviceId))
+            }).ToList();
+        }
+
+        public Task<SearchResponseViewModel> Search(DeviceDailyLogSearchModel model, int clinicId, string clinicUserId)
+        {
+            var query = Query(clinicId);
+            if (model.DeviceId.HasValue)
+                query = query.Where(l => l.DeviceId == model.DeviceId);
+            if (model.From.HasValue)
+                query = query.Where(l => l.LogDate >= model.From.Value.Date);
+            if (model.To.HasValue)
+                query = query.Where(l => l.LogDate <= model.To.Value.Date);
+            if (model.StatusId.HasValue)
+                query = query.Where(l => l.StatusId == model.StatusId);
+            return Page(query.OrderByDescending(l => l.LogDate).ThenBy(l => l.Device.Name), model);
+        }
+
+        private IQueryable<DeviceLaser> Lasers(DeviceDailyLog log) =>
+            db.Set<DeviceLaser>().Where(l => l.ClinicId == log.ClinicId && l.DeviceId == log.DeviceId && l.Date >= log.LogDate && l.Date < log.LogDate.AddDays(1));
+
+        public async Task<DeviceDailyLogDayDetailViewModel> GetDayDetail(int id, int clinicId, string clinicUserId)
+        {
+            var log = await Find(id, clinicId);
+            if (log == null)
+                return null;
+            return new DeviceDailyLogDayDetailViewModel
+            {
+                Log = mapper.Map<DeviceDailyLogViewModel>(log),
+                Lasers = mapper.Map<List<DeviceLaserViewModel>>(await Lasers(log).Include(l => l.Device).Include(l => l.Patient).OrderBy(l => l.Date).ToListAsync()),
+                Attachments = await db.Set<DeviceDailyLogAttachment>().AsNoTracking().Where(a => a.DeviceDailyLogId == id).ToListAsync()
+            };
+        }
+
+        public Task<int> GetPendingIssuesCount(int clinicId)
+        {
+            return Query(clinicId).CountAsync(l => l.StatusId == DeviceDailyLogStatusEnum.PendingReview);
+        }
+
+        public async Task<DeviceDailyLogViewModel> InsertOpeningReading(int deviceId, DateTime logDate, long reading, bool isLate, bool isInferred, string notes, int clinicId, string clinicUserId)
+        {
+            var day = logDate.Date;
+            if (!await db.Set<Device>().AnyAsync(d => d.DeviceId == deviceId && d.ClinicId == clinicId)
+                || await Query(clinicId).AnyAsync(l => l.DeviceId == deviceId && l.LogDate == day))
+                return null;
+            var log = new DeviceDailyLog
+            {
+                ClinicId = clinicId,
+                DeviceId = deviceId,
+                LogDate = day,
+                OpeningReading = reading,
+                IsLate = isLate,
+                IsInferred = isInferred,
+                OpeningNotes = notes,
+                StatusId = DeviceDailyLogStatusEnum.Open
+            };
+            Stamp(db.Add(log), "Created", clinicUserId);
+            await db.SaveChangesAsync();
+            return mapper.Map<DeviceDailyLogViewModel>(log);
+        }
+
+        public async Task<DeviceDailyLogViewModel> InsertClosingReading(int deviceDailyLogId, long reading, string notes, int clinicId, string clinicUserId)
+        {
+            var log = await Find(deviceDailyLogId, clinicId);
+            if (log == null || log.StatusId != DeviceDailyLogStatusEnum.Open || reading < log.OpeningReading)
+                return null;
+            log.RecordedShots = await Lasers(log).SumAsync(l => (long)l.Shots);
+            log.ClosingReading = reading;
+            log.ClosingNotes = notes;
+            log.ClosingDate = DateTime.Now;
+            log.Variance = reading - log.OpeningReading - log.RecordedShots;
+            log.VarianceTypeId = log.Variance == 0 ? DeviceDailyLogVarianceTypeEnum.None
+                : log.Variance > 0 ? DeviceDailyLogVarianceTypeEnum.MeterAhead : DeviceDailyLogVarianceTypeEnum.MeterBehind;
+            log.StatusId = log.Variance == 0 ? DeviceDailyLogStatusEnum.Closed : DeviceDailyLogStatusEnum.PendingReview;
+            Stamp(db.Entry(log), "Modified", clinicUserId);
+            await db.SaveChangesAsync();
+            return mapper.Map<DeviceDailyLogViewModel>(log);
+        }
+
+        public async Task<DeviceDailyLogViewModel> ResolveVariance(ResolveVarianceModel model, int clinicId, string clinicUserId)
+        {
+            var log = await Find(model.DeviceDailyLogId, clinicId);
+            if (log == null || log.StatusId != DeviceDailyLogStatusEnum.PendingReview)
+                return null;
+            log.StatusId = DeviceDailyLogStatusEnum.Resolved;
+            log.ResolutionNotes = model.ResolutionNotes;
+            log.ResolvedId = clinicUserId;
+            log.ResolvedDate = DateTime.Now;
+            await db.SaveChangesAsync();
+            return mapper.Map<DeviceDailyLogViewModel>(log);
+        }
+
+        public async Task<DeviceDailyLogAttachment> AddAttachment(int deviceDailyLogId, DeviceDailyLogReadingTypeEnum readingType, string path, string backupPath,
+            FileStorageProviderEnum provider, string fileName, long fileSize, int clinicId, string clinicUserId)
+        {
+            if (!Enum.IsDefined(readingType) || await Find(deviceDailyLogId, clinicId) == null)
+                return null;
+            var attachment = new DeviceDailyLogAttachment
+            {
+                ClinicId = clinicId,
+                DeviceDailyLogId = deviceDailyLogId,
+                ReadingTypeId = readingType,
+                Path = path,
+                BackupPath = backupPath,
+                FileStorageProviderId = provider,
+                FileName = fileName,
+                FileSize = fileSize
+            };
+            Stamp(db.Add(attachment), "Created", clinicUserId);
+            await db.SaveChangesAsync();
+            return attachment;
+        }
+
+        public Task<DeviceDailyLogAttachment> GetAttachmentById(int id, int clinicId, string clinicUserId)
+        {
+            return db.Set<DeviceDailyLogAttachment>().AsNoTracking().FirstOrDefaultAsync(a => a.DeviceDailyLogAttachmentId == id && a.ClinicId == clinicId);
+        }
+    }
+}
