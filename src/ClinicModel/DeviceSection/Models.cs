@@ -39,13 +39,11 @@ namespace ClinicModel.DeviceSection
         public string OpeningNotes { get; set; }
         public long? ClosingReading { get; set; }
         public string ClosingNotes { get; set; }
-        public DateTime? ClosingDate { get; set; }
         public long? RecordedShots { get; set; }
         public long? Variance { get; set; }
         public DeviceDailyLogVarianceTypeEnum? VarianceTypeId { get; set; }
         public DeviceDailyLogStatusEnum StatusId { get; set; }
         public string ResolutionNotes { get; set; }
-        public DateTime? ResolvedDate { get; set; }
     }
     public class DeviceLaserSearchModel : BaseSearchModel
     {

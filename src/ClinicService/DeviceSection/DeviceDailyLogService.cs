@@ -23,10 +23,6 @@ namespace ClinicService.DeviceSection
         Task<DeviceDailyLogAttachment> GetAttachmentById(int id, int clinicId, string clinicUserId);
     }
 
-    /// <summary>
-    /// A device's day: the opening reading opens it; the closing reading compares the meter's advance
-    /// with the laser shots recorded for that device and day, and a variance stays pending until resolved.
-    /// </summary>
     public class DeviceDailyLogService(ClinicDbContext db, IMapper mapper) : BaseBusinessService<DeviceDailyLog, DeviceDailyLogViewModel>(db, mapper), IDeviceDailyLogService
     {
         protected override IQueryable<DeviceDailyLog> Query(int clinicId) => base.Query(clinicId).Include(l => l.Device);
@@ -109,7 +105,6 @@ namespace ClinicService.DeviceSection
             log.RecordedShots = await Lasers(log).SumAsync(l => (long)l.Shots);
             log.ClosingReading = reading;
             log.ClosingNotes = notes;
-            log.ClosingDate = DateTime.Now;
             log.Variance = reading - log.OpeningReading - log.RecordedShots;
             log.VarianceTypeId = log.Variance == 0 ? DeviceDailyLogVarianceTypeEnum.None
                 : log.Variance > 0 ? DeviceDailyLogVarianceTypeEnum.MeterAhead : DeviceDailyLogVarianceTypeEnum.MeterBehind;
@@ -126,8 +121,7 @@ namespace ClinicService.DeviceSection
                 return null;
             log.StatusId = DeviceDailyLogStatusEnum.Resolved;
             log.ResolutionNotes = model.ResolutionNotes;
-            log.ResolvedId = clinicUserId;
-            log.ResolvedDate = DateTime.Now;
+            Stamp(db.Entry(log), "Modified", clinicUserId);
             await db.SaveChangesAsync();
             return mapper.Map<DeviceDailyLogViewModel>(log);
         }
@@ -135,7 +129,7 @@ namespace ClinicService.DeviceSection
         public async Task<DeviceDailyLogAttachment> AddAttachment(int deviceDailyLogId, DeviceDailyLogReadingTypeEnum readingType, string path, string backupPath,
             FileStorageProviderEnum provider, string fileName, long fileSize, int clinicId, string clinicUserId)
         {
-            if (!Enum.IsDefined(readingType) || await Find(deviceDailyLogId, clinicId) == null)
+            if (await Find(deviceDailyLogId, clinicId) == null)
                 return null;
             var attachment = new DeviceDailyLogAttachment
             {

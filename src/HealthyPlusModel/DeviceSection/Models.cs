@@ -23,14 +23,11 @@ namespace HealthyPlusModel.DeviceSection
         public string OpeningNotes { get; set; }
         public long? ClosingReading { get; set; }
         public string ClosingNotes { get; set; }
-        public DateTime? ClosingDate { get; set; }
         public long? RecordedShots { get; set; }
         public long? Variance { get; set; }
         public DeviceDailyLogVarianceTypeEnum? VarianceTypeId { get; set; }
         public DeviceDailyLogStatusEnum StatusId { get; set; }
         public string ResolutionNotes { get; set; }
-        public string ResolvedId { get; set; }
-        public DateTime? ResolvedDate { get; set; }
         public List<DeviceDailyLogAttachment> Attachments { get; set; }
         public string CreatedId { get; set; }
         public DateTime CreatedDate { get; set; }

@@ -18,8 +18,8 @@ namespace DraleTecCommonHelper.DraleTecFile.Services
     }
 
     /// <summary>
-    /// Drive v3 over REST: the BackupPath is the Drive file id, and the file's appProperties hold the
-    /// partType, clinic and data id it is kept under.
+    /// Drive v3 over REST. The BackupPath is "{Drive file id}/{name}"; the file's appProperties tell
+    /// the partType, clinic and data id it is kept under.
     /// </summary>
     public class GoogleDriveService(IHttpClientFactory httpClientFactory, IConfiguration configuration) : IGoogleDriveService
     {
@@ -31,62 +31,45 @@ namespace DraleTecCommonHelper.DraleTecFile.Services
             return client;
         }
 
-        private static Dictionary<string, string> Owner(int dataId, string partType, int clinicId) =>
-            new() { ["partType"] = partType, ["clinicId"] = clinicId.ToString(), ["dataId"] = dataId.ToString() };
-
-        private async Task<JsonElement?> Metadata(int dataId, string fileId, string partType, int clinicId)
-        {
-            var response = await Client().GetAsync($"drive/v3/files/{Uri.EscapeDataString(fileId)}?fields=id,name,mimeType,appProperties,webViewLink");
-            if (!response.IsSuccessStatusCode)
-                return null;
-            var file = await response.Content.ReadFromJsonAsync<JsonElement>();
-            var owner = file.TryGetProperty("appProperties", out var properties) ? properties.Deserialize<Dictionary<string, string>>() : null;
-            return owner != null && Owner(dataId, partType, clinicId).All(p => owner.GetValueOrDefault(p.Key) == p.Value) ? file : null;
-        }
+        private static string FileUrl(string backupPath) => "drive/v3/files/" + Uri.EscapeDataString(backupPath.Split('/')[0]);
 
         public async Task<FileData> UploadToGoogleDrive(DTOUploadFile file, string partType, int clinicId)
         {
             var name = Path.GetFileName(file.OriginalFileName);
             var media = new StreamContent(file.FileStream);
             media.Headers.ContentType = new MediaTypeHeaderValue(StorageFile.ContentType(name));
-            using var content = new MultipartContent("related")
-            {
-                JsonContent.Create(new { name, mimeType = media.Headers.ContentType.MediaType, appProperties = Owner(file.DataId, partType, clinicId) }),
-                media
-            };
+            var appProperties = new { partType, clinicId = clinicId.ToString(), dataId = file.DataId.ToString() };
+            using var content = new MultipartContent("related") { JsonContent.Create(new { name, appProperties }), media };
             var response = await Client().PostAsync("upload/drive/v3/files?uploadType=multipart&fields=id,webViewLink", content);
             if (!response.IsSuccessStatusCode)
                 return null;
             var created = await response.Content.ReadFromJsonAsync<JsonElement>();
-            return new FileData { Path = created.GetProperty("webViewLink").GetString(), BackupPath = created.GetProperty("id").GetString() };
+            return new FileData { Path = created.GetProperty("webViewLink").GetString(), BackupPath = $"{created.GetProperty("id").GetString()}/{name}" };
         }
 
         public async Task<FileDownloadResult> DownloadFromGoogleDrive(int dataId, string backupPath, string partType, int clinicId)
         {
-            var file = await Metadata(dataId, backupPath, partType, clinicId);
-            if (file == null)
-                return null;
-            var response = await Client().GetAsync($"drive/v3/files/{Uri.EscapeDataString(backupPath)}?alt=media", HttpCompletionOption.ResponseHeadersRead);
+            var response = await Client().GetAsync(FileUrl(backupPath) + "?alt=media", HttpCompletionOption.ResponseHeadersRead);
             if (!response.IsSuccessStatusCode)
                 return null;
             return new FileDownloadResult
             {
                 Stream = await response.Content.ReadAsStreamAsync(),
-                ContentType = file.Value.GetProperty("mimeType").GetString(),
-                FileDownloadName = file.Value.GetProperty("name").GetString()
+                ContentType = response.Content.Headers.ContentType?.ToString() ?? "application/octet-stream",
+                FileDownloadName = Path.GetFileName(backupPath)
             };
         }
 
         public async Task<bool> DeleteFile(int dataId, string backupPath, string partType, int clinicId)
         {
-            var response = await Client().DeleteAsync($"drive/v3/files/{Uri.EscapeDataString(backupPath)}");
+            var response = await Client().DeleteAsync(FileUrl(backupPath));
             return response.IsSuccessStatusCode || response.StatusCode == HttpStatusCode.NotFound;
         }
 
         public async Task<string> GetURLByFileID(PatientFileViewModel file, HttpRequest request, string partType, int clinicId)
         {
-            var metadata = await Metadata(file.PatientId, file.BackupPath, partType, clinicId);
-            return metadata?.GetProperty("webViewLink").GetString();
+            var response = await Client().GetAsync(FileUrl(file.BackupPath) + "?fields=webViewLink");
+            return response.IsSuccessStatusCode ? (await response.Content.ReadFromJsonAsync<JsonElement>()).GetProperty("webViewLink").GetString() : null;
         }
     }
 }
