@@ -58,12 +58,11 @@ public class FileDeviceTests(ApiFactory factory)
         var file = (await Post("/PatientFile/Search", new { patientId, page = 1, recordPerPage = 5 })).GetProperty("data").EnumerateArray().Single();
         var id = file.GetProperty("patientFileId").GetInt32();
         Assert.Equal((int)provider, file.GetProperty("fileStorageProviderId").GetInt32());
+        UseProvider(provider == FileStorageProviderEnum.Azure ? FileStorageProviderEnum.AWS : FileStorageProviderEnum.Azure);
         Assert.Equal("x-ray", await client.GetStringAsync($"/PatientFile/GetById/{id}"));
         var url = await client.GetStringAsync($"/PatientFile/GetURLByPatientFileId/get-url/{id}");
         Assert.Equal("x-ray", await new HttpClient().GetStringAsync(url));
         (await client.PutAsJsonAsync("/PatientFile/edit", new { patientFileId = id, name = "Scan" })).EnsureSuccessStatusCode();
-
-        UseProvider(provider == FileStorageProviderEnum.Azure ? FileStorageProviderEnum.AWS : FileStorageProviderEnum.Azure);
         (await client.DeleteAsync($"/PatientFile/delete/{id}")).EnsureSuccessStatusCode();
         Assert.False((await new HttpClient().GetAsync(url)).IsSuccessStatusCode);
 
