@@ -30,10 +30,12 @@ public class FileDeviceTests(ApiFactory factory)
         var operation = new Operation { ClinicId = 1, Name = name };
         var record = new OperationRecord { ClinicId = 1, ClinicBranchId = 1, Patient = new Patient { ClinicId = 1, FullName = name }, Operation = operation, Date = DateTime.Now };
         factory.Db(db => db.Add(record).Context.SaveChanges());
-        return (record.PatientId, record.OperationRecordId, (await Post("/Device/insert", new { name })).GetProperty("deviceId").GetInt32());
+        return (record.PatientId, record.OperationRecordId, await Id(client.PostAsJsonAsync("/Device/insert", new { name }), "deviceId"));
     }
 
     private async Task<JsonElement> Post(string path, object body) => await (await client.PostAsJsonAsync(path, body)).Json();
+
+    private static async Task<int> Id(Task<HttpResponseMessage> response, string key) => (await (await response).Json()).GetProperty(key).GetInt32();
 
     private async Task<HttpResponseMessage> Form(string path, string file, params (string, object)[] fields)
     {
@@ -67,9 +69,8 @@ public class FileDeviceTests(ApiFactory factory)
         Assert.False((await new HttpClient().GetAsync(url)).IsSuccessStatusCode);
 
         UseProvider(provider);
-        var logId = (await (await Form("/DeviceDailyLog/InsertOpeningReading", "meter", ("DeviceId", deviceId), ("LogDate", "2026-03-01"), ("Reading", 10))).Json()).GetProperty("deviceDailyLogId").GetInt32();
-        var photo = await (await Form("/DeviceDailyLog/UploadReadingPhoto", "closing", ("DeviceDailyLogId", logId), ("ReadingTypeId", 1))).Json();
-        var photoId = photo.GetProperty("deviceDailyLogAttachmentId").GetInt32();
+        var logId = await Id(Form("/DeviceDailyLog/InsertOpeningReading", "meter", ("DeviceId", deviceId), ("LogDate", "2026-03-01"), ("Reading", 10)), "deviceDailyLogId");
+        var photoId = await Id(Form("/DeviceDailyLog/UploadReadingPhoto", "closing", ("DeviceDailyLogId", logId), ("ReadingTypeId", 1)), "deviceDailyLogAttachmentId");
         Assert.Equal("closing", await client.GetStringAsync($"/DeviceDailyLog/GetAttachment/get-attachment/{photoId}"));
         url = await client.GetStringAsync($"/DeviceDailyLog/GetAttachmentUrl/get-attachment-url/{photoId}");
         Assert.Equal("closing", await new HttpClient().GetStringAsync(url));
@@ -80,7 +81,7 @@ public class FileDeviceTests(ApiFactory factory)
     {
         var (patientId, recordId, deviceId) = await Setup("Laser patient");
         var shot = new { deviceLaserId = 0, deviceId, operationRecordId = recordId, patientId, date = "2026-04-02T10:00:00", shots = 120 };
-        var id = (await Post("/DeviceLaser/insert", shot)).GetProperty("deviceLaserId").GetInt32();
+        var id = await Id(client.PostAsJsonAsync("/DeviceLaser/insert", shot), "deviceLaserId");
         await Post("/DeviceLaser/insert", shot with { shots = 80 });
         (await client.PutAsJsonAsync("/DeviceLaser/edit", shot with { deviceLaserId = id, shots = 150 })).EnsureSuccessStatusCode();
         Assert.Equal(HttpStatusCode.BadRequest, (await client.PostAsJsonAsync("/DeviceLaser/insert", shot with { patientId = patientId + 1 })).StatusCode);
@@ -101,9 +102,9 @@ public class FileDeviceTests(ApiFactory factory)
         var (patientId, recordId, deviceId) = await Setup("Meter patient");
         await Post("/DeviceLaser/insert", new { deviceId, operationRecordId = recordId, patientId, date = "2026-05-03T09:00:00", shots = 30 });
         var opening = () => Form("/DeviceDailyLog/InsertOpeningReading", null, ("DeviceId", deviceId), ("LogDate", "2026-05-03"), ("Reading", 1000));
-        var logId = (await (await opening()).Json()).GetProperty("deviceDailyLogId").GetInt32();
+        var logId = await Id(opening(), "deviceDailyLogId");
         var closing = (long reading) => Form("/DeviceDailyLog/InsertClosingReading", null, ("DeviceDailyLogId", logId), ("Reading", reading));
-        var pending = async () => (await (await client.GetAsync("/DeviceDailyLog/GetPendingIssuesCount/pending-issues-count")).Json()).GetProperty("count").GetInt32();
+        var pending = () => Id(client.GetAsync("/DeviceDailyLog/GetPendingIssuesCount/pending-issues-count"), "count");
         var resolve = () => client.PostAsJsonAsync("/DeviceDailyLog/ResolveVariance", new { deviceDailyLogId = logId });
         var before = await pending();
         Assert.Equal([HttpStatusCode.BadRequest, HttpStatusCode.BadRequest, HttpStatusCode.BadRequest], [(await opening()).StatusCode, (await closing(900)).StatusCode, (await resolve()).StatusCode]);
@@ -117,7 +118,7 @@ public class FileDeviceTests(ApiFactory factory)
         Assert.Contains(board.EnumerateArray(), d => d.GetProperty("deviceId").GetInt32() == deviceId && d.GetProperty("log").GetProperty("deviceDailyLogId").GetInt32() == logId);
         Assert.Equal(1, (await Post("/DeviceDailyLog/Search", new { deviceId, statusId = 2, page = 1, recordPerPage = 5 })).GetProperty("total").GetInt32());
 
-        Assert.Equal(3, (await (await resolve()).Json()).GetProperty("statusId").GetInt32());
+        Assert.Equal(3, await Id(resolve(), "statusId"));
         Assert.Equal(before, await pending());
     }
 }
