@@ -8,7 +8,6 @@ using HealthyPlusCore.Enums.Table;
 using DraleTecCommonHelper.DraleTecFile.Services;
 using HealthyPlusModel.OperationRecordSection;
 using HealthyPlusModel.OperationSection;
-using HealthyPlusCore.Enums.Binder;
 
 namespace ClinicServer.Controllers.OperationRecordSection
 {

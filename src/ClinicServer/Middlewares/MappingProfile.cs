@@ -249,6 +249,7 @@ namespace ClinicServer.Middlewares
             // its id.
             CreateMap<OperationRecordViewModel, OperationRecord>()
              .ForMember(dest => dest.Company, opt => opt.Ignore())
+             .ForMember(dest => dest.OperationRecordReceipts, opt => opt.Ignore())
              .ReverseMap()
              .ForMember(dest => dest.PatientCompanyId, opt => opt.MapFrom(src => src.Patient.CompanyId ));
                           
@@ -258,6 +259,8 @@ namespace ClinicServer.Middlewares
             CreateMap<OperationRecordDrugViewModel, OperationRecordDrug>().ReverseMap();
             CreateMap<OperationRecordReceiptViewModel, OperationRecordReceipt>().ReverseMap();
             CreateMap<ReturnedOperationRecordReceiptViewModel, ReturnedOperationRecordReceipt>().ReverseMap();
+            CreateMap<OperationFollowUpMessageTemplateViewModel, OperationFollowUpMessageTemplate>().ReverseMap();
+            CreateMap<OperationRecordScheduledMessageViewModel, OperationRecordScheduledMessage>().ReverseMap();
             CreateMap<PrescriptionDrugViewModel, PrescriptionDrug>().ReverseMap();
             CreateMap<MedicineDoseViewModel, MedicineDose>().ReverseMap();
             CreateMap<OperationRecordPrescriptionViewModel, OperationRecordPrescription>().ReverseMap();

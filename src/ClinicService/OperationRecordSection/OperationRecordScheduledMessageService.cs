@@ -1,0 +1,58 @@
+using AutoMapper;
+using ClinicModel.OperationRecordSection;
+using HealthyPlusCore;
+using HealthyPlusModel;
+using HealthyPlusModel.OperationRecordSection;
+using Microsoft.EntityFrameworkCore;
+
+namespace ClinicService.OperationRecordSection
+{
+    public interface IOperationRecordScheduledMessageService
+    {
+        Task<OperationRecordScheduledMessageViewModel> Schedule(ScheduleOperationFollowUpMessageModel model, int clinicId, string clinicUserId);
+        Task<bool> Cancel(int id, int clinicId, string clinicUserId);
+        Task<List<OperationRecordScheduledMessageViewModel>> GetActiveForOperationRecord(int operationRecordId, int clinicId, string clinicUserId);
+    }
+
+    /// <summary>
+    /// Follow-up messages kept for sending to the patient's mobile at their send date: a template's text
+    /// sent its days after the operation, or a text given with its date.
+    /// </summary>
+    public class OperationRecordScheduledMessageService(ClinicDbContext db, IMapper mapper)
+        : BaseBusinessService<OperationRecordScheduledMessage, OperationRecordScheduledMessageViewModel>(db, mapper), IOperationRecordScheduledMessageService
+    {
+        public async Task<OperationRecordScheduledMessageViewModel> Schedule(ScheduleOperationFollowUpMessageModel model, int clinicId, string clinicUserId)
+        {
+            var record = await db.Set<OperationRecord>().Include(r => r.Patient).FirstOrDefaultAsync(r => r.OperationRecordId == model.OperationRecordId && r.ClinicId == clinicId);
+            var template = await db.Set<OperationFollowUpMessageTemplate>()
+                .FirstOrDefaultAsync(t => t.OperationFollowUpMessageTemplateId == model.OperationFollowUpMessageTemplateId && t.ClinicId == clinicId);
+            var text = template?.Text ?? model.Message;
+            if (record == null || (model.OperationFollowUpMessageTemplateId != null && template == null) || string.IsNullOrWhiteSpace(text) || string.IsNullOrWhiteSpace(record.Patient.Mobile))
+                return null;
+            return await Insert(new OperationRecordScheduledMessageViewModel
+            {
+                OperationRecordId = record.OperationRecordId,
+                OperationFollowUpMessageTemplateId = template?.OperationFollowUpMessageTemplateId,
+                Message = text,
+                Mobile = record.Patient.Mobile,
+                SendDate = model.SendDate ?? record.Date.AddDays(template?.DaysAfter ?? 0)
+            }, clinicId, clinicUserId);
+        }
+
+        public async Task<bool> Cancel(int id, int clinicId, string clinicUserId)
+        {
+            var message = await Find(id, clinicId);
+            if (message == null || message.IsCancelled)
+                return false;
+            message.IsCancelled = true;
+            await db.SaveChangesAsync();
+            return true;
+        }
+
+        public async Task<List<OperationRecordScheduledMessageViewModel>> GetActiveForOperationRecord(int operationRecordId, int clinicId, string clinicUserId)
+        {
+            return mapper.Map<List<OperationRecordScheduledMessageViewModel>>(await Query(clinicId)
+                .Where(m => m.OperationRecordId == operationRecordId && !m.IsCancelled).OrderBy(m => m.SendDate).ToListAsync());
+        }
+    }
+}

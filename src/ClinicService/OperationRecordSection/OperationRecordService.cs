@@ -1,0 +1,197 @@
+using System.Net;
+using AutoMapper;
+using ClinicModel.DoctorsPaymentSection;
+using ClinicModel.OperationRecordSection;
+using ClinicService.ClinicSection.Helper;
+using ClinicService.MedicalStaffSection;
+using ClinicService.OperationRecordSection.Helper;
+using DraleTecCommonHelper.DraleTecFile.Services;
+using HealthyPlusCore;
+using HealthyPlusCore.Enums;
+using HealthyPlusCore.Models;
+using HealthyPlusModel;
+using HealthyPlusModel.OperationRecordSection;
+using Microsoft.EntityFrameworkCore;
+
+namespace ClinicService.OperationRecordSection
+{
+    public interface IOperationRecordService : IBaseBusinessService<OperationRecord, OperationRecordViewModel>
+    {
+        Task<bool> InsertList(List<OperationRecordViewModel> list, int clinicId, string clinicUserId);
+        Task<SearchResponseViewModel> Search(OperationRecordSearchModel model, int clinicId, string clinicUserId);
+        Task<OperationRecordTotalViewModel> SearchTotal(OperationRecordSearchModel model, int clinicId, string clinicUserId);
+        Task<OperationRecordViewModel> ChangeIsDoctorCase(int operationRecordId, bool isDoctorCase, int clinicId, string clinicUserId);
+        Task<string> ExportOperationRecordReport(OperationRecordSearchModel model, int clinicId, string clinicUserId, string lang);
+        Task<string> PrintOperationRecordLabel(int id, int clinicId, string clinicUserId);
+        Task<string> PrintOperationRecordReceipt(int id, int clinicId, string clinicUserId);
+        Task<string> PrintOperationRecordTicket(int id, int clinicId, string clinicUserId);
+        Task<OperationRecordPaymentsViewModel> GetPaymentsOfOperationRecord(int id, int clinicId, string clinicUserId);
+        Task<List<ReturnedOperationRecordReceiptViewModel>> RefundFullProcedure(RefundFullProcedureModel model, int clinicId, string clinicUserId);
+        Task<OperationRecordPaymentsViewModel> FixPaymentAllocation(int operationRecordId, int clinicId, string clinicUserId);
+    }
+
+    /// <summary>
+    /// Operation records with their drugs and receipts; saving one also moves its receipts' cash, computes the
+    /// doctor's share and spreads the receipts over the record's cost.
+    /// </summary>
+    public class OperationRecordService(ClinicDbContext db, IMapper mapper, IOperationRecordInsertHelper insertHelper, IOperationRecordEditHelper editHelper,
+        IOperationRecordSearchHelper searchHelper, IDoctorOperationRatioService ratioService, IMoneyTransactionHelper moneyHelper, IFileHelper fileHelper)
+        : BaseBusinessService<OperationRecord, OperationRecordViewModel>(db, mapper), IOperationRecordService
+    {
+        protected override IQueryable<OperationRecord> Query(int clinicId)
+        {
+            return base.Query(clinicId).Include(r => r.Patient).Include(r => r.Operation).Include(r => r.Doctor).Include(r => r.Nurse)
+                .Include(r => r.OperationRecordDrugs).Include(r => r.OperationRecordReceipts);
+        }
+
+        public override Task<OperationRecordViewModel> Insert(OperationRecordViewModel model, int clinicId, string clinicUserId)
+        {
+            return SaveOne(model, false, clinicId, clinicUserId);
+        }
+
+        public override Task<OperationRecordViewModel> Edit(OperationRecordViewModel model, int clinicId, string clinicUserId)
+        {
+            return SaveOne(model, true, clinicId, clinicUserId);
+        }
+
+        public async Task<bool> InsertList(List<OperationRecordViewModel> list, int clinicId, string clinicUserId)
+        {
+            await using var transaction = await db.Database.BeginTransactionAsync();
+            foreach (var model in list ?? [])
+            {
+                if (await Save(model, false, clinicId, clinicUserId) == 0)
+                    return false;
+            }
+            await transaction.CommitAsync();
+            return true;
+        }
+
+        private async Task<OperationRecordViewModel> SaveOne(OperationRecordViewModel model, bool edit, int clinicId, string clinicUserId)
+        {
+            await using var transaction = await db.Database.BeginTransactionAsync();
+            var id = await Save(model, edit, clinicId, clinicUserId);
+            if (id == 0)
+                return null;
+            await transaction.CommitAsync();
+            return await GetById(id, clinicId, clinicUserId);
+        }
+
+        private async Task<int> Save(OperationRecordViewModel model, bool edit, int clinicId, string clinicUserId)
+        {
+            if (!await insertHelper.Valid(model, clinicId))
+                return 0;
+            model.OperationRecordDrugs?.ForEach(d => d.OperationRecordDrugId = 0);
+            var saved = edit ? await base.Edit(model, clinicId, clinicUserId) : await base.Insert(model, clinicId, clinicUserId);
+            if (saved == null)
+                return 0;
+            var record = await Find(saved.OperationRecordId, clinicId);
+            return await insertHelper.SaveReceipts(record, model.OperationRecordReceipts, clinicId, clinicUserId)
+                && await ratioService.UpdateDoctorRatio(record.OperationRecordId, clinicId, clinicUserId)
+                && await editHelper.Payments(record.OperationRecordId, clinicId, true) != null ? record.OperationRecordId : 0;
+        }
+
+        public override async Task<bool> Delete(int id, int clinicId, string clinicUserId)
+        {
+            var receipts = await db.Set<OperationRecordReceipt>().Where(r => r.OperationRecordId == id && r.ClinicId == clinicId).Select(r => r.OperationRecordReceiptId).ToListAsync();
+            var returns = await db.Set<ReturnedOperationRecordReceipt>().Where(x => receipts.Contains(x.OperationRecordReceiptId)).Select(x => x.ReturnedOperationRecordReceiptId).ToListAsync();
+            await using var transaction = await db.Database.BeginTransactionAsync();
+            if (!await base.Delete(id, clinicId, clinicUserId))
+                return false;
+            foreach (var receiptId in receipts)
+                await moneyHelper.Remove(MoneyTransactionTypeEnum.OperationRecordReceipt, receiptId, clinicId);
+            foreach (var returnId in returns)
+                await moneyHelper.Remove(MoneyTransactionTypeEnum.ReturnedOperationRecordReceipt, returnId, clinicId);
+            await transaction.CommitAsync();
+            return true;
+        }
+
+        public Task<SearchResponseViewModel> Search(OperationRecordSearchModel model, int clinicId, string clinicUserId)
+        {
+            return Page(searchHelper.Filter(Query(clinicId), model).OrderByDescending(r => r.Date).ThenByDescending(r => r.OperationRecordId), model);
+        }
+
+        public async Task<OperationRecordTotalViewModel> SearchTotal(OperationRecordSearchModel model, int clinicId, string clinicUserId)
+        {
+            return await searchHelper.Filter(base.Query(clinicId), model).GroupBy(r => 1)
+                .Select(g => new OperationRecordTotalViewModel { Count = g.Count(), Price = g.Sum(r => r.Price), Discount = g.Sum(r => r.Discount), Paid = g.Sum(r => r.Paid) })
+                .FirstOrDefaultAsync() ?? new OperationRecordTotalViewModel();
+        }
+
+        public async Task<OperationRecordViewModel> ChangeIsDoctorCase(int operationRecordId, bool isDoctorCase, int clinicId, string clinicUserId)
+        {
+            var record = await Find(operationRecordId, clinicId);
+            if (record == null)
+                return null;
+            record.IsDoctorCase = isDoctorCase;
+            Stamp(db.Entry(record), "Modified", clinicUserId);
+            await db.SaveChangesAsync();
+            return mapper.Map<OperationRecordViewModel>(record);
+        }
+
+        public async Task<string> ExportOperationRecordReport(OperationRecordSearchModel model, int clinicId, string clinicUserId, string lang)
+        {
+            var records = mapper.Map<List<OperationRecordViewModel>>(await searchHelper.Filter(Query(clinicId), model).OrderBy(r => r.Date).ToListAsync());
+            return await fileHelper.WriteReport("OperationRecords.xls", ["No.", "Date", "Patient", "Operation", "Doctor", "Price", "Discount", "Paid", "Remaining"],
+                records.Select(r => new object[] { r.OperationRecordId, r.Date, r.PatientFullName, r.OperationName, r.DoctorName, r.Price, r.Discount, r.Paid, r.Remaining }));
+        }
+
+        public Task<string> PrintOperationRecordLabel(int id, int clinicId, string clinicUserId)
+        {
+            return Print(id, "Label", clinicId, r => [("No.", r.OperationRecordId), ("Patient", r.PatientFullName), ("Operation", r.OperationName), ("Date", r.Date.ToString("yyyy-MM-dd"))]);
+        }
+
+        public Task<string> PrintOperationRecordTicket(int id, int clinicId, string clinicUserId)
+        {
+            return Print(id, "Ticket", clinicId, r => [("No.", r.OperationRecordId), ("Patient", r.PatientFullName), ("Mobile", r.PatientMobile),
+                ("Operation", r.OperationName), ("Doctor", r.DoctorName), ("Nurse", r.NurseName), ("Date", r.Date.ToString("yyyy-MM-dd HH:mm"))]);
+        }
+
+        public Task<string> PrintOperationRecordReceipt(int id, int clinicId, string clinicUserId)
+        {
+            return Print(id, "Receipt", clinicId, r => [("No.", r.OperationRecordId), ("Patient", r.PatientFullName), ("Operation", r.OperationName),
+                ("Price", r.Price), ("Discount", r.Discount), .. r.OperationRecordReceipts.Select(p => ($"{p.Date:yyyy-MM-dd} {p.PaymentMethod}", (object)p.Amount)),
+                ("Paid", r.Paid), ("Remaining", r.Remaining)]);
+        }
+
+        private async Task<string> Print(int id, string title, int clinicId, Func<OperationRecordViewModel, List<(string, object)>> lines)
+        {
+            var record = await GetById(id, clinicId, null);
+            if (record == null)
+                return null;
+            var rows = string.Concat(lines(record).Select(l => $"<tr><th>{WebUtility.HtmlEncode(l.Item1)}</th><td>{WebUtility.HtmlEncode(l.Item2?.ToString())}</td></tr>"));
+            return await fileHelper.WriteFile($"{title}.html", $"<html><head><meta charset='utf-8' /></head><body><h3>{title}</h3><table>{rows}</table></body></html>");
+        }
+
+        public Task<OperationRecordPaymentsViewModel> GetPaymentsOfOperationRecord(int id, int clinicId, string clinicUserId)
+        {
+            return editHelper.Payments(id, clinicId, false);
+        }
+
+        public Task<OperationRecordPaymentsViewModel> FixPaymentAllocation(int operationRecordId, int clinicId, string clinicUserId)
+        {
+            return editHelper.Payments(operationRecordId, clinicId, true);
+        }
+
+        public async Task<List<ReturnedOperationRecordReceiptViewModel>> RefundFullProcedure(RefundFullProcedureModel model, int clinicId, string clinicUserId)
+        {
+            var record = await Find(model.OperationRecordId, clinicId);
+            if (record == null)
+                return null;
+            await using var transaction = await db.Database.BeginTransactionAsync();
+            var refunds = new List<ReturnedOperationRecordReceipt>();
+            foreach (var receipt in record.OperationRecordReceipts)
+            {
+                var amount = await editHelper.Returnable(receipt.OperationRecordReceiptId, clinicId) ?? 0;
+                if (amount <= 0)
+                    continue;
+                var returned = new ReturnedOperationRecordReceipt { ClinicId = clinicId, OperationRecordReceiptId = receipt.OperationRecordReceiptId, Amount = amount,
+                    Date = model.Date ?? DateTime.Now, Note = model.Note, CreatedId = clinicUserId, CreatedDate = DateTime.Now };
+                if (!await editHelper.SaveReturn(returned, clinicId, clinicUserId))
+                    return null;
+                refunds.Add(returned);
+            }
+            await transaction.CommitAsync();
+            return mapper.Map<List<ReturnedOperationRecordReceiptViewModel>>(refunds);
+        }
+    }
+}
