@@ -28,14 +28,12 @@ namespace ClinicModel.OperationRecordSection
     public class OperationRecordReceiptViewModel
     {
         public int OperationRecordReceiptId { get; set; }
-        public int OperationRecordId { get; set; }
         public decimal Amount { get; set; }
         public decimal Allocated { get; set; }
         public decimal Returned { get; set; }
         public PaymentMethodEnum PaymentMethod { get; set; }
         public int? ClinicLockerId { get; set; }
         public DateTime Date { get; set; }
-        public string Note { get; set; }
     }
     public class OperationRecordPaymentsViewModel
     {
@@ -91,7 +89,6 @@ namespace ClinicModel.OperationRecordSection
         public bool IsDoctorCase { get; set; }
         public decimal Paid { get; set; }
         public decimal Remaining => Price - Discount - Paid;
-        public string Note { get; set; }
         public List<OperationRecordDrugViewModel> OperationRecordDrugs { get; set; }
         public List<OperationRecordReceiptViewModel> OperationRecordReceipts { get; set; }
     }
@@ -103,7 +100,6 @@ namespace ClinicModel.OperationRecordSection
         public int OperationRecordReceiptId { get; set; }
         public decimal Amount { get; set; }
         public DateTime Date { get; set; }
-        public string Note { get; set; }
     }
     public class ScheduleOperationFollowUpMessageModel
     {
@@ -116,10 +112,8 @@ namespace ClinicModel.OperationRecordSection
     {
         public int OperationRecordScheduledMessageId { get; set; }
         public int OperationRecordId { get; set; }
-        public int? OperationFollowUpMessageTemplateId { get; set; }
         public string Message { get; set; }
         public string Mobile { get; set; }
         public DateTime SendDate { get; set; }
-        public bool IsCancelled { get; set; }
     }
 }

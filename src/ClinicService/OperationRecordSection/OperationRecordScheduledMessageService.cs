@@ -15,8 +15,8 @@ namespace ClinicService.OperationRecordSection
     }
 
     /// <summary>
-    /// Follow-up messages kept for sending to the patient's mobile at their send date: a template's text
-    /// sent its days after the operation, or a text given with its date.
+    /// Follow-up messages kept for the patient's mobile: a template's text sent its days after the operation,
+    /// or a text given with its send date.
     /// </summary>
     public class OperationRecordScheduledMessageService(ClinicDbContext db, IMapper mapper)
         : BaseBusinessService<OperationRecordScheduledMessage, OperationRecordScheduledMessageViewModel>(db, mapper), IOperationRecordScheduledMessageService
@@ -26,17 +26,14 @@ namespace ClinicService.OperationRecordSection
             var record = await db.Set<OperationRecord>().Include(r => r.Patient).FirstOrDefaultAsync(r => r.OperationRecordId == model.OperationRecordId && r.ClinicId == clinicId);
             var template = await db.Set<OperationFollowUpMessageTemplate>()
                 .FirstOrDefaultAsync(t => t.OperationFollowUpMessageTemplateId == model.OperationFollowUpMessageTemplateId && t.ClinicId == clinicId);
-            var text = template?.Text ?? model.Message;
-            if (record == null || (model.OperationFollowUpMessageTemplateId != null && template == null) || string.IsNullOrWhiteSpace(text) || string.IsNullOrWhiteSpace(record.Patient.Mobile))
+            var message = new OperationRecordScheduledMessage { ClinicId = clinicId, OperationRecordId = model.OperationRecordId, Message = template?.Text ?? model.Message,
+                OperationFollowUpMessageTemplateId = model.OperationFollowUpMessageTemplateId, Mobile = record?.Patient.Mobile };
+            if (record == null || (model.OperationFollowUpMessageTemplateId != null && template == null) || string.IsNullOrWhiteSpace(message.Message) || string.IsNullOrWhiteSpace(message.Mobile))
                 return null;
-            return await Insert(new OperationRecordScheduledMessageViewModel
-            {
-                OperationRecordId = record.OperationRecordId,
-                OperationFollowUpMessageTemplateId = template?.OperationFollowUpMessageTemplateId,
-                Message = text,
-                Mobile = record.Patient.Mobile,
-                SendDate = model.SendDate ?? record.Date.AddDays(template?.DaysAfter ?? 0)
-            }, clinicId, clinicUserId);
+            message.SendDate = model.SendDate ?? record.Date.AddDays(template?.DaysAfter ?? 0);
+            db.Add(message);
+            await db.SaveChangesAsync();
+            return mapper.Map<OperationRecordScheduledMessageViewModel>(message);
         }
 
         public async Task<bool> Cancel(int id, int clinicId, string clinicUserId)

@@ -30,10 +30,6 @@ namespace ClinicService.OperationRecordSection
         Task<OperationRecordPaymentsViewModel> FixPaymentAllocation(int operationRecordId, int clinicId, string clinicUserId);
     }
 
-    /// <summary>
-    /// Operation records with their drugs and receipts; saving one also moves its receipts' cash, computes the
-    /// doctor's share and spreads the receipts over the record's cost.
-    /// </summary>
     public class OperationRecordService(ClinicDbContext db, IMapper mapper, IOperationRecordInsertHelper insertHelper, IOperationRecordEditHelper editHelper,
         IOperationRecordSearchHelper searchHelper, IDoctorOperationRatioService ratioService, IMoneyTransactionHelper moneyHelper, IFileHelper fileHelper)
         : BaseBusinessService<OperationRecord, OperationRecordViewModel>(db, mapper), IOperationRecordService
@@ -44,64 +40,60 @@ namespace ClinicService.OperationRecordSection
                 .Include(r => r.OperationRecordDrugs).Include(r => r.OperationRecordReceipts);
         }
 
-        public override Task<OperationRecordViewModel> Insert(OperationRecordViewModel model, int clinicId, string clinicUserId)
+        public override async Task<OperationRecordViewModel> Insert(OperationRecordViewModel model, int clinicId, string clinicUserId)
         {
-            return SaveOne(model, false, clinicId, clinicUserId);
+            return await InsertList([model], clinicId, clinicUserId) ? await GetById(model.OperationRecordId, clinicId, clinicUserId) : null;
         }
 
-        public override Task<OperationRecordViewModel> Edit(OperationRecordViewModel model, int clinicId, string clinicUserId)
+        public override async Task<OperationRecordViewModel> Edit(OperationRecordViewModel model, int clinicId, string clinicUserId)
         {
-            return SaveOne(model, true, clinicId, clinicUserId);
+            await using var transaction = await db.Database.BeginTransactionAsync();
+            if (!await Save(model, true, clinicId, clinicUserId))
+                return null;
+            await transaction.CommitAsync();
+            return await GetById(model.OperationRecordId, clinicId, clinicUserId);
         }
 
         public async Task<bool> InsertList(List<OperationRecordViewModel> list, int clinicId, string clinicUserId)
         {
             await using var transaction = await db.Database.BeginTransactionAsync();
-            foreach (var model in list ?? [])
+            foreach (var model in list)
             {
-                if (await Save(model, false, clinicId, clinicUserId) == 0)
+                if (!await Save(model, false, clinicId, clinicUserId))
                     return false;
             }
             await transaction.CommitAsync();
             return true;
         }
 
-        private async Task<OperationRecordViewModel> SaveOne(OperationRecordViewModel model, bool edit, int clinicId, string clinicUserId)
-        {
-            await using var transaction = await db.Database.BeginTransactionAsync();
-            var id = await Save(model, edit, clinicId, clinicUserId);
-            if (id == 0)
-                return null;
-            await transaction.CommitAsync();
-            return await GetById(id, clinicId, clinicUserId);
-        }
-
-        private async Task<int> Save(OperationRecordViewModel model, bool edit, int clinicId, string clinicUserId)
+        /// <summary>
+        /// Saves the record and its drugs, makes its receipts the given ones with their cash, then computes the
+        /// doctor's share and spreads the receipts over its cost. The saved id is put back into the model.
+        /// </summary>
+        private async Task<bool> Save(OperationRecordViewModel model, bool edit, int clinicId, string clinicUserId)
         {
             if (!await insertHelper.Valid(model, clinicId))
-                return 0;
+                return false;
             model.OperationRecordDrugs?.ForEach(d => d.OperationRecordDrugId = 0);
             var saved = edit ? await base.Edit(model, clinicId, clinicUserId) : await base.Insert(model, clinicId, clinicUserId);
             if (saved == null)
-                return 0;
-            var record = await Find(saved.OperationRecordId, clinicId);
-            return await insertHelper.SaveReceipts(record, model.OperationRecordReceipts, clinicId, clinicUserId)
-                && await ratioService.UpdateDoctorRatio(record.OperationRecordId, clinicId, clinicUserId)
-                && await editHelper.Payments(record.OperationRecordId, clinicId, true) != null ? record.OperationRecordId : 0;
+                return false;
+            model.OperationRecordId = saved.OperationRecordId;
+            return await insertHelper.SaveReceipts(await Find(saved.OperationRecordId, clinicId), model.OperationRecordReceipts, clinicId, clinicUserId)
+                && await ratioService.UpdateDoctorRatio(saved.OperationRecordId, clinicId, clinicUserId)
+                && await editHelper.Payments(saved.OperationRecordId, clinicId, true) != null;
         }
 
         public override async Task<bool> Delete(int id, int clinicId, string clinicUserId)
         {
             var receipts = await db.Set<OperationRecordReceipt>().Where(r => r.OperationRecordId == id && r.ClinicId == clinicId).Select(r => r.OperationRecordReceiptId).ToListAsync();
             var returns = await db.Set<ReturnedOperationRecordReceipt>().Where(x => receipts.Contains(x.OperationRecordReceiptId)).Select(x => x.ReturnedOperationRecordReceiptId).ToListAsync();
-            await using var transaction = await db.Database.BeginTransactionAsync();
             if (!await base.Delete(id, clinicId, clinicUserId))
                 return false;
             foreach (var receiptId in receipts)
                 await moneyHelper.Remove(MoneyTransactionTypeEnum.OperationRecordReceipt, receiptId, clinicId);
             foreach (var returnId in returns)
                 await moneyHelper.Remove(MoneyTransactionTypeEnum.ReturnedOperationRecordReceipt, returnId, clinicId);
-            await transaction.CommitAsync();
             return true;
         }
 
@@ -123,7 +115,6 @@ namespace ClinicService.OperationRecordSection
             if (record == null)
                 return null;
             record.IsDoctorCase = isDoctorCase;
-            Stamp(db.Entry(record), "Modified", clinicUserId);
             await db.SaveChangesAsync();
             return mapper.Map<OperationRecordViewModel>(record);
         }
@@ -137,20 +128,19 @@ namespace ClinicService.OperationRecordSection
 
         public Task<string> PrintOperationRecordLabel(int id, int clinicId, string clinicUserId)
         {
-            return Print(id, "Label", clinicId, r => [("No.", r.OperationRecordId), ("Patient", r.PatientFullName), ("Operation", r.OperationName), ("Date", r.Date.ToString("yyyy-MM-dd"))]);
+            return Print(id, "Label", clinicId, r => [("No.", r.OperationRecordId), ("Patient", r.PatientFullName), ("Operation", r.OperationName), ("Date", r.Date.ToString("d"))]);
         }
 
         public Task<string> PrintOperationRecordTicket(int id, int clinicId, string clinicUserId)
         {
             return Print(id, "Ticket", clinicId, r => [("No.", r.OperationRecordId), ("Patient", r.PatientFullName), ("Mobile", r.PatientMobile),
-                ("Operation", r.OperationName), ("Doctor", r.DoctorName), ("Nurse", r.NurseName), ("Date", r.Date.ToString("yyyy-MM-dd HH:mm"))]);
+                ("Operation", r.OperationName), ("Doctor", r.DoctorName), ("Nurse", r.NurseName), ("Date", r.Date.ToString("g"))]);
         }
 
         public Task<string> PrintOperationRecordReceipt(int id, int clinicId, string clinicUserId)
         {
-            return Print(id, "Receipt", clinicId, r => [("No.", r.OperationRecordId), ("Patient", r.PatientFullName), ("Operation", r.OperationName),
-                ("Price", r.Price), ("Discount", r.Discount), .. r.OperationRecordReceipts.Select(p => ($"{p.Date:yyyy-MM-dd} {p.PaymentMethod}", (object)p.Amount)),
-                ("Paid", r.Paid), ("Remaining", r.Remaining)]);
+            return Print(id, "Receipt", clinicId, r => [("No.", r.OperationRecordId), ("Patient", r.PatientFullName), ("Operation", r.OperationName), ("Price", r.Price),
+                ("Discount", r.Discount), .. r.OperationRecordReceipts.Select(p => ($"{p.Date:d} {p.PaymentMethod}", (object)p.Amount)), ("Paid", r.Paid), ("Remaining", r.Remaining)]);
         }
 
         private async Task<string> Print(int id, string title, int clinicId, Func<OperationRecordViewModel, List<(string, object)>> lines)
@@ -181,17 +171,14 @@ namespace ClinicService.OperationRecordSection
             var refunds = new List<ReturnedOperationRecordReceipt>();
             foreach (var receipt in record.OperationRecordReceipts)
             {
-                var amount = await editHelper.Returnable(receipt.OperationRecordReceiptId, clinicId) ?? 0;
-                if (amount <= 0)
-                    continue;
-                var returned = new ReturnedOperationRecordReceipt { ClinicId = clinicId, OperationRecordReceiptId = receipt.OperationRecordReceiptId, Amount = amount,
-                    Date = model.Date ?? DateTime.Now, Note = model.Note, CreatedId = clinicUserId, CreatedDate = DateTime.Now };
-                if (!await editHelper.SaveReturn(returned, clinicId, clinicUserId))
+                var returned = new ReturnedOperationRecordReceipt { ClinicId = clinicId, OperationRecordReceiptId = receipt.OperationRecordReceiptId,
+                    Amount = await editHelper.Returnable(receipt.OperationRecordReceiptId, clinicId) ?? 0 };
+                if (returned.Amount > 0 && !await editHelper.SaveReturn(returned, clinicId, clinicUserId))
                     return null;
                 refunds.Add(returned);
             }
             await transaction.CommitAsync();
-            return mapper.Map<List<ReturnedOperationRecordReceiptViewModel>>(refunds);
+            return mapper.Map<List<ReturnedOperationRecordReceiptViewModel>>(refunds.Where(r => r.Amount > 0));
         }
     }
 }

@@ -25,11 +25,9 @@ namespace ClinicService.OperationRecordSection
 
         public override Task<ReturnedOperationRecordReceiptViewModel> Insert(ReturnedOperationRecordReceiptViewModel model, int clinicId, string clinicUserId)
         {
+            model.ReturnedOperationRecordReceiptId = 0;
             var returned = mapper.Map<ReturnedOperationRecordReceipt>(model);
-            returned.ReturnedOperationRecordReceiptId = 0;
             returned.ClinicId = clinicId;
-            returned.CreatedId = clinicUserId;
-            returned.CreatedDate = DateTime.Now;
             return Save(returned, clinicId, clinicUserId);
         }
 
@@ -38,12 +36,8 @@ namespace ClinicService.OperationRecordSection
             var returned = await Find(model.ReturnedOperationRecordReceiptId, clinicId);
             if (returned == null)
                 return null;
-            returned.Amount = model.Amount;
-            returned.Date = model.Date;
-            returned.Note = model.Note;
-            returned.ModifiedId = clinicUserId;
-            returned.ModifiedDate = DateTime.Now;
-            return await Save(returned, clinicId, clinicUserId);
+            model.OperationRecordReceiptId = returned.OperationRecordReceiptId;
+            return await Save(mapper.Map(model, returned), clinicId, clinicUserId);
         }
 
         private async Task<ReturnedOperationRecordReceiptViewModel> Save(ReturnedOperationRecordReceipt returned, int clinicId, string clinicUserId)
@@ -61,8 +55,7 @@ namespace ClinicService.OperationRecordSection
             if (returned == null || !await base.Delete(id, clinicId, clinicUserId))
                 return false;
             await moneyHelper.Remove(MoneyTransactionTypeEnum.ReturnedOperationRecordReceipt, id, clinicId);
-            await editHelper.Payments(returned.OperationRecordReceipt.OperationRecordId, clinicId, true);
-            return true;
+            return await editHelper.Payments(returned.OperationRecordReceipt.OperationRecordId, clinicId, true) != null;
         }
     }
 }

@@ -28,15 +28,9 @@ namespace HealthyPlusModel.OperationRecordSection
         public decimal CompanyShare { get; set; }
         public decimal DoctorRatio { get; set; }
         public bool IsDoctorCase { get; set; }
-        /// <summary>The part of the receipts (less what was returned) that covers Price - Discount.</summary>
         public decimal Paid { get; set; }
-        public string Note { get; set; }
         public List<OperationRecordDrug> OperationRecordDrugs { get; set; } = new();
         public List<OperationRecordReceipt> OperationRecordReceipts { get; set; } = new();
-        public string CreatedId { get; set; }
-        public DateTime CreatedDate { get; set; }
-        public string ModifiedId { get; set; }
-        public DateTime? ModifiedDate { get; set; }
     }
     public class OperationRecordConsumable { }
     public class OperationRecordDiscountReason
@@ -64,7 +58,6 @@ namespace HealthyPlusModel.OperationRecordSection
         public PaymentMethodEnum PaymentMethod { get; set; }
         public int? ClinicLockerId { get; set; }
         public DateTime Date { get; set; }
-        public string Note { get; set; }
     }
     public class ReturnedOperationRecordReceipt
     {
@@ -74,11 +67,6 @@ namespace HealthyPlusModel.OperationRecordSection
         public OperationRecordReceipt OperationRecordReceipt { get; set; }
         public decimal Amount { get; set; }
         public DateTime Date { get; set; }
-        public string Note { get; set; }
-        public string CreatedId { get; set; }
-        public DateTime CreatedDate { get; set; }
-        public string ModifiedId { get; set; }
-        public DateTime? ModifiedDate { get; set; }
     }
     public class OperationFollowUpMessageTemplate
     {
@@ -100,7 +88,5 @@ namespace HealthyPlusModel.OperationRecordSection
         public string Mobile { get; set; }
         public DateTime SendDate { get; set; }
         public bool IsCancelled { get; set; }
-        public string CreatedId { get; set; }
-        public DateTime CreatedDate { get; set; }
     }
 }

@@ -17,10 +17,7 @@ namespace ClinicService.OperationRecordSection.Helper
 
     public class OperationRecordEditHelper(ClinicDbContext db, IMapper mapper, IMoneyTransactionHelper moneyHelper) : IOperationRecordEditHelper
     {
-        /// <summary>
-        /// The record's receipts with what was returned of each. With allocate they are first spread again,
-        /// oldest first, over Price - Discount (each by what is left of it) and Paid is saved as their sum.
-        /// </summary>
+        /// <summary>The receipts and returns of a record; allocate first spreads them again, oldest first, over Price - Discount into Paid.</summary>
         public async Task<OperationRecordPaymentsViewModel> Payments(int operationRecordId, int clinicId, bool allocate)
         {
             var record = await db.Set<OperationRecord>().Include(r => r.OperationRecordReceipts)
@@ -54,10 +51,7 @@ namespace ClinicService.OperationRecordSection.Helper
                 .Where(x => x.OperationRecordReceiptId == operationRecordReceiptId && x.ReturnedOperationRecordReceiptId != exceptReturnedId).SumAsync(x => x.Amount);
         }
 
-        /// <summary>
-        /// Saves a new or changed returned receipt with its cash movement out of the receipt's locker when its
-        /// amount fits what is still returnable, then spreads the record's receipts again.
-        /// </summary>
+        /// <summary>Saves a new or changed return with its cash when it fits what is still returnable, then spreads the receipts again.</summary>
         public async Task<bool> SaveReturn(ReturnedOperationRecordReceipt returned, int clinicId, string clinicUserId)
         {
             var receipt = await db.Set<OperationRecordReceipt>().Include(r => r.OperationRecord)
@@ -71,7 +65,7 @@ namespace ClinicService.OperationRecordSection.Helper
             await db.SaveChangesAsync();
             await moneyHelper.Remove(MoneyTransactionTypeEnum.ReturnedOperationRecordReceipt, returned.ReturnedOperationRecordReceiptId, clinicId);
             return await moneyHelper.Add(MoneyTransactionTypeEnum.ReturnedOperationRecordReceipt, returned.ReturnedOperationRecordReceiptId, -returned.Amount, receipt.PaymentMethod,
-                    receipt.OperationRecord.ClinicBranchId, receipt.ClinicLockerId, returned.Date, clinicId, clinicUserId, returned.Note) != null
+                    receipt.OperationRecord.ClinicBranchId, receipt.ClinicLockerId, returned.Date, clinicId, clinicUserId) != null
                 && await Payments(receipt.OperationRecordId, clinicId, true) != null;
         }
     }

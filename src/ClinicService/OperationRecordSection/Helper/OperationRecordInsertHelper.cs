@@ -31,10 +31,7 @@ namespace ClinicService.OperationRecordSection.Helper
                 && (model.CompanyId == null || await db.Set<Company>().AnyAsync(c => c.CompanyId == model.CompanyId && c.ClinicId == clinicId));
         }
 
-        /// <summary>
-        /// Makes the record's receipts the given ones (matched by id), each with one cash movement into the
-        /// record's branch. A receipt may not drop below what was already returned from it.
-        /// </summary>
+        /// <summary>Makes the given receipts (matched by id) the record's, each with its cash; none may drop below what was returned of it.</summary>
         public async Task<bool> SaveReceipts(OperationRecord record, List<OperationRecordReceiptViewModel> receipts, int clinicId, string clinicUserId)
         {
             receipts ??= [];
@@ -62,13 +59,12 @@ namespace ClinicService.OperationRecordSection.Helper
                 receipt.PaymentMethod = model.PaymentMethod;
                 receipt.ClinicLockerId = model.ClinicLockerId;
                 receipt.Date = model.Date == default ? record.Date : model.Date;
-                receipt.Note = model.Note;
             }
             await db.SaveChangesAsync();
             foreach (var receipt in record.OperationRecordReceipts)
             {
                 if (await moneyHelper.Add(MoneyTransactionTypeEnum.OperationRecordReceipt, receipt.OperationRecordReceiptId, receipt.Amount, receipt.PaymentMethod,
-                    record.ClinicBranchId, receipt.ClinicLockerId, receipt.Date, clinicId, clinicUserId, receipt.Note) == null)
+                    record.ClinicBranchId, receipt.ClinicLockerId, receipt.Date, clinicId, clinicUserId) == null)
                     return false;
             }
             return true;
