@@ -51,7 +51,7 @@ public class OperationRecordTests(ApiFactory factory)
         (await c.GetAsync($"{R}ChangeIsDoctorCase?operationRecordId={id}&isDoctorCase=true")).EnsureSuccessStatusCode();
         Assert.Equal("1", J(await P(R + "Search", new { patientId = patient, isDoctorCase = true }), "total"));
         var total = await P(R + "SearchTotal", new { patientId = patient, dateFrom = "2024-03-01", dateTo = "2024-03-01" });
-        Assert.Equal("3 550 250 150", J(total, "count", "price", "paid", "remaining"));
+        Assert.Equal("550 250 150", J(total, "price", "paid", "remaining"));
 
         var edited = await (await c.PutAsJsonAsync(R + "edit", new { operationRecordId = id, clinicBranchId = 1, patientId = patient, operationId = op, doctorId = doctor,
             price = 300, discount = 100, operationRecordReceipts = new[] { new { operationRecordReceiptId = receipt, amount = 80 } } })).Json();
@@ -84,7 +84,7 @@ public class OperationRecordTests(ApiFactory factory)
     {
         var id = await Insert(200, new { amount = 75 });
         foreach (var print in new[] { "ExportLabel", "ExportReceipt", "ExportTicket" })
-            Assert.Contains("Rec Patient", await c.GetStringAsync($"{R}{print}/{id}"));
+            Assert.Contains(print == "ExportReceipt" ? "<td>75" : "Rec Patient", await c.GetStringAsync($"{R}{print}/{id}"));
         Assert.Contains("Peel", await (await c.PostAsJsonAsync(R + "OperationRecordReport", new { patientId = patient })).Content.ReadAsStringAsync());
     }
 

@@ -57,7 +57,6 @@ namespace ClinicModel.OperationRecordSection
     }
     public class OperationRecordTotalViewModel
     {
-        public int Count { get; set; }
         public decimal Price { get; set; }
         public decimal Discount { get; set; }
         public decimal Paid { get; set; }
@@ -71,7 +70,6 @@ namespace ClinicModel.OperationRecordSection
         public int ClinicBranchId { get; set; }
         public int PatientId { get; set; }
         public string PatientFullName { get; set; }
-        public string PatientMobile { get; set; }
         public int? PatientCompanyId { get; set; }
         public int OperationId { get; set; }
         public string OperationName { get; set; }

@@ -105,7 +105,7 @@ namespace ClinicService.OperationRecordSection
         public async Task<OperationRecordTotalViewModel> SearchTotal(OperationRecordSearchModel model, int clinicId, string clinicUserId)
         {
             return await searchHelper.Filter(base.Query(clinicId), model).GroupBy(r => 1)
-                .Select(g => new OperationRecordTotalViewModel { Count = g.Count(), Price = g.Sum(r => r.Price), Discount = g.Sum(r => r.Discount), Paid = g.Sum(r => r.Paid) })
+                .Select(g => new OperationRecordTotalViewModel { Price = g.Sum(r => r.Price), Discount = g.Sum(r => r.Discount), Paid = g.Sum(r => r.Paid) })
                 .FirstOrDefaultAsync() ?? new OperationRecordTotalViewModel();
         }
 
@@ -128,27 +128,30 @@ namespace ClinicService.OperationRecordSection
 
         public Task<string> PrintOperationRecordLabel(int id, int clinicId, string clinicUserId)
         {
-            return Print(id, "Label", clinicId, r => [("No.", r.OperationRecordId), ("Patient", r.PatientFullName), ("Operation", r.OperationName), ("Date", r.Date.ToString("d"))]);
+            return Print(id, "Label", clinicId);
         }
 
         public Task<string> PrintOperationRecordTicket(int id, int clinicId, string clinicUserId)
         {
-            return Print(id, "Ticket", clinicId, r => [("No.", r.OperationRecordId), ("Patient", r.PatientFullName), ("Mobile", r.PatientMobile),
-                ("Operation", r.OperationName), ("Doctor", r.DoctorName), ("Nurse", r.NurseName), ("Date", r.Date.ToString("g"))]);
+            return Print(id, "Ticket", clinicId);
         }
 
         public Task<string> PrintOperationRecordReceipt(int id, int clinicId, string clinicUserId)
         {
-            return Print(id, "Receipt", clinicId, r => [("No.", r.OperationRecordId), ("Patient", r.PatientFullName), ("Operation", r.OperationName), ("Price", r.Price),
-                ("Discount", r.Discount), .. r.OperationRecordReceipts.Select(p => ($"{p.Date:d} {p.PaymentMethod}", (object)p.Amount)), ("Paid", r.Paid), ("Remaining", r.Remaining)]);
+            return Print(id, "Receipt", clinicId);
         }
 
-        private async Task<string> Print(int id, string title, int clinicId, Func<OperationRecordViewModel, List<(string, object)>> lines)
+        private async Task<string> Print(int id, string title, int clinicId)
         {
-            var record = await GetById(id, clinicId, null);
-            if (record == null)
+            var r = await GetById(id, clinicId, null);
+            if (r == null)
                 return null;
-            var rows = string.Concat(lines(record).Select(l => $"<tr><th>{WebUtility.HtmlEncode(l.Item1)}</th><td>{WebUtility.HtmlEncode(l.Item2?.ToString())}</td></tr>"));
+            List<(string, object)> lines = [("No.", r.OperationRecordId), ("Patient", r.PatientFullName), ("Operation", r.OperationName), ("Date", r.Date)];
+            if (title == "Ticket")
+                lines.AddRange([("Doctor", r.DoctorName), ("Nurse", r.NurseName)]);
+            if (title == "Receipt")
+                lines.AddRange([("Price", r.Price), ("Discount", r.Discount), .. r.OperationRecordReceipts.Select(p => ($"{p.Date:d} {p.PaymentMethod}", (object)p.Amount)), ("Paid", r.Paid), ("Remaining", r.Remaining)]);
+            var rows = string.Concat(lines.Select(l => $"<tr><th>{WebUtility.HtmlEncode(l.Item1)}</th><td>{WebUtility.HtmlEncode(l.Item2?.ToString())}</td></tr>"));
             return await fileHelper.WriteFile($"{title}.html", $"<html><head><meta charset='utf-8' /></head><body><h3>{title}</h3><table>{rows}</table></body></html>");
         }
 

@@ -31,10 +31,11 @@ namespace ClinicService.OperationRecordSection.Helper
                 && (model.CompanyId == null || await db.Set<Company>().AnyAsync(c => c.CompanyId == model.CompanyId && c.ClinicId == clinicId));
         }
 
-        /// <summary>Makes the given receipts (matched by id) the record's, each with its cash; none may drop below what was returned of it.</summary>
+        /// <summary>Makes the given receipts (matched by id; null keeps them) the record's, each with its cash; none may drop below what was returned of it.</summary>
         public async Task<bool> SaveReceipts(OperationRecord record, List<OperationRecordReceiptViewModel> receipts, int clinicId, string clinicUserId)
         {
-            receipts ??= [];
+            if (receipts == null)
+                return true;
             var ids = record.OperationRecordReceipts.Select(r => r.OperationRecordReceiptId).ToList();
             var returned = await db.Set<ReturnedOperationRecordReceipt>().Where(x => ids.Contains(x.OperationRecordReceiptId))
                 .GroupBy(x => x.OperationRecordReceiptId).ToDictionaryAsync(g => g.Key, g => g.Sum(x => x.Amount));
