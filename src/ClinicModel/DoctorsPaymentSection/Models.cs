@@ -1,4 +1,7 @@
 namespace ClinicModel.DoctorsPaymentSection
 {
-    public class RefundFullProcedureModel { }
+    public class RefundFullProcedureModel
+    {
+        public int OperationRecordId { get; set; }
+    }
 }
