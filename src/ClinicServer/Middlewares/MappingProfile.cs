@@ -1,5 +1,6 @@
 using AutoMapper;
 using ClinicModel.BookingSection;
+using ClinicModel.MarketingCampaignSection;
 using ClinicModel.BundleSection;
 using ClinicModel.ClinicSection;
 using ClinicModel.ClinicUserSection;
@@ -57,6 +58,7 @@ using HealthyPlusModel.OperationSection;
 using HealthyPlusModel.PatientSection;
 using HealthyPlusModel.PatientSection.Lookup;
 using HealthyPlusModel.PatientSection.PatientBundleSection;
+using HealthyPlusModel.MarketingCampaignSection;
 using HealthyPlusModel.PatientSection.PatientPackageSection;
 using HealthyPlusModel.StaffSection;
 using HealthyPlusModel.StockTransactionSection;
@@ -458,6 +460,11 @@ namespace ClinicServer.Middlewares
 
             CreateMap<MedicalOperationType, MedicalOperationTypeViewModel>().ReverseMap();
             CreateMap<MedicalOperation, MedicalOperationViewModel>().ReverseMap();
+            CreateMap<ClinicSmmSender, ClinicSmmSenderViewModel>().ReverseMap();
+            CreateMap<ClinicRating, ClinicRatingViewModel>();
+            CreateMap<MarketingCampaign, MarketingCampaignViewModel>();
+            CreateMap<MarketingCampaignMessage, MarketingCampaignMessageViewModel>();
+            CreateMap<PatientAppBanner, PatientAppBannerViewModel>().ReverseMap();
 
 
         }

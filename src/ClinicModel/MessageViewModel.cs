@@ -1,0 +1,4 @@
+namespace ClinicModel
+{
+    public record MessageViewModel(string Message);
+}

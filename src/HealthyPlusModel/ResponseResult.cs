@@ -1,0 +1,4 @@
+namespace HealthyPlusModel
+{
+    public record ResponseResult<T>(T Data);
+}
