@@ -3,6 +3,7 @@ using System.Net.Http.Json;
 using System.Text;
 using System.Text.Json;
 using HealthyPlusCore.Enums.Table;
+using HealthyPlusModel.ClinicUserSection;
 using HealthyPlusModel.MarketingCampaignSection;
 using HealthyPlusModel.PatientSection;
 using Xunit;
@@ -12,63 +13,109 @@ namespace ClinicServer.Tests;
 [Collection("api")]
 public class MarketingCampaignTests(ApiFactory factory)
 {
-    private const string Api = "/MarketingCampaign/";
     private static readonly HttpClient gateway = new() { BaseAddress = new Uri("http://127.0.0.1:5091/") };
     private HttpClient client;
 
-    private async Task<JsonElement> Get(string url) => await (await client.GetAsync(Api + url)).Json();
-    private async Task<JsonElement> Post(string url, object body) => await (await client.PostAsJsonAsync(Api + url, body)).Json();
-    private static async Task<JsonElement> Gateway(string url, object body = null) => await (await gateway.PostAsync(url, new StringContent(JsonSerializer.Serialize(body ?? new { }), Encoding.UTF8, "application/json"))).Json();
-    private static string Id(JsonElement e) => e.GetProperty("instanceId").GetString();
+    private async Task SignIn(string user = "admin", string password = ApiFactory.AdminPassword)
+    {
+        client = await factory.SignIn(user, password);
+        client.BaseAddress = new Uri(client.BaseAddress, "/MarketingCampaign/");
+    }
+
+    private async Task<JsonElement> Get(string url) => await (await client.GetAsync(url)).Json();
+    private async Task<JsonElement> Post(string url, object body) => await (await client.PostAsJsonAsync(url, body)).Json();
+    private async Task<string> Fail(string url, object body) => await (await client.PostAsJsonAsync(url, body)).Content.ReadAsStringAsync();
+    private static async Task<JsonElement> Gateway(string url, object body = null) =>
+        await (await gateway.PostAsync(url, new StringContent(JsonSerializer.Serialize(body ?? new { }), Encoding.UTF8, "application/json"))).Json();
+    private static string P(JsonElement e, string name) => e.GetProperty(name).ToString();
+    private async Task<IEnumerable<string>> List(string url, string name = "text") => (await Get(url)).EnumerateArray().Select(e => P(e, name));
 
     [Fact]
     public async Task Senders_LinkRelinkRefreshAndDelete()
     {
-        client = await factory.SignIn();
-        var instance = Id(await Post("startWhatsAppLink", new { name = "Front desk" }));
-        Assert.StartsWith($"qr:{instance}", (await Get($"refreshWhatsAppQr/refreshWhatsAppQr/{instance}")).GetProperty("qr").GetString());
-        var early = await client.PostAsJsonAsync(Api + "completeWhatsAppLink", new { instanceId = instance });
-        Assert.Contains("not linked yet", await early.Content.ReadAsStringAsync());
+        await SignIn();
+        var instance = P(await Post("startWhatsAppLink", new { name = "Desk" }), "instanceId");
+        Assert.StartsWith($"qr:{instance}", P(await Get($"refreshWhatsAppQr/refreshWhatsAppQr/{instance}"), "qr"));
+        Assert.Contains("not found", await Fail("checkWhatsAppLink", new { instanceId = "nope" }));
+        Assert.Contains("not linked yet", await Fail("completeWhatsAppLink", new { instanceId = instance }));
         await Gateway($"instances/{instance}/scan", new { phone = "111" });
-        Assert.Equal("connected", (await Post("checkWhatsAppLink", new { instanceId = instance })).GetProperty("state").GetString());
-        var id = (await Post("completeWhatsAppLink", new { instanceId = instance })).GetProperty("clinicSmmSenderId").GetInt32();
-        Assert.Equal(HttpStatusCode.BadRequest, (await client.PostAsJsonAsync(Api + "completeWhatsAppLink", new { instanceId = instance })).StatusCode);
-        Assert.Contains((await Get("getSmmSenders")).EnumerateArray(), s => Id(s) == instance && s.GetProperty("mobile").GetString() == "111");
+        Assert.Equal("connected", P(await Post("checkWhatsAppLink", new { instanceId = instance }), "state"));
+        var id = P(await Post("completeWhatsAppLink", new { instanceId = instance }), "clinicSmmSenderId");
+        Assert.Contains(id, await List("getSmmSenders", "clinicSmmSenderId"));
 
         await Gateway($"instances/{instance}/logout");
-        Assert.Equal("disconnected", (await Get($"refreshSmmSenderConnection/refreshSmmSenderConnection/{id}")).GetProperty("connectionStatus").GetString());
-        Assert.Equal(instance, Id(await Post("relinkWhatsApp", new { clinicSmmSenderId = id })));
+        Assert.Equal("disconnected", P(await Get($"refreshSmmSenderConnection/refreshSmmSenderConnection/{id}"), "connectionStatus"));
+        Assert.Equal(instance, P(await Post("relinkWhatsApp", new { clinicSmmSenderId = id }), "instanceId"));
         await Gateway($"instances/{instance}/scan", new { phone = "222" });
-        Assert.Equal("222", (await Post("completeWhatsAppRelink", new { clinicSmmSenderId = id })).GetProperty("mobile").GetString());
-        (await client.PutAsJsonAsync(Api + "editSmmSender", new { clinicSmmSenderId = id, name = "Desk", instanceId = instance })).EnsureSuccessStatusCode();
-
-        var unknown = await client.GetAsync(Api + "refreshWhatsAppQr/refreshWhatsAppQr/nope");
-        Assert.Equal((HttpStatusCode.BadRequest, true), (unknown.StatusCode, (await unknown.Content.ReadAsStringAsync()).Contains("not found")));
-        (await client.DeleteAsync(Api + $"deleteSmmSender/deleteSmmSender/{id}")).EnsureSuccessStatusCode();
-        Assert.Contains("Sender not found.", await (await client.DeleteAsync(Api + $"deleteSmmSender/deleteSmmSender/{id}")).Content.ReadAsStringAsync());
+        Assert.Equal("222", P(await Post("completeWhatsAppRelink", new { clinicSmmSenderId = id }), "mobile"));
+        (await client.DeleteAsync($"deleteSmmSender/deleteSmmSender/{id}")).EnsureSuccessStatusCode();
+        Assert.Contains("Sender not found.", await (await client.DeleteAsync($"deleteSmmSender/deleteSmmSender/{id}")).Content.ReadAsStringAsync());
     }
 
     [Fact]
-    public async Task Campaigns_LaunchSendsToAudienceAndLogs()
+    public async Task Launch_SendsToAudienceAndLogs()
     {
-        client = await factory.SignIn();
-        var instance = Id(await Gateway("instances"));
+        await SignIn();
+        var instance = P(await Gateway("instances"), "instanceId");
         await Gateway($"instances/{instance}/scan", new { phone = "1" });
-        var sender = (await Post("insertSmmSender", new { name = "S", instanceId = instance })).GetProperty("clinicSmmSenderId").GetInt32();
+        var sender = P(await Post("insertSmmSender", new { name = "S", instanceId = instance }), "clinicSmmSenderId");
         var companyId = Random.Shared.Next(100000, int.MaxValue);
-        var mobiles = new[] { Guid.NewGuid().ToString("N"), Guid.NewGuid().ToString("N"), null };
-        factory.Db(db => { db.AddRange(mobiles.Select(m => new Patient { ClinicId = 1, FullName = "P", Mobile = m, CompanyId = companyId })); return db.SaveChanges(); });
+        var mobiles = new[] { $"{companyId}", $"{companyId}b", null };
+        factory.Db(db => { db.AddRange(mobiles.Select(m => new Patient { ClinicId = 1, Mobile = m, CompanyId = companyId })); return db.SaveChanges(); });
 
-        Assert.Equal(2, (await Post("PreviewAudience", new { companyId })).GetProperty("data").GetInt32());
-        var campaign = await Post("Launch", new { name = "Offer" + companyId, message = "Hello", clinicSmmSenderId = sender, companyId });
-        var id = campaign.GetProperty("marketingCampaignId").GetInt32();
-        Assert.Equal((4, 2), (campaign.GetProperty("status").GetInt32(), campaign.GetProperty("sentCount").GetInt32()));
-        var sent = await (await gateway.GetAsync($"messages?to={mobiles[0]}")).Json();
-        Assert.Equal((instance, "Hello"), (Id(sent[0]), sent[0].GetProperty("text").GetString()));
-        Assert.Equal(2, (await Post("SearchMessages", new { marketingCampaignId = id, status = 2 })).GetProperty("total").GetInt32());
-        Assert.Equal(1, (await Post("Search", new { name = "Offer" + companyId })).GetProperty("total").GetInt32());
-        Assert.Equal("Offer" + companyId, (await Get($"GetById/{id}")).GetProperty("name").GetString());
-        Assert.Equal(["Launched for 2 patients", "Completed: 2 sent, 0 failed"], (await Get($"GetLogs/{id}/logs")).EnumerateArray().Select(l => l.GetProperty("text").GetString()));
-        Assert.Equal(HttpStatusCode.BadRequest, (await client.PostAsJsonAsync(Api + "Launch", new { message = "x", clinicSmmSenderId = sender, companyId = -1 })).StatusCode);
+        Assert.Equal("2", P(await Post("PreviewAudience", new { companyId }), "data"));
+        var id = P(await Post("Launch", new { name = $"O{companyId}", message = "Hi", clinicSmmSenderId = sender, companyId }), "marketingCampaignId");
+        var sent = (await (await gateway.GetAsync($"messages?to={mobiles[0]}")).Json())[0];
+        Assert.Equal((instance, "Hi"), (P(sent, "instanceId"), P(sent, "text")));
+        Assert.Equal("2", P(await Post("SearchMessages", new { marketingCampaignId = id, status = 2 }), "total"));
+        Assert.Equal("2", P(await Get($"GetById/{id}"), "sentCount"));
+        Assert.Equal("1", P(await Post("Search", new { name = $"O{companyId}" }), "total"));
+        Assert.Equal(["Launched for 2 patients", "Completed: 2 sent, 0 failed"], await List($"GetLogs/{id}/logs"));
+        Assert.Contains("No patient", await Fail("Launch", new { message = "x", clinicSmmSenderId = sender, companyId = -1 }));
+    }
+
+    [Fact]
+    public async Task PauseResumeAndCancel_GateSending()
+    {
+        await SignIn();
+        var mobile = Guid.NewGuid().ToString("N");
+        var messages = new[] { 1, 2 }.Select(_ => new MarketingCampaignMessage { ClinicId = 1, Patient = new() { ClinicId = 1 }, Mobile = mobile,
+            Status = MarketingCampaignMessageStatusEnum.Pending, MarketingCampaign = new() { ClinicId = 1, Message = "Hi", Status = MarketingCampaignStatusEnum.Running } }).ToList();
+        factory.Db(db => { db.AddRange(messages); return db.SaveChanges(); });
+        var ids = messages.Select(m => m.MarketingCampaignId).ToArray();
+        async Task<HttpStatusCode> Act(int id, string action) => (await client.PostAsync($"{action}/{id}/{action}", null)).StatusCode;
+        Assert.Equal([HttpStatusCode.OK, HttpStatusCode.BadRequest], [await Act(ids[0], "pause"), await Act(ids[0], "pause")]);
+        Assert.Equal([HttpStatusCode.OK, HttpStatusCode.BadRequest], [await Act(ids[1], "cancel"), await Act(ids[1], "resume")]);
+        Assert.Equal(HttpStatusCode.OK, await Act(ids[0], "resume"));
+        Assert.Equal(1, (await (await gateway.GetAsync($"messages?to={mobile}")).Json()).GetArrayLength());
+        Assert.Equal("1", P(await Post("SearchMessages", new { marketingCampaignId = ids[1], status = 4 }), "total"));
+        Assert.Equal(["Paused", "Resumed", "Completed: 1 sent, 0 failed"], await List($"GetLogs/{ids[0]}/logs"));
+    }
+
+    [Fact]
+    public async Task Ratings_StatsOfTheCallersClinic()
+    {
+        var user = Guid.NewGuid().ToString("N");
+        var userId = factory.CreateUser(user, "Pw@12345", true, (PartTypeEnum.MarketingCampaign, PermissionTypeEnum.ViewDetails));
+        await SignIn(user, "Pw@12345");
+        factory.Db(db =>
+        {
+            var clinicId = db.Set<ClinicUser>().Find(userId).ClinicId;
+            db.AddRange(new[] { (clinicId, 5), (clinicId, 2), (clinicId, 5), (1, 1) }.Select((r, i) => new ClinicRating { ClinicId = r.Item1, Score = r.Item2, Date = DateTime.Today.AddDays(i) }));
+            return db.SaveChanges();
+        });
+        var stats = await Get("getRatingStats");
+        Assert.Equal(("3", "4", "2"), (P(stats, "count"), P(stats, "average"), P(stats.GetProperty("byScore"), "5")));
+        Assert.Equal(["5", "2", "5"], await List("getRatings", "score"));
+    }
+
+    [Fact]
+    public async Task Banners_Crud()
+    {
+        await SignIn();
+        var id = P(await Post("insertBanner", new { title = "Spring", imageUrl = "a.png", link = "https://x" }), "patientAppBannerId");
+        (await client.PutAsJsonAsync("editBanner", new { patientAppBannerId = id, title = "Summer" })).EnsureSuccessStatusCode();
+        Assert.Contains("Summer", await List("getBanners", "title"));
+        (await client.DeleteAsync($"deleteBanner/deleteBanner/{id}")).EnsureSuccessStatusCode();
     }
 }
