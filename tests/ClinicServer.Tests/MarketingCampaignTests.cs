@@ -101,7 +101,7 @@ public class MarketingCampaignTests(ApiFactory factory)
         factory.Db(db =>
         {
             var clinicId = db.Set<ClinicUser>().Find(userId).ClinicId;
-            db.AddRange(new[] { (clinicId, 5), (clinicId, 2), (clinicId, 5), (1, 1) }.Select((r, i) => new ClinicRating { ClinicId = r.Item1, Score = r.Item2, Date = DateTime.Today.AddDays(i) }));
+            db.AddRange(new[] { 5, 2, 5, 1 }.Select((n, i) => new ClinicRating { ClinicId = i < 3 ? clinicId : 1, Score = n, Date = DateTime.Today.AddDays(i) }));
             return db.SaveChanges();
         });
         var stats = await Get("getRatingStats");

@@ -463,6 +463,7 @@ namespace ClinicServer.Middlewares
             CreateMap<ClinicSmmSender, ClinicSmmSenderViewModel>().ReverseMap();
             CreateMap<ClinicRating, ClinicRatingViewModel>();
             CreateMap<MarketingCampaign, MarketingCampaignViewModel>();
+            CreateMap<MarketingCampaignLaunchModel, MarketingCampaign>();
             CreateMap<MarketingCampaignMessage, MarketingCampaignMessageViewModel>();
             CreateMap<PatientAppBanner, PatientAppBannerViewModel>().ReverseMap();
 

@@ -49,20 +49,12 @@ namespace ClinicService.MarketingCampaignSection
             var patients = await Audience(model, clinicId).Select(p => new { p.PatientId, p.Mobile }).ToListAsync();
             if (patients.Count == 0)
                 throw new InvalidOperationException("No patient matches the filter.");
-            var campaign = new MarketingCampaign
-            {
-                ClinicId = clinicId,
-                Name = model.Name,
-                Message = model.Message,
-                ClinicSmmSenderId = model.ClinicSmmSenderId,
-                GenderId = model.GenderId,
-                CompanyId = model.CompanyId,
-                OperationId = model.OperationId,
-                Status = MarketingCampaignStatusEnum.Running,
-                TotalCount = patients.Count,
-                CreatedId = clinicUserId,
-                CreatedDate = DateTime.Now
-            };
+            var campaign = mapper.Map<MarketingCampaign>(model);
+            campaign.ClinicId = clinicId;
+            campaign.Status = MarketingCampaignStatusEnum.Running;
+            campaign.TotalCount = patients.Count;
+            campaign.CreatedId = clinicUserId;
+            campaign.CreatedDate = DateTime.Now;
             db.Add(campaign);
             db.AddRange(patients.Select(p => new MarketingCampaignMessage
             {
