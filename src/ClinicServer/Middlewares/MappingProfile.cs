@@ -1,5 +1,6 @@
 using AutoMapper;
 using ClinicModel.BookingSection;
+using ClinicModel.MarketingCampaignSection;
 using ClinicModel.BundleSection;
 using ClinicModel.ClinicSection;
 using ClinicModel.ClinicUserSection;
@@ -61,6 +62,7 @@ using HealthyPlusModel.OperationSection;
 using HealthyPlusModel.PatientSection;
 using HealthyPlusModel.PatientSection.Lookup;
 using HealthyPlusModel.PatientSection.PatientBundleSection;
+using HealthyPlusModel.MarketingCampaignSection;
 using HealthyPlusModel.PatientSection.PatientPackageSection;
 using HealthyPlusModel.StaffSection;
 using HealthyPlusModel.StockTransactionSection;
@@ -472,6 +474,12 @@ namespace ClinicServer.Middlewares
             CreateMap<MP_DietHistoryFollowupViewModel, MP_DietHistoryFollowup>().ReverseMap();
             CreateMap<BodyZone, BodyZoneViewModel>();
             CreateMap<PatientInjectionMarkViewModel, PatientInjectionMark>().ReverseMap();
+            CreateMap<ClinicSmmSender, ClinicSmmSenderViewModel>().ReverseMap();
+            CreateMap<ClinicRating, ClinicRatingViewModel>();
+            CreateMap<MarketingCampaign, MarketingCampaignViewModel>();
+            CreateMap<MarketingCampaignLaunchModel, MarketingCampaign>();
+            CreateMap<MarketingCampaignMessage, MarketingCampaignMessageViewModel>();
+            CreateMap<PatientAppBanner, PatientAppBannerViewModel>().ReverseMap();
 
 
         }
