@@ -2,7 +2,6 @@ using ClinicModel.BundleSection;
 using ClinicService.BundleSection;
 using ClinicServer.Middlewares;
 using HealthyPlusCore.Enums.Table;
-using HealthyPlusCore.Models.BundleSection;
 using HealthyPlusModel.BundleSection;
 using Microsoft.AspNetCore.Mvc;
 

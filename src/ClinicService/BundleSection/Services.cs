@@ -1,5 +1,0 @@
-namespace ClinicService.BundleSection
-{
-    public interface IBundleService { }
-    public class BundleService : IBundleService { }
-}

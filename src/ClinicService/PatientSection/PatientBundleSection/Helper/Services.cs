@@ -1,5 +1,0 @@
-namespace ClinicService.PatientSection.PatientBundleSection.Helper
-{
-    public interface IPatientBundleHelper { }
-    public class PatientBundleHelper : IPatientBundleHelper { }
-}
