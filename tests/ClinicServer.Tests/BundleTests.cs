@@ -1,6 +1,10 @@
 using System.Net.Http.Json;
 using System.Text.Json;
+using HealthyPlusModel.ClinicSection;
+using HealthyPlusModel.OperationRecordSection;
 using HealthyPlusModel.PatientSection;
+using HealthyPlusModel.PatientSection.PatientBundleSection;
+using Microsoft.EntityFrameworkCore;
 using Xunit;
 
 namespace ClinicServer.Tests;
@@ -17,7 +21,8 @@ public class BundleTests(ApiFactory factory)
         return r.IsSuccessStatusCode ? await r.Content.ReadAsStringAsync() : ((int)r.StatusCode).ToString();
     }
     private async Task<JsonElement> J(string call, object body = null) => JsonDocument.Parse(await S(call, body)).RootElement;
-    private static string V(JsonElement e, string p) => string.Join(" ", p.Split(' ').Select(n => e.GetProperty(n)));
+    private static string V(JsonElement e, string p) => string.Join(" ", p.Split(' ').Select(n => e.GetProperty(n) is var v && v.ValueKind == JsonValueKind.Number ? v.GetDecimal().ToString("0.##") : v.ToString()));
+    private string Cash(int id, string t) => factory.Db(db => db.Set<ClinicMoneyTransaction>().Where(x => x.SourceId == id && x.TransactionType.ToString() == t).Sum(x => x.Amount)).ToString("0.##");
     private async Task<string> Items() => string.Join(" ", (await J($"GET /PatientBundle/getbyid/{pb}")).GetProperty("items").EnumerateArray().Select(i => V(i, "remaining paid")));
 
     private async Task Sell(object consumings = null)
@@ -39,5 +44,66 @@ public class BundleTests(ApiFactory factory)
         var edit = new { bundleId = b, name = "Offer" + pat, price = 9 };
         Assert.Equal($"1 2 400 true", $"{(await J($"GET /Bundle/SearchByTerm?term=offer{pat}&topLevelOnly=true")).GetArrayLength()} {V(await J("POST /Bundle/Search", new { name = "Offer" + pat, recordPerPage = 9 }), "total")} {await S("PUT /Bundle/edit", edit)} {await S($"GET /Bundle/RemoveLock/{b}")}");
         Assert.Equal("9", V(await J("PUT /Bundle/edit", edit), "price"));
+    }
+
+    [Fact]
+    public async Task PatientBundles_ItemsSearchExpireExport()
+    {
+        await Sell();
+        await S("POST /PatientBundle/SetExpiredBundles");
+        factory.Db(db => db.Set<PatientBundle>().Where(x => x.PatientBundleId == pb).ExecuteUpdate(x => x.SetProperty(y => y.Paid, 7)));
+        Assert.Equal("1 0 2 0 1 0", $"{await Items()} {V(await J("POST /PatientBundle/Search", new { patientId = pat, isExpired = true }), "total")} {V(await J($"GET /PatientBundle/FixPaymentAllocation/{pb}"), "paid")}");
+        Assert.Contains("Offer" + pat, await S("POST /PatientBundle/ExportPatientBundleReport", new { patientId = pat }));
+    }
+
+    [Fact]
+    public async Task Payments_CashSpreadDelete()
+    {
+        await Sell();
+        var id = (await J("POST /PatientBundlePayment/insert", new { patientBundleId = pb, amount = 150 })).GetProperty("patientBundlePaymentId").GetInt32();
+        await S("PUT /PatientBundlePayment/edit", new { patientBundlePaymentId = id, amount = 250 });
+        Assert.Equal($"1 200 2 50 1 250", $"{await Items()} {(await J($"GET /PatientBundlePayment/GetByPatientBundelId/{pb}")).GetArrayLength()} {Cash(id, "PatientBundlePayment")}");
+        await S($"DELETE /PatientBundlePayment/delete/{id}");
+        Assert.Equal("1 0 2 0 0", $"{await Items()} {Cash(id, "PatientBundlePayment")}");
+    }
+
+    [Fact]
+    public async Task Transfers_CappedByRemaining()
+    {
+        await Sell();
+        var t = new { patientBundleId = pb, bundleItemId = i1, toPatientId = pat, count = 2, patientBundleItemTransferConsumings = new[] { new { count = 1 } } };
+        Assert.Equal("400", await S("POST /PatientBundleItemTransfer/insert", t));
+        await J("POST /PatientBundleItemTransfer/insert", t with { count = 1 });
+        Assert.Equal("1 1 0 0 2 0", $"{(await J($"GET /PatientBundleItemTransfer/GetByPatientBundelId/{pb}/{i1}"))[0].GetProperty("patientBundleItemTransferConsumings").GetArrayLength()} {V(await J("POST /PatientBundleItemTransfer/Search", new { toPatientId = pat }), "total")} {await Items()}");
+    }
+
+    [Fact]
+    public async Task Returns_CappedByRefundable()
+    {
+        await Sell();
+        await J("POST /PatientBundlePayment/insert", new { patientBundleId = pb, amount = 300 });
+        Assert.Equal("300 100 200 400 404", $"{V(await J($"GET /ReturnedPatientBundle/GetSettlementPreview/{pb}"), "paid consumed refundable")} {await S("POST /ReturnedPatientBundle/insert", new { patientBundleId = pb, amount = 201 })} {await S("GET /ReturnedPatientBundle/GetSettlementPreview/0")}");
+        var id = (await J("POST /ReturnedPatientBundle/insert", new { patientBundleId = pb, amount = 200 })).GetProperty("returnedPatientBundleId").GetInt32();
+        Assert.Equal("-200 0", $"{Cash(id, "ReturnedPatientBundle")} {V(await J($"GET /ReturnedPatientBundle/GetSettlementPreview/{pb}"), "refundable")}");
+    }
+
+    [Fact]
+    public async Task Packages_BalancePayReturn()
+    {
+        await Sell();
+        var rec = factory.Db(db => { var r = new OperationRecord { ClinicId = 1, ClinicBranchId = 1, PatientId = pat, Operation = new() { ClinicId = 1, Name = "x" }, Price = 100 }; db.Add(r); db.SaveChanges(); return r.OperationRecordId; });
+        var pk = (await J("POST /PatientMoneyPackage/insert", new { clinicBranchId = 1, patientId = pat, amount = 500 })).GetProperty("patientMoneyPackageId").GetInt32();
+        var pay = new { patientMoneyPackageId = pk, operationRecordId = rec, patientBundleId = pb, amount = 600 };
+        var ret = new { patientMoneyPackageId = pk, amount = 301 };
+        Assert.Equal("400", await S("POST /PatientMoneyPackage/PayWithPackage", pay));
+        await J("POST /PatientMoneyPackage/PayWithPackage", pay with { amount = 100 });
+        await J("POST /PatientMoneyPackage/PayBundleWithPackage", pay with { amount = 150 });
+        var bp = (await J($"GET /PatientBundlePayment/GetByPatientBundelPackageId/{pk}"))[0].GetProperty("patientBundlePaymentId").GetInt32();
+        var mid = $"{V(await J($"GET /PatientMoneyPackage/getbyid/{pk}"), "balance")} {factory.Db(db => db.Set<OperationRecord>().Find(rec).Paid):0}";
+        await J($"DELETE /PatientMoneyPackage/DeleteBundlePaymentWithPackage/{bp}");
+        await J("PUT /PatientMoneyPackage/edit", new { patientMoneyPackageId = pk, clinicBranchId = 1, amount = 400 });
+        Assert.Equal("250 100 400 400", $"{mid} {await S("POST /ReturnedPatientMoneyPackage/insert", ret)} {Cash(pk, "PatientMoneyPackage")}");
+        await J("POST /ReturnedPatientMoneyPackage/insert", ret with { amount = 100 });
+        Assert.Equal("200", V(await J($"GET /PatientMoneyPackage/getbyid/{pk}"), "balance"));
     }
 }

@@ -38,6 +38,7 @@ namespace HealthyPlusCore.Enums.Table
         OperationRecordStatistics,
         OperationRecordSummery,
         Patient,
+        PatientBundle,
         PatientBundleItemTransfer,
         PatientBundlePayment,
         PatientFile,
