@@ -290,6 +290,7 @@ namespace ClinicServer.Middlewares
             CreateMap<SalesBillItem, SalesBillItemViewModel>().ReverseMap();
             CreateMap<ReturnedSalesBill, ReturnedSalesBillViewModel>().ReverseMap();
             CreateMap<ReturnedSalesBillItem, ReturnedSalesBillItemViewModel>().ReverseMap();
+            CreateMap<SalesBillReceipt, SalesBillReceiptViewModel>().ReverseMap();
 
             //Invoice
 

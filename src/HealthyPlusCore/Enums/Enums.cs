@@ -5,7 +5,7 @@ namespace HealthyPlusCore.Enums
     public enum FileStorageProviderEnum { Azure, AWS, GoogleDrive, AmazonWebServices = AWS }
     public enum PaymentMethodEnum { Cash, Visa }
     public enum BookingStatusEnum { Booked = 1, Confirmed, Arrived, Done, Cancelled }
-    public enum StockTransactionTypeEnum { StockIncoming, StockOutcoming, StockTransfer, PurchaseInvoice, ReturnedPurchaseInvoice }
+    public enum StockTransactionTypeEnum { StockIncoming, StockOutcoming, StockTransfer, PurchaseInvoice, ReturnedPurchaseInvoice, SalesBill, ReturnedSalesBill }
     public enum StockTransferStatusEnum { Pending, Accepted, Rejected }
     public enum MoneyTransactionTypeEnum
     {

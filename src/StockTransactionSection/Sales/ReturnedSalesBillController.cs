@@ -2,7 +2,6 @@ using ClinicModel.StockTransactionSection.Sales;
 using ClinicServer.Middlewares;
 using ClinicService.StockTransactionSection.Sales;
 using HealthyPlusCore.Enums.Table;
-using HealthyPlusCore.Mapper;
 using HealthyPlusModel.StockTransactionSection.Sales;
 using Microsoft.AspNetCore.Mvc;
 

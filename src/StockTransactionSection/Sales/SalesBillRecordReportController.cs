@@ -2,9 +2,7 @@ using ClinicModel.StockTransactionSection.Sales;
 using ClinicServer.Middlewares;
 using ClinicService.StockTransactionSection.Sales;
 using DraleTecCommonHelper.DraleTecFile.Services;
-using HealthyPlusCore.Constants;
 using HealthyPlusCore.Enums.Table;
-using HealthyPlusCore.Helpers;
 using Microsoft.AspNetCore.Mvc;
 
 namespace ClinicServer.Controllers.StockTransactionSection.Sales
