@@ -32,7 +32,7 @@ public class PatientTests(ApiFactory factory)
 
     private void Bill(int patientId, DateTime date, int? companyId = null) => factory.Db(db =>
     {
-        db.Add(new SalesBill { ClinicId = 1, PatientId = patientId, CompanyId = companyId, Date = date, Total = 100, Discount = 10 });
+        db.Add(new SalesBill { ClinicId = 1, ClinicBranchId = 1, ClinicStockId = 1, PatientId = patientId, CompanyId = companyId, Date = date, Total = 100, Discount = 10 });
         return db.SaveChanges();
     });
 
