@@ -299,6 +299,7 @@ namespace ClinicServer.Middlewares
             CreateMap<SalesBillItem, SalesBillItemViewModel>().ReverseMap();
             CreateMap<ReturnedSalesBill, ReturnedSalesBillViewModel>().ReverseMap();
             CreateMap<ReturnedSalesBillItem, ReturnedSalesBillItemViewModel>().ReverseMap();
+            CreateMap<SalesBillReceipt, SalesBillReceiptViewModel>().ReverseMap();
 
             //Invoice
 

@@ -80,7 +80,7 @@ namespace ClinicService.PatientSection.PatientPackageSection
             return Page(Query(clinicId).Where(p => model.PatientId == null || p.PatientId == model.PatientId).OrderByDescending(p => p.Date), model);
         }
 
-        /// <summary>Pays one operation record (as a receipt, spread again) or one sales bill of the package's patient; the spend is kept as a consuming row.</summary>
+        /// <summary>Pays one operation record (spread again) or sales bill of the package's patient with a receipt that moves no cash; the spend is kept as a consuming row.</summary>
         public async Task<bool> PayWithPackage(PayWithPackageViewModel model, int clinicId, string clinicUserId)
         {
             var package = await Find(model.PatientMoneyPackageId, clinicId);
@@ -94,7 +94,9 @@ namespace ClinicService.PatientSection.PatientPackageSection
                     return false;
                 db.Add(new OperationRecordReceipt { ClinicId = clinicId, OperationRecordId = model.OperationRecordId.Value, Amount = model.Amount, PaymentMethod = package.PaymentMethod, Date = date });
             }
-            else if (!await db.Set<SalesBill>().AnyAsync(s => s.SalesBillId == model.SalesBillId && s.ClinicId == clinicId && s.PatientId == package.PatientId))
+            else if (await db.Set<SalesBill>().AnyAsync(s => s.SalesBillId == model.SalesBillId && s.ClinicId == clinicId && s.PatientId == package.PatientId))
+                db.Add(new SalesBillReceipt { SalesBillId = model.SalesBillId.Value, Amount = model.Amount, PaymentMethod = package.PaymentMethod });
+            else
                 return false;
             db.Add(new PatientBundleConsuming { PatientMoneyPackageId = package.PatientMoneyPackageId, OperationRecordId = model.OperationRecordId, SalesBillId = model.SalesBillId,
                 Amount = model.Amount, Date = date });
