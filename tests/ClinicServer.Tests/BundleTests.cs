@@ -61,7 +61,7 @@ public class BundleTests(ApiFactory factory)
     {
         await Sell();
         var id = (await J("POST /PatientBundlePayment/insert", new { patientBundleId = pb, amount = 150 })).GetProperty("patientBundlePaymentId").GetInt32();
-        await S("PUT /PatientBundlePayment/edit", new { patientBundlePaymentId = id, amount = 250 });
+        await S("PUT /PatientBundlePayment/edit", new { patientBundlePaymentId = id, patientBundleId = pb, amount = 250 });
         Assert.Equal($"1 200 2 50 1 250", $"{await Items()} {(await J($"GET /PatientBundlePayment/GetByPatientBundelId/{pb}")).GetArrayLength()} {Cash(id, "PatientBundlePayment")}");
         await S($"DELETE /PatientBundlePayment/delete/{id}");
         Assert.Equal("1 0 2 0 0", $"{await Items()} {Cash(id, "PatientBundlePayment")}");

@@ -13,7 +13,6 @@ namespace ClinicModel.PatientSection.PatientBundleSection
         public int? SalesBillId { get; set; }
         public int Count { get; set; }
         public decimal Amount { get; set; }
-        public DateTime Date { get; set; }
     }
     public class PatientBundleItemTransferConsumingViewModel
     {
@@ -21,7 +20,6 @@ namespace ClinicModel.PatientSection.PatientBundleSection
         public int? OperationRecordId { get; set; }
         public int? SalesBillId { get; set; }
         public int Count { get; set; }
-        public DateTime Date { get; set; }
     }
     public class PatientBundleItemTransferSearchModel : BaseSearchModel
     {
@@ -45,7 +43,6 @@ namespace ClinicModel.PatientSection.PatientBundleSection
         public int? PatientMoneyPackageId { get; set; }
         public decimal Amount { get; set; }
         public PaymentMethodEnum PaymentMethod { get; set; }
-        public int? ClinicLockerId { get; set; }
         public DateTime Date { get; set; }
     }
     public class PatientBundleSearchModel : BaseSearchModel
@@ -74,8 +71,6 @@ namespace ClinicModel.PatientSection.PatientBundleSection
         public int ReturnedPatientBundleId { get; set; }
         public int PatientBundleId { get; set; }
         public decimal Amount { get; set; }
-        public PaymentMethodEnum PaymentMethod { get; set; }
-        public int? ClinicLockerId { get; set; }
         public DateTime Date { get; set; }
     }
 }

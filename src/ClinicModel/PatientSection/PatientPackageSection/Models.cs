@@ -15,7 +15,6 @@ namespace ClinicModel.PatientSection.PatientPackageSection
         public decimal Amount { get; set; }
         public decimal Balance { get; set; }
         public PaymentMethodEnum PaymentMethod { get; set; }
-        public int? ClinicLockerId { get; set; }
         public DateTime Date { get; set; }
     }
     public class PayWithPackageViewModel
@@ -32,7 +31,6 @@ namespace ClinicModel.PatientSection.PatientPackageSection
         public int ReturnedPatientMoneyPackageId { get; set; }
         public int PatientMoneyPackageId { get; set; }
         public decimal Amount { get; set; }
-        public int? ClinicLockerId { get; set; }
         public DateTime Date { get; set; }
     }
 }

@@ -16,26 +16,21 @@ namespace ClinicService.PatientSection.PatientBundleSection
     }
 
     public class PatientBundleItemTransferService(ClinicDbContext db, IMapper mapper, IPatientBundleHelper helper)
-        : BaseBusinessService<PatientBundleItemTransfer, PatientBundleItemTransferViewModel>(db, mapper), IPatientBundleItemTransferService
+        : CheckedService<PatientBundleItemTransfer, PatientBundleItemTransferViewModel>(db, mapper), IPatientBundleItemTransferService
     {
         protected override IQueryable<PatientBundleItemTransfer> Query(int clinicId)
         {
             return base.Query(clinicId).Include(t => t.PatientBundleItemTransferConsumings);
         }
 
-        public override async Task<PatientBundleItemTransferViewModel> Insert(PatientBundleItemTransferViewModel model, int clinicId, string clinicUserId)
+        protected override void Prepare(PatientBundleItemTransferViewModel model)
         {
-            var item = (await helper.Spread(model.PatientBundleId, clinicId))?.Items.FirstOrDefault(i => i.BundleItemId == model.BundleItemId);
-            if (item == null || model.Count <= 0 || model.Count > item.Remaining)
-                return null;
             model.PatientBundleItemTransferConsumings?.ForEach(c => c.PatientBundleItemTransferConsumingId = 0);
-            return await base.Insert(model, clinicId, clinicUserId);
         }
 
-        public override Task<PatientBundleItemTransferViewModel> Edit(PatientBundleItemTransferViewModel model, int clinicId, string clinicUserId)
+        protected override async Task<bool> Apply(PatientBundleItemTransfer t, bool deleted, int clinicId, string clinicUserId)
         {
-            model.PatientBundleItemTransferConsumings?.ForEach(c => c.PatientBundleItemTransferConsumingId = 0);
-            return base.Edit(model, clinicId, clinicUserId);
+            return deleted || t.Count > 0 && (await helper.Spread(t.PatientBundleId, clinicId))?.Items.Any(i => i.BundleItemId == t.BundleItemId && i.Remaining >= 0) == true;
         }
 
         public async Task<List<PatientBundleItemTransferViewModel>> GetByPatientBundelItemId(int patientBundelId, int bundleItemId, int clinicId, string clinicUserId)

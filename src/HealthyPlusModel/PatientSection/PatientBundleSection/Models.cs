@@ -30,7 +30,6 @@ namespace HealthyPlusModel.PatientSection.PatientBundleSection
         public int? SalesBillId { get; set; }
         public int Count { get; set; }
         public decimal Amount { get; set; }
-        public DateTime Date { get; set; }
     }
     public class PatientBundleItemTransfer
     {
@@ -50,7 +49,6 @@ namespace HealthyPlusModel.PatientSection.PatientBundleSection
         public int? OperationRecordId { get; set; }
         public int? SalesBillId { get; set; }
         public int Count { get; set; }
-        public DateTime Date { get; set; }
     }
     public class PatientBundlePayment
     {
@@ -60,7 +58,6 @@ namespace HealthyPlusModel.PatientSection.PatientBundleSection
         public int? PatientMoneyPackageId { get; set; }
         public decimal Amount { get; set; }
         public PaymentMethodEnum PaymentMethod { get; set; }
-        public int? ClinicLockerId { get; set; }
         public DateTime Date { get; set; }
     }
     public class ReturnedPatientBundle
@@ -69,8 +66,6 @@ namespace HealthyPlusModel.PatientSection.PatientBundleSection
         public int ClinicId { get; set; }
         public int PatientBundleId { get; set; }
         public decimal Amount { get; set; }
-        public PaymentMethodEnum PaymentMethod { get; set; }
-        public int? ClinicLockerId { get; set; }
         public DateTime Date { get; set; }
     }
 }

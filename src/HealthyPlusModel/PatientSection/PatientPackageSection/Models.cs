@@ -11,7 +11,6 @@ namespace HealthyPlusModel.PatientSection.PatientPackageSection
         public decimal Amount { get; set; }
         public decimal Balance { get; set; }
         public PaymentMethodEnum PaymentMethod { get; set; }
-        public int? ClinicLockerId { get; set; }
         public DateTime Date { get; set; }
     }
     public class ReturnedPatientMoneyPackage
@@ -20,7 +19,6 @@ namespace HealthyPlusModel.PatientSection.PatientPackageSection
         public int ClinicId { get; set; }
         public int PatientMoneyPackageId { get; set; }
         public decimal Amount { get; set; }
-        public int? ClinicLockerId { get; set; }
         public DateTime Date { get; set; }
     }
 }

@@ -1,9 +1,11 @@
 using AutoMapper;
 using ClinicModel.PatientSection.PatientBundleSection;
+using HealthyPlusCore;
 using HealthyPlusCore.Models.PatientSection.PatientBundleSection;
 using HealthyPlusModel;
 using HealthyPlusModel.BundleSection;
 using HealthyPlusModel.PatientSection.PatientBundleSection;
+using HealthyPlusModel.PatientSection.PatientPackageSection;
 using Microsoft.EntityFrameworkCore;
 
 namespace ClinicService.PatientSection.PatientBundleSection.Helper
@@ -11,6 +13,7 @@ namespace ClinicService.PatientSection.PatientBundleSection.Helper
     public interface IPatientBundleHelper
     {
         Task<PatientBundleViewModel> Spread(int patientBundleId, int clinicId);
+        Task<bool> Recount(int? patientMoneyPackageId, int clinicId);
     }
 
     public class PatientBundleHelper(ClinicDbContext db, IMapper mapper) : IPatientBundleHelper
@@ -27,13 +30,12 @@ namespace ClinicService.PatientSection.PatientBundleSection.Helper
             pb.Paid = await db.Set<PatientBundlePayment>().Where(p => p.PatientBundleId == patientBundleId).SumAsync(p => p.Amount)
                 - await db.Set<ReturnedPatientBundle>().Where(r => r.PatientBundleId == patientBundleId).SumAsync(r => r.Amount);
             await db.SaveChangesAsync();
-            var cost = pb.Price - pb.Discount;
             var list = items.Sum(i => i.Price * i.Count);
             var left = pb.Paid;
             var model = mapper.Map<PatientBundleViewModel>(pb);
             model.Items = items.Select(i =>
             {
-                var value = list == 0 ? 0 : cost * i.Price * i.Count / list;
+                var value = list == 0 ? 0 : (pb.Price - pb.Discount) * i.Price * i.Count / list;
                 var paid = Math.Max(Math.Min(value, left), 0);
                 left -= paid;
                 return new PatientBundleItemViewModel { BundleItemId = i.BundleItemId, Count = i.Count, Value = value, Paid = paid,
@@ -41,6 +43,62 @@ namespace ClinicService.PatientSection.PatientBundleSection.Helper
                         - moved.Where(t => t.BundleItemId == i.BundleItemId).Sum(t => t.Count) };
             }).ToList();
             return model;
+        }
+
+        /// <summary>Saves a package's Amount less what was returned or spent from it as Balance; false when that is below zero.</summary>
+        public async Task<bool> Recount(int? id, int clinicId)
+        {
+            await db.SaveChangesAsync();
+            var package = await db.Set<PatientMoneyPackage>().FirstOrDefaultAsync(p => p.PatientMoneyPackageId == id && p.ClinicId == clinicId);
+            var balance = (package?.Amount ?? 0) - await db.Set<ReturnedPatientMoneyPackage>().Where(r => r.PatientMoneyPackageId == id).SumAsync(r => r.Amount)
+                - await db.Set<PatientBundlePayment>().Where(p => p.PatientMoneyPackageId == id).SumAsync(p => p.Amount)
+                - await db.Set<PatientBundleConsuming>().Where(c => c.PatientMoneyPackageId == id).SumAsync(c => c.Amount);
+            if (package != null)
+                package.Balance = balance;
+            await db.SaveChangesAsync();
+            return id == null || balance >= 0;
+        }
+    }
+
+    /// <summary>CRUD in a transaction kept only when Apply (rules, cash and spread, run after the change) answers true.</summary>
+    public abstract class CheckedService<TEntity, TViewModel>(ClinicDbContext db, IMapper mapper) : BaseBusinessService<TEntity, TViewModel>(db, mapper) where TEntity : class
+    {
+        protected abstract Task<bool> Apply(TEntity entity, bool deleted, int clinicId, string clinicUserId);
+
+        protected virtual void Prepare(TViewModel model)
+        {
+        }
+
+        public override Task<TViewModel> Insert(TViewModel model, int clinicId, string clinicUserId)
+        {
+            return Save(base.Insert, model, clinicId, clinicUserId);
+        }
+
+        public override Task<TViewModel> Edit(TViewModel model, int clinicId, string clinicUserId)
+        {
+            return Save(base.Edit, model, clinicId, clinicUserId);
+        }
+
+        private async Task<TViewModel> Save(Func<TViewModel, int, string, Task<TViewModel>> save, TViewModel model, int clinicId, string clinicUserId)
+        {
+            Prepare(model);
+            await using var transaction = await db.Database.BeginTransactionAsync();
+            var saved = await save(model, clinicId, clinicUserId);
+            var entity = saved == null ? null : await Find((int)typeof(TViewModel).GetProperty(KeyName).GetValue(saved), clinicId);
+            if (entity == null || !await Apply(entity, false, clinicId, clinicUserId))
+                return default;
+            await transaction.CommitAsync();
+            return mapper.Map<TViewModel>(entity);
+        }
+
+        public override async Task<bool> Delete(int id, int clinicId, string clinicUserId)
+        {
+            await using var transaction = await db.Database.BeginTransactionAsync();
+            var entity = await Find(id, clinicId);
+            if (entity == null || !await base.Delete(id, clinicId, clinicUserId) || !await Apply(entity, true, clinicId, clinicUserId))
+                return false;
+            await transaction.CommitAsync();
+            return true;
         }
     }
 }
