@@ -6,53 +6,39 @@ using HealthyPlusModel;
 using HealthyPlusModel.BundleSection;
 using Microsoft.EntityFrameworkCore;
 
-namespace ClinicService.BundleSection
+namespace ClinicService.BundleSection;
+
+public interface IBundleService : IBaseBusinessService<Bundle, BundleViewModel>
 {
-    public interface IBundleService : IBaseBusinessService<Bundle, BundleViewModel>
+    Task<SearchResponseViewModel> Search(BundleSearchModel model, int clinicId, string clinicUserId);
+    Task<List<BundleViewModel>> SearchByTerm(string term, string includeIds, bool topLevelOnly, int clinicId, string clinicUserId);
+    Task<bool> RemoveLock(int bundleId, int clinicId, string clinicUserId);
+}
+
+/// <summary>A sold bundle is locked: it is not edited until its lock is removed.</summary>
+public class BundleService(ClinicDbContext db, IMapper mapper) : BaseBusinessService<Bundle, BundleViewModel>(db, mapper), IBundleService
+{
+    protected override IQueryable<Bundle> Query(int clinicId) => base.Query(clinicId).Include(b => b.BundleItems);
+
+    public override async Task<BundleViewModel> Edit(BundleViewModel model, int clinicId, string clinicUserId)
     {
-        Task<SearchResponseViewModel> Search(BundleSearchModel model, int clinicId, string clinicUserId);
-        Task<List<BundleViewModel>> SearchByTerm(string term, string includeIds, bool topLevelOnly, int clinicId, string clinicUserId);
-        Task<bool> RemoveLock(int bundleId, int clinicId, string clinicUserId);
+        if ((await Find(model.BundleId, clinicId))?.IsLocked != false)
+            return null;
+        model.IsLocked = false;
+        model.BundleItems?.ForEach(i => i.BundleItemId = 0);
+        return await base.Edit(model, clinicId, clinicUserId);
     }
 
-    public class BundleService(ClinicDbContext db, IMapper mapper) : BaseBusinessService<Bundle, BundleViewModel>(db, mapper), IBundleService
+    public Task<SearchResponseViewModel> Search(BundleSearchModel model, int clinicId, string clinicUserId) =>
+        Page(Query(clinicId).Where(b => model.Name == null || b.Name.Contains(model.Name)).OrderBy(b => b.Name), model);
+
+    public async Task<List<BundleViewModel>> SearchByTerm(string term, string includeIds, bool topLevelOnly, int clinicId, string clinicUserId)
     {
-        protected override IQueryable<Bundle> Query(int clinicId)
-        {
-            return base.Query(clinicId).Include(b => b.BundleItems);
-        }
-
-        public override async Task<BundleViewModel> Edit(BundleViewModel model, int clinicId, string clinicUserId)
-        {
-            if ((await Find(model.BundleId, clinicId))?.IsLocked != false)
-                return null;
-            model.IsLocked = false;
-            model.BundleItems?.ForEach(i => i.BundleItemId = 0);
-            return await base.Edit(model, clinicId, clinicUserId);
-        }
-
-        public Task<SearchResponseViewModel> Search(BundleSearchModel model, int clinicId, string clinicUserId)
-        {
-            return Page(Query(clinicId).Where(b => model.Name == null || b.Name.Contains(model.Name)).OrderBy(b => b.Name), model);
-        }
-
-        public async Task<List<BundleViewModel>> SearchByTerm(string term, string includeIds, bool topLevelOnly, int clinicId, string clinicUserId)
-        {
-            var ids = (includeIds ?? "").Split(',').Where(s => int.TryParse(s, out _)).Select(int.Parse).ToList();
-            var query = Query(clinicId).Where(b => term == null || b.Name.ToLower().Contains(term.ToLower()) || ids.Contains(b.BundleId));
-            if (topLevelOnly)
-                query = query.Where(b => !db.Set<BundleItem>().Any(i => i.IncludedBundleId == b.BundleId));
-            return mapper.Map<List<BundleViewModel>>(await query.OrderBy(b => b.Name).ToListAsync());
-        }
-
-        public async Task<bool> RemoveLock(int bundleId, int clinicId, string clinicUserId)
-        {
-            var bundle = await Find(bundleId, clinicId);
-            if (bundle == null)
-                return false;
-            bundle.IsLocked = false;
-            await db.SaveChangesAsync();
-            return true;
-        }
+        var ids = (includeIds ?? "").Split(',').Where(s => int.TryParse(s, out _)).Select(int.Parse).ToList();
+        return mapper.Map<List<BundleViewModel>>(await Query(clinicId).Where(b => (term == null || b.Name.ToLower().Contains(term.ToLower()) || ids.Contains(b.BundleId))
+            && !(topLevelOnly && db.Set<BundleItem>().Any(i => i.IncludedBundleId == b.BundleId))).OrderBy(b => b.Name).ToListAsync());
     }
+
+    public async Task<bool> RemoveLock(int bundleId, int clinicId, string clinicUserId) =>
+        await base.Query(clinicId).Where(b => b.BundleId == bundleId).ExecuteUpdateAsync(s => s.SetProperty(b => b.IsLocked, false)) > 0;
 }

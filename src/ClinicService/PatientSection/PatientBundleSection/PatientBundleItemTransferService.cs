@@ -7,42 +7,28 @@ using HealthyPlusModel;
 using HealthyPlusModel.PatientSection.PatientBundleSection;
 using Microsoft.EntityFrameworkCore;
 
-namespace ClinicService.PatientSection.PatientBundleSection
+namespace ClinicService.PatientSection.PatientBundleSection;
+
+public interface IPatientBundleItemTransferService : IBaseBusinessService<PatientBundleItemTransfer, PatientBundleItemTransferViewModel>
 {
-    public interface IPatientBundleItemTransferService : IBaseBusinessService<PatientBundleItemTransfer, PatientBundleItemTransferViewModel>
-    {
-        Task<List<PatientBundleItemTransferViewModel>> GetByPatientBundelItemId(int patientBundelId, int bundleItemId, int clinicId, string clinicUserId);
-        Task<SearchResponseViewModel> Search(PatientBundleItemTransferSearchModel model, int clinicId, string clinicUserId);
-    }
+    Task<List<PatientBundleItemTransferViewModel>> GetByPatientBundelItemId(int patientBundelId, int bundleItemId, int clinicId, string clinicUserId);
+    Task<SearchResponseViewModel> Search(PatientBundleItemTransferSearchModel model, int clinicId, string clinicUserId);
+}
 
-    public class PatientBundleItemTransferService(ClinicDbContext db, IMapper mapper, IPatientBundleHelper helper)
-        : CheckedService<PatientBundleItemTransfer, PatientBundleItemTransferViewModel>(db, mapper), IPatientBundleItemTransferService
-    {
-        protected override IQueryable<PatientBundleItemTransfer> Query(int clinicId)
-        {
-            return base.Query(clinicId).Include(t => t.PatientBundleItemTransferConsumings);
-        }
+public class PatientBundleItemTransferService(ClinicDbContext db, IMapper mapper, IPatientBundleHelper helper)
+    : CheckedService<PatientBundleItemTransfer, PatientBundleItemTransferViewModel>(db, mapper), IPatientBundleItemTransferService
+{
+    protected override IQueryable<PatientBundleItemTransfer> Query(int clinicId) => base.Query(clinicId).Include(t => t.PatientBundleItemTransferConsumings);
 
-        protected override void Prepare(PatientBundleItemTransferViewModel model)
-        {
-            model.PatientBundleItemTransferConsumings?.ForEach(c => c.PatientBundleItemTransferConsumingId = 0);
-        }
+    protected override void Prepare(PatientBundleItemTransferViewModel model) => model.PatientBundleItemTransferConsumings?.ForEach(c => c.PatientBundleItemTransferConsumingId = 0);
 
-        protected override async Task<bool> Apply(PatientBundleItemTransfer t, bool deleted, int clinicId, string clinicUserId)
-        {
-            return deleted || t.Count > 0 && (await helper.Spread(t.PatientBundleId, clinicId))?.Items.Any(i => i.BundleItemId == t.BundleItemId && i.Remaining >= 0) == true;
-        }
+    protected override async Task<bool> Apply(PatientBundleItemTransfer t, bool deleted, int clinicId, string clinicUserId) =>
+        deleted || t.Count > 0 && (await helper.Spread(t.PatientBundleId, clinicId))?.Items.Any(i => i.BundleItemId == t.BundleItemId && i.Remaining >= 0) == true;
 
-        public async Task<List<PatientBundleItemTransferViewModel>> GetByPatientBundelItemId(int patientBundelId, int bundleItemId, int clinicId, string clinicUserId)
-        {
-            return mapper.Map<List<PatientBundleItemTransferViewModel>>(await Query(clinicId)
-                .Where(t => t.PatientBundleId == patientBundelId && t.BundleItemId == bundleItemId).OrderBy(t => t.Date).ToListAsync());
-        }
+    public async Task<List<PatientBundleItemTransferViewModel>> GetByPatientBundelItemId(int patientBundelId, int bundleItemId, int clinicId, string clinicUserId) =>
+        mapper.Map<List<PatientBundleItemTransferViewModel>>(await Query(clinicId).Where(t => t.PatientBundleId == patientBundelId && t.BundleItemId == bundleItemId).ToListAsync());
 
-        public Task<SearchResponseViewModel> Search(PatientBundleItemTransferSearchModel model, int clinicId, string clinicUserId)
-        {
-            return Page(Query(clinicId).Where(t => (model.PatientBundleId == null || t.PatientBundleId == model.PatientBundleId)
-                && (model.ToPatientId == null || t.ToPatientId == model.ToPatientId)).OrderByDescending(t => t.Date), model);
-        }
-    }
+    public Task<SearchResponseViewModel> Search(PatientBundleItemTransferSearchModel model, int clinicId, string clinicUserId) =>
+        Page(Query(clinicId).Where(t => (model.PatientBundleId == null || t.PatientBundleId == model.PatientBundleId) && (model.ToPatientId == null || t.ToPatientId == model.ToPatientId))
+            .OrderByDescending(t => t.Date), model);
 }

@@ -10,70 +10,42 @@ using HealthyPlusModel.PatientSection;
 using HealthyPlusModel.PatientSection.PatientBundleSection;
 using Microsoft.EntityFrameworkCore;
 
-namespace ClinicService.PatientSection.PatientBundleSection
+namespace ClinicService.PatientSection.PatientBundleSection;
+
+public interface IPatientBundleService : IBaseBusinessService<PatientBundle, PatientBundleViewModel>
 {
-    public interface IPatientBundleService : IBaseBusinessService<PatientBundle, PatientBundleViewModel>
+    Task<SearchResponseViewModel> Search(PatientBundleSearchModel model, int clinicId, string clinicUserId);
+    Task<string> ExportPatientBundleReport(PatientBundleSearchModel model, int clinicId, string clinicUserId, string lang);
+    Task SetExpiredBundles(int clinicId);
+    Task<PatientBundleViewModel> FixPaymentAllocation(int patientBundleId, int clinicId, string clinicUserId);
+}
+
+/// <summary>Selling locks the bundle; a sold bundle with payments is not deleted.</summary>
+public class PatientBundleService(ClinicDbContext db, IMapper mapper, IPatientBundleHelper helper, IFileHelper fileHelper)
+    : CheckedService<PatientBundle, PatientBundleViewModel>(db, mapper), IPatientBundleService
+{
+    protected override async Task<bool> Apply(PatientBundle pb, bool deleted, int clinicId, string clinicUserId) => deleted
+        ? !await db.Set<PatientBundlePayment>().AnyAsync(p => p.PatientBundleId == pb.PatientBundleId)
+        : await db.Set<Bundle>().Where(b => b.BundleId == pb.BundleId && b.ClinicId == clinicId).ExecuteUpdateAsync(s => s.SetProperty(b => b.IsLocked, true)) > 0
+            && await helper.Spread(pb.PatientBundleId, clinicId) != null;
+
+    public override Task<PatientBundleViewModel> GetById(int id, int clinicId, string clinicUserId) => helper.Spread(id, clinicId);
+
+    public Task<PatientBundleViewModel> FixPaymentAllocation(int patientBundleId, int clinicId, string clinicUserId) => helper.Spread(patientBundleId, clinicId);
+
+    public Task<SearchResponseViewModel> Search(PatientBundleSearchModel model, int clinicId, string clinicUserId) => Page(Filter(model, clinicId).OrderByDescending(p => p.Date), model);
+
+    private IQueryable<PatientBundle> Filter(PatientBundleSearchModel model, int clinicId) =>
+        Query(clinicId).Where(p => (model.PatientId == null || p.PatientId == model.PatientId) && (model.IsExpired == null || p.IsExpired == model.IsExpired));
+
+    public async Task<string> ExportPatientBundleReport(PatientBundleSearchModel model, int clinicId, string clinicUserId, string lang)
     {
-        Task<SearchResponseViewModel> Search(PatientBundleSearchModel model, int clinicId, string clinicUserId);
-        Task<string> ExportPatientBundleReport(PatientBundleSearchModel model, int clinicId, string clinicUserId, string lang);
-        Task SetExpiredBundles(int clinicId);
-        Task<PatientBundleViewModel> FixPaymentAllocation(int patientBundleId, int clinicId, string clinicUserId);
+        var rows = await Filter(model, clinicId).OrderBy(p => p.Date)
+            .Join(db.Set<Patient>(), p => p.PatientId, x => x.PatientId, (p, x) => new { p, x.FullName })
+            .Join(db.Set<Bundle>(), p => p.p.BundleId, b => b.BundleId, (p, b) => new object[] { p.p.Date, p.FullName, b.Name, p.p.Price, p.p.Discount, p.p.Paid, p.p.ExpiryDate })
+            .ToListAsync();
+        return await fileHelper.WriteReport("PatientBundles.xls", ["Date", "Patient", "Bundle", "Price", "Discount", "Paid", "Expiry"], rows);
     }
 
-    public class PatientBundleService(ClinicDbContext db, IMapper mapper, IPatientBundleHelper helper, IFileHelper fileHelper)
-        : CheckedService<PatientBundle, PatientBundleViewModel>(db, mapper), IPatientBundleService
-    {
-        protected override IQueryable<PatientBundle> Query(int clinicId)
-        {
-            return base.Query(clinicId).Include(p => p.PatientBundleConsumings);
-        }
-
-        protected override void Prepare(PatientBundleViewModel model)
-        {
-            model.PatientBundleConsumings?.ForEach(c => c.PatientBundleConsumingId = 0);
-        }
-
-        /// <summary>Selling locks the bundle; one with payments is not deleted.</summary>
-        protected override async Task<bool> Apply(PatientBundle pb, bool deleted, int clinicId, string clinicUserId)
-        {
-            return deleted ? !await db.Set<PatientBundlePayment>().AnyAsync(p => p.PatientBundleId == pb.PatientBundleId)
-                : await db.Set<Bundle>().Where(b => b.BundleId == pb.BundleId && b.ClinicId == clinicId).ExecuteUpdateAsync(s => s.SetProperty(b => b.IsLocked, true)) > 0
-                    && await helper.Spread(pb.PatientBundleId, clinicId) != null;
-        }
-
-        public override Task<PatientBundleViewModel> GetById(int id, int clinicId, string clinicUserId)
-        {
-            return helper.Spread(id, clinicId);
-        }
-
-        public Task<PatientBundleViewModel> FixPaymentAllocation(int patientBundleId, int clinicId, string clinicUserId)
-        {
-            return helper.Spread(patientBundleId, clinicId);
-        }
-
-        public Task<SearchResponseViewModel> Search(PatientBundleSearchModel model, int clinicId, string clinicUserId)
-        {
-            return Page(Filter(model, clinicId).OrderByDescending(p => p.Date), model);
-        }
-
-        private IQueryable<PatientBundle> Filter(PatientBundleSearchModel model, int clinicId)
-        {
-            return Query(clinicId).Where(p => (model.PatientId == null || p.PatientId == model.PatientId) && (model.BundleId == null || p.BundleId == model.BundleId)
-                && (model.IsExpired == null || p.IsExpired == model.IsExpired));
-        }
-
-        public async Task<string> ExportPatientBundleReport(PatientBundleSearchModel model, int clinicId, string clinicUserId, string lang)
-        {
-            var rows = await Filter(model, clinicId).OrderBy(p => p.Date)
-                .Join(db.Set<Patient>(), p => p.PatientId, x => x.PatientId, (p, x) => new { p, x.FullName })
-                .Join(db.Set<Bundle>(), p => p.p.BundleId, b => b.BundleId, (p, b) => new object[] { p.p.Date, p.FullName, b.Name, p.p.Price, p.p.Discount, p.p.Paid, p.p.ExpiryDate })
-                .ToListAsync();
-            return await fileHelper.WriteReport("PatientBundles.xls", ["Date", "Patient", "Bundle", "Price", "Discount", "Paid", "Expiry"], rows);
-        }
-
-        public async Task SetExpiredBundles(int clinicId)
-        {
-            await base.Query(clinicId).Where(p => p.ExpiryDate < DateTime.Now).ExecuteUpdateAsync(s => s.SetProperty(p => p.IsExpired, true));
-        }
-    }
+    public Task SetExpiredBundles(int clinicId) => Query(clinicId).Where(p => p.ExpiryDate < DateTime.Now).ExecuteUpdateAsync(s => s.SetProperty(p => p.IsExpired, true));
 }

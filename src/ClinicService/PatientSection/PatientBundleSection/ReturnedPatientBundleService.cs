@@ -1,6 +1,5 @@
 using AutoMapper;
 using ClinicModel.PatientSection.PatientBundleSection;
-using ClinicService.ClinicSection.Helper;
 using ClinicService.PatientSection.PatientBundleSection.Helper;
 using HealthyPlusCore;
 using HealthyPlusCore.Enums;
@@ -8,34 +7,23 @@ using HealthyPlusCore.Models.PatientSection.PatientBundleSection;
 using HealthyPlusModel;
 using HealthyPlusModel.PatientSection.PatientBundleSection;
 
-namespace ClinicService.PatientSection.PatientBundleSection
+namespace ClinicService.PatientSection.PatientBundleSection;
+
+public interface IReturnedPatientBundleService : IBaseBusinessService<ReturnedPatientBundle, ReturnedPatientBundleViewModel>
 {
-    public interface IReturnedPatientBundleService : IBaseBusinessService<ReturnedPatientBundle, ReturnedPatientBundleViewModel>
-    {
-        Task<PatientBundleSettlementViewModel> GetSettlementPreview(int patientBundleId, int clinicId);
-    }
+    Task<PatientBundleSettlementViewModel> GetSettlementPreview(int patientBundleId, int clinicId);
+}
 
-    /// <summary>A return may not bring what was paid below the value of the items used.</summary>
-    public class ReturnedPatientBundleService(ClinicDbContext db, IMapper mapper, IPatientBundleHelper helper, IMoneyTransactionHelper moneyHelper)
-        : CheckedService<ReturnedPatientBundle, ReturnedPatientBundleViewModel>(db, mapper), IReturnedPatientBundleService
-    {
-        public async Task<PatientBundleSettlementViewModel> GetSettlementPreview(int patientBundleId, int clinicId)
-        {
-            var bundle = await helper.Spread(patientBundleId, clinicId);
-            return bundle == null ? null : new PatientBundleSettlementViewModel { Paid = bundle.Paid, Consumed = Consumed(bundle), Refundable = Math.Max(bundle.Paid - Consumed(bundle), 0) };
-        }
+/// <summary>A return may not bring what was paid below the value of the items used.</summary>
+public class ReturnedPatientBundleService(ClinicDbContext db, IMapper mapper, IPatientBundleHelper helper)
+    : CheckedService<ReturnedPatientBundle, ReturnedPatientBundleViewModel>(db, mapper), IReturnedPatientBundleService
+{
+    public async Task<PatientBundleSettlementViewModel> GetSettlementPreview(int patientBundleId, int clinicId) =>
+        await helper.Spread(patientBundleId, clinicId) is { } b ? new() { Paid = b.Paid, Consumed = Consumed(b), Refundable = Math.Max(b.Paid - Consumed(b), 0) } : null;
 
-        private static decimal Consumed(PatientBundleViewModel bundle)
-        {
-            return bundle.Items.Sum(i => i.Count == 0 ? 0 : i.Value * (i.Count - i.Remaining) / i.Count);
-        }
+    private static decimal Consumed(PatientBundleViewModel b) => b.Items.Sum(i => i.Count == 0 ? 0 : i.Value * (i.Count - i.Remaining) / i.Count);
 
-        protected override async Task<bool> Apply(ReturnedPatientBundle r, bool deleted, int clinicId, string clinicUserId)
-        {
-            var bundle = await helper.Spread(r.PatientBundleId, clinicId);
-            await moneyHelper.Remove(MoneyTransactionTypeEnum.ReturnedPatientBundle, r.ReturnedPatientBundleId, clinicId);
-            return bundle != null && (deleted || r.Amount > 0 && bundle.Paid >= Consumed(bundle) && await moneyHelper.Add(MoneyTransactionTypeEnum.ReturnedPatientBundle,
-                r.ReturnedPatientBundleId, -r.Amount, PaymentMethodEnum.Cash, bundle.ClinicBranchId, null, r.Date, clinicId, clinicUserId) != null);
-        }
-    }
+    protected override async Task<bool> Apply(ReturnedPatientBundle r, bool deleted, int clinicId, string clinicUserId) =>
+        await helper.Spread(r.PatientBundleId, clinicId) is { } b && (deleted || r.Amount > 0 && b.Paid >= Consumed(b)) && await helper.Cash(MoneyTransactionTypeEnum.ReturnedPatientBundle,
+            r.ReturnedPatientBundleId, -r.Amount, PaymentMethodEnum.Cash, b.ClinicBranchId, r.Date, deleted, clinicId, clinicUserId);
 }

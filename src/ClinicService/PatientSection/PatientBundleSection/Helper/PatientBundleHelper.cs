@@ -1,6 +1,8 @@
 using AutoMapper;
 using ClinicModel.PatientSection.PatientBundleSection;
+using ClinicService.ClinicSection.Helper;
 using HealthyPlusCore;
+using HealthyPlusCore.Enums;
 using HealthyPlusCore.Models.PatientSection.PatientBundleSection;
 using HealthyPlusModel;
 using HealthyPlusModel.BundleSection;
@@ -8,97 +10,96 @@ using HealthyPlusModel.PatientSection.PatientBundleSection;
 using HealthyPlusModel.PatientSection.PatientPackageSection;
 using Microsoft.EntityFrameworkCore;
 
-namespace ClinicService.PatientSection.PatientBundleSection.Helper
+namespace ClinicService.PatientSection.PatientBundleSection.Helper;
+
+public interface IPatientBundleHelper
 {
-    public interface IPatientBundleHelper
+    Task<PatientBundleViewModel> Spread(int patientBundleId, int clinicId);
+    Task<bool> Recount(int? patientMoneyPackageId, int clinicId);
+    Task<bool> Cash(MoneyTransactionTypeEnum type, int sourceId, decimal amount, PaymentMethodEnum method, int branchId, DateTime date, bool deleted, int clinicId, string clinicUserId);
+}
+
+public class PatientBundleHelper(ClinicDbContext db, IMapper mapper, IMoneyTransactionHelper moneyHelper) : IPatientBundleHelper
+{
+    /// <summary>Saves payments less returns as Paid and spreads it over the items in order, each worth its list share of Price - Discount.</summary>
+    public async Task<PatientBundleViewModel> Spread(int patientBundleId, int clinicId)
     {
-        Task<PatientBundleViewModel> Spread(int patientBundleId, int clinicId);
-        Task<bool> Recount(int? patientMoneyPackageId, int clinicId);
+        var pb = await db.Set<PatientBundle>().FirstOrDefaultAsync(p => p.PatientBundleId == patientBundleId && p.ClinicId == clinicId);
+        if (pb == null)
+            return null;
+        var items = await db.Set<BundleItem>().Where(i => i.BundleId == pb.BundleId).OrderBy(i => i.BundleItemId).ToListAsync();
+        var used = await db.Set<PatientBundleConsuming>().Where(c => c.PatientBundleId == patientBundleId).Select(c => new { c.BundleItemId, c.Count })
+            .Concat(db.Set<PatientBundleItemTransfer>().Where(t => t.PatientBundleId == patientBundleId).Select(t => new { BundleItemId = (int?)t.BundleItemId, t.Count })).ToListAsync();
+        pb.Paid = await db.Set<PatientBundlePayment>().Where(p => p.PatientBundleId == patientBundleId).SumAsync(p => p.Amount)
+            - await db.Set<ReturnedPatientBundle>().Where(r => r.PatientBundleId == patientBundleId).SumAsync(r => r.Amount);
+        await db.SaveChangesAsync();
+        var list = items.Sum(i => i.Price * i.Count);
+        var left = pb.Paid;
+        var model = mapper.Map<PatientBundleViewModel>(pb);
+        model.Items = items.Select(i =>
+        {
+            var value = list == 0 ? 0 : (pb.Price - pb.Discount) * i.Price * i.Count / list;
+            var paid = Math.Max(Math.Min(value, left), 0);
+            left -= paid;
+            return new PatientBundleItemViewModel { BundleItemId = i.BundleItemId, Count = i.Count, Value = value, Paid = paid,
+                Remaining = i.Count - used.Where(u => u.BundleItemId == i.BundleItemId).Sum(u => u.Count) };
+        }).ToList();
+        return model;
     }
 
-    public class PatientBundleHelper(ClinicDbContext db, IMapper mapper) : IPatientBundleHelper
+    /// <summary>Saves a package's Amount less what was returned or spent from it as Balance; false when that is below zero.</summary>
+    public async Task<bool> Recount(int? id, int clinicId)
     {
-        /// <summary>Saves payments less returns as Paid and spreads it over the items in order, each worth its list share of Price - Discount.</summary>
-        public async Task<PatientBundleViewModel> Spread(int patientBundleId, int clinicId)
-        {
-            var pb = await db.Set<PatientBundle>().Include(p => p.PatientBundleConsumings)
-                .FirstOrDefaultAsync(p => p.PatientBundleId == patientBundleId && p.ClinicId == clinicId);
-            if (pb == null)
-                return null;
-            var items = await db.Set<BundleItem>().Where(i => i.BundleId == pb.BundleId).OrderBy(i => i.BundleItemId).ToListAsync();
-            var moved = await db.Set<PatientBundleItemTransfer>().Where(t => t.PatientBundleId == patientBundleId).ToListAsync();
-            pb.Paid = await db.Set<PatientBundlePayment>().Where(p => p.PatientBundleId == patientBundleId).SumAsync(p => p.Amount)
-                - await db.Set<ReturnedPatientBundle>().Where(r => r.PatientBundleId == patientBundleId).SumAsync(r => r.Amount);
-            await db.SaveChangesAsync();
-            var list = items.Sum(i => i.Price * i.Count);
-            var left = pb.Paid;
-            var model = mapper.Map<PatientBundleViewModel>(pb);
-            model.Items = items.Select(i =>
-            {
-                var value = list == 0 ? 0 : (pb.Price - pb.Discount) * i.Price * i.Count / list;
-                var paid = Math.Max(Math.Min(value, left), 0);
-                left -= paid;
-                return new PatientBundleItemViewModel { BundleItemId = i.BundleItemId, Count = i.Count, Value = value, Paid = paid,
-                    Remaining = i.Count - pb.PatientBundleConsumings.Where(c => c.BundleItemId == i.BundleItemId).Sum(c => c.Count)
-                        - moved.Where(t => t.BundleItemId == i.BundleItemId).Sum(t => t.Count) };
-            }).ToList();
-            return model;
-        }
-
-        /// <summary>Saves a package's Amount less what was returned or spent from it as Balance; false when that is below zero.</summary>
-        public async Task<bool> Recount(int? id, int clinicId)
-        {
-            await db.SaveChangesAsync();
-            var package = await db.Set<PatientMoneyPackage>().FirstOrDefaultAsync(p => p.PatientMoneyPackageId == id && p.ClinicId == clinicId);
-            var balance = (package?.Amount ?? 0) - await db.Set<ReturnedPatientMoneyPackage>().Where(r => r.PatientMoneyPackageId == id).SumAsync(r => r.Amount)
-                - await db.Set<PatientBundlePayment>().Where(p => p.PatientMoneyPackageId == id).SumAsync(p => p.Amount)
-                - await db.Set<PatientBundleConsuming>().Where(c => c.PatientMoneyPackageId == id).SumAsync(c => c.Amount);
-            if (package != null)
-                package.Balance = balance;
-            await db.SaveChangesAsync();
-            return id == null || balance >= 0;
-        }
+        await db.SaveChangesAsync();
+        var package = await db.Set<PatientMoneyPackage>().FirstOrDefaultAsync(p => p.PatientMoneyPackageId == id && p.ClinicId == clinicId);
+        var balance = (package?.Amount ?? 0) - await db.Set<ReturnedPatientMoneyPackage>().Where(r => r.PatientMoneyPackageId == id).SumAsync(r => r.Amount)
+            - await db.Set<PatientBundlePayment>().Where(p => p.PatientMoneyPackageId == id).SumAsync(p => p.Amount)
+            - await db.Set<PatientBundleConsuming>().Where(c => c.PatientMoneyPackageId == id).SumAsync(c => c.Amount);
+        if (package != null)
+            package.Balance = balance;
+        await db.SaveChangesAsync();
+        return id == null || balance >= 0;
     }
 
-    /// <summary>CRUD in a transaction kept only when Apply (rules, cash and spread, run after the change) answers true.</summary>
-    public abstract class CheckedService<TEntity, TViewModel>(ClinicDbContext db, IMapper mapper) : BaseBusinessService<TEntity, TViewModel>(db, mapper) where TEntity : class
+    public async Task<bool> Cash(MoneyTransactionTypeEnum type, int sourceId, decimal amount, PaymentMethodEnum method, int branchId, DateTime date, bool deleted, int clinicId, string clinicUserId)
     {
-        protected abstract Task<bool> Apply(TEntity entity, bool deleted, int clinicId, string clinicUserId);
+        await moneyHelper.Remove(type, sourceId, clinicId);
+        return deleted || await moneyHelper.Add(type, sourceId, amount, method, branchId, null, date, clinicId, clinicUserId) != null;
+    }
+}
 
-        protected virtual void Prepare(TViewModel model)
-        {
-        }
+/// <summary>CRUD in a transaction kept only when Apply (rules, cash and spread, run after the change) answers true.</summary>
+public abstract class CheckedService<TEntity, TViewModel>(ClinicDbContext db, IMapper mapper) : BaseBusinessService<TEntity, TViewModel>(db, mapper) where TEntity : class
+{
+    protected abstract Task<bool> Apply(TEntity entity, bool deleted, int clinicId, string clinicUserId);
 
-        public override Task<TViewModel> Insert(TViewModel model, int clinicId, string clinicUserId)
-        {
-            return Save(base.Insert, model, clinicId, clinicUserId);
-        }
+    protected virtual void Prepare(TViewModel model)
+    {
+    }
 
-        public override Task<TViewModel> Edit(TViewModel model, int clinicId, string clinicUserId)
-        {
-            return Save(base.Edit, model, clinicId, clinicUserId);
-        }
+    public override Task<TViewModel> Insert(TViewModel model, int clinicId, string clinicUserId) => Save(base.Insert, model, clinicId, clinicUserId);
 
-        private async Task<TViewModel> Save(Func<TViewModel, int, string, Task<TViewModel>> save, TViewModel model, int clinicId, string clinicUserId)
-        {
-            Prepare(model);
-            await using var transaction = await db.Database.BeginTransactionAsync();
-            var saved = await save(model, clinicId, clinicUserId);
-            var entity = saved == null ? null : await Find((int)typeof(TViewModel).GetProperty(KeyName).GetValue(saved), clinicId);
-            if (entity == null || !await Apply(entity, false, clinicId, clinicUserId))
-                return default;
-            await transaction.CommitAsync();
-            return mapper.Map<TViewModel>(entity);
-        }
+    public override Task<TViewModel> Edit(TViewModel model, int clinicId, string clinicUserId) => Save(base.Edit, model, clinicId, clinicUserId);
 
-        public override async Task<bool> Delete(int id, int clinicId, string clinicUserId)
-        {
-            await using var transaction = await db.Database.BeginTransactionAsync();
-            var entity = await Find(id, clinicId);
-            if (entity == null || !await base.Delete(id, clinicId, clinicUserId) || !await Apply(entity, true, clinicId, clinicUserId))
-                return false;
-            await transaction.CommitAsync();
-            return true;
-        }
+    private async Task<TViewModel> Save(Func<TViewModel, int, string, Task<TViewModel>> save, TViewModel model, int clinicId, string clinicUserId)
+    {
+        Prepare(model);
+        await using var transaction = await db.Database.BeginTransactionAsync();
+        var saved = await save(model, clinicId, clinicUserId);
+        var entity = saved == null ? null : await Find((int)typeof(TViewModel).GetProperty(KeyName).GetValue(saved), clinicId);
+        if (entity == null || !await Apply(entity, false, clinicId, clinicUserId))
+            return default;
+        await transaction.CommitAsync();
+        return mapper.Map<TViewModel>(entity);
+    }
+
+    public override async Task<bool> Delete(int id, int clinicId, string clinicUserId)
+    {
+        await using var transaction = await db.Database.BeginTransactionAsync();
+        var entity = await Find(id, clinicId);
+        if (entity == null || !await base.Delete(id, clinicId, clinicUserId) || !await Apply(entity, true, clinicId, clinicUserId))
+            return false;
+        await transaction.CommitAsync();
+        return true;
     }
 }
