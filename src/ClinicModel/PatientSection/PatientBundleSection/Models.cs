@@ -7,7 +7,6 @@ namespace ClinicModel.PatientSection.PatientBundleSection;
 public class PatientBundleConsumingViewModel { }
 public class PatientBundleItemTransferConsumingViewModel
 {
-    public int PatientBundleItemTransferConsumingId { get; set; }
     public int? OperationRecordId { get; set; }
     public int? SalesBillId { get; set; }
     public int Count { get; set; }

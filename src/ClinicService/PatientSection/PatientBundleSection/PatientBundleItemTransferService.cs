@@ -20,8 +20,6 @@ public class PatientBundleItemTransferService(ClinicDbContext db, IMapper mapper
 {
     protected override IQueryable<PatientBundleItemTransfer> Query(int clinicId) => base.Query(clinicId).Include(t => t.PatientBundleItemTransferConsumings);
 
-    protected override void Prepare(PatientBundleItemTransferViewModel model) => model.PatientBundleItemTransferConsumings?.ForEach(c => c.PatientBundleItemTransferConsumingId = 0);
-
     protected override async Task<bool> Apply(PatientBundleItemTransfer t, bool deleted, int clinicId, string clinicUserId) =>
         deleted || t.Count > 0 && (await helper.Spread(t.PatientBundleId, clinicId))?.Items.Any(i => i.BundleItemId == t.BundleItemId && i.Remaining >= 0) == true;
 

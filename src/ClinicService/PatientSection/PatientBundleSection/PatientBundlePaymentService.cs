@@ -1,5 +1,6 @@
 using AutoMapper;
 using ClinicModel.PatientSection.PatientBundleSection;
+using ClinicService.ClinicSection.Helper;
 using ClinicService.PatientSection.PatientBundleSection.Helper;
 using HealthyPlusCore;
 using HealthyPlusCore.Enums;
@@ -15,12 +16,11 @@ public interface IPatientBundlePaymentService : IBaseBusinessService<PatientBund
     Task<List<PatientBundlePaymentViewModel>> GetByPatientBundelPackageId(int id, int clinicId, string clinicUserId);
 }
 
-/// <summary>A payment from a money package lowers its balance and moves no cash.</summary>
-public class PatientBundlePaymentService(ClinicDbContext db, IMapper mapper, IPatientBundleHelper helper)
-    : CheckedService<PatientBundlePayment, PatientBundlePaymentViewModel>(db, mapper), IPatientBundlePaymentService
+public class PatientBundlePaymentService(ClinicDbContext db, IMapper mapper, IPatientBundleHelper helper, IMoneyTransactionHelper money)
+    : CheckedService<PatientBundlePayment, PatientBundlePaymentViewModel>(db, mapper, money), IPatientBundlePaymentService
 {
     protected override async Task<bool> Apply(PatientBundlePayment p, bool deleted, int clinicId, string clinicUserId) =>
-        await helper.Spread(p.PatientBundleId, clinicId) is { } b && await helper.Recount(p.PatientMoneyPackageId, clinicId) && await helper.Cash(MoneyTransactionTypeEnum.PatientBundlePayment,
+        await helper.Spread(p.PatientBundleId, clinicId) is { } b && await Recount(p.PatientMoneyPackageId, clinicId) && await Cash(MoneyTransactionTypeEnum.PatientBundlePayment,
             p.PatientBundlePaymentId, p.Amount, p.PaymentMethod, b.ClinicBranchId, p.Date, deleted || p.PatientMoneyPackageId != null, clinicId, clinicUserId);
 
     public async Task<List<PatientBundlePaymentViewModel>> GetByPatientBundelId(int id, int clinicId, string clinicUserId) =>

@@ -20,7 +20,6 @@ public interface IPatientBundleService : IBaseBusinessService<PatientBundle, Pat
     Task<PatientBundleViewModel> FixPaymentAllocation(int patientBundleId, int clinicId, string clinicUserId);
 }
 
-/// <summary>Selling locks the bundle; a sold bundle with payments is not deleted.</summary>
 public class PatientBundleService(ClinicDbContext db, IMapper mapper, IPatientBundleHelper helper, IFileHelper fileHelper)
     : CheckedService<PatientBundle, PatientBundleViewModel>(db, mapper), IPatientBundleService
 {

@@ -1,5 +1,6 @@
 using AutoMapper;
 using ClinicModel.PatientSection.PatientBundleSection;
+using ClinicService.ClinicSection.Helper;
 using ClinicService.PatientSection.PatientBundleSection.Helper;
 using HealthyPlusCore;
 using HealthyPlusCore.Enums;
@@ -14,9 +15,8 @@ public interface IReturnedPatientBundleService : IBaseBusinessService<ReturnedPa
     Task<PatientBundleSettlementViewModel> GetSettlementPreview(int patientBundleId, int clinicId);
 }
 
-/// <summary>A return may not bring what was paid below the value of the items used.</summary>
-public class ReturnedPatientBundleService(ClinicDbContext db, IMapper mapper, IPatientBundleHelper helper)
-    : CheckedService<ReturnedPatientBundle, ReturnedPatientBundleViewModel>(db, mapper), IReturnedPatientBundleService
+public class ReturnedPatientBundleService(ClinicDbContext db, IMapper mapper, IPatientBundleHelper helper, IMoneyTransactionHelper money)
+    : CheckedService<ReturnedPatientBundle, ReturnedPatientBundleViewModel>(db, mapper, money), IReturnedPatientBundleService
 {
     public async Task<PatientBundleSettlementViewModel> GetSettlementPreview(int patientBundleId, int clinicId) =>
         await helper.Spread(patientBundleId, clinicId) is { } b ? new() { Paid = b.Paid, Consumed = Consumed(b), Refundable = Math.Max(b.Paid - Consumed(b), 0) } : null;
@@ -24,6 +24,6 @@ public class ReturnedPatientBundleService(ClinicDbContext db, IMapper mapper, IP
     private static decimal Consumed(PatientBundleViewModel b) => b.Items.Sum(i => i.Count == 0 ? 0 : i.Value * (i.Count - i.Remaining) / i.Count);
 
     protected override async Task<bool> Apply(ReturnedPatientBundle r, bool deleted, int clinicId, string clinicUserId) =>
-        await helper.Spread(r.PatientBundleId, clinicId) is { } b && (deleted || r.Amount > 0 && b.Paid >= Consumed(b)) && await helper.Cash(MoneyTransactionTypeEnum.ReturnedPatientBundle,
+        await helper.Spread(r.PatientBundleId, clinicId) is { } b && (deleted || r.Amount > 0 && b.Paid >= Consumed(b)) && await Cash(MoneyTransactionTypeEnum.ReturnedPatientBundle,
             r.ReturnedPatientBundleId, -r.Amount, PaymentMethodEnum.Cash, b.ClinicBranchId, r.Date, deleted, clinicId, clinicUserId);
 }

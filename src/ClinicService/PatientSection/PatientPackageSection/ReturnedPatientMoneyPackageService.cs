@@ -1,5 +1,6 @@
 using AutoMapper;
 using ClinicModel.PatientSection.PatientPackageSection;
+using ClinicService.ClinicSection.Helper;
 using ClinicService.PatientSection.PatientBundleSection.Helper;
 using HealthyPlusCore;
 using HealthyPlusCore.Enums;
@@ -12,10 +13,10 @@ public interface IReturnedPatientMoneyPackageService : IBaseBusinessService<Retu
 {
 }
 
-public class ReturnedPatientMoneyPackageService(ClinicDbContext db, IMapper mapper, IPatientBundleHelper helper)
-    : CheckedService<ReturnedPatientMoneyPackage, ReturnedPatientMoneyPackageViewModel>(db, mapper), IReturnedPatientMoneyPackageService
+public class ReturnedPatientMoneyPackageService(ClinicDbContext db, IMapper mapper, IMoneyTransactionHelper money)
+    : CheckedService<ReturnedPatientMoneyPackage, ReturnedPatientMoneyPackageViewModel>(db, mapper, money), IReturnedPatientMoneyPackageService
 {
     protected override async Task<bool> Apply(ReturnedPatientMoneyPackage r, bool deleted, int clinicId, string clinicUserId) =>
-        await helper.Recount(r.PatientMoneyPackageId, clinicId) && await db.Set<PatientMoneyPackage>().FindAsync(r.PatientMoneyPackageId) is { } p && await helper.Cash(
+        await Recount(r.PatientMoneyPackageId, clinicId) && await db.Set<PatientMoneyPackage>().FindAsync(r.PatientMoneyPackageId) is { } p && await Cash(
             MoneyTransactionTypeEnum.ReturnedPatientMoneyPackage, r.ReturnedPatientMoneyPackageId, -r.Amount, p.PaymentMethod, p.ClinicBranchId, r.Date, deleted, clinicId, clinicUserId);
 }

@@ -15,11 +15,9 @@ namespace ClinicService.PatientSection.PatientBundleSection.Helper;
 public interface IPatientBundleHelper
 {
     Task<PatientBundleViewModel> Spread(int patientBundleId, int clinicId);
-    Task<bool> Recount(int? patientMoneyPackageId, int clinicId);
-    Task<bool> Cash(MoneyTransactionTypeEnum type, int sourceId, decimal amount, PaymentMethodEnum method, int branchId, DateTime date, bool deleted, int clinicId, string clinicUserId);
 }
 
-public class PatientBundleHelper(ClinicDbContext db, IMapper mapper, IMoneyTransactionHelper moneyHelper) : IPatientBundleHelper
+public class PatientBundleHelper(ClinicDbContext db, IMapper mapper) : IPatientBundleHelper
 {
     /// <summary>Saves payments less returns as Paid and spreads it over the items in order, each worth its list share of Price - Discount.</summary>
     public async Task<PatientBundleViewModel> Spread(int patientBundleId, int clinicId)
@@ -28,14 +26,12 @@ public class PatientBundleHelper(ClinicDbContext db, IMapper mapper, IMoneyTrans
         if (pb == null)
             return null;
         var items = await db.Set<BundleItem>().Where(i => i.BundleId == pb.BundleId).OrderBy(i => i.BundleItemId).ToListAsync();
-        var used = await db.Set<PatientBundleConsuming>().Where(c => c.PatientBundleId == patientBundleId).Select(c => new { c.BundleItemId, c.Count })
-            .Concat(db.Set<PatientBundleItemTransfer>().Where(t => t.PatientBundleId == patientBundleId).Select(t => new { BundleItemId = (int?)t.BundleItemId, t.Count })).ToListAsync();
-        pb.Paid = await db.Set<PatientBundlePayment>().Where(p => p.PatientBundleId == patientBundleId).SumAsync(p => p.Amount)
-            - await db.Set<ReturnedPatientBundle>().Where(r => r.PatientBundleId == patientBundleId).SumAsync(r => r.Amount);
+        var used = await db.Set<PatientBundleConsuming>().Where(c => c.PatientBundleId == pb.PatientBundleId).Select(c => new { c.BundleItemId, c.Count })
+            .Concat(db.Set<PatientBundleItemTransfer>().Where(t => t.PatientBundleId == pb.PatientBundleId).Select(t => new { BundleItemId = (int?)t.BundleItemId, t.Count })).ToListAsync();
+        pb.Paid = await db.Set<PatientBundlePayment>().Where(p => p.PatientBundleId == pb.PatientBundleId).SumAsync(p => p.Amount)
+            - await db.Set<ReturnedPatientBundle>().Where(r => r.PatientBundleId == pb.PatientBundleId).SumAsync(r => r.Amount);
         await db.SaveChangesAsync();
-        var list = items.Sum(i => i.Price * i.Count);
-        var left = pb.Paid;
-        var model = mapper.Map<PatientBundleViewModel>(pb);
+        var (list, left, model) = (items.Sum(i => i.Price * i.Count), pb.Paid, mapper.Map<PatientBundleViewModel>(pb));
         model.Items = items.Select(i =>
         {
             var value = list == 0 ? 0 : (pb.Price - pb.Discount) * i.Price * i.Count / list;
@@ -46,36 +42,13 @@ public class PatientBundleHelper(ClinicDbContext db, IMapper mapper, IMoneyTrans
         }).ToList();
         return model;
     }
-
-    /// <summary>Saves a package's Amount less what was returned or spent from it as Balance; false when that is below zero.</summary>
-    public async Task<bool> Recount(int? id, int clinicId)
-    {
-        await db.SaveChangesAsync();
-        var package = await db.Set<PatientMoneyPackage>().FirstOrDefaultAsync(p => p.PatientMoneyPackageId == id && p.ClinicId == clinicId);
-        var balance = (package?.Amount ?? 0) - await db.Set<ReturnedPatientMoneyPackage>().Where(r => r.PatientMoneyPackageId == id).SumAsync(r => r.Amount)
-            - await db.Set<PatientBundlePayment>().Where(p => p.PatientMoneyPackageId == id).SumAsync(p => p.Amount)
-            - await db.Set<PatientBundleConsuming>().Where(c => c.PatientMoneyPackageId == id).SumAsync(c => c.Amount);
-        if (package != null)
-            package.Balance = balance;
-        await db.SaveChangesAsync();
-        return id == null || balance >= 0;
-    }
-
-    public async Task<bool> Cash(MoneyTransactionTypeEnum type, int sourceId, decimal amount, PaymentMethodEnum method, int branchId, DateTime date, bool deleted, int clinicId, string clinicUserId)
-    {
-        await moneyHelper.Remove(type, sourceId, clinicId);
-        return deleted || await moneyHelper.Add(type, sourceId, amount, method, branchId, null, date, clinicId, clinicUserId) != null;
-    }
 }
 
-/// <summary>CRUD in a transaction kept only when Apply (rules, cash and spread, run after the change) answers true.</summary>
-public abstract class CheckedService<TEntity, TViewModel>(ClinicDbContext db, IMapper mapper) : BaseBusinessService<TEntity, TViewModel>(db, mapper) where TEntity : class
+/// <summary>CRUD in a transaction kept only when Apply (rules, cash, spread), run after the change, answers true.</summary>
+public abstract class CheckedService<TEntity, TViewModel>(ClinicDbContext db, IMapper mapper, IMoneyTransactionHelper money = null)
+    : BaseBusinessService<TEntity, TViewModel>(db, mapper) where TEntity : class
 {
     protected abstract Task<bool> Apply(TEntity entity, bool deleted, int clinicId, string clinicUserId);
-
-    protected virtual void Prepare(TViewModel model)
-    {
-    }
 
     public override Task<TViewModel> Insert(TViewModel model, int clinicId, string clinicUserId) => Save(base.Insert, model, clinicId, clinicUserId);
 
@@ -83,7 +56,6 @@ public abstract class CheckedService<TEntity, TViewModel>(ClinicDbContext db, IM
 
     private async Task<TViewModel> Save(Func<TViewModel, int, string, Task<TViewModel>> save, TViewModel model, int clinicId, string clinicUserId)
     {
-        Prepare(model);
         await using var transaction = await db.Database.BeginTransactionAsync();
         var saved = await save(model, clinicId, clinicUserId);
         var entity = saved == null ? null : await Find((int)typeof(TViewModel).GetProperty(KeyName).GetValue(saved), clinicId);
@@ -101,5 +73,25 @@ public abstract class CheckedService<TEntity, TViewModel>(ClinicDbContext db, IM
             return false;
         await transaction.CommitAsync();
         return true;
+    }
+
+    protected async Task<bool> Cash(MoneyTransactionTypeEnum type, int id, decimal amount, PaymentMethodEnum method, int branchId, DateTime date, bool none, int clinicId, string clinicUserId)
+    {
+        await money.Remove(type, id, clinicId);
+        return none || await money.Add(type, id, amount, method, branchId, null, date, clinicId, clinicUserId) != null;
+    }
+
+    /// <summary>Saves a package's Amount less what was returned or spent from it as Balance; false when that is below zero.</summary>
+    protected async Task<bool> Recount(int? id, int clinicId)
+    {
+        await db.SaveChangesAsync();
+        var package = await db.Set<PatientMoneyPackage>().FirstOrDefaultAsync(p => p.PatientMoneyPackageId == id && p.ClinicId == clinicId);
+        var balance = (package?.Amount ?? 0) - await db.Set<ReturnedPatientMoneyPackage>().Where(r => r.PatientMoneyPackageId == id).SumAsync(r => r.Amount)
+            - await db.Set<PatientBundlePayment>().Where(p => p.PatientMoneyPackageId == id).SumAsync(p => p.Amount)
+            - await db.Set<PatientBundleConsuming>().Where(c => c.PatientMoneyPackageId == id).SumAsync(c => c.Amount);
+        if (package != null)
+            package.Balance = balance;
+        await db.SaveChangesAsync();
+        return id == null || balance >= 0;
     }
 }
