@@ -15,7 +15,6 @@ public interface IBundleService : IBaseBusinessService<Bundle, BundleViewModel>
     Task<bool> RemoveLock(int bundleId, int clinicId, string clinicUserId);
 }
 
-/// <summary>A sold bundle is locked: it is not edited until its lock is removed.</summary>
 public class BundleService(ClinicDbContext db, IMapper mapper) : BaseBusinessService<Bundle, BundleViewModel>(db, mapper), IBundleService
 {
     protected override IQueryable<Bundle> Query(int clinicId) => base.Query(clinicId).Include(b => b.BundleItems);

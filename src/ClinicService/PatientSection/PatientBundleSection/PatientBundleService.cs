@@ -6,7 +6,6 @@ using HealthyPlusCore;
 using HealthyPlusCore.Models;
 using HealthyPlusModel;
 using HealthyPlusModel.BundleSection;
-using HealthyPlusModel.PatientSection;
 using HealthyPlusModel.PatientSection.PatientBundleSection;
 using Microsoft.EntityFrameworkCore;
 
@@ -37,14 +36,9 @@ public class PatientBundleService(ClinicDbContext db, IMapper mapper, IPatientBu
     private IQueryable<PatientBundle> Filter(PatientBundleSearchModel model, int clinicId) =>
         Query(clinicId).Where(p => (model.PatientId == null || p.PatientId == model.PatientId) && (model.IsExpired == null || p.IsExpired == model.IsExpired));
 
-    public async Task<string> ExportPatientBundleReport(PatientBundleSearchModel model, int clinicId, string clinicUserId, string lang)
-    {
-        var rows = await Filter(model, clinicId).OrderBy(p => p.Date)
-            .Join(db.Set<Patient>(), p => p.PatientId, x => x.PatientId, (p, x) => new { p, x.FullName })
-            .Join(db.Set<Bundle>(), p => p.p.BundleId, b => b.BundleId, (p, b) => new object[] { p.p.Date, p.FullName, b.Name, p.p.Price, p.p.Discount, p.p.Paid, p.p.ExpiryDate })
-            .ToListAsync();
-        return await fileHelper.WriteReport("PatientBundles.xls", ["Date", "Patient", "Bundle", "Price", "Discount", "Paid", "Expiry"], rows);
-    }
+    public async Task<string> ExportPatientBundleReport(PatientBundleSearchModel model, int clinicId, string clinicUserId, string lang) =>
+        await fileHelper.WriteReport("PatientBundles.xls", ["Date", "Patient", "Bundle", "Price", "Discount", "Paid", "Expiry"],
+            (await Filter(model, clinicId).OrderBy(p => p.Date).ToListAsync()).Select(p => new object[] { p.Date, p.PatientId, p.BundleId, p.Price, p.Discount, p.Paid, p.ExpiryDate }));
 
     public Task SetExpiredBundles(int clinicId) => Query(clinicId).Where(p => p.ExpiryDate < DateTime.Now).ExecuteUpdateAsync(s => s.SetProperty(p => p.IsExpired, true));
 }

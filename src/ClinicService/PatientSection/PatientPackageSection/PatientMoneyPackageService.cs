@@ -37,7 +37,6 @@ public class PatientMoneyPackageService(ClinicDbContext db, IMapper mapper, IMon
     public Task<SearchResponseViewModel> Search(PatientMoneyPackageSearchModel model, int clinicId, string clinicUserId) =>
         Page(Query(clinicId).Where(p => model.PatientId == null || p.PatientId == model.PatientId).OrderByDescending(p => p.Date), model);
 
-    /// <summary>Pays an operation record or sales bill of the package's patient by a receipt that moves no cash, kept as a consuming row.</summary>
     public async Task<bool> PayWithPackage(PayWithPackageViewModel m, int clinicId, string clinicUserId)
     {
         await using var transaction = await db.Database.BeginTransactionAsync();

@@ -19,7 +19,6 @@ public interface IPatientBundleHelper
 
 public class PatientBundleHelper(ClinicDbContext db, IMapper mapper) : IPatientBundleHelper
 {
-    /// <summary>Saves payments less returns as Paid and spreads it over the items in order, each worth its list share of Price - Discount.</summary>
     public async Task<PatientBundleViewModel> Spread(int patientBundleId, int clinicId)
     {
         var pb = await db.Set<PatientBundle>().FirstOrDefaultAsync(p => p.PatientBundleId == patientBundleId && p.ClinicId == clinicId);
@@ -44,7 +43,7 @@ public class PatientBundleHelper(ClinicDbContext db, IMapper mapper) : IPatientB
     }
 }
 
-/// <summary>CRUD in a transaction kept only when Apply (rules, cash, spread), run after the change, answers true.</summary>
+/// <summary>CRUD in a transaction kept only when Apply, run after the change, answers true.</summary>
 public abstract class CheckedService<TEntity, TViewModel>(ClinicDbContext db, IMapper mapper, IMoneyTransactionHelper money = null)
     : BaseBusinessService<TEntity, TViewModel>(db, mapper) where TEntity : class
 {
@@ -81,7 +80,6 @@ public abstract class CheckedService<TEntity, TViewModel>(ClinicDbContext db, IM
         return none || await money.Add(type, id, amount, method, branchId, null, date, clinicId, clinicUserId) != null;
     }
 
-    /// <summary>Saves a package's Amount less what was returned or spent from it as Balance; false when that is below zero.</summary>
     protected async Task<bool> Recount(int? id, int clinicId)
     {
         await db.SaveChangesAsync();
