@@ -39,7 +39,7 @@ public class BundleTests(ApiFactory factory)
     {
         await Sell();
         await S("POST /Bundle/insert", new { name = pat, bundleItems = new[] { new { includedBundleId = b } } });
-        Assert.Equal("1 400 true", $"{await S($"GET /Bundle/SearchByTerm?term={pat}&topLevelOnly=true", null, "#")} {await S("PUT /Bundle/edit", new { bundleId = b })} {await S($"GET /Bundle/RemoveLock/{b}")}");
+        Assert.Equal("1 400 400 true", $"{await S($"GET /Bundle/SearchByTerm?term={pat}&topLevelOnly=true", null, "#")} {await S("PUT /Bundle/edit", new { bundleId = b })} {await S($"DELETE /Bundle/delete/{b}")} {await S($"GET /Bundle/RemoveLock/{b}")}");
     }
 
     [Fact]

@@ -28,6 +28,8 @@ public class BundleService(ClinicDbContext db, IMapper mapper) : BaseBusinessSer
         return await base.Edit(model, clinicId, clinicUserId);
     }
 
+    public override async Task<bool> Delete(int id, int clinicId, string clinicUserId) => (await Find(id, clinicId))?.IsLocked == false && await base.Delete(id, clinicId, clinicUserId);
+
     public Task<SearchResponseViewModel> Search(BundleSearchModel model, int clinicId, string clinicUserId) =>
         Page(Query(clinicId).Where(b => model.Name == null || b.Name.Contains(model.Name)).OrderBy(b => b.Name), model);
 

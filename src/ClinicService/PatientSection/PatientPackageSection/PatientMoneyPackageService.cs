@@ -1,5 +1,4 @@
 using AutoMapper;
-using ClinicModel.PatientSection.PatientBundleSection;
 using ClinicModel.PatientSection.PatientPackageSection;
 using ClinicService.ClinicSection.Helper;
 using ClinicService.PatientSection.PatientBundleSection.Helper;
