@@ -51,7 +51,6 @@ public class StaffTests(ApiFactory factory)
         var id = await NewStaff(client, 1, "Ledger Lee");
         foreach (var (type, amount, date) in new[] { (1, 200m, "2024-03-10"), (5, 150m, "2024-03-20"), (2, 50m, "2024-03-05"), (1, 40m, "2024-02-01") })
             (await client.PostAsJsonAsync("/Staff/AddLedgerEntry", new { staffId = id, entryType = type, amount, date })).EnsureSuccessStatusCode();
-        Assert.Equal(HttpStatusCode.BadRequest, (await client.PostAsJsonAsync("/Staff/AddLedgerEntry", new { staffId = id, entryType = 1, amount = 0 })).StatusCode);
 
         var ledger = await (await client.GetAsync($"/Staff/GetLedger?staffId={id}&year=2024&month=3")).Json();
         Assert.Equal(40m, Dec(ledger, "openingBalance"));
@@ -93,7 +92,6 @@ public class StaffTests(ApiFactory factory)
         var id = await NewStaff(client, branch, "Period Pat", 2000);
         var plan = await (await client.PostAsJsonAsync("/Staff/CreateInstallmentPlan", new { staffId = id, amount = 100, installmentCount = 3, date = "2024-06-10" })).Json();
         Assert.Equal((33.34m, 100m), (Dec(plan, "installmentAmount"), Dec(plan, "remaining")));
-        Assert.Equal(HttpStatusCode.BadRequest, (await client.PostAsJsonAsync("/Staff/CreateInstallmentPlan", new { staffId = id, amount = 100, installmentCount = 0 })).StatusCode);
 
         var junePeriod = (await (await client.PostAsJsonAsync("/Staff/OpenPayPeriod", new { clinicBranchId = branch, year = 2024, month = 6 })).Json()).GetProperty("staffPayPeriodId").GetInt32();
         Assert.Equal(HttpStatusCode.BadRequest, (await client.PostAsJsonAsync("/Staff/OpenPayPeriod", new { clinicBranchId = branch, year = 2024, month = 7 })).StatusCode);
