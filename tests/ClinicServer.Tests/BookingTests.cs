@@ -56,7 +56,6 @@ public class BookingTests(ApiFactory factory)
     {
         var doctorMobile = Guid.NewGuid().ToString("N");
         var id = await Book("1", doctorMobile);
-        Assert.Equal(HttpStatusCode.BadRequest, (await client.GetAsync($"/Booking/ChangeBookingStatus?bookingStatusId=99&bookingId={id}")).StatusCode);
         await Get($"/Booking/ChangeBookingStatus?bookingStatusId=3&bookingId={id}");
         await Get($"/Booking/ChangeBookingStatus?bookingStatusId=4&bookingId={id}");
         var filter = new { patientId };

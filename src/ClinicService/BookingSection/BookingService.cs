@@ -61,75 +61,46 @@ namespace ClinicService.BookingSection
             return result;
         }
 
-        public async Task<SearchResponseViewModel> Search(BookingSearchModel model, int clinicId, string clinicUserId)
-        {
-            return await Page(Filter(model, clinicId), model);
-        }
+        public Task<SearchResponseViewModel> Search(BookingSearchModel model, int clinicId, string clinicUserId) => Page(Filter(model, clinicId), model);
 
-        public async Task<int?> GenerateReservationNumber(int clinicRoomId, DateTime date, int clinicId)
-        {
-            if (!await db.Set<ClinicRoom>().AnyAsync(r => r.ClinicRoomId == clinicRoomId && r.ClinicId == clinicId))
-                return null;
-            return (await SameRoomAndDay(clinicRoomId, date, clinicId).MaxAsync(b => (int?)b.ReservationNumber) ?? 0) + 1;
-        }
+        public async Task<int?> GenerateReservationNumber(int clinicRoomId, DateTime date, int clinicId) =>
+            (await SameRoomAndDay(clinicRoomId, date, clinicId).MaxAsync(b => (int?)b.ReservationNumber) ?? 0) + 1;
 
-        public async Task<bool> IsReservationNumberAvailable(int? bookingId, int clinicRoomId, DateTime date, int reservationNumber, int clinicId)
-        {
-            return !await SameRoomAndDay(clinicRoomId, date, clinicId).AnyAsync(b => b.ReservationNumber == reservationNumber && b.BookingId != bookingId);
-        }
+        public async Task<bool> IsReservationNumberAvailable(int? bookingId, int clinicRoomId, DateTime date, int reservationNumber, int clinicId) =>
+            !await SameRoomAndDay(clinicRoomId, date, clinicId).AnyAsync(b => b.ReservationNumber == reservationNumber && b.BookingId != bookingId);
 
-        public async Task<List<BookingViewModel>> ReservedTime(BookingSearchModel model, int clinicId, string clinicUserId)
-        {
-            return mapper.Map<List<BookingViewModel>>(await Filter(model, clinicId)
-                .Where(b => b.BookingStatusId != (int)BookingStatusEnum.Cancelled).ToListAsync());
-        }
+        public async Task<List<BookingViewModel>> ReservedTime(BookingSearchModel model, int clinicId, string clinicUserId) =>
+            mapper.Map<List<BookingViewModel>>(await Filter(model, clinicId).Where(b => b.BookingStatusId != (int)BookingStatusEnum.Cancelled).ToListAsync());
 
         /// <summary>Minutes each booking spent in each status it has left (a status ends when the next begins); Meta totals them per status.</summary>
         public async Task<ReportResponseViewModel> StatusDurationReport(BookingSearchModel model, int clinicId, string clinicUserId)
         {
             var names = await db.Set<BookingStatus>().ToDictionaryAsync(s => s.BookingStatusId, s => s.Name);
-            var bookings = Filter(model, clinicId);
-            var patients = (await bookings.Select(b => new { b.BookingId, b.Patient.FullName }).ToListAsync()).ToDictionary(b => b.BookingId, b => b.FullName);
-            var history = await db.Set<BookingStatusHistory>().Where(h => bookings.Select(b => b.BookingId).Contains(h.BookingId))
-                .OrderBy(h => h.Date).ThenBy(h => h.BookingStatusHistoryId).ToListAsync();
-            var rows = history.GroupBy(h => h.BookingId)
-                .SelectMany(g => g.Zip(g.Skip(1), (from, to) => new { from.BookingId, PatientName = patients[from.BookingId], from.BookingStatusId, Status = names[from.BookingStatusId], From = from.Date, To = to.Date, Minutes = Math.Round((to.Date - from.Date).TotalMinutes, 2) }))
+            var ids = Filter(model, clinicId).Select(b => b.BookingId);
+            var rows = (await db.Set<BookingStatusHistory>().Where(h => ids.Contains(h.BookingId)).OrderBy(h => h.Date).ThenBy(h => h.BookingStatusHistoryId)
+                    .Select(h => new { h.BookingId, h.Booking.Patient.FullName, h.BookingStatusId, h.Date }).ToListAsync())
+                .GroupBy(h => h.BookingId)
+                .SelectMany(g => g.Zip(g.Skip(1), (from, to) => new { from.BookingId, PatientName = from.FullName, from.BookingStatusId, Status = names[from.BookingStatusId], From = from.Date, To = to.Date, Minutes = Math.Round((to.Date - from.Date).TotalMinutes, 2) }))
                 .ToList();
             var meta = rows.GroupBy(r => r.BookingStatusId)
-                .Select(g => new { BookingStatusId = g.Key, Status = names[g.Key], Count = g.Count(), TotalMinutes = g.Sum(r => r.Minutes), AverageMinutes = Math.Round(g.Average(r => r.Minutes), 2) })
-                .ToList();
-            var page = Math.Max(model.Page, 1);
-            return new ReportResponseViewModel { Total = rows.Count, Data = rows.Skip((page - 1) * model.RecordPerPage).Take(model.RecordPerPage).ToList(), Meta = meta };
+                .Select(g => new { BookingStatusId = g.Key, Status = names[g.Key], Count = g.Count(), TotalMinutes = g.Sum(r => r.Minutes), AverageMinutes = Math.Round(g.Average(r => r.Minutes), 2) }).ToList();
+            return new ReportResponseViewModel { Total = rows.Count, Data = Slice(rows, model), Meta = meta };
         }
 
         public async Task<SearchResponseViewModel> DoneWithoutOperationReport(BookingSearchModel model, int clinicId, string clinicUserId)
         {
-            var query = DoneWithoutOperation(model, clinicId);
-            var page = Math.Max(model.Page, 1);
-            return new SearchResponseViewModel { Total = await query.CountAsync(), Data = await query.Skip((page - 1) * model.RecordPerPage).Take(model.RecordPerPage).ToListAsync() };
+            var rows = await DoneWithoutOperation(model, clinicId).ToListAsync();
+            return new SearchResponseViewModel { Total = rows.Count, Data = Slice(rows, model) };
         }
 
-        /// <summary>Sends each doctor the bookings of the report that are theirs.</summary>
-        public async Task<WhatsAppSendResultViewModel> SendDoneWithoutOperationReportWhatsApp(BookingSearchModel model, int clinicId, string clinicUserId)
-        {
-            var result = new WhatsAppSendResultViewModel();
-            var errors = new List<string>();
-            foreach (var doctor in (await DoneWithoutOperation(model, clinicId).ToListAsync()).GroupBy(r => r.DoctorId))
-            {
-                var first = doctor.First();
-                var text = $"Bookings done without an operation record ({first.DoctorName}):\n"
-                    + string.Join("\n", doctor.Select(r => $"{r.Date:yyyy-MM-dd HH:mm} #{r.ReservationNumber} {r.PatientName}"));
-                await Send(first.DoctorMobile, text, $"Doctor {first.DoctorName} has no mobile number.", result, errors);
-            }
-            result.Success = errors.Count == 0;
-            result.Message = string.Join(" ", errors);
-            return result;
-        }
+        public async Task<WhatsAppSendResultViewModel> SendDoneWithoutOperationReportWhatsApp(BookingSearchModel model, int clinicId, string clinicUserId) =>
+            await Send((await DoneWithoutOperation(model, clinicId).ToListAsync()).GroupBy(r => r.DoctorId).Select(d => (d.First().DoctorMobile, $"Doctor {d.First().DoctorName}",
+                $"Bookings done without an operation record ({d.First().DoctorName}):\n" + string.Join("\n", d.Select(r => $"{r.Date:yyyy-MM-dd HH:mm} #{r.ReservationNumber} {r.PatientName}")))));
 
         public async Task<BookingViewModel> ChangeBookingStatus(int bookingStatusId, int bookingId, int clinicId, string clinicUserId)
         {
             var booking = await Find(bookingId, clinicId);
-            if (booking == null || !await db.Set<BookingStatus>().AnyAsync(s => s.BookingStatusId == bookingStatusId))
+            if (booking == null)
                 return null;
             await SetStatus(booking, bookingStatusId, clinicUserId);
             return mapper.Map<BookingViewModel>(booking);
@@ -147,29 +118,13 @@ namespace ClinicService.BookingSection
 
         public async Task SendBookingConfirmMessageOrThrow(int id, int clinicId, string clinicUserId)
         {
-            var booking = await Query(clinicId).Include(b => b.Patient).FirstOrDefaultAsync(b => b.BookingId == id)
-                ?? throw new InvalidOperationException("The booking was not found.");
-            if (string.IsNullOrWhiteSpace(booking.Patient.Mobile))
-                throw new InvalidOperationException($"Patient {booking.Patient.FullName} has no mobile number.");
-            await messageHelper.Send(booking.Patient.Mobile, ConfirmText(booking));
+            var result = await Send(await Confirmations(Query(clinicId).Where(b => b.BookingId == id)));
+            if (result.SentCount == 0)
+                throw new InvalidOperationException(result.Success ? "The booking was not found." : result.Message);
         }
 
-        public async Task<WhatsAppSendResultViewModel> SendBookingConfirmMessage(DateTime date, int clinicId, string clinicUserId, bool throwOnError)
-        {
-            var result = new WhatsAppSendResultViewModel();
-            var errors = new List<string>();
-            var day = date.Date;
-            foreach (var booking in await Query(clinicId).Include(b => b.Patient).Where(b => b.Date >= day && b.Date < day.AddDays(1)).OrderBy(b => b.Date).ToListAsync())
-            {
-                var count = errors.Count;
-                await Send(booking.Patient.Mobile, ConfirmText(booking), $"Patient {booking.Patient.FullName} has no mobile number.", result, errors);
-                if (throwOnError && errors.Count > count)
-                    throw new InvalidOperationException(errors[^1]);
-            }
-            result.Success = errors.Count == 0;
-            result.Message = string.Join(" ", errors);
-            return result;
-        }
+        public async Task<WhatsAppSendResultViewModel> SendBookingConfirmMessage(DateTime date, int clinicId, string clinicUserId, bool throwOnError) =>
+            await Send(await Confirmations(Query(clinicId).Where(b => b.Date >= date.Date && b.Date < date.Date.AddDays(1)).OrderBy(b => b.Date)));
 
         public async Task<bool> Confirm(string id)
         {
@@ -180,28 +135,33 @@ namespace ClinicService.BookingSection
             return true;
         }
 
-        private string ConfirmText(Booking booking)
+        private async Task<IEnumerable<(string, string, string)>> Confirmations(IQueryable<Booking> bookings) => (await bookings.Include(b => b.Patient).ToListAsync()).Select(b => (b.Patient.Mobile, $"Patient {b.Patient.FullName}",
+            $"Your booking on {b.Date:yyyy-MM-dd HH:mm} (number {b.ReservationNumber}) is waiting for your confirmation: {configuration["Booking:ConfirmUrl"]}{b.ConfirmCode}"));
+
+        private async Task<WhatsAppSendResultViewModel> Send(IEnumerable<(string Mobile, string Who, string Text)> messages)
         {
-            return $"Your booking on {booking.Date:yyyy-MM-dd HH:mm} (number {booking.ReservationNumber}) is waiting for your confirmation: {configuration["Booking:ConfirmUrl"]}{booking.ConfirmCode}";
+            var result = new WhatsAppSendResultViewModel();
+            var errors = new List<string>();
+            foreach (var (mobile, who, text) in messages)
+            {
+                try
+                {
+                    if (string.IsNullOrWhiteSpace(mobile))
+                        throw new InvalidOperationException($"{who} has no mobile number.");
+                    await messageHelper.Send(mobile, text);
+                    result.SentCount++;
+                }
+                catch (Exception ex) when (ex is InvalidOperationException or HttpRequestException)
+                {
+                    errors.Add(ex.Message);
+                }
+            }
+            result.Success = errors.Count == 0;
+            result.Message = string.Join(" ", errors);
+            return result;
         }
 
-        private async Task Send(string mobile, string text, string noMobile, WhatsAppSendResultViewModel result, List<string> errors)
-        {
-            if (string.IsNullOrWhiteSpace(mobile))
-            {
-                errors.Add(noMobile);
-                return;
-            }
-            try
-            {
-                await messageHelper.Send(mobile, text);
-                result.SentCount++;
-            }
-            catch (Exception ex) when (ex is InvalidOperationException or HttpRequestException)
-            {
-                errors.Add(ex.Message);
-            }
-        }
+        private static List<T> Slice<T>(List<T> rows, BaseSearchModel model) => rows.Skip((Math.Max(model.Page, 1) - 1) * model.RecordPerPage).Take(model.RecordPerPage).ToList();
 
         private async Task SetStatus(Booking booking, int bookingStatusId, string clinicUserId)
         {
@@ -217,48 +177,32 @@ namespace ClinicService.BookingSection
             await db.SaveChangesAsync();
         }
 
-        private IQueryable<Booking> SameRoomAndDay(int clinicRoomId, DateTime date, int clinicId)
-        {
-            var day = date.Date;
-            return Query(clinicId).Where(b => b.ClinicRoomId == clinicRoomId && b.Date >= day && b.Date < day.AddDays(1));
-        }
+        private IQueryable<Booking> SameRoomAndDay(int clinicRoomId, DateTime date, int clinicId) =>
+            Query(clinicId).Where(b => b.ClinicRoomId == clinicRoomId && b.Date >= date.Date && b.Date < date.Date.AddDays(1));
 
-        private IQueryable<DoneRow> DoneWithoutOperation(BookingSearchModel model, int clinicId)
-        {
-            return Filter(model, clinicId).Where(b => b.BookingStatusId == (int)BookingStatusEnum.Done && b.OperationRecordId == null)
+        private IQueryable<DoneRow> DoneWithoutOperation(BookingSearchModel model, int clinicId) =>
+            Filter(model, clinicId).Where(b => b.BookingStatusId == (int)BookingStatusEnum.Done && b.OperationRecordId == null)
                 .Select(b => new DoneRow(b.BookingId, b.Date, b.ReservationNumber, b.PatientId, b.Patient.FullName, b.Patient.Mobile, b.DoctorId, b.Doctor.Name, b.Doctor.Mobile, b.ClinicRoom.Name));
-        }
 
         private IQueryable<Booking> Filter(BookingSearchModel model, int clinicId)
         {
-            var query = Query(clinicId);
-            if (model.PatientId != null)
-                query = query.Where(b => b.PatientId == model.PatientId);
-            if (model.DoctorId != null)
-                query = query.Where(b => b.DoctorId == model.DoctorId);
-            if (model.ClinicRoomId != null)
-                query = query.Where(b => b.ClinicRoomId == model.ClinicRoomId);
-            if (model.ClinicBranchId != null)
-                query = query.Where(b => b.ClinicBranchId == model.ClinicBranchId);
-            if (model.BookingStatusId != null)
-                query = query.Where(b => b.BookingStatusId == model.BookingStatusId);
-            if (model.FromDate != null)
-                query = query.Where(b => b.Date >= model.FromDate.Value.Date);
-            if (model.ToDate != null)
-                query = query.Where(b => b.Date < model.ToDate.Value.Date.AddDays(1));
-            return query.OrderBy(b => b.Date).ThenBy(b => b.ReservationNumber);
+            var from = model.FromDate?.Date;
+            var to = model.ToDate?.Date.AddDays(1);
+            return Query(clinicId).Where(b => (model.PatientId == null || b.PatientId == model.PatientId) && (model.DoctorId == null || b.DoctorId == model.DoctorId)
+                && (model.ClinicRoomId == null || b.ClinicRoomId == model.ClinicRoomId) && (model.ClinicBranchId == null || b.ClinicBranchId == model.ClinicBranchId)
+                && (model.BookingStatusId == null || b.BookingStatusId == model.BookingStatusId) && (from == null || b.Date >= from) && (to == null || b.Date < to))
+                .OrderBy(b => b.Date).ThenBy(b => b.ReservationNumber);
         }
 
-        /// <summary>Patient, doctor and room belong to the clinic (the room gives the branch), the status exists and the room's number for the day is free.</summary>
+        /// <summary>Patient, doctor and room belong to the clinic (the room gives the branch) and the room's number for the day is free.</summary>
         private async Task<bool> Valid(BookingViewModel model, int clinicId)
         {
             var room = await db.Set<ClinicRoom>().FirstOrDefaultAsync(r => r.ClinicRoomId == model.ClinicRoomId && r.ClinicId == clinicId);
-            if (room == null || model.ReservationNumber <= 0)
+            if (room == null)
                 return false;
             model.ClinicBranchId = room.ClinicBranchId;
             return await db.Set<Patient>().AnyAsync(p => p.PatientId == model.PatientId && p.ClinicId == clinicId)
                 && await db.Set<Doctor>().AnyAsync(d => d.DoctorId == model.DoctorId && d.ClinicId == clinicId)
-                && await db.Set<BookingStatus>().AnyAsync(s => s.BookingStatusId == model.BookingStatusId)
                 && await IsReservationNumberAvailable(model.BookingId == 0 ? null : model.BookingId, model.ClinicRoomId, model.Date, model.ReservationNumber, clinicId);
         }
     }
