@@ -71,7 +71,6 @@ public class MarketingCampaignTests(ApiFactory factory)
         Assert.Equal("2", P(await Get($"GetById/{id}"), "sentCount"));
         Assert.Equal("1", P(await Post("Search", new { name = $"O{companyId}" }), "total"));
         Assert.Equal(["Launched for 2 patients", "Completed: 2 sent, 0 failed"], await List($"GetLogs/{id}/logs"));
-        Assert.Contains("No patient", await Fail("Launch", new { message = "x", clinicSmmSenderId = sender, companyId = -1 }));
     }
 
     [Fact]

@@ -21,7 +21,6 @@ namespace ClinicService.MarketingCampaignSection
         Task<ClinicSmmSenderViewModel> CompleteWhatsAppRelink(SmmWhatsAppRelinkModel model, int clinicId, string clinicUserId);
     }
 
-    /// <summary>The clinic's WhatsApp senders, each a gateway instance linked by scanning its QR code.</summary>
     public class ClinicSmmSenderService(ClinicDbContext db, IMapper mapper, IMessageHelper messageHelper)
         : BaseBusinessService<ClinicSmmSender, ClinicSmmSenderViewModel>(db, mapper), IClinicSmmSenderService
     {
@@ -44,51 +43,33 @@ namespace ClinicService.MarketingCampaignSection
 
         public async Task<ClinicRatingStatsViewModel> GetRatingStats(int clinicId, string clinicUserId)
         {
-            var scores = await db.Set<ClinicRating>().Where(r => r.ClinicId == clinicId).GroupBy(r => r.Score)
-                .Select(g => new { Score = g.Key, Count = g.Count() }).OrderBy(s => s.Score).ToListAsync();
-            var count = scores.Sum(s => s.Count);
+            var scores = await db.Set<ClinicRating>().Where(r => r.ClinicId == clinicId).Select(r => r.Score).ToListAsync();
             return new ClinicRatingStatsViewModel
             {
-                Count = count,
-                Average = count == 0 ? 0 : Math.Round((double)scores.Sum(s => s.Score * s.Count) / count, 2),
-                ByScore = scores.ToDictionary(s => s.Score, s => s.Count)
+                Count = scores.Count,
+                Average = scores.Count == 0 ? 0 : Math.Round(scores.Average(), 2),
+                ByScore = scores.GroupBy(s => s).OrderBy(g => g.Key).ToDictionary(g => g.Key, g => g.Count())
             };
         }
 
-        public async Task<List<ClinicRatingViewModel>> GetRatings(int clinicId, string clinicUserId)
-        {
-            return mapper.Map<List<ClinicRatingViewModel>>(await db.Set<ClinicRating>().Include(r => r.Patient)
-                .Where(r => r.ClinicId == clinicId).OrderByDescending(r => r.Date).ToListAsync());
-        }
+        public async Task<List<ClinicRatingViewModel>> GetRatings(int clinicId, string clinicUserId) =>
+            mapper.Map<List<ClinicRatingViewModel>>(await db.Set<ClinicRating>().Include(r => r.Patient).Where(r => r.ClinicId == clinicId).OrderByDescending(r => r.Date).ToListAsync());
 
-        public async Task<WhatsAppInstance> StartWhatsAppLink(SmmWhatsAppLinkStartModel model, int clinicId, string clinicUserId)
-        {
-            return await messageHelper.CreateInstance(model.Name);
-        }
+        public Task<WhatsAppInstance> StartWhatsAppLink(SmmWhatsAppLinkStartModel model, int clinicId, string clinicUserId) => messageHelper.CreateInstance(model.Name);
 
-        public async Task<WhatsAppInstance> RefreshWhatsAppQr(string instanceId, int clinicId, string clinicUserId)
-        {
-            return await OtherClinics(instanceId, clinicId) ? null : await messageHelper.NewQr(instanceId);
-        }
+        public async Task<WhatsAppInstance> RefreshWhatsAppQr(string instanceId, int clinicId, string clinicUserId) =>
+            await OtherClinics(instanceId, clinicId) ? null : await messageHelper.NewQr(instanceId);
 
-        public async Task<WhatsAppInstance> CheckWhatsAppLink(SmmWhatsAppLinkStatusModel model, int clinicId, string clinicUserId)
-        {
-            return await OtherClinics(model.InstanceId, clinicId) ? null : await messageHelper.GetInstance(model.InstanceId);
-        }
+        public async Task<WhatsAppInstance> CheckWhatsAppLink(SmmWhatsAppLinkStatusModel model, int clinicId, string clinicUserId) =>
+            await OtherClinics(model.InstanceId, clinicId) ? null : await messageHelper.GetInstance(model.InstanceId);
 
         public async Task<ClinicSmmSenderViewModel> CompleteWhatsAppLink(SmmWhatsAppLinkStatusModel model, int clinicId, string clinicUserId)
         {
             if (await db.Set<ClinicSmmSender>().AnyAsync(s => s.InstanceId == model.InstanceId))
                 throw new InvalidOperationException("This number is already linked.");
             var instance = await Linked(model.InstanceId);
-            return await Insert(new ClinicSmmSenderViewModel
-            {
-                Name = model.Name ?? instance.Name,
-                Mobile = instance.Phone,
-                InstanceId = instance.InstanceId,
-                ConnectionStatus = instance.State,
-                ConnectionCheckedDate = DateTime.Now
-            }, clinicId, clinicUserId);
+            return await Insert(new ClinicSmmSenderViewModel { Name = model.Name ?? instance.Name, Mobile = instance.Phone, InstanceId = instance.InstanceId, ConnectionStatus = instance.State, ConnectionCheckedDate = DateTime.Now },
+                clinicId, clinicUserId);
         }
 
         public async Task<WhatsAppInstance> RelinkWhatsApp(SmmWhatsAppRelinkModel model, int clinicId, string clinicUserId)
@@ -116,15 +97,11 @@ namespace ClinicService.MarketingCampaignSection
             return instance;
         }
 
-        private Task<bool> OtherClinics(string instanceId, int clinicId)
-        {
-            return db.Set<ClinicSmmSender>().AnyAsync(s => s.InstanceId == instanceId && s.ClinicId != clinicId);
-        }
+        private Task<bool> OtherClinics(string instanceId, int clinicId) => db.Set<ClinicSmmSender>().AnyAsync(s => s.InstanceId == instanceId && s.ClinicId != clinicId);
 
         private static void Store(ClinicSmmSender sender, WhatsAppInstance instance)
         {
-            sender.ConnectionStatus = instance.State;
-            sender.ConnectionCheckedDate = DateTime.Now;
+            (sender.ConnectionStatus, sender.ConnectionCheckedDate) = (instance.State, DateTime.Now);
             if (instance.Phone != null)
                 sender.Mobile = instance.Phone;
         }

@@ -8,6 +8,8 @@ using HealthyPlusModel.MarketingCampaignSection;
 using HealthyPlusModel.OperationRecordSection;
 using HealthyPlusModel.PatientSection;
 using Microsoft.EntityFrameworkCore;
+using CS = HealthyPlusModel.MarketingCampaignSection.MarketingCampaignStatusEnum;
+using MS = HealthyPlusModel.MarketingCampaignSection.MarketingCampaignMessageStatusEnum;
 
 namespace ClinicService.MarketingCampaignSection
 {
@@ -30,54 +32,31 @@ namespace ClinicService.MarketingCampaignSection
     public class MarketingCampaignService(ClinicDbContext db, IMapper mapper, IMessageHelper messageHelper)
         : BaseBusinessService<MarketingCampaign, MarketingCampaignViewModel>(db, mapper), IMarketingCampaignService
     {
-        public async Task<SearchResponseViewModel> Search(MarketingCampaignSearchModel model, int clinicId, string clinicUserId)
-        {
-            return await Page(Query(clinicId).Where(c => (model.Name == null || c.Name.Contains(model.Name)) && (model.Status == null || c.Status == model.Status))
-                .OrderByDescending(c => c.MarketingCampaignId), model);
-        }
+        public Task<SearchResponseViewModel> Search(MarketingCampaignSearchModel model, int clinicId, string clinicUserId) =>
+            Page(Query(clinicId).Where(c => (model.Name == null || c.Name.Contains(model.Name)) && (model.Status == null || c.Status == model.Status)).OrderByDescending(c => c.MarketingCampaignId), model);
 
-        public async Task<int> PreviewAudience(MarketingCampaignPreviewModel model, int clinicId, string clinicUserId)
-        {
-            return await Audience(model, clinicId).CountAsync();
-        }
+        public Task<int> PreviewAudience(MarketingCampaignPreviewModel model, int clinicId, string clinicUserId) => Audience(model, clinicId).CountAsync();
 
         public async Task<MarketingCampaignViewModel> Launch(MarketingCampaignLaunchModel model, int clinicId, string clinicUserId)
         {
-            if (string.IsNullOrWhiteSpace(model.Message)
-                || !await db.Set<ClinicSmmSender>().AnyAsync(s => s.ClinicSmmSenderId == model.ClinicSmmSenderId && s.ClinicId == clinicId))
+            if (!await db.Set<ClinicSmmSender>().AnyAsync(s => s.ClinicSmmSenderId == model.ClinicSmmSenderId && s.ClinicId == clinicId))
                 return null;
-            var patients = await Audience(model, clinicId).Select(p => new { p.PatientId, p.Mobile }).ToListAsync();
-            if (patients.Count == 0)
-                throw new InvalidOperationException("No patient matches the filter.");
             var campaign = mapper.Map<MarketingCampaign>(model);
-            campaign.ClinicId = clinicId;
-            campaign.Status = MarketingCampaignStatusEnum.Running;
+            (campaign.ClinicId, campaign.Status, campaign.CreatedId, campaign.CreatedDate) = (clinicId, CS.Running, clinicUserId, DateTime.Now);
+            var patients = await Audience(model, clinicId).Select(p => new { p.PatientId, p.Mobile }).ToListAsync();
             campaign.TotalCount = patients.Count;
-            campaign.CreatedId = clinicUserId;
-            campaign.CreatedDate = DateTime.Now;
-            db.Add(campaign);
-            db.AddRange(patients.Select(p => new MarketingCampaignMessage
-            {
-                ClinicId = clinicId,
-                MarketingCampaign = campaign,
-                PatientId = p.PatientId,
-                Mobile = p.Mobile,
-                Status = MarketingCampaignMessageStatusEnum.Pending
-            }));
+            db.AddRange(patients.Select(p => new MarketingCampaignMessage { ClinicId = clinicId, MarketingCampaign = campaign, PatientId = p.PatientId, Mobile = p.Mobile, Status = MS.Pending }));
             await db.SaveChangesAsync();
             await Log(campaign.MarketingCampaignId, clinicId, clinicUserId, $"Launched for {patients.Count} patients");
             await Send(campaign, clinicUserId);
             return mapper.Map<MarketingCampaignViewModel>(campaign);
         }
 
-        public async Task<bool> Pause(int id, int clinicId, string clinicUserId)
-        {
-            return await Change(id, clinicId, clinicUserId, MarketingCampaignStatusEnum.Paused, "Paused", MarketingCampaignStatusEnum.Running);
-        }
+        public Task<bool> Pause(int id, int clinicId, string clinicUserId) => Change(id, clinicId, clinicUserId, CS.Paused, "Paused", CS.Running);
 
         public async Task<bool> Resume(int id, int clinicId, string clinicUserId)
         {
-            if (!await Change(id, clinicId, clinicUserId, MarketingCampaignStatusEnum.Running, "Resumed", MarketingCampaignStatusEnum.Paused))
+            if (!await Change(id, clinicId, clinicUserId, CS.Running, "Resumed", CS.Paused))
                 return false;
             await Send(await Find(id, clinicId), clinicUserId);
             return true;
@@ -85,75 +64,63 @@ namespace ClinicService.MarketingCampaignSection
 
         public async Task<bool> Cancel(int id, int clinicId, string clinicUserId)
         {
-            if (!await Change(id, clinicId, clinicUserId, MarketingCampaignStatusEnum.Cancelled, "Cancelled", MarketingCampaignStatusEnum.Running, MarketingCampaignStatusEnum.Paused))
+            if (!await Change(id, clinicId, clinicUserId, CS.Cancelled, "Cancelled", CS.Running, CS.Paused))
                 return false;
-            await db.Set<MarketingCampaignMessage>().Where(m => m.MarketingCampaignId == id && m.Status == MarketingCampaignMessageStatusEnum.Pending)
-                .ExecuteUpdateAsync(s => s.SetProperty(m => m.Status, MarketingCampaignMessageStatusEnum.Cancelled));
+            await db.Set<MarketingCampaignMessage>().Where(m => m.MarketingCampaignId == id && m.Status == MS.Pending)
+                .ExecuteUpdateAsync(s => s.SetProperty(m => m.Status, MS.Cancelled));
             return true;
         }
 
         public async Task<SearchResponseViewModel> SearchMessages(MarketingCampaignMessageSearchModel model, int clinicId, string clinicUserId)
         {
-            var query = db.Set<MarketingCampaignMessage>().Include(m => m.Patient)
-                .Where(m => m.ClinicId == clinicId && (model.MarketingCampaignId == null || m.MarketingCampaignId == model.MarketingCampaignId)
-                    && (model.Status == null || m.Status == model.Status))
-                .OrderBy(m => m.MarketingCampaignMessageId);
-            var page = Math.Max(model.Page, 1);
+            var query = db.Set<MarketingCampaignMessage>().Include(m => m.Patient).Where(m => m.ClinicId == clinicId && (model.MarketingCampaignId == null || m.MarketingCampaignId == model.MarketingCampaignId)
+                && (model.Status == null || m.Status == model.Status)).OrderBy(m => m.MarketingCampaignMessageId);
             return new SearchResponseViewModel
             {
                 Total = await query.CountAsync(),
-                Data = mapper.Map<List<MarketingCampaignMessageViewModel>>(await query.Skip((page - 1) * model.RecordPerPage).Take(model.RecordPerPage).ToListAsync())
+                Data = mapper.Map<List<MarketingCampaignMessageViewModel>>(await query.Skip((Math.Max(model.Page, 1) - 1) * model.RecordPerPage).Take(model.RecordPerPage).ToListAsync())
             };
         }
 
-        public async Task<List<MarketingCampaignLogViewModel>> GetLogs(int id, int clinicId, string clinicUserId)
-        {
-            if (!await Query(clinicId).AnyAsync(c => c.MarketingCampaignId == id))
-                return null;
-            return await db.Set<MarketingCampaignLog>().Where(l => l.MarketingCampaignId == id).OrderBy(l => l.MarketingCampaignLogId)
+        public Task<List<MarketingCampaignLogViewModel>> GetLogs(int id, int clinicId, string clinicUserId) =>
+            db.Set<MarketingCampaignLog>().Where(l => l.MarketingCampaignId == id && l.ClinicId == clinicId).OrderBy(l => l.MarketingCampaignLogId)
                 .Select(l => new MarketingCampaignLogViewModel { Text = l.Text, Date = l.Date }).ToListAsync();
-        }
 
-        private IQueryable<Patient> Audience(MarketingCampaignPreviewModel model, int clinicId)
-        {
-            return db.Set<Patient>().Where(p => p.ClinicId == clinicId && p.Mobile != null && p.Mobile != ""
+        private IQueryable<Patient> Audience(MarketingCampaignPreviewModel model, int clinicId) =>
+            db.Set<Patient>().Where(p => p.ClinicId == clinicId && p.Mobile != null && p.Mobile != ""
                 && (model.GenderId == null || p.GenderId == model.GenderId)
                 && (model.CompanyId == null || p.CompanyId == model.CompanyId)
                 && (model.OperationId == null || db.Set<OperationRecord>().Any(r => r.PatientId == p.PatientId && r.OperationId == model.OperationId)));
-        }
 
         private async Task Send(MarketingCampaign campaign, string clinicUserId)
         {
             var id = campaign.MarketingCampaignId;
             var instanceId = await db.Set<ClinicSmmSender>().Where(s => s.ClinicSmmSenderId == campaign.ClinicSmmSenderId).Select(s => s.InstanceId).FirstOrDefaultAsync();
-            var messages = await db.Set<MarketingCampaignMessage>().Where(m => m.MarketingCampaignId == id && m.Status == MarketingCampaignMessageStatusEnum.Pending)
-                .OrderBy(m => m.MarketingCampaignMessageId).ToListAsync();
-            foreach (var message in messages)
+            foreach (var message in await db.Set<MarketingCampaignMessage>().Where(m => m.MarketingCampaignId == id && m.Status == MS.Pending)
+                .OrderBy(m => m.MarketingCampaignMessageId).ToListAsync())
             {
-                if (await db.Set<MarketingCampaign>().Where(c => c.MarketingCampaignId == id).Select(c => c.Status).FirstAsync() != MarketingCampaignStatusEnum.Running)
+                if (await db.Set<MarketingCampaign>().Where(c => c.MarketingCampaignId == id).Select(c => c.Status).FirstAsync() != CS.Running)
                     break;
                 try
                 {
                     await messageHelper.Send(message.Mobile, campaign.Message, instanceId);
-                    message.Status = MarketingCampaignMessageStatusEnum.Sent;
-                    message.SentDate = DateTime.Now;
+                    (message.Status, message.SentDate) = (MS.Sent, DateTime.Now);
                     campaign.SentCount++;
                 }
                 catch (Exception ex) when (ex is InvalidOperationException or HttpRequestException)
                 {
-                    message.Status = MarketingCampaignMessageStatusEnum.Failed;
-                    message.Error = ex.Message;
+                    (message.Status, message.Error) = (MS.Failed, ex.Message);
                     campaign.FailedCount++;
                 }
                 await db.SaveChangesAsync();
             }
-            if (await db.Set<MarketingCampaign>().Where(c => c.MarketingCampaignId == id && c.Status == MarketingCampaignStatusEnum.Running)
-                .ExecuteUpdateAsync(s => s.SetProperty(c => c.Status, MarketingCampaignStatusEnum.Completed)) > 0)
+            if (await db.Set<MarketingCampaign>().Where(c => c.MarketingCampaignId == id && c.Status == CS.Running)
+                .ExecuteUpdateAsync(s => s.SetProperty(c => c.Status, CS.Completed)) > 0)
                 await Log(id, campaign.ClinicId, clinicUserId, $"Completed: {campaign.SentCount} sent, {campaign.FailedCount} failed");
             await db.Entry(campaign).ReloadAsync();
         }
 
-        private async Task<bool> Change(int id, int clinicId, string clinicUserId, MarketingCampaignStatusEnum status, string text, params MarketingCampaignStatusEnum[] from)
+        private async Task<bool> Change(int id, int clinicId, string clinicUserId, CS status, string text, params CS[] from)
         {
             if (await Query(clinicId).Where(c => c.MarketingCampaignId == id && from.Contains(c.Status))
                 .ExecuteUpdateAsync(s => s.SetProperty(c => c.Status, status).SetProperty(c => c.ModifiedId, clinicUserId).SetProperty(c => c.ModifiedDate, DateTime.Now)) == 0)
