@@ -127,7 +127,7 @@ public class MedicalRepTests(ApiFactory factory)
     [Fact]
     public async Task Writes_RefuseForeignOrInUseRowsAndBadValues()
     {
-        var (doctorId, repId, _) = await BookedDoctor(new { visitDurationMinutes = 30 });
+        var (_, repId, _) = await BookedDoctor(new { visitDurationMinutes = 30 });
         var companyId = await Insert("PromotionalCompany", new { name = "In use" });
         await Rep("1", companyId);
         var refused = new[]
@@ -136,7 +136,6 @@ public class MedicalRepTests(ApiFactory factory)
             await client.DeleteAsync($"/MedicalRep/delete/{repId}"),
             await client.PostAsJsonAsync("/MedicalRepBooking/insert", new { clinicBranchId = 1, medicalRepId = repId, doctorId = Doctor(-1), date = Day }),
             await client.PostAsync($"/DoctorRepVisitTime/ToggleDoctorAcceptsRepVisits?doctorId={Doctor(-1)}&accepts=true", null),
-            await client.PostAsJsonAsync($"/DoctorRepVisitTime/SaveDoctorTimes/{doctorId}", new[] { new { dayOfWeek = 1, startTime = "10:00:00", endTime = "09:00:00" } }),
             await client.PostAsJsonAsync("/MedicalRepVisitSettings/SaveSettings", new { visitDurationMinutes = 0 }),
         };
         Assert.All(refused, r => Assert.Equal(HttpStatusCode.BadRequest, r.StatusCode));

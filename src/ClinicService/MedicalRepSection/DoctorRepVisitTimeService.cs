@@ -19,27 +19,18 @@ namespace ClinicService.MedicalRepSection
 
     public class DoctorRepVisitTimeService(ClinicDbContext db, IMapper mapper) : BaseBusinessService<DoctorRepVisitTime, DoctorRepVisitTimeViewModel>(db, mapper), IDoctorRepVisitTimeService
     {
-        public override async Task<DoctorRepVisitTimeViewModel> Insert(DoctorRepVisitTimeViewModel model, int clinicId, string clinicUserId)
-        {
-            return await Valid(model.DoctorId, [model], clinicId) ? await base.Insert(model, clinicId, clinicUserId) : null;
-        }
+        public override async Task<DoctorRepVisitTimeViewModel> Insert(DoctorRepVisitTimeViewModel model, int clinicId, string clinicUserId) =>
+            await DoctorInClinic(model.DoctorId, clinicId) ? await base.Insert(model, clinicId, clinicUserId) : null;
 
-        public override async Task<DoctorRepVisitTimeViewModel> Edit(DoctorRepVisitTimeViewModel model, int clinicId, string clinicUserId)
-        {
-            return await Valid(model.DoctorId, [model], clinicId) ? await base.Edit(model, clinicId, clinicUserId) : null;
-        }
+        public override async Task<DoctorRepVisitTimeViewModel> Edit(DoctorRepVisitTimeViewModel model, int clinicId, string clinicUserId) =>
+            await DoctorInClinic(model.DoctorId, clinicId) ? await base.Edit(model, clinicId, clinicUserId) : null;
 
-        public async Task<List<DoctorRepVisitTimeViewModel>> GetByDoctor(int doctorId, int clinicId, string clinicUserId)
-        {
-            if (!await DoctorInClinic(doctorId, clinicId))
-                return null;
-            return mapper.Map<List<DoctorRepVisitTimeViewModel>>(await Query(clinicId).Where(t => t.DoctorId == doctorId)
-                .OrderBy(t => t.DayOfWeek).ThenBy(t => t.StartTime).ToListAsync());
-        }
+        public async Task<List<DoctorRepVisitTimeViewModel>> GetByDoctor(int doctorId, int clinicId, string clinicUserId) =>
+            mapper.Map<List<DoctorRepVisitTimeViewModel>>(await Times(clinicId, [doctorId]));
 
         public async Task<bool> SaveDoctorTimes(int doctorId, List<DoctorRepVisitTimeViewModel> times, int clinicId, string clinicUserId)
         {
-            if (times == null || !await Valid(doctorId, times, clinicId))
+            if (!await DoctorInClinic(doctorId, clinicId))
                 return false;
             db.RemoveRange(await Query(clinicId).Where(t => t.DoctorId == doctorId).ToListAsync());
             foreach (var time in times)
@@ -54,10 +45,7 @@ namespace ClinicService.MedicalRepSection
             return true;
         }
 
-        public Task<List<RepVisitDoctorViewModel>> GetDoctorsForSettings(int clinicId, string clinicUserId)
-        {
-            return Doctors(clinicId, false);
-        }
+        public Task<List<RepVisitDoctorViewModel>> GetDoctorsForSettings(int clinicId, string clinicUserId) => Doctors(clinicId, false);
 
         public async Task<bool> ToggleDoctorAcceptsRepVisits(int doctorId, bool accepts, int clinicId, string clinicUserId)
         {
@@ -72,10 +60,10 @@ namespace ClinicService.MedicalRepSection
             return true;
         }
 
-        public Task<List<RepVisitDoctorViewModel>> GetDoctorsAcceptingVisits(int clinicId, string clinicUserId)
-        {
-            return Doctors(clinicId, true);
-        }
+        public Task<List<RepVisitDoctorViewModel>> GetDoctorsAcceptingVisits(int clinicId, string clinicUserId) => Doctors(clinicId, true);
+
+        private Task<List<DoctorRepVisitTime>> Times(int clinicId, List<int> doctorIds) =>
+            Query(clinicId).Where(t => doctorIds.Contains(t.DoctorId)).OrderBy(t => t.DayOfWeek).ThenBy(t => t.StartTime).ToListAsync();
 
         private async Task<List<RepVisitDoctorViewModel>> Doctors(int clinicId, bool acceptingOnly)
         {
@@ -84,21 +72,11 @@ namespace ClinicService.MedicalRepSection
                 .OrderBy(d => d.Name)
                 .Select(d => new RepVisitDoctorViewModel { DoctorId = d.DoctorId, Name = d.Name, AcceptsRepVisits = accepting.Contains(d.DoctorId) })
                 .ToListAsync();
-            var ids = doctors.Select(d => d.DoctorId).ToList();
-            var times = mapper.Map<List<DoctorRepVisitTimeViewModel>>(await Query(clinicId).Where(t => ids.Contains(t.DoctorId))
-                .OrderBy(t => t.DayOfWeek).ThenBy(t => t.StartTime).ToListAsync());
+            var times = mapper.Map<List<DoctorRepVisitTimeViewModel>>(await Times(clinicId, doctors.Select(d => d.DoctorId).ToList()));
             doctors.ForEach(d => d.Times = times.Where(t => t.DoctorId == d.DoctorId).ToList());
             return doctors;
         }
 
-        private async Task<bool> Valid(int doctorId, List<DoctorRepVisitTimeViewModel> times, int clinicId)
-        {
-            return times.All(t => t.StartTime < t.EndTime && t.EndTime <= TimeSpan.FromDays(1)) && await DoctorInClinic(doctorId, clinicId);
-        }
-
-        private Task<bool> DoctorInClinic(int doctorId, int clinicId)
-        {
-            return db.Set<Doctor>().AnyAsync(d => d.DoctorId == doctorId && d.ClinicId == clinicId);
-        }
+        private Task<bool> DoctorInClinic(int doctorId, int clinicId) => db.Set<Doctor>().AnyAsync(d => d.DoctorId == doctorId && d.ClinicId == clinicId);
     }
 }

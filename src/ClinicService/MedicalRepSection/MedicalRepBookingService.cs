@@ -3,7 +3,6 @@ using ClinicModel.MedicalRepSection;
 using HealthyPlusCore;
 using HealthyPlusCore.Models;
 using HealthyPlusModel;
-using HealthyPlusModel.BookingSection;
 using HealthyPlusModel.ClinicSection;
 using HealthyPlusModel.MedicalRepSection;
 using HealthyPlusModel.MedicalStaffSection;
@@ -23,37 +22,24 @@ namespace ClinicService.MedicalRepSection
 
     public class MedicalRepBookingService(ClinicDbContext db, IMapper mapper) : BaseBusinessService<MedicalRepBooking, MedicalRepBookingViewModel>(db, mapper), IMedicalRepBookingService
     {
-        public override async Task<MedicalRepBookingViewModel> Insert(MedicalRepBookingViewModel model, int clinicId, string clinicUserId)
-        {
-            return await Valid(model, clinicId) ? await base.Insert(model, clinicId, clinicUserId) : null;
-        }
+        public override async Task<MedicalRepBookingViewModel> Insert(MedicalRepBookingViewModel model, int clinicId, string clinicUserId) =>
+            await Valid(model, clinicId) ? await base.Insert(model, clinicId, clinicUserId) : null;
 
-        public override async Task<MedicalRepBookingViewModel> Edit(MedicalRepBookingViewModel model, int clinicId, string clinicUserId)
-        {
-            return await Valid(model, clinicId) ? await base.Edit(model, clinicId, clinicUserId) : null;
-        }
+        public override async Task<MedicalRepBookingViewModel> Edit(MedicalRepBookingViewModel model, int clinicId, string clinicUserId) =>
+            await Valid(model, clinicId) ? await base.Edit(model, clinicId, clinicUserId) : null;
 
-        public async Task<SearchResponseViewModel> Search(MedicalRepBookingSearchModel model, int clinicId, string clinicUserId)
-        {
-            return await Page(Filter(model, clinicId), model);
-        }
+        public Task<SearchResponseViewModel> Search(MedicalRepBookingSearchModel model, int clinicId, string clinicUserId) => Page(Filter(model, clinicId), model);
 
-        public async Task<List<MedicalRepBookingViewModel>> ReservedTime(MedicalRepBookingSearchModel model, int clinicId, string clinicUserId)
-        {
-            return mapper.Map<List<MedicalRepBookingViewModel>>(await Filter(model, clinicId).ToListAsync());
-        }
+        public async Task<List<MedicalRepBookingViewModel>> ReservedTime(MedicalRepBookingSearchModel model, int clinicId, string clinicUserId) =>
+            mapper.Map<List<MedicalRepBookingViewModel>>(await Filter(model, clinicId).ToListAsync());
 
         public async Task<List<DateTime>> GetAvailableTimeSlots(DateTime targetDate, int doctorId, int clinicId, int clinicBranchId)
         {
             var day = targetDate.Date;
             var length = TimeSpan.FromMinutes((await MedicalRepVisitSettingsService.Settings(db, clinicId)).VisitDurationMinutes);
-            var times = await db.Set<DoctorRepVisitTime>()
-                .Where(t => t.ClinicId == clinicId && t.DoctorId == doctorId && t.DayOfWeek == day.DayOfWeek).ToListAsync();
-            var booked = await Query(clinicId)
-                .Where(b => b.DoctorId == doctorId && b.ClinicBranchId == clinicBranchId && b.Date >= day && b.Date < day.AddDays(1))
-                .Select(b => b.Date).ToListAsync();
+            var booked = await Query(clinicId).Where(b => b.DoctorId == doctorId && b.ClinicBranchId == clinicBranchId && b.Date >= day && b.Date < day.AddDays(1)).Select(b => b.Date).ToListAsync();
             var slots = new List<DateTime>();
-            foreach (var time in times)
+            foreach (var time in await db.Set<DoctorRepVisitTime>().Where(t => t.ClinicId == clinicId && t.DoctorId == doctorId && t.DayOfWeek == day.DayOfWeek).ToListAsync())
             {
                 for (var start = day + time.StartTime; start + length <= day + time.EndTime; start += length)
                 {
@@ -81,69 +67,42 @@ namespace ClinicService.MedicalRepSection
             var visits = Query(clinicId).Where(b => b.MedicalRepId == rep.MedicalRepId && b.DoctorId == doctorId);
             var week = day.AddDays(-(int)day.DayOfWeek);
             var month = new DateTime(day.Year, day.Month, 1);
-            if (await Reached(visits, settings.MaxVisitsPerDay, day, day.AddDays(1)))
-                return Refuse("The rep has reached the visits allowed to this doctor per day.");
-            if (await Reached(visits, settings.MaxVisitsPerWeek, week, week.AddDays(7)))
-                return Refuse("The rep has reached the visits allowed to this doctor per week.");
-            if (await Reached(visits, settings.MaxVisitsPerMonth, month, month.AddMonths(1)))
-                return Refuse("The rep has reached the visits allowed to this doctor per month.");
+            foreach (var (limit, from, to, unit) in new[] { (settings.MaxVisitsPerDay, day, day.AddDays(1), "day"), (settings.MaxVisitsPerWeek, week, week.AddDays(7), "week"), (settings.MaxVisitsPerMonth, month, month.AddMonths(1), "month") })
+            {
+                if (limit > 0 && await visits.CountAsync(b => b.Date >= from && b.Date < to) >= limit)
+                    return Refuse($"The rep has reached the visits allowed to this doctor per {unit}.");
+            }
             return new RepVisitValidationViewModel { CanVisit = true };
         }
 
         public async Task<MedicalRepBookingViewModel> ChangeBookingStatus(int bookingStatusId, int bookingId, int clinicId, string clinicUserId)
         {
             var booking = await Find(bookingId, clinicId);
-            if (booking == null || !await db.Set<BookingStatus>().AnyAsync(s => s.BookingStatusId == bookingStatusId))
+            if (booking == null)
                 return null;
             booking.BookingStatusId = bookingStatusId;
             await db.SaveChangesAsync();
             return mapper.Map<MedicalRepBookingViewModel>(booking);
         }
 
-        public async Task<int?> GenerateReservationNumber(int clinicRoomId, DateTime date, int clinicId)
-        {
-            if (!await db.Set<ClinicRoom>().AnyAsync(r => r.ClinicRoomId == clinicRoomId && r.ClinicId == clinicId))
-                return null;
-            var day = date.Date;
-            return (await Query(clinicId).Where(b => b.ClinicRoomId == clinicRoomId && b.Date >= day && b.Date < day.AddDays(1))
-                .MaxAsync(b => (int?)b.ReservationNumber) ?? 0) + 1;
-        }
+        public async Task<int?> GenerateReservationNumber(int clinicRoomId, DateTime date, int clinicId) =>
+            (await Query(clinicId).Where(b => b.ClinicRoomId == clinicRoomId && b.Date >= date.Date && b.Date < date.Date.AddDays(1)).MaxAsync(b => (int?)b.ReservationNumber) ?? 0) + 1;
 
         private IQueryable<MedicalRepBooking> Filter(MedicalRepBookingSearchModel model, int clinicId)
         {
-            var query = Query(clinicId);
-            if (model.MedicalRepId != null)
-                query = query.Where(b => b.MedicalRepId == model.MedicalRepId);
-            if (model.DoctorId != null)
-                query = query.Where(b => b.DoctorId == model.DoctorId);
-            if (model.ClinicBranchId != null)
-                query = query.Where(b => b.ClinicBranchId == model.ClinicBranchId);
-            if (model.BookingStatusId != null)
-                query = query.Where(b => b.BookingStatusId == model.BookingStatusId);
-            if (model.FromDate != null)
-                query = query.Where(b => b.Date >= model.FromDate.Value.Date);
-            if (model.ToDate != null)
-                query = query.Where(b => b.Date < model.ToDate.Value.Date.AddDays(1));
-            return query.OrderBy(b => b.Date);
+            var from = model.FromDate?.Date;
+            var to = model.ToDate?.Date.AddDays(1);
+            return Query(clinicId).Where(b => (model.MedicalRepId == null || b.MedicalRepId == model.MedicalRepId) && (model.DoctorId == null || b.DoctorId == model.DoctorId)
+                && (model.ClinicBranchId == null || b.ClinicBranchId == model.ClinicBranchId) && (model.BookingStatusId == null || b.BookingStatusId == model.BookingStatusId)
+                && (from == null || b.Date >= from) && (to == null || b.Date < to)).OrderBy(b => b.Date);
         }
 
-        private static async Task<bool> Reached(IQueryable<MedicalRepBooking> visits, int limit, DateTime from, DateTime to)
-        {
-            return limit > 0 && await visits.CountAsync(b => b.Date >= from && b.Date < to) >= limit;
-        }
+        private static RepVisitValidationViewModel Refuse(string reason) => new() { Reason = reason };
 
-        private static RepVisitValidationViewModel Refuse(string reason)
-        {
-            return new RepVisitValidationViewModel { Reason = reason };
-        }
-
-        private async Task<bool> Valid(MedicalRepBookingViewModel model, int clinicId)
-        {
-            return await db.Set<MedicalRep>().AnyAsync(r => r.MedicalRepId == model.MedicalRepId && r.ClinicId == clinicId)
+        private async Task<bool> Valid(MedicalRepBookingViewModel model, int clinicId) =>
+            await db.Set<MedicalRep>().AnyAsync(r => r.MedicalRepId == model.MedicalRepId && r.ClinicId == clinicId)
                 && await db.Set<Doctor>().AnyAsync(d => d.DoctorId == model.DoctorId && d.ClinicId == clinicId)
                 && await db.Set<ClinicBranch>().AnyAsync(b => b.ClinicBranchId == model.ClinicBranchId && b.ClinicId == clinicId)
-                && (model.ClinicRoomId == null || await db.Set<ClinicRoom>().AnyAsync(r => r.ClinicRoomId == model.ClinicRoomId && r.ClinicId == clinicId))
-                && (model.BookingStatusId == null || await db.Set<BookingStatus>().AnyAsync(s => s.BookingStatusId == model.BookingStatusId));
-        }
+                && (model.ClinicRoomId == null || await db.Set<ClinicRoom>().AnyAsync(r => r.ClinicRoomId == model.ClinicRoomId && r.ClinicId == clinicId));
     }
 }
