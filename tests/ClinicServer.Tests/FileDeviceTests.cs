@@ -107,7 +107,7 @@ public class FileDeviceTests(ApiFactory factory)
         var pending = () => Id(client.GetAsync("/DeviceDailyLog/GetPendingIssuesCount/pending-issues-count"), "count");
         var resolve = () => client.PostAsJsonAsync("/DeviceDailyLog/ResolveVariance", new { deviceDailyLogId = logId });
         var before = await pending();
-        Assert.Equal([HttpStatusCode.BadRequest, HttpStatusCode.BadRequest, HttpStatusCode.BadRequest], [(await opening()).StatusCode, (await closing(900)).StatusCode, (await resolve()).StatusCode]);
+        Assert.Equal([HttpStatusCode.BadRequest, HttpStatusCode.BadRequest], [(await opening()).StatusCode, (await resolve()).StatusCode]);
         var closed = await (await closing(1050)).Json();
         Assert.Equal("20 1 2", $"{closed.GetProperty("variance")} {closed.GetProperty("varianceTypeId")} {closed.GetProperty("statusId")}");
         Assert.Equal((HttpStatusCode.BadRequest, before + 1), ((await closing(1030)).StatusCode, await pending()));

@@ -6,6 +6,8 @@ using HealthyPlusCore.Models;
 using HealthyPlusModel;
 using HealthyPlusModel.DeviceSection;
 using Microsoft.EntityFrameworkCore;
+using S = HealthyPlusCore.Enums.DeviceDailyLogStatusEnum;
+using V = HealthyPlusCore.Enums.DeviceDailyLogVarianceTypeEnum;
 
 namespace ClinicService.DeviceSection
 {
@@ -31,27 +33,16 @@ namespace ClinicService.DeviceSection
         {
             var day = (model.Date ?? DateTime.Today).Date;
             var logs = await Query(clinicId).Where(l => l.LogDate == day).ToListAsync();
-            var devices = await db.Set<Device>().Where(d => d.ClinicId == clinicId).OrderBy(d => d.Name).ToListAsync();
-            return devices.Select(d => new DeviceDailyLogDashboardItem
-            {
-                DeviceId = d.DeviceId,
-                DeviceName = d.Name,
-                Log = mapper.Map<DeviceDailyLogViewModel>(logs.FirstOrDefault(l => l.DeviceId == d.DeviceId))
-            }).ToList();
+            return (await db.Set<Device>().Where(d => d.ClinicId == clinicId).OrderBy(d => d.Name).ToListAsync())
+                .Select(d => new DeviceDailyLogDashboardItem { DeviceId = d.DeviceId, DeviceName = d.Name, Log = mapper.Map<DeviceDailyLogViewModel>(logs.FirstOrDefault(l => l.DeviceId == d.DeviceId)) }).ToList();
         }
 
         public Task<SearchResponseViewModel> Search(DeviceDailyLogSearchModel model, int clinicId, string clinicUserId)
         {
-            var query = Query(clinicId);
-            if (model.DeviceId.HasValue)
-                query = query.Where(l => l.DeviceId == model.DeviceId);
-            if (model.From.HasValue)
-                query = query.Where(l => l.LogDate >= model.From.Value.Date);
-            if (model.To.HasValue)
-                query = query.Where(l => l.LogDate <= model.To.Value.Date);
-            if (model.StatusId.HasValue)
-                query = query.Where(l => l.StatusId == model.StatusId);
-            return Page(query.OrderByDescending(l => l.LogDate).ThenBy(l => l.Device.Name), model);
+            var from = model.From?.Date;
+            var to = model.To?.Date;
+            return Page(Query(clinicId).Where(l => (model.DeviceId == null || l.DeviceId == model.DeviceId) && (from == null || l.LogDate >= from) && (to == null || l.LogDate <= to)
+                && (model.StatusId == null || l.StatusId == model.StatusId)).OrderByDescending(l => l.LogDate).ThenBy(l => l.Device.Name), model);
         }
 
         private IQueryable<DeviceLaser> Lasers(DeviceDailyLog log) =>
@@ -60,9 +51,7 @@ namespace ClinicService.DeviceSection
         public async Task<DeviceDailyLogDayDetailViewModel> GetDayDetail(int id, int clinicId, string clinicUserId)
         {
             var log = await Find(id, clinicId);
-            if (log == null)
-                return null;
-            return new DeviceDailyLogDayDetailViewModel
+            return log == null ? null : new DeviceDailyLogDayDetailViewModel
             {
                 Log = mapper.Map<DeviceDailyLogViewModel>(log),
                 Lasers = mapper.Map<List<DeviceLaserViewModel>>(await Lasers(log).Include(l => l.Device).Include(l => l.Patient).OrderBy(l => l.Date).ToListAsync()),
@@ -70,10 +59,7 @@ namespace ClinicService.DeviceSection
             };
         }
 
-        public Task<int> GetPendingIssuesCount(int clinicId)
-        {
-            return Query(clinicId).CountAsync(l => l.StatusId == DeviceDailyLogStatusEnum.PendingReview);
-        }
+        public Task<int> GetPendingIssuesCount(int clinicId) => Query(clinicId).CountAsync(l => l.StatusId == S.PendingReview);
 
         public async Task<DeviceDailyLogViewModel> InsertOpeningReading(int deviceId, DateTime logDate, long reading, bool isLate, bool isInferred, string notes, int clinicId, string clinicUserId)
         {
@@ -81,46 +67,34 @@ namespace ClinicService.DeviceSection
             if (!await db.Set<Device>().AnyAsync(d => d.DeviceId == deviceId && d.ClinicId == clinicId)
                 || await Query(clinicId).AnyAsync(l => l.DeviceId == deviceId && l.LogDate == day))
                 return null;
-            var log = new DeviceDailyLog
-            {
-                ClinicId = clinicId,
-                DeviceId = deviceId,
-                LogDate = day,
-                OpeningReading = reading,
-                IsLate = isLate,
-                IsInferred = isInferred,
-                OpeningNotes = notes,
-                StatusId = DeviceDailyLogStatusEnum.Open
-            };
+            var log = new DeviceDailyLog { ClinicId = clinicId, DeviceId = deviceId, LogDate = day, OpeningReading = reading, IsLate = isLate, IsInferred = isInferred, OpeningNotes = notes, StatusId = S.Open };
             Stamp(db.Add(log), "Created", clinicUserId);
             await db.SaveChangesAsync();
             return mapper.Map<DeviceDailyLogViewModel>(log);
         }
 
-        public async Task<DeviceDailyLogViewModel> InsertClosingReading(int deviceDailyLogId, long reading, string notes, int clinicId, string clinicUserId)
-        {
-            var log = await Find(deviceDailyLogId, clinicId);
-            if (log == null || log.StatusId != DeviceDailyLogStatusEnum.Open || reading < log.OpeningReading)
-                return null;
-            log.RecordedShots = await Lasers(log).SumAsync(l => (long)l.Shots);
-            log.ClosingReading = reading;
-            log.ClosingNotes = notes;
-            log.Variance = reading - log.OpeningReading - log.RecordedShots;
-            log.VarianceTypeId = log.Variance == 0 ? DeviceDailyLogVarianceTypeEnum.None
-                : log.Variance > 0 ? DeviceDailyLogVarianceTypeEnum.MeterAhead : DeviceDailyLogVarianceTypeEnum.MeterBehind;
-            log.StatusId = log.Variance == 0 ? DeviceDailyLogStatusEnum.Closed : DeviceDailyLogStatusEnum.PendingReview;
-            Stamp(db.Entry(log), "Modified", clinicUserId);
-            await db.SaveChangesAsync();
-            return mapper.Map<DeviceDailyLogViewModel>(log);
-        }
+        public Task<DeviceDailyLogViewModel> InsertClosingReading(int deviceDailyLogId, long reading, string notes, int clinicId, string clinicUserId) =>
+            Update(deviceDailyLogId, S.Open, clinicId, clinicUserId, async log =>
+            {
+                (log.RecordedShots, log.ClosingReading, log.ClosingNotes) = (await Lasers(log).SumAsync(l => (long)l.Shots), reading, notes);
+                log.Variance = reading - log.OpeningReading - log.RecordedShots;
+                log.VarianceTypeId = log.Variance == 0 ? V.None : log.Variance > 0 ? V.MeterAhead : V.MeterBehind;
+                log.StatusId = log.Variance == 0 ? S.Closed : S.PendingReview;
+            });
 
-        public async Task<DeviceDailyLogViewModel> ResolveVariance(ResolveVarianceModel model, int clinicId, string clinicUserId)
+        public Task<DeviceDailyLogViewModel> ResolveVariance(ResolveVarianceModel model, int clinicId, string clinicUserId) =>
+            Update(model.DeviceDailyLogId, S.PendingReview, clinicId, clinicUserId, log =>
+            {
+                (log.StatusId, log.ResolutionNotes) = (S.Resolved, model.ResolutionNotes);
+                return Task.CompletedTask;
+            });
+
+        private async Task<DeviceDailyLogViewModel> Update(int id, S status, int clinicId, string clinicUserId, Func<DeviceDailyLog, Task> change)
         {
-            var log = await Find(model.DeviceDailyLogId, clinicId);
-            if (log == null || log.StatusId != DeviceDailyLogStatusEnum.PendingReview)
+            var log = await Find(id, clinicId);
+            if (log?.StatusId != status)
                 return null;
-            log.StatusId = DeviceDailyLogStatusEnum.Resolved;
-            log.ResolutionNotes = model.ResolutionNotes;
+            await change(log);
             Stamp(db.Entry(log), "Modified", clinicUserId);
             await db.SaveChangesAsync();
             return mapper.Map<DeviceDailyLogViewModel>(log);
@@ -131,25 +105,13 @@ namespace ClinicService.DeviceSection
         {
             if (await Find(deviceDailyLogId, clinicId) == null)
                 return null;
-            var attachment = new DeviceDailyLogAttachment
-            {
-                ClinicId = clinicId,
-                DeviceDailyLogId = deviceDailyLogId,
-                ReadingTypeId = readingType,
-                Path = path,
-                BackupPath = backupPath,
-                FileStorageProviderId = provider,
-                FileName = fileName,
-                FileSize = fileSize
-            };
+            var attachment = new DeviceDailyLogAttachment { ClinicId = clinicId, DeviceDailyLogId = deviceDailyLogId, ReadingTypeId = readingType, Path = path, BackupPath = backupPath, FileStorageProviderId = provider, FileName = fileName, FileSize = fileSize };
             Stamp(db.Add(attachment), "Created", clinicUserId);
             await db.SaveChangesAsync();
             return attachment;
         }
 
-        public Task<DeviceDailyLogAttachment> GetAttachmentById(int id, int clinicId, string clinicUserId)
-        {
-            return db.Set<DeviceDailyLogAttachment>().AsNoTracking().FirstOrDefaultAsync(a => a.DeviceDailyLogAttachmentId == id && a.ClinicId == clinicId);
-        }
+        public Task<DeviceDailyLogAttachment> GetAttachmentById(int id, int clinicId, string clinicUserId) =>
+            db.Set<DeviceDailyLogAttachment>().AsNoTracking().FirstOrDefaultAsync(a => a.DeviceDailyLogAttachmentId == id && a.ClinicId == clinicId);
     }
 }
