@@ -4,7 +4,6 @@ using HealthyPlusModel;
 using HealthyPlusModel.LoyaltySection;
 using HealthyPlusModel.OperationRecordSection;
 using HealthyPlusModel.OperationSection;
-using HealthyPlusModel.PatientSection;
 using Microsoft.EntityFrameworkCore;
 
 namespace ClinicService.LoyaltySection
@@ -21,64 +20,38 @@ namespace ClinicService.LoyaltySection
 
     public class LoyaltyService(ClinicDbContext db, IMapper mapper) : ILoyaltyService
     {
-        public async Task<List<LoyaltyOperationCategoryRateViewModel>> GetRates(int clinicId, string clinicUserId)
-        {
-            return mapper.Map<List<LoyaltyOperationCategoryRateViewModel>>(
-                await db.Set<LoyaltyOperationCategoryRate>().Where(r => r.ClinicId == clinicId).ToListAsync());
-        }
+        public async Task<List<LoyaltyOperationCategoryRateViewModel>> GetRates(int clinicId, string clinicUserId) =>
+            mapper.Map<List<LoyaltyOperationCategoryRateViewModel>>(await db.Set<LoyaltyOperationCategoryRate>().Where(r => r.ClinicId == clinicId).ToListAsync());
 
         public async Task<LoyaltyOperationCategoryRateViewModel> UpsertRate(LoyaltyOperationCategoryRateViewModel model, int clinicId, string clinicUserId)
         {
             if (!await db.Set<OperationCategory>().AnyAsync(c => c.ClinicId == clinicId && c.OperationCategoryId == model.OperationCategoryId))
                 return null;
-            var rate = await db.Set<LoyaltyOperationCategoryRate>()
-                .FirstOrDefaultAsync(r => r.ClinicId == clinicId && r.OperationCategoryId == model.OperationCategoryId);
+            var rate = await db.Set<LoyaltyOperationCategoryRate>().FirstOrDefaultAsync(r => r.ClinicId == clinicId && r.OperationCategoryId == model.OperationCategoryId);
             if (rate == null)
-            {
-                rate = new LoyaltyOperationCategoryRate { ClinicId = clinicId, OperationCategoryId = model.OperationCategoryId };
-                db.Add(rate);
-            }
+                db.Add(rate = new LoyaltyOperationCategoryRate { ClinicId = clinicId, OperationCategoryId = model.OperationCategoryId });
             rate.PointsPerUnit = model.PointsPerUnit;
             await db.SaveChangesAsync();
             return mapper.Map<LoyaltyOperationCategoryRateViewModel>(rate);
         }
 
-        public async Task<decimal> GetPatientPointsBalance(int patientId, int clinicId, string clinicUserId)
-        {
-            return (await GetPatientPointsSummary(patientId, clinicId, clinicUserId)).Balance;
-        }
+        public async Task<decimal> GetPatientPointsBalance(int patientId, int clinicId, string clinicUserId) => (await Transactions(patientId, clinicId)).Sum(t => t.Points);
 
         public async Task<LoyaltyPointsSummaryViewModel> GetPatientPointsSummary(int patientId, int clinicId, string clinicUserId)
         {
             var points = (await Transactions(patientId, clinicId)).Select(t => t.Points).ToList();
-            var earned = points.Where(p => p > 0).Sum();
-            var redeemed = -points.Where(p => p < 0).Sum();
-            return new LoyaltyPointsSummaryViewModel { Earned = earned, Redeemed = redeemed, Balance = earned - redeemed };
+            return new LoyaltyPointsSummaryViewModel { Earned = points.Where(p => p > 0).Sum(), Redeemed = -points.Where(p => p < 0).Sum(), Balance = points.Sum() };
         }
 
-        public async Task<List<LoyaltyPointsTransactionViewModel>> GetPatientPointsTransactions(int patientId, int clinicId, string clinicUserId, int take, int skip)
-        {
-            return (await Transactions(patientId, clinicId)).Skip(skip).Take(take).ToList();
-        }
+        public async Task<List<LoyaltyPointsTransactionViewModel>> GetPatientPointsTransactions(int patientId, int clinicId, string clinicUserId, int take, int skip) =>
+            (await Transactions(patientId, clinicId)).Skip(skip).Take(take).ToList();
 
         public async Task<RedeemLoyaltyResultViewModel> Redeem(RedeemLoyaltyViewModel model, int clinicId, string clinicUserId)
         {
-            if (!await db.Set<Patient>().AnyAsync(p => p.ClinicId == clinicId && p.PatientId == model.PatientId))
-                return new RedeemLoyaltyResultViewModel { Message = "Patient not found" };
             var balance = await GetPatientPointsBalance(model.PatientId, clinicId, clinicUserId);
-            if (model.Points <= 0)
-                return new RedeemLoyaltyResultViewModel { Message = "Points must be positive", Balance = balance };
-            if (model.Points > balance)
-                return new RedeemLoyaltyResultViewModel { Message = "Insufficient points balance", Balance = balance };
-            db.Add(new LoyaltyRedemption
-            {
-                ClinicId = clinicId,
-                PatientId = model.PatientId,
-                Points = model.Points,
-                Note = model.Note,
-                CreatedDate = DateTime.Now,
-                CreatedId = clinicUserId
-            });
+            if (model.Points <= 0 || model.Points > balance)
+                return new RedeemLoyaltyResultViewModel { Message = model.Points > 0 ? "Insufficient points balance" : "Points must be positive", Balance = balance };
+            db.Add(new LoyaltyRedemption { ClinicId = clinicId, PatientId = model.PatientId, Points = model.Points, Note = model.Note, CreatedDate = DateTime.Now, CreatedId = clinicUserId });
             await db.SaveChangesAsync();
             return new RedeemLoyaltyResultViewModel { Success = true, Balance = balance - model.Points };
         }
@@ -89,17 +62,9 @@ namespace ClinicService.LoyaltySection
                                 where r.ClinicId == clinicId && r.PatientId == patientId
                                 join rate in db.Set<LoyaltyOperationCategoryRate>()
                                     on new { r.Operation.OperationCategoryId, r.ClinicId } equals new { rate.OperationCategoryId, rate.ClinicId }
-                                select new LoyaltyPointsTransactionViewModel
-                                {
-                                    Date = r.Date,
-                                    Points = (r.Price - r.Discount) * rate.PointsPerUnit,
-                                    OperationRecordId = r.OperationRecordId,
-                                    Description = r.Operation.Name
-                                }).ToListAsync();
-            var redeemed = await db.Set<LoyaltyRedemption>()
-                .Where(x => x.ClinicId == clinicId && x.PatientId == patientId)
-                .Select(x => new LoyaltyPointsTransactionViewModel { Date = x.CreatedDate, Points = -x.Points, Description = x.Note })
-                .ToListAsync();
+                                select new LoyaltyPointsTransactionViewModel { Date = r.Date, Points = (r.Price - r.Discount) * rate.PointsPerUnit, OperationRecordId = r.OperationRecordId, Description = r.Operation.Name }).ToListAsync();
+            var redeemed = await db.Set<LoyaltyRedemption>().Where(x => x.ClinicId == clinicId && x.PatientId == patientId)
+                .Select(x => new LoyaltyPointsTransactionViewModel { Date = x.CreatedDate, Points = -x.Points, Description = x.Note }).ToListAsync();
             return earned.Where(t => t.Points > 0).Concat(redeemed).OrderByDescending(t => t.Date).ToList();
         }
     }
