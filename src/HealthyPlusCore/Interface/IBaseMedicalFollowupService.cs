@@ -63,10 +63,7 @@ public class BaseMedicalPageService<TEntity, TVisit, TPage>(ClinicDbContext db, 
             (page.ModifiedId, page.ModifiedDate) = (clinicUserId, DateTime.Now);
     }
 
-    public virtual async Task<TPage> GetById(int id, int clinicId, string clinicUserId)
-    {
-        return (await Read(Pages(clinicId).Where(e => e.MedicalOperationId == id))).FirstOrDefault();
-    }
+    public virtual async Task<TPage> GetById(int id, int clinicId, string clinicUserId) => (await Read(Pages(clinicId).Where(e => e.MedicalOperationId == id))).FirstOrDefault();
 
     public virtual Task<TPage> Insert(TPage model, int clinicId, string clinicUserId) => Save(model, true, clinicId, clinicUserId);
 
@@ -75,7 +72,7 @@ public class BaseMedicalPageService<TEntity, TVisit, TPage>(ClinicDbContext db, 
     private async Task<TPage> Save(TPage model, bool insert, int clinicId, string clinicUserId)
     {
         var vm = model.MedicalOperation;
-        if (vm == null || !await db.Set<Patient>().AnyAsync(p => p.PatientId == vm.PatientId && p.ClinicId == clinicId)
+        if (!await db.Set<Patient>().AnyAsync(p => p.PatientId == vm.PatientId && p.ClinicId == clinicId)
             || vm.OperationRecordId != null && !await db.Set<OperationRecord>().AnyAsync(r => r.OperationRecordId == vm.OperationRecordId && r.ClinicId == clinicId && r.PatientId == vm.PatientId))
             return null;
         var entity = insert ? new TEntity { MedicalOperation = new MedicalOperation { ClinicId = clinicId, CreatedId = clinicUserId, CreatedDate = DateTime.Now } }
@@ -95,14 +92,7 @@ public class BaseMedicalPageService<TEntity, TVisit, TPage>(ClinicDbContext db, 
             db.Add(entity);
         if (!await SaveVisits(model, operation, insert, clinicUserId))
             return null;
-        try
-        {
-            await db.SaveChangesAsync();
-        }
-        catch (DbUpdateException)
-        {
-            return null;
-        }
+        await db.SaveChangesAsync();
         return await GetById(operation.MedicalOperationId, clinicId, clinicUserId);
     }
 
@@ -131,15 +121,10 @@ public class BaseMedicalFollowupService<TEntity, TVisitEntity, TVisit, TPage>(Cl
 
     private static int Key(object visit) => (int)visit.GetType().GetProperty(VisitKey).GetValue(visit);
 
-    private Task<List<TVisitEntity>> Visits(int medicalOperationId)
-    {
-        return db.Set<TVisitEntity>().Where(v => v.MedicalOperationId == medicalOperationId).OrderBy(v => EF.Property<int>(v, VisitKey)).ToListAsync();
-    }
+    private Task<List<TVisitEntity>> Visits(int medicalOperationId) =>
+        db.Set<TVisitEntity>().Where(v => v.MedicalOperationId == medicalOperationId).OrderBy(v => EF.Property<int>(v, VisitKey)).ToListAsync();
 
-    protected override async Task Load(TPage page)
-    {
-        page.Followup = mapper.Map<List<TVisit>>(await Visits(page.MedicalOperation.MedicalOperationId));
-    }
+    protected override async Task Load(TPage page) => page.Followup = mapper.Map<List<TVisit>>(await Visits(page.MedicalOperation.MedicalOperationId));
 
     protected override async Task<bool> SaveVisits(TPage model, MedicalOperation operation, bool insert, string clinicUserId)
     {
