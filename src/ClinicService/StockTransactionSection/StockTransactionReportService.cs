@@ -17,39 +17,19 @@ namespace ClinicService.StockTransactionSection
 
     public class StockTransactionReportService(ClinicDbContext db, IFileHelper fileHelper) : IStockTransactionReportService
     {
-        private IQueryable<StockBalance> Balances(StockTransactionReportSearchModel model, int clinicId)
-        {
-            return db.Set<StockBalance>().Where(b => b.ClinicId == clinicId && (model.ClinicStockId == null || b.ClinicStockId == model.ClinicStockId)
-                && (model.ClinicBranchId == null || b.ClinicStock.ClinicBranchId == model.ClinicBranchId)
-                && (model.DrugId == null || b.DrugUnit.DrugId == model.DrugId) && (model.DrugUnitId == null || b.DrugUnitId == model.DrugUnitId));
-        }
-
-        public Task<List<StockDrugViewModel>> ActualStockDrug(StockTransactionReportSearchModel model, int clinicId, string clinicUserId)
-        {
-            return Balances(model, clinicId).OrderBy(b => b.ClinicStock.Name).ThenBy(b => b.DrugUnit.Drug.Name).ThenBy(b => b.DrugUnitId)
+        public Task<List<StockDrugViewModel>> ActualStockDrug(StockTransactionReportSearchModel model, int clinicId, string clinicUserId) =>
+            db.Set<StockBalance>().Where(b => b.ClinicId == clinicId && (model.ClinicStockId == null || b.ClinicStockId == model.ClinicStockId) && (model.ClinicBranchId == null || b.ClinicStock.ClinicBranchId == model.ClinicBranchId)
+                    && (model.DrugId == null || b.DrugUnit.DrugId == model.DrugId) && (model.DrugUnitId == null || b.DrugUnitId == model.DrugUnitId))
+                .OrderBy(b => b.ClinicStock.Name).ThenBy(b => b.DrugUnit.Drug.Name).ThenBy(b => b.DrugUnitId)
                 .Select(b => new StockDrugViewModel
                 {
-                    ClinicStockId = b.ClinicStockId,
-                    ClinicStockName = b.ClinicStock.Name,
-                    DrugName = b.DrugUnit.Drug.Name,
-                    DrugUnitId = b.DrugUnitId,
-                    UnitName = b.DrugUnit.Unit.Name,
-                    Quantity = b.Quantity,
-                    Value = b.Quantity * b.DrugUnit.Price
+                    ClinicStockId = b.ClinicStockId, ClinicStockName = b.ClinicStock.Name, DrugName = b.DrugUnit.Drug.Name, DrugUnitId = b.DrugUnitId, UnitName = b.DrugUnit.Unit.Name,
+                    Quantity = b.Quantity, Value = b.Quantity * b.DrugUnit.Price
                 }).ToListAsync();
-        }
 
-        public Task<List<StockDrugViewModel>> StocksBalance(StockTransactionReportSearchModel model, int clinicId, string clinicUserId)
-        {
-            return Balances(model, clinicId).GroupBy(b => new { b.ClinicStockId, b.ClinicStock.Name }).OrderBy(g => g.Key.Name)
-                .Select(g => new StockDrugViewModel
-                {
-                    ClinicStockId = g.Key.ClinicStockId,
-                    ClinicStockName = g.Key.Name,
-                    Quantity = g.Sum(b => b.Quantity),
-                    Value = g.Sum(b => b.Quantity * b.DrugUnit.Price)
-                }).ToListAsync();
-        }
+        public async Task<List<StockDrugViewModel>> StocksBalance(StockTransactionReportSearchModel model, int clinicId, string clinicUserId) =>
+            (await ActualStockDrug(model, clinicId, clinicUserId)).GroupBy(r => (r.ClinicStockId, r.ClinicStockName))
+                .Select(g => new StockDrugViewModel { ClinicStockId = g.Key.ClinicStockId, ClinicStockName = g.Key.ClinicStockName, Quantity = g.Sum(r => r.Quantity), Value = g.Sum(r => r.Value) }).ToList();
 
         /// <summary>The running balance of each stock and drug unit also counts the movements before DateFrom.</summary>
         public async Task<List<StockTransactionLogViewModel>> StockTransactionLog(StockTransactionReportSearchModel model, int clinicId, string clinicUserId)
@@ -62,15 +42,8 @@ namespace ClinicService.StockTransactionSection
                 .OrderBy(t => t.Date).ThenBy(t => t.StockTransactionId)
                 .Select(t => new StockTransactionLogViewModel
                 {
-                    TransactionType = t.TransactionType,
-                    SourceId = t.SourceId,
-                    Date = t.Date,
-                    ClinicStockId = t.ClinicStockId,
-                    ClinicStockName = t.ClinicStock.Name,
-                    DrugName = t.DrugUnit.Drug.Name,
-                    DrugUnitId = t.DrugUnitId,
-                    UnitName = t.DrugUnit.Unit.Name,
-                    Quantity = t.Quantity
+                    TransactionType = t.TransactionType, SourceId = t.SourceId, Date = t.Date, ClinicStockId = t.ClinicStockId, ClinicStockName = t.ClinicStock.Name,
+                    DrugName = t.DrugUnit.Drug.Name, DrugUnitId = t.DrugUnitId, UnitName = t.DrugUnit.Unit.Name, Quantity = t.Quantity
                 }).ToListAsync();
             var balances = new Dictionary<(int, int), decimal>();
             foreach (var move in moves)
