@@ -34,8 +34,6 @@ namespace ClinicService.BookingSection
     public class BookingService(ClinicDbContext db, IMapper mapper, IMessageHelper messageHelper, IConfiguration configuration)
         : BaseBusinessService<Booking, BookingViewModel>(db, mapper), IBookingService
     {
-        private record DoneRow(int BookingId, DateTime Date, int ReservationNumber, int PatientId, string PatientName, string Mobile, int DoctorId, string DoctorName, string DoctorMobile, string ClinicRoomName);
-
         public override async Task<BookingViewModel> Insert(BookingViewModel model, int clinicId, string clinicUserId)
         {
             model.BookingId = 0;
@@ -89,13 +87,14 @@ namespace ClinicService.BookingSection
 
         public async Task<SearchResponseViewModel> DoneWithoutOperationReport(BookingSearchModel model, int clinicId, string clinicUserId)
         {
-            var rows = await DoneWithoutOperation(model, clinicId).ToListAsync();
+            var rows = await DoneWithoutOperation(model, clinicId).Select(b => new { b.BookingId, b.Date, b.ReservationNumber, b.PatientId, PatientName = b.Patient.FullName, b.Patient.Mobile, b.DoctorId,
+                DoctorName = b.Doctor.Name, DoctorMobile = b.Doctor.Mobile, ClinicRoomName = b.ClinicRoom.Name }).ToListAsync();
             return new SearchResponseViewModel { Total = rows.Count, Data = Slice(rows, model) };
         }
 
         public async Task<WhatsAppSendResultViewModel> SendDoneWithoutOperationReportWhatsApp(BookingSearchModel model, int clinicId, string clinicUserId) =>
-            await Send((await DoneWithoutOperation(model, clinicId).ToListAsync()).GroupBy(r => r.DoctorId).Select(d => (d.First().DoctorMobile, $"Doctor {d.First().DoctorName}",
-                $"Bookings done without an operation record ({d.First().DoctorName}):\n" + string.Join("\n", d.Select(r => $"{r.Date:yyyy-MM-dd HH:mm} #{r.ReservationNumber} {r.PatientName}")))));
+            await Send((await DoneWithoutOperation(model, clinicId).Include(b => b.Patient).Include(b => b.Doctor).ToListAsync()).GroupBy(b => b.Doctor).Select(d => (d.Key.Mobile, $"Doctor {d.Key.Name}",
+                $"Bookings done without an operation record ({d.Key.Name}):\n" + string.Join("\n", d.Select(b => $"{b.Date:yyyy-MM-dd HH:mm} #{b.ReservationNumber} {b.Patient.FullName}")))));
 
         public async Task<BookingViewModel> ChangeBookingStatus(int bookingStatusId, int bookingId, int clinicId, string clinicUserId)
         {
@@ -106,15 +105,8 @@ namespace ClinicService.BookingSection
             return mapper.Map<BookingViewModel>(booking);
         }
 
-        public async Task<bool> RemoveLinkWithOperationRecord(int bookingId, int clinicId, string clinicUserId)
-        {
-            var booking = await Find(bookingId, clinicId);
-            if (booking == null)
-                return false;
-            booking.OperationRecordId = null;
-            await db.SaveChangesAsync();
-            return true;
-        }
+        public async Task<bool> RemoveLinkWithOperationRecord(int bookingId, int clinicId, string clinicUserId) =>
+            await Query(clinicId).Where(b => b.BookingId == bookingId).ExecuteUpdateAsync(s => s.SetProperty(b => b.OperationRecordId, (int?)null)) > 0;
 
         public async Task SendBookingConfirmMessageOrThrow(int id, int clinicId, string clinicUserId)
         {
@@ -180,9 +172,8 @@ namespace ClinicService.BookingSection
         private IQueryable<Booking> SameRoomAndDay(int clinicRoomId, DateTime date, int clinicId) =>
             Query(clinicId).Where(b => b.ClinicRoomId == clinicRoomId && b.Date >= date.Date && b.Date < date.Date.AddDays(1));
 
-        private IQueryable<DoneRow> DoneWithoutOperation(BookingSearchModel model, int clinicId) =>
-            Filter(model, clinicId).Where(b => b.BookingStatusId == (int)BookingStatusEnum.Done && b.OperationRecordId == null)
-                .Select(b => new DoneRow(b.BookingId, b.Date, b.ReservationNumber, b.PatientId, b.Patient.FullName, b.Patient.Mobile, b.DoctorId, b.Doctor.Name, b.Doctor.Mobile, b.ClinicRoom.Name));
+        private IQueryable<Booking> DoneWithoutOperation(BookingSearchModel model, int clinicId) =>
+            Filter(model, clinicId).Where(b => b.BookingStatusId == (int)BookingStatusEnum.Done && b.OperationRecordId == null);
 
         private IQueryable<Booking> Filter(BookingSearchModel model, int clinicId)
         {
