@@ -58,8 +58,7 @@ namespace ClinicService.StaffSection
                 return null;
             var from = year == null ? DateTime.MinValue : new DateTime(year.Value, month ?? 1, 1);
             var to = year == null ? DateTime.MaxValue : from.AddMonths(month == null ? 12 : 1);
-            var entries = await db.Set<StaffLedgerEntry>().Where(e => e.StaffId == staffId && e.Date < to)
-                .OrderBy(e => e.Date).ThenBy(e => e.StaffLedgerEntryId).ToListAsync();
+            var entries = await db.Set<StaffLedgerEntry>().Where(e => e.StaffId == staffId && e.Date < to).OrderBy(e => e.Date).ThenBy(e => e.StaffLedgerEntryId).ToListAsync();
             var ledger = new StaffLedgerViewModel { StaffId = staffId, Name = staff.Name, OpeningBalance = entries.Where(e => e.Date < from).Sum(Signed), Entries = new() };
             ledger.Balance = ledger.OpeningBalance;
             foreach (var entry in entries.Where(e => e.Date >= from))
@@ -71,12 +70,8 @@ namespace ClinicService.StaffSection
             return ledger;
         }
 
-        private StaffLedgerEntry Post(Staff staff, StaffLedgerEntryTypeEnum type, decimal amount, DateTime date, string note, string clinicUserId, int? planId = null)
-        {
-            var entry = new StaffLedgerEntry { ClinicId = staff.ClinicId, StaffId = staff.StaffId, EntryType = type, Amount = amount, Date = date, Note = note, StaffInstallmentPlanId = planId, CreatedId = clinicUserId, CreatedDate = DateTime.Now };
-            db.Add(entry);
-            return entry;
-        }
+        private StaffLedgerEntry Post(Staff staff, E type, decimal amount, DateTime date, string note, string clinicUserId, int? planId = null) =>
+            db.Add(new StaffLedgerEntry { ClinicId = staff.ClinicId, StaffId = staff.StaffId, EntryType = type, Amount = amount, Date = date, Note = note, StaffInstallmentPlanId = planId, CreatedId = clinicUserId, CreatedDate = DateTime.Now }).Entity;
 
         public async Task<StaffLedgerEntryViewModel> AddLedgerEntry(StaffAddLedgerEntryModel model, int clinicId, string clinicUserId)
         {
@@ -101,7 +96,7 @@ namespace ClinicService.StaffSection
             var days = await db.Set<StaffAttendance>().Where(a => a.StaffId == staff.StaffId && a.Date >= from && a.Date < to).ToListAsync();
             var entries = await db.Set<StaffLedgerEntry>().Where(e => e.StaffId == staff.StaffId).ToListAsync();
             var month = entries.Where(e => e.Date >= from && e.Date < to).ToList();
-            decimal Sum(StaffLedgerEntryTypeEnum type) => month.Where(e => e.EntryType == type).Sum(e => e.Amount);
+            decimal Sum(E type) => month.Where(e => e.EntryType == type).Sum(e => e.Amount);
             var due = month.Where(e => e.EntryType == E.Installment && e.StaffInstallmentPlanId != null).Sum(e => e.Amount);
             foreach (var plan in await db.Set<StaffInstallmentPlan>().Where(p => p.StaffId == staff.StaffId && p.StartMonth < to).ToListAsync())
             {
