@@ -6,6 +6,7 @@ namespace ClinicModel.ExpenseSection
     {
         public int ExpenseCategoryId { get; set; }
         public string Name { get; set; }
+        public bool IsOperatingCost { get; set; }
     }
     public class ExpenseSearchModel : BaseSearchModel
     {

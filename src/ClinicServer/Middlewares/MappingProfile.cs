@@ -98,6 +98,7 @@ namespace ClinicServer.Middlewares
             CreateMap<ClinicRoom, ClinicRoomViewModel>().ReverseMap();
 
             CreateMap<ClinicMoneyTransactionViewModel, ClinicMoneyTransaction>().ReverseMap();
+            CreateMap<ClinicMoneyTransferViewModel, ClinicMoneyTransfer>().ReverseMap();
 
             CreateMap<ClinicUserConfigViewModel, ClinicUserConfig>().ReverseMap();
 

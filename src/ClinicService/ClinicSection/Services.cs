@@ -6,28 +6,20 @@ using HealthyPlusModel.ClinicSection;
 
 namespace ClinicService.ClinicSection
 {
-    public interface IBranchMoneyTransactionService { }
     public interface IClinicBankService : IBaseBusinessService<ClinicBank, ClinicBankViewModel>
     {
     }
     public interface IClinicBranchService { }
     public interface IClinicLockerService { }
-    public interface IClinicMoneyTransactionService { }
-    public interface IClinicMoneyTransferService { }
     public interface IClinicRoomService { }
     public interface IClinicService { }
     public interface IClinicStockService { }
-    public interface IProfitLossReportService { }
-    public class BranchMoneyTransactionService : IBranchMoneyTransactionService { }
     public class ClinicBankService(ClinicDbContext db, IMapper mapper) : BaseBusinessService<ClinicBank, ClinicBankViewModel>(db, mapper), IClinicBankService
     {
     }
     public class ClinicBranchService : IClinicBranchService { }
     public class ClinicLockerService : IClinicLockerService { }
-    public class ClinicMoneyTransactionService : IClinicMoneyTransactionService { }
-    public class ClinicMoneyTransferService : IClinicMoneyTransferService { }
     public class ClinicRoomService : IClinicRoomService { }
     public class ClinicService : IClinicService { }
     public class ClinicStockService : IClinicStockService { }
-    public class ProfitLossReportService : IProfitLossReportService { }
 }

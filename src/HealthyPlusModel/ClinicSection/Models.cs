@@ -26,7 +26,30 @@ namespace HealthyPlusModel.ClinicSection
         public ClinicConfigTypeEnum ConfigType { get; set; }
         public string Value { get; set; }
     }
-    public class ClinicBranchOperationBalance { }
+    /// <summary>What ClinicBranchId owes OtherBranchId.</summary>
+    public class ClinicBranchOperationBalance
+    {
+        public int ClinicBranchOperationBalanceId { get; set; }
+        public int ClinicId { get; set; }
+        public int ClinicBranchId { get; set; }
+        public int OtherBranchId { get; set; }
+        public decimal Amount { get; set; }
+        public DateTime Date { get; set; }
+        public int? ClinicMoneyTransactionId { get; set; }
+    }
+    public class ClinicMoneyTransfer
+    {
+        public int ClinicMoneyTransferId { get; set; }
+        public int ClinicId { get; set; }
+        public int FromClinicLockerId { get; set; }
+        public ClinicLocker FromClinicLocker { get; set; }
+        public int ToClinicLockerId { get; set; }
+        public ClinicLocker ToClinicLocker { get; set; }
+        public decimal Amount { get; set; }
+        public DateTime Date { get; set; }
+        public string Note { get; set; }
+        public bool Settlement { get; set; }
+    }
     /// <summary>
     /// One movement of cash into (positive Amount) or out of (negative Amount) a locker, made by the
     /// document its TransactionType and SourceId name.

@@ -24,5 +24,6 @@ namespace HealthyPlusModel.ExpenseSection
         public int ExpenseCategoryId { get; set; }
         public int ClinicId { get; set; }
         public string Name { get; set; }
+        public bool IsOperatingCost { get; set; }
     }
 }

@@ -1,5 +1,0 @@
-namespace ClinicService.ClinicSection.Helper
-{
-    public interface IBranchOperationBalanceHelper { }
-    public class BranchOperationBalanceHelper : IBranchOperationBalanceHelper { }
-}
