@@ -15,7 +15,6 @@ namespace ClinicModel.ClinicSection
         public int OtherBranchId { get; set; }
         public decimal Amount { get; set; }
         public DateTime Date { get; set; }
-        public int? ClinicMoneyTransactionId { get; set; }
     }
     public class ClinicBranchViewModel { }
     public class ClinicMoneyTransactionSearchModel : BaseSearchModel
@@ -27,43 +26,11 @@ namespace ClinicModel.ClinicSection
         public MoneyTransactionTypeEnum? TransactionType { get; set; }
         public PaymentMethodEnum? PaymentMethod { get; set; }
     }
-    public class ClinicMoneyTransactionViewModel
-    {
-        public int ClinicMoneyTransactionId { get; set; }
-        public int ClinicBranchId { get; set; }
-        public int ClinicLockerId { get; set; }
-        public MoneyTransactionTypeEnum TransactionType { get; set; }
-        public int? SourceId { get; set; }
-        public decimal Amount { get; set; }
-        public PaymentMethodEnum PaymentMethod { get; set; }
-        public DateTime Date { get; set; }
-        public string Note { get; set; }
-    }
-    public class ClinicMoneyTransferViewModel
-    {
-        public int ClinicMoneyTransferId { get; set; }
-        public int FromClinicLockerId { get; set; }
-        public int ToClinicLockerId { get; set; }
-        public decimal Amount { get; set; }
-        public DateTime Date { get; set; }
-        public string Note { get; set; }
-        public bool Settlement { get; set; }
-    }
-    public class MoneySummeryViewModel
-    {
-        public object Key { get; set; }
-        public decimal In { get; set; }
-        public decimal Out { get; set; }
-        public decimal Net { get; set; }
-    }
-    public class ProfitLossViewModel
-    {
-        public string Period { get; set; }
-        public decimal Revenue { get; set; }
-        public decimal Cost { get; set; }
-        public decimal Expenses { get; set; }
-        public decimal Profit { get; set; }
-    }
+    public record ClinicMoneyTransactionViewModel(int ClinicMoneyTransactionId, int ClinicBranchId, int ClinicLockerId, MoneyTransactionTypeEnum TransactionType,
+        int? SourceId, decimal Amount, PaymentMethodEnum PaymentMethod, DateTime Date, string Note);
+    public record ClinicMoneyTransferViewModel(int ClinicMoneyTransferId, int FromClinicLockerId, int ToClinicLockerId, decimal Amount, DateTime Date, bool Settlement);
+    public record MoneySummeryViewModel(object Key, decimal In, decimal Out, decimal Net);
+    public record ProfitLossViewModel(string Period, decimal Revenue, decimal Cost, decimal Expenses, decimal Profit);
     public class ClinicRoomViewModel { }
     public class ClinicViewModel { }
     public class ProfitLossReportSearchModel : ClinicMoneyTransactionSearchModel

@@ -26,7 +26,6 @@ namespace HealthyPlusModel.ClinicSection
         public ClinicConfigTypeEnum ConfigType { get; set; }
         public string Value { get; set; }
     }
-    /// <summary>What ClinicBranchId owes OtherBranchId.</summary>
     public class ClinicBranchOperationBalance
     {
         public int ClinicBranchOperationBalanceId { get; set; }
@@ -35,7 +34,6 @@ namespace HealthyPlusModel.ClinicSection
         public int OtherBranchId { get; set; }
         public decimal Amount { get; set; }
         public DateTime Date { get; set; }
-        public int? ClinicMoneyTransactionId { get; set; }
     }
     public class ClinicMoneyTransfer
     {
@@ -47,7 +45,6 @@ namespace HealthyPlusModel.ClinicSection
         public ClinicLocker ToClinicLocker { get; set; }
         public decimal Amount { get; set; }
         public DateTime Date { get; set; }
-        public string Note { get; set; }
         public bool Settlement { get; set; }
     }
     /// <summary>
