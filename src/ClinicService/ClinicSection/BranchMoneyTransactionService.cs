@@ -21,17 +21,10 @@ public interface IBranchMoneyTransactionService
 public class BranchMoneyTransactionService(ClinicDbContext db, IMapper mapper, IClinicMoneyTransferService transfers, IBranchOperationBalanceHelper balance)
     : BaseBusinessService<ClinicBranchOperationBalance, ClinicBranchBalanceOperationViewModel>(db, mapper), IBranchMoneyTransactionService
 {
-    public async Task<object> GetStatics(int c, int id)
-    {
-        var rows = Query(c);
-        return await db.Set<ClinicBranch>().Where(b => b.ClinicId == c && b.ClinicBranchId != id).Select(b => new
-        {
-            b.ClinicBranchId,
-            b.Name,
-            OwedToCurrent = rows.Where(r => r.ClinicBranchId == b.ClinicBranchId && r.OtherBranchId == id).Sum(r => r.Amount),
-            OwedByCurrent = rows.Where(r => r.ClinicBranchId == id && r.OtherBranchId == b.ClinicBranchId).Sum(r => r.Amount)
-        }).ToListAsync();
-    }
+    public async Task<object> GetStatics(int c, int id) => await Query(c).Where(r => r.ClinicBranchId == id || r.OtherBranchId == id)
+        .GroupBy(r => r.ClinicBranchId == id ? r.OtherBranchId : r.ClinicBranchId)
+        .Select(g => new { ClinicBranchId = g.Key, OwedToCurrent = g.Where(r => r.OtherBranchId == id).Sum(r => r.Amount), OwedByCurrent = g.Where(r => r.ClinicBranchId == id).Sum(r => r.Amount) })
+        .ToListAsync();
 
     public Task<SearchResponseViewModel> Search(ClinicBranchBalanceOperationViewModel m, int c, string u) =>
         Page(Query(c).Where(r => new[] { r.ClinicBranchId, r.OtherBranchId, 0 }.Contains(m.ClinicBranchId) && new[] { r.ClinicBranchId, r.OtherBranchId, 0 }.Contains(m.OtherBranchId))

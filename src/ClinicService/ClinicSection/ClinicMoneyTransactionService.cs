@@ -25,14 +25,14 @@ public interface IClinicMoneyTransactionService : IBaseBusinessService<ClinicMon
     Task<ProfitLossViewModel> ProfitLossNumbers(MoneySearch m, int c, string u);
 }
 
-/// <summary>Profit and loss: doctor and staff payments and operating-cost expenses are cost; manual movements and transfers count not.</summary>
+/// <summary>Doctor and staff payments and operating-cost expenses are cost; manual movements and transfers are no profit or loss.</summary>
 public class ClinicMoneyTransactionService(ClinicDbContext db, IMapper mapper)
     : BaseBusinessService<ClinicMoneyTransaction, ClinicMoneyTransactionViewModel>(db, mapper), IClinicMoneyTransactionService
 {
     private IQueryable<ClinicMoneyTransaction> Filter(MoneySearch m, int c) =>
         Query(c).Where(t => t.ClinicBranchId == (m.ClinicBranchId ?? t.ClinicBranchId) && t.ClinicLockerId == (m.ClinicLockerId ?? t.ClinicLockerId)
             && t.TransactionType == (m.TransactionType ?? t.TransactionType) && t.PaymentMethod == (m.PaymentMethod ?? t.PaymentMethod)
-            && t.Date >= (m.DateFrom ?? t.Date) && t.Date < (m.DateTo ?? t.Date).AddDays(1));
+            && t.Date >= (m.DateFrom ?? t.Date) && (m.DateTo == null || t.Date < m.DateTo.Value.AddDays(1)));
 
     private async Rows Summery(MoneySearch m, int c, Func<ClinicMoneyTransaction, object> key) =>
         (await Filter(m, c).Include(t => t.ClinicLocker).ToListAsync()).GroupBy(key).OrderBy(g => g.Key)

@@ -23,10 +23,10 @@ public class ClinicMoneyTransferService(ClinicDbContext db, IMapper mapper, IMon
 
     public override Task<Transfer> Edit(Transfer m, int c, string u) => Save(m, c, u, () => base.Edit(m, c, u));
 
-    public new async Task<bool?> Delete(int id, int c, string u)
+    public new async Task<bool?> Delete(int id, int c, string u) => await base.Delete(id, c, u) ? await Clear(id, c) : null;
+
+    private async Task<bool> Clear(int id, int c)
     {
-        if (!await base.Delete(id, c, u))
-            return null;
         await money.Remove(MoneyTransactionTypeEnum.ClinicMoneyTransfer, id, c);
         return await balance.Fix(c);
     }
@@ -40,10 +40,9 @@ public class ClinicMoneyTransferService(ClinicDbContext db, IMapper mapper, IMon
         var t = await save();
         if (t == null)
             return null;
-        await money.Remove(MoneyTransactionTypeEnum.ClinicMoneyTransfer, t.ClinicMoneyTransferId, c);
+        await Clear(t.ClinicMoneyTransferId, c);
         foreach (var (locker, amount) in new[] { (t.FromClinicLockerId, -t.Amount), (t.ToClinicLockerId, t.Amount) })
             await money.Add(MoneyTransactionTypeEnum.ClinicMoneyTransfer, t.ClinicMoneyTransferId, amount, PaymentMethodEnum.Cash, branch[locker], locker, t.Date, c, u);
-        await balance.Fix(c);
         await transaction.CommitAsync();
         return t;
     }
