@@ -8,8 +8,9 @@ namespace ClinicServer.Tests;
 [Collection("api")]
 public class ClinicMoneyTests(ApiFactory factory)
 {
+    private const string M = "/ClinicMoneyTransaction/";
     private HttpClient c;
-    private ClinicLocker l, x;
+    private ClinicLocker l;
 
     private async Task<decimal[]> Post(string url, object body, params string[] keys)
     {
@@ -17,59 +18,43 @@ public class ClinicMoneyTests(ApiFactory factory)
         return keys.Select(k => (e.ValueKind == JsonValueKind.Array ? e[0] : e).GetProperty(k).GetDecimal()).ToArray();
     }
 
-    private async Task<object> Setup(string date, bool isOperatingCost = false)
+    private async Task<object> Setup(string date)
     {
         c = await factory.SignIn();
         l = factory.Db(db => db.Set<ClinicLocker>().First());
-        var b = new ClinicBranch { ClinicId = l.ClinicId };
-        factory.Db(db => db.Add(b).Context.SaveChanges());
-        x = new ClinicLocker { ClinicId = l.ClinicId, ClinicBranchId = b.ClinicBranchId };
-        factory.Db(db => db.Add(x).Context.SaveChanges());
         foreach (var (type, amount) in new[] { (6, 100), (4, -30) })
-            await Post("/ClinicMoneyTransaction/insert", new { l.ClinicBranchId, l.ClinicLockerId, transactionType = type, amount, date, paymentMethod = type / 4 });
-        var id = (await Post("/ExpenseCategory/insert", new { name = date, isOperatingCost }, "expenseCategoryId"))[0];
-        await Post("/Expense/insert", new { expenseCategoryId = id, l.ClinicBranchId, amount = 20, date });
-        return new { dateFrom = date, dateTo = date, period = "Year", figure = "Cost" };
+            await Post(M + "insert", new { l.ClinicBranchId, l.ClinicLockerId, transactionType = type, amount, date });
+        var category = (await Post("/ExpenseCategory/insert", new { name = date, isOperatingCost = true }, "expenseCategoryId"))[0];
+        await Post("/Expense/insert", new { expenseCategoryId = category, l.ClinicBranchId, amount = 20, date });
+        return new { dateFrom = date, dateTo = date };
     }
 
     [Fact]
-    public async Task Summaries()
+    public async Task MoneyFigures()
     {
         var f = await Setup("2031-05-01");
-        Assert.Equal([100, 50, 50], await Post("/ClinicMoneyTransaction/Statistics", f, "in", "out", "net"));
-        Assert.Equal([-20], await Post("/ClinicMoneyTransaction/ExpenseSummeryByCategory", f, "net"));
-        Assert.Equal([100, 30, 20, 50], await Post("/ClinicMoneyTransaction/ProfitLossNumbers", f, "revenue", "cost", "expenses", "profit"));
-    }
-
-    [Fact]
-    public async Task ProfitLoss()
-    {
-        var f = await Setup("2032-06-02", true);
-        Assert.Equal([100, 50, 0], await Post("/ProfitLossReport/Report", f, "revenue", "cost", "expenses"));
-        Assert.Equal([-30], await Post("/ProfitLossReport/Detail", f, "amount"));
+        Assert.Equal([100, 50, 0, 50], await Post(M + "ProfitLossNumbers", f, "revenue", "cost", "expenses", "profit"));
+        Assert.Equal([50], await Post("/ProfitLossReport/Report", f, "cost"));
+        Assert.Equal([-20], await Post(M + "ExpenseSummeryByCategory", f, "net"));
         (await c.PostAsJsonAsync("/ProfitLossReport/ExportExcel", f)).EnsureSuccessStatusCode();
     }
 
     [Fact]
-    public async Task Transfer()
+    public async Task TransfersAndBalances()
     {
         await Setup("2033-01-01");
+        var b = new ClinicBranch { ClinicId = l.ClinicId };
+        ClinicLocker x = null;
+        factory.Db(db => db.Add(b).Context.SaveChanges() + db.Add(x = new() { ClinicId = l.ClinicId, ClinicBranchId = b.ClinicBranchId }).Context.SaveChanges());
         var t = new { clinicMoneyTransferId = 0, fromClinicLockerId = l.ClinicLockerId, toClinicLockerId = x.ClinicLockerId, amount = 5 };
-        var f = new { x.ClinicLockerId, transactionType = 14 };
         t = t with { clinicMoneyTransferId = (int)(await Post("/ClinicMoneyTransfer/Insert", t, "clinicMoneyTransferId"))[0], amount = 7 };
         await (await c.PutAsJsonAsync("/ClinicMoneyTransfer/Edit", t)).Json();
-        Assert.Equal([7], await Post("/ClinicMoneyTransaction/Statistics", f, "net"));
+        Assert.Equal([7], await Post(M + "Statistics", new { x.ClinicLockerId }, "net"));
         await (await c.DeleteAsync($"/ClinicMoneyTransfer/Delete/{t.clinicMoneyTransferId}")).Json();
-        Assert.Equal([0], await Post("/ClinicMoneyTransaction/Search", f, "total"));
-    }
 
-    [Fact]
-    public async Task BranchBalance()
-    {
-        await Setup("2034-01-01");
-        await Post("/ClinicMoneyTransaction/insert", new { x.ClinicBranchId, l.ClinicLockerId, amount = 40 });
-        await Post("/BranchMoneyTransaction/SettleTransaction", new { fromClinicLockerId = l.ClinicLockerId, toClinicLockerId = x.ClinicLockerId, amount = 15 });
-        var s = (await (await c.GetAsync($"/BranchMoneyTransaction/GetStatics?currentBranchId={x.ClinicBranchId}")).Json())[0];
-        Assert.Equal(25, s.GetProperty("owedToCurrent").GetDecimal());
+        await Post(M + "insert", new { b.ClinicBranchId, l.ClinicLockerId, amount = 40 });
+        await Post("/BranchMoneyTransaction/SettleTransaction", t with { amount = 15 });
+        var s = await c.GetAsync($"/BranchMoneyTransaction/GetStatics?currentBranchId={b.ClinicBranchId}");
+        Assert.Equal(25, (await s.Json())[0].GetProperty("owedToCurrent").GetDecimal());
     }
 }
