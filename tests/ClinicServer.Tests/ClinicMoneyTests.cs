@@ -49,7 +49,7 @@ public class ClinicMoneyTests(ApiFactory factory)
         var t = new { clinicMoneyTransferId = 0, fromClinicLockerId = l.ClinicLockerId, toClinicLockerId = x.ClinicLockerId, amount = 5 };
         t = t with { clinicMoneyTransferId = (int)(await Post("/ClinicMoneyTransfer/Insert", t, "clinicMoneyTransferId"))[0], amount = 7 };
         await (await c.PutAsJsonAsync("/ClinicMoneyTransfer/Edit", t)).Json();
-        Assert.Equal([7], await Post(M + "Statistics", new { x.ClinicLockerId }, "net"));
+        Assert.Equal([7], await Post(M + "Statistics", new { x.ClinicBranchId }, "net"));
         await (await c.DeleteAsync($"/ClinicMoneyTransfer/Delete/{t.clinicMoneyTransferId}")).Json();
 
         await Post(M + "insert", new { b.ClinicBranchId, l.ClinicLockerId, amount = 40 });

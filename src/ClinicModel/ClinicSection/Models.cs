@@ -10,7 +10,6 @@ namespace ClinicModel.ClinicSection
     }
     public class ClinicBranchBalanceOperationViewModel : BaseSearchModel
     {
-        public int ClinicBranchOperationBalanceId { get; set; }
         public int ClinicBranchId { get; set; }
         public int OtherBranchId { get; set; }
         public decimal Amount { get; set; }
@@ -22,9 +21,7 @@ namespace ClinicModel.ClinicSection
         public DateTime? DateFrom { get; set; }
         public DateTime? DateTo { get; set; }
         public int? ClinicBranchId { get; set; }
-        public int? ClinicLockerId { get; set; }
         public MoneyTransactionTypeEnum? TransactionType { get; set; }
-        public PaymentMethodEnum? PaymentMethod { get; set; }
     }
     public record ClinicMoneyTransactionViewModel(int ClinicMoneyTransactionId, int ClinicBranchId, int ClinicLockerId, MoneyTransactionTypeEnum TransactionType,
         int? SourceId, decimal Amount, PaymentMethodEnum PaymentMethod, DateTime Date, string Note);
@@ -35,7 +32,6 @@ namespace ClinicModel.ClinicSection
     public class ClinicViewModel { }
     public class ProfitLossReportSearchModel : ClinicMoneyTransactionSearchModel
     {
-        public string Period { get; set; }
         public string Figure { get; set; }
     }
 }

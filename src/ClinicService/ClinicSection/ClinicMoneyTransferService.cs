@@ -36,14 +36,12 @@ public class ClinicMoneyTransferService(ClinicDbContext db, IMapper mapper, IMon
         var branch = await db.Set<ClinicLocker>().Where(l => l.ClinicId == c).ToDictionaryAsync(l => l.ClinicLockerId, l => l.ClinicBranchId);
         if (!branch.ContainsKey(m.FromClinicLockerId) || !branch.ContainsKey(m.ToClinicLockerId))
             return null;
-        await using var transaction = await db.Database.BeginTransactionAsync();
         var t = await save();
         if (t == null)
             return null;
         await Clear(t.ClinicMoneyTransferId, c);
         foreach (var (locker, amount) in new[] { (t.FromClinicLockerId, -t.Amount), (t.ToClinicLockerId, t.Amount) })
             await money.Add(MoneyTransactionTypeEnum.ClinicMoneyTransfer, t.ClinicMoneyTransferId, amount, PaymentMethodEnum.Cash, branch[locker], locker, t.Date, c, u);
-        await transaction.CommitAsync();
         return t;
     }
 }
