@@ -2,7 +2,6 @@ using ClinicModel.OperationRecordSection;
 using ClinicServer.Middlewares;
 using ClinicService.OperationRecordSection;
 using ClinicService.OperationSection;
-using HealthyPlusModel.DoctorsPaymentsSection;
 using Microsoft.AspNetCore.Mvc;
 using HealthyPlusCore.Enums.Table;
 using DraleTecCommonHelper.DraleTecFile.Services;

@@ -1,4 +1,5 @@
 using ClinicModel.OperationRecordSection.Prescription;
+using ClinicModel.StockTransactionSection;
 using HealthyPlusCore.Enums;
 using HealthyPlusCore.Models;
 
@@ -11,8 +12,15 @@ namespace ClinicModel.OperationRecordSection
         public string Text { get; set; }
         public int DaysAfter { get; set; }
     }
-    public class OperationRecordConsumableSearchModel { }
-    public class OperationRecordConsumableViewModel { }
+    public class OperationRecordConsumableSearchModel : BaseSearchModel
+    {
+        public int? OperationRecordId { get; set; }
+    }
+    public class OperationRecordConsumableViewModel : ConsumableViewModel
+    {
+        public int OperationRecordConsumableId { get; set; }
+        public int OperationRecordId { get; set; }
+    }
     public class OperationRecordDiscountReasonViewModel
     {
         public int OperationRecordDiscountReasonId { get; set; }
@@ -69,8 +77,26 @@ namespace ClinicModel.OperationRecordSection
         public decimal Remaining => Price - Discount - Paid;
     }
 
-    public class OperationRecordStatisticsSearchModel { }
-    public class OperationRecordSummerySearchModel { }
+    public class OperationRecordStatisticsSearchModel : OperationRecordSearchModel { }
+    public class OperationRecordSummerySearchModel : OperationRecordSearchModel { }
+    public class OperationRecordSummeryViewModel
+    {
+        public decimal Total { get; set; }
+        public object Data { get; set; }
+    }
+    public class OperationRecordStatisticsViewModel
+    {
+        public string Operation { get; set; }
+        public string Doctor { get; set; }
+        public int Year { get; set; }
+        public int Month { get; set; }
+        public int Count { get; set; }
+        public decimal Price { get; set; }
+        public decimal Discount { get; set; }
+        public decimal Paid { get; set; }
+        public decimal Remaining => Price - Discount - Paid;
+        public decimal DoctorShare { get; set; }
+    }
     public class OperationRecordViewModel
     {
         public int OperationRecordId { get; set; }

@@ -17,6 +17,12 @@ namespace ClinicModel.StockTransactionSection
         public int DrugUnitId { get; set; }
         public decimal Quantity { get; set; }
     }
+    public class ConsumableViewModel : StockItemViewModel
+    {
+        public int ClinicStockId { get; set; }
+        public DateTime Date { get; set; }
+        public decimal Price { get; set; }
+    }
     public class StockIncomingItemViewModel : StockItemViewModel { }
     public class StockOutcomingItemViewModel : StockItemViewModel { }
     public class StockTransferItemViewModel : StockItemViewModel { }

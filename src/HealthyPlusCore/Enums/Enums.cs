@@ -7,7 +7,7 @@ namespace HealthyPlusCore.Enums
     public enum FileStorageProviderEnum { Azure, AWS, GoogleDrive, AmazonWebServices = AWS }
     public enum PaymentMethodEnum { Cash, Visa }
     public enum BookingStatusEnum { Booked = 1, Confirmed, Arrived, Done, Cancelled }
-    public enum StockTransactionTypeEnum { StockIncoming, StockOutcoming, StockTransfer, PurchaseInvoice, ReturnedPurchaseInvoice, SalesBill, ReturnedSalesBill }
+    public enum StockTransactionTypeEnum { StockIncoming, StockOutcoming, StockTransfer, PurchaseInvoice, ReturnedPurchaseInvoice, SalesBill, ReturnedSalesBill, OperationRecordConsumable, SalesBillConsumable }
     public enum StockTransferStatusEnum { Pending, Accepted, Rejected }
     public enum UserTypeEnum { ClinicUser }
     public enum MedicalOperationTypeEnum { Cosmetic = 1, Laser, AntenatalCare, DietHistory, FollowUpInfertility, InfertilitySheet }

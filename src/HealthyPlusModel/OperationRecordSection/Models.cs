@@ -3,6 +3,7 @@ using HealthyPlusModel.MedicalStaffSection;
 using HealthyPlusModel.OperationSection;
 using HealthyPlusModel.PatientSection;
 using HealthyPlusModel.PatientSection.Lookup;
+using HealthyPlusModel.StockTransactionSection;
 
 namespace HealthyPlusModel.OperationRecordSection
 {
@@ -32,7 +33,11 @@ namespace HealthyPlusModel.OperationRecordSection
         public List<OperationRecordDrug> OperationRecordDrugs { get; set; } = new();
         public List<OperationRecordReceipt> OperationRecordReceipts { get; set; } = new();
     }
-    public class OperationRecordConsumable { }
+    public class OperationRecordConsumable : Consumable
+    {
+        public int OperationRecordConsumableId { get; set; }
+        public int OperationRecordId { get; set; }
+    }
     public class OperationRecordDiscountReason
     {
         public int OperationRecordDiscountReasonId { get; set; }

@@ -20,6 +20,13 @@ namespace HealthyPlusModel.StockTransactionSection
         public int DrugUnitId { get; set; }
         public decimal Quantity { get; set; }
     }
+    public abstract class Consumable : StockItem
+    {
+        public int ClinicId { get; set; }
+        public int ClinicStockId { get; set; }
+        public DateTime Date { get; set; }
+        public decimal Price { get; set; }
+    }
     public class StockIncoming : StockDocument
     {
         public int StockIncomingId { get; set; }

@@ -16,7 +16,11 @@ namespace ClinicModel.StockTransactionSection.Sales
         public PaymentMethodEnum PaymentMethod { get; set; }
         public List<ReturnedSalesBillItemViewModel> ReturnedSalesBillItem { get; set; } = new();
     }
-    public class SalesBillConsumableViewModel { }
+    public class SalesBillConsumableViewModel : ConsumableViewModel
+    {
+        public int SalesBillConsumableId { get; set; }
+        public int SalesBillId { get; set; }
+    }
     public class SalesBillItemViewModel : StockItemViewModel
     {
         public int SalesBillItemId { get; set; }

@@ -48,7 +48,7 @@ namespace HealthyPlusModel.StockTransactionSection.Sales
         public List<SalesBillConsumable> SalesBillConsumable { get; set; }
         public List<ReturnedSalesBill> ReturnedSalesBill { get; set; }
     }
-    public class SalesBillConsumable
+    public class SalesBillConsumable : Consumable
     {
         public int SalesBillConsumableId { get; set; }
         public int SalesBillId { get; set; }

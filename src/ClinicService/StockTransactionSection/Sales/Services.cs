@@ -1,5 +1,0 @@
-namespace ClinicService.StockTransactionSection.Sales
-{
-    public interface ISalesBillConsumableService { }
-    public class SalesBillConsumableService : ISalesBillConsumableService { }
-}
