@@ -1,4 +1,3 @@
-using System.Net;
 using System.Net.Http.Json;
 using System.Text.Json;
 using HealthyPlusModel.PatientSection;
@@ -7,129 +6,99 @@ using Xunit;
 namespace ClinicServer.Tests;
 
 [Collection("api")]
-public class MedicalOperationTests(ApiFactory factory)
+public class MedicalOperationTests(ApiFactory factory) : ApiTest(factory)
 {
-    private HttpClient client;
+    const string M = "/MedicalOperation/";
 
-    private Task<HttpResponseMessage> Send(string method, string url, object body = null) =>
-        client.SendAsync(new(new HttpMethod(method), url) { Content = body == null ? null : JsonContent.Create(body) });
-
-    private async Task<JsonElement> Call(string method, string url, object body = null) => await (await Send(method, url, body)).Json();
-
-    private async Task<HttpStatusCode> Status(string method, string url, object body = null) => (await Send(method, url, body)).StatusCode;
-
-    private int Patient(int clinicId = 1) => factory.Db(db =>
-    {
-        var patient = new Patient { ClinicId = clinicId };
-        db.Add(patient);
-        db.SaveChanges();
-        return patient.PatientId;
-    });
-
-    private static object Op(int patientId, int id = 0, string diagnosis = null) => new { medicalOperationId = id, patientId, diagnosis };
-
-    private static int Id(JsonElement page) => page.GetProperty("medicalOperation").GetProperty("medicalOperationId").GetInt32();
-
-    private static int[] Keys(JsonElement page, string key) => page.GetProperty("followup").EnumerateArray().Select(v => v.GetProperty(key).GetInt32()).ToArray();
+    int Patient(int clinicId = 1) => factory.Add(new Patient { ClinicId = clinicId }).PatientId;
+    static object Op(int patientId, int id = 0, string diagnosis = null) => new { medicalOperationId = id, patientId, diagnosis };
+    static int Id(JsonElement page) => page.GetProperty("medicalOperation").Int("medicalOperationId");
+    static int[] Keys(JsonElement page, string key) => page.GetProperty("followup").Ints(key);
 
     [Fact]
     public async Task FollowupPages_KeepTheirVisits_AndRefuseForeignOnes()
     {
-        client = await factory.SignIn();
         var patientId = Patient();
         var visit = new { note = "a", techniqueIds = new[] { 3, 7 } };
         foreach (var (url, key, view) in new[] { ("/api/MP_AntenatalCare", "mP_AntenatalCareVisitId", ""), ("/api/MP_FollowUpInfertility", "mP_FollowUpInfertilityVisitId", ""),
             ("/api/MP_InfertilitySheet", "mP_InfertilitySheetFolliculometryId", ""), ("/api/MP_DietHistory", "mP_DietHistoryFollowupId", ""), ("/MP_CosmeticProcedures", "mP_CosmeticProcedureFollowupId", "View/") })
         {
-            var page = await Call("POST", url + "/Insert", new { medicalOperation = Op(patientId), followup = new[] { visit, visit }, cosmeticProcedure = new { procedure = "Botox" } });
+            var page = await c.Post(url + "/Insert", new { medicalOperation = Op(patientId), followup = new[] { visit, visit } });
             var (id, visits) = (Id(page), Keys(page, key));
             var kept = new Dictionary<string, object> { [key] = visits[0] };
-            await Call("PUT", url + "/Edit", new { medicalOperation = Op(patientId, id), followup = new object[] { kept, visit }, followup_Deleted = new[] { visits[1] } });
-            var got = await Call("GET", $"{url}/{view}{id}");
+            await c.Put(url + "/Edit", new { medicalOperation = Op(patientId, id), followup = new object[] { kept, visit }, followup_Deleted = new[] { visits[1] } });
+            var got = await c.Get($"{url}/{view}{id}");
             var ids = Keys(got, key);
             Assert.True(ids.Length == 2 && ids[0] == visits[0] && ids[1] > visits[1]);
             Assert.True(!url.EndsWith("FollowUpInfertility") || got.GetProperty("followup")[1].GetProperty("techniqueIds")[1].GetInt32() == 7);
-
             kept[key] = 999999;
-            Assert.Equal(HttpStatusCode.BadRequest, await Status("PUT", url + "/Edit", new { medicalOperation = Op(patientId, id), followup = new[] { kept } }));
-            Assert.Equal(HttpStatusCode.BadRequest, await Status("POST", url + "/Insert", new { medicalOperation = Op(Patient(2)) }));
-            (await Send("DELETE", $"{url}/Delete/{id}")).EnsureSuccessStatusCode();
-            Assert.Equal(HttpStatusCode.NotFound, await Status("GET", $"{url}/GetById/{id}"));
+            Assert.Equal("400 400 200 404", $"{await c.PutAsJsonAsync(url + "/Edit", new { medicalOperation = Op(patientId, id), followup = new[] { kept } }).Code()} " +
+                $"{await c.PostAsJsonAsync(url + "/Insert", new { medicalOperation = Op(Patient(2)) }).Code()} {await c.DeleteAsync($"{url}/Delete/{id}").Code()} {await c.GetAsync($"{url}/GetById/{id}").Code()}");
         }
-        Assert.Contains("MedicalOperation is null", await (await Send("POST", "/api/MP_DietHistory/Insert", new { })).Content.ReadAsStringAsync());
+        Assert.Contains("MedicalOperation is null", await c.PostAsJsonAsync("/api/MP_DietHistory/Insert", new { }).Text());
     }
 
     [Fact]
     public async Task LaserSessions_ListByPatient()
     {
-        client = await factory.SignIn();
         var patientId = Patient();
-        var id = Id(await Call("POST", "/MP_Laser/insert", new { medicalOperation = Op(patientId), laser = new { area = "Legs" } }));
-        await Call("PUT", "/MP_Laser/edit", new { medicalOperation = Op(patientId, id), laser = new { area = "Arms" } });
-        Assert.Equal("Arms", (await Call("GET", $"/MP_Laser/getbypatientid/{patientId}")).EnumerateArray().Single().GetProperty("laser").GetProperty("area").GetString());
-        Assert.Equal(id, Id(await Call("GET", $"/MP_Laser/getbyid/{id}")));
-        (await Send("DELETE", $"/MP_Laser/delete/{id}")).EnsureSuccessStatusCode();
-        Assert.Equal(HttpStatusCode.BadRequest, await Status("GET", $"/MP_Laser/View/{id}"));
+        var id = Id(await c.Post("/MP_Laser/insert", new { medicalOperation = Op(patientId), laser = new { area = "Legs" } }));
+        await c.Put("/MP_Laser/edit", new { medicalOperation = Op(patientId, id), laser = new { area = "Arms" } });
+        Assert.Equal("Arms", (await c.Get($"/MP_Laser/getbypatientid/{patientId}")).EnumerateArray().Single().GetProperty("laser").Str("area"));
+        Assert.Equal(id, Id(await c.Get($"/MP_Laser/View/{id}")));
+        Assert.Equal("200 404", $"{await c.DeleteAsync($"/MP_Laser/delete/{id}").Code()} {await c.GetAsync($"/MP_Laser/getbyid/{id}").Code()}");
     }
 
     [Fact]
     public async Task SearchSuggestAndPrevious_FindThePatientsRecords()
     {
-        client = await factory.SignIn();
         var patientId = Patient();
         var diagnosis = "Anemia " + Guid.NewGuid();
-        await Call("POST", "/api/MP_AntenatalCare/Insert", new { medicalOperation = Op(patientId, diagnosis: diagnosis) });
-        var last = Id(await Call("POST", "/api/MP_AntenatalCare/Insert", new { medicalOperation = Op(patientId, diagnosis: diagnosis) }));
-
-        Assert.Equal(2, (await Call("POST", "/MedicalOperation/Search", new { patientId, medicalOperationTypeId = 3 })).GetProperty("total").GetInt32());
-        Assert.Equal(diagnosis, (await Call("POST", "/MedicalOperation/SuggestByTerm", new { field = "Diagnosis", term = diagnosis.ToUpper() }))[0].GetString());
-        Assert.Equal(HttpStatusCode.BadRequest, await Status("POST", "/MedicalOperation/SuggestByTerm", new { field = "CreatedId" }));
-        Assert.Equal(last, (await Call("GET", $"/MedicalOperation/CheckPreviousMedicalOperation/3/{patientId}")).GetProperty("medicalOperationId").GetInt32());
-        Assert.Equal(HttpStatusCode.NotFound, await Status("GET", $"/MedicalOperation/CheckPreviousMedicalOperation/2/{patientId}"));
+        await c.Post("/api/MP_AntenatalCare/Insert", new { medicalOperation = Op(patientId, diagnosis: diagnosis) });
+        var last = Id(await c.Post("/api/MP_AntenatalCare/Insert", new { medicalOperation = Op(patientId, diagnosis: diagnosis) }));
+        Assert.Equal(2, (await c.Post(M + "Search", new { patientId, medicalOperationTypeId = 3 })).Int("total"));
+        Assert.Equal(diagnosis, (await c.Post(M + "SuggestByTerm", new { field = "Diagnosis", term = diagnosis.ToUpper() }))[0].GetString());
+        Assert.Equal(400, await c.PostAsJsonAsync(M + "SuggestByTerm", new { field = "CreatedId" }).Code());
+        Assert.Equal(last, (await c.Get($"{M}CheckPreviousMedicalOperation/3/{patientId}")).Int("medicalOperationId"));
+        Assert.Equal(404, await c.GetAsync($"{M}CheckPreviousMedicalOperation/2/{patientId}").Code());
     }
 
     [Fact]
     public async Task ParseClinicalNote_TakesTheAiAnswer_AndPassesItsRefusalOn()
     {
-        client = await factory.SignIn();
-        var parsed = await Call("POST", "/MedicalOperation/ParseClinicalNote", new { note = "Anxious. C/O: acne. Dx: acne vulgaris. Plan: peel" });
-        Assert.Equal(["acne", "acne vulgaris", "peel", "Anxious"], new[] { "complaint", "diagnosis", "treatment", "note" }.Select(f => parsed.GetProperty(f).GetString()));
-        var refused = await Send("POST", "/MedicalOperation/ParseClinicalNote", new { note = " " });
-        Assert.Equal("{\"message\":\"The clinical note is empty\"}", await refused.Content.ReadAsStringAsync());
+        var parsed = await c.Post(M + "ParseClinicalNote", new { note = "Anxious. C/O: acne. Dx: acne vulgaris. Plan: peel" });
+        Assert.Equal("acne acne vulgaris peel Anxious", parsed.Str("complaint", "diagnosis", "treatment", "note"));
+        Assert.Equal("{\"message\":\"The clinical note is empty\"}", await c.PostAsJsonAsync(M + "ParseClinicalNote", new { note = " " }).Text());
     }
 
     [Fact]
     public async Task InjectionMap_SavesReplaceMarksAndZones()
     {
-        client = await factory.SignIn();
         var patientId = Patient();
-        var id = Id(await Call("POST", "/MP_Laser/insert", new { medicalOperation = Op(patientId) }));
-        var zone = (await Call("GET", "/MedicalOperation/GetBodyZones"))[0].GetProperty("bodyZoneId").GetInt32();
+        var id = Id(await c.Post("/MP_Laser/insert", new { medicalOperation = Op(patientId) }));
+        var zone = (await c.Get(M + "GetBodyZones"))[0].Int("bodyZoneId");
         var mark = new { bodyZoneId = zone, x = 0.4m, y = 0.2m };
-        await Call("POST", "/MedicalOperation/SavePatientInjectionMarks", new { medicalOperationId = id, marks = new[] { mark, mark } });
-        await Call("POST", "/MedicalOperation/SavePatientInjectionMarks", new { medicalOperationId = id, marks = new[] { mark } });
-        Assert.Equal(1, (await Call("GET", $"/MedicalOperation/GetInjectionMarksByMedicalOperation/{id}")).GetArrayLength());
-        Assert.Equal(id, (await Call("POST", "/MedicalOperation/GetPatientInjectionMarks", new { patientId }))[0].GetProperty("medicalOperationId").GetInt32());
-        Assert.Equal(HttpStatusCode.BadRequest, await Status("POST", "/MedicalOperation/SavePatientInjectionMarks", new { medicalOperationId = id, marks = new[] { new { bodyZoneId = 999999 } } }));
-
-        await Call("POST", "/MedicalOperation/SaveDietHistoryBodyZones", new { medicalOperationId = id, bodyZoneIds = new[] { zone, zone } });
-        Assert.Equal(zone, (await Call("GET", $"/MedicalOperation/GetDietHistoryBodyZones/{id}")).EnumerateArray().Single().GetProperty("bodyZoneId").GetInt32());
+        await c.Post(M + "SavePatientInjectionMarks", new { medicalOperationId = id, marks = new[] { mark, mark } });
+        await c.Post(M + "SavePatientInjectionMarks", new { medicalOperationId = id, marks = new[] { mark } });
+        Assert.Equal(1, (await c.Get($"{M}GetInjectionMarksByMedicalOperation/{id}")).GetArrayLength());
+        Assert.Equal(id, (await c.Post(M + "GetPatientInjectionMarks", new { patientId }))[0].Int("medicalOperationId"));
+        Assert.Equal(400, await c.PostAsJsonAsync(M + "SavePatientInjectionMarks", new { medicalOperationId = id, marks = new[] { new { bodyZoneId = 999999 } } }).Code());
+        await c.Post(M + "SaveDietHistoryBodyZones", new { medicalOperationId = id, bodyZoneIds = new[] { zone, zone } });
+        Assert.Equal([zone], (await c.Get($"{M}GetDietHistoryBodyZones/{id}")).Ints("bodyZoneId"));
     }
 
     [Fact]
     public async Task InfertilityLookups_Crud_AndAVisitKeepsItsLookup()
     {
-        client = await factory.SignIn();
         foreach (var name in new[] { "Technique", "Operation", "TransferType" })
         {
             var (url, key) = ("/MP_FollowUpInfertility" + name, $"mP_FollowUpInfertility{name}Id");
-            var id = (await Call("POST", url + "/insert", new { name = "A" })).GetProperty(key).GetInt32();
-            await Call("PUT", url + "/edit", new Dictionary<string, object> { [key] = id, ["name"] = "B" });
-            Assert.Contains((await Call("GET", url + "/getall")).EnumerateArray(), l => l.GetProperty("name").GetString() == "B");
-            var used = name != "Technique";
-            if (used)
-                await Call("POST", "/api/MP_FollowUpInfertility/Insert", new { medicalOperation = Op(Patient()), followup = new[] { new Dictionary<string, object> { [key] = id } } });
-            Assert.Equal(used ? HttpStatusCode.BadRequest : HttpStatusCode.OK, await Status("DELETE", $"{url}/delete/{id}"));
+            var id = (await c.Post(url + "/insert", new { name = "A" })).Int(key);
+            await c.Put(url + "/edit", new Dictionary<string, object> { [key] = id, ["name"] = "B" });
+            Assert.Contains((await c.Get(url + "/getall")).EnumerateArray(), l => l.Str("name") == "B");
+            if (name != "Technique")
+                await c.Post("/api/MP_FollowUpInfertility/Insert", new { medicalOperation = Op(Patient()), followup = new[] { new Dictionary<string, object> { [key] = id } } });
+            Assert.Equal(name != "Technique" ? 400 : 200, await c.DeleteAsync($"{url}/delete/{id}").Code());
         }
     }
 }

@@ -1,102 +1,82 @@
-using System.Net;
 using System.Net.Http.Json;
-using System.Text.Json;
 using HealthyPlusModel.ClinicSection;
 using Xunit;
 
 namespace ClinicServer.Tests;
 
 [Collection("api")]
-public class StockTests(ApiFactory factory)
+public class StockTests(ApiFactory factory) : ApiTest(factory)
 {
-    private HttpClient client;
-    private int unitId;
+    int unitId;
 
-    private int NewStock(bool otherBranch = false) => factory.Db(db =>
-    {
-        var stock = db.Add(new ClinicStock { ClinicId = 1, ClinicBranchId = 1, Name = "S" }).Entity;
-        if (otherBranch)
-            stock.ClinicBranchId = db.Add(new ClinicBranch { ClinicId = 1, Name = "far" }).Entity is var b && db.SaveChanges() > 0 ? b.ClinicBranchId : 0;
-        db.SaveChanges();
-        return stock.ClinicStockId;
-    });
+    int Stock(int branchId = 1) => factory.Add(new ClinicStock { ClinicId = 1, ClinicBranchId = branchId, Name = "S" }).ClinicStockId;
 
-    private async Task<int> Setup()
+    async Task<int> Setup()
     {
-        client = await factory.SignIn();
-        var id = (await Send("/Unit/insert", new { name = "pack" })).GetProperty("unitId").GetInt32();
-        var drug = await Send("/Drug/insert", new { name = "Stocked", drugUnit = new[] { new { unitId = id, price = 2m } } });
-        unitId = drug.GetProperty("drugUnit")[0].GetProperty("drugUnitId").GetInt32();
-        return NewStock();
+        var id = (await c.Post("/Unit/insert", new { name = "pack" })).Int("unitId");
+        unitId = (await c.Post("/Drug/insert", new { name = "Stocked", drugUnit = new[] { new { unitId = id, price = 2m } } })).GetProperty("drugUnit")[0].Int("drugUnitId");
+        return Stock();
     }
 
-    private async Task<JsonElement> Send(string url, object body, bool put = false) => await (put ? client.PutAsJsonAsync(url, body) : client.PostAsJsonAsync(url, body)).Result.Json();
+    Dictionary<string, object> Doc(string type, int stockId, decimal quantity, int id = 0) => new()
+        { [type + "Id"] = id, ["clinicStockId"] = stockId, ["date"] = new DateTime(2032, 1, 1), [type + "Item"] = new[] { new { drugUnitId = unitId, quantity, price = 3m } } };
 
-    private async Task<HttpStatusCode> Status(string url, object body, bool put = false) => (await (put ? client.PutAsJsonAsync(url, body) : client.PostAsJsonAsync(url, body))).StatusCode;
+    async Task<int> Insert(string type, int stockId, decimal quantity) =>
+        (await c.Post($"/{char.ToUpper(type[0])}{type[1..]}/insert", Doc(type, stockId, quantity))).Int(type + "Id");
 
-    private Dictionary<string, object> Doc(string type, int stockId, decimal quantity, int id = 0) => new()
-    {
-        [type + "Id"] = id, ["clinicStockId"] = stockId, ["date"] = new DateTime(2032, 1, 1), [type + "Item"] = new[] { new { drugUnitId = unitId, quantity, price = 3m } }
-    };
-
-    private async Task<decimal> Balance(int stockId) =>
-        (await Send("/StockTransactionReport/ActualStockDrug", new { clinicStockId = stockId })).EnumerateArray().Sum(r => r.GetProperty("quantity").GetDecimal());
+    async Task<decimal> Balance(int stockId) =>
+        (await c.Post("/StockTransactionReport/ActualStockDrug", new { clinicStockId = stockId })).EnumerateArray().Sum(r => r.GetProperty("quantity").GetDecimal());
 
     [Fact]
     public async Task IncomingAndOutgoing_RefuseGoingBelowZeroAndReverseOnEdit()
     {
         var stockId = await Setup();
-        var inId = (await Send("/StockIncoming/insert", Doc("stockIncoming", stockId, 10))).GetProperty("stockIncomingId").GetInt32();
-        Assert.Equal(HttpStatusCode.BadRequest, await Status("/StockOutcoming/insert", Doc("stockOutcoming", stockId, 11)));
-        var outId = (await Send("/StockOutcoming/insert", Doc("stockOutcoming", stockId, 9))).GetProperty("stockOutcomingId").GetInt32();
-        Assert.Equal(HttpStatusCode.BadRequest, await Status("/StockIncoming/edit", Doc("stockIncoming", stockId, 8, inId), true));
-        Assert.Equal(HttpStatusCode.BadRequest, (await client.DeleteAsync($"/StockIncoming/delete/{inId}")).StatusCode);
-        await Send("/StockIncoming/edit", Doc("stockIncoming", stockId, 12, inId), true);
+        var inId = await Insert("stockIncoming", stockId, 10);
+        Assert.Equal(400, await c.PostAsJsonAsync("/StockOutcoming/insert", Doc("stockOutcoming", stockId, 11)).Code());
+        var outId = await Insert("stockOutcoming", stockId, 9);
+        Assert.Equal("400 400", $"{await c.PutAsJsonAsync("/StockIncoming/edit", Doc("stockIncoming", stockId, 8, inId)).Code()} {await c.DeleteAsync($"/StockIncoming/delete/{inId}").Code()}");
+        await c.Put("/StockIncoming/edit", Doc("stockIncoming", stockId, 12, inId));
         Assert.Equal(3, await Balance(stockId));
-        Assert.Equal(outId, (await Send("/StockOutcoming/Search", new { clinicStockId = stockId })).GetProperty("data")[0].GetProperty("stockOutcomingId").GetInt32());
-        Assert.Equal(9, (await Send("/StockOutcoming/TotalWithdrawals", new { clinicStockId = stockId }))[0].GetProperty("quantity").GetDecimal());
-        (await client.DeleteAsync($"/StockOutcoming/delete/{outId}")).EnsureSuccessStatusCode();
+        Assert.Equal(outId, (await c.Post("/StockOutcoming/Search", new { clinicStockId = stockId })).Row().Int("stockOutcomingId"));
+        Assert.Equal("9", (await c.Post("/StockOutcoming/TotalWithdrawals", new { clinicStockId = stockId }))[0].Str("quantity"));
+        await c.DeleteAsync($"/StockOutcoming/delete/{outId}");
         Assert.Equal(12, await Balance(stockId));
     }
 
     [Fact]
     public async Task Transfers_MoveAtOnceInABranchAndWaitForAnotherBranch()
     {
-        var (fromId, nearId, farId) = (await Setup(), NewStock(), NewStock(true));
-        await Send("/StockIncoming/insert", Doc("stockIncoming", fromId, 10));
-        async Task<int> Insert(int to, decimal quantity) => (await Send("/StockTransfer/insert", new { fromClinicStockId = fromId, toClinicStockId = to,
-            stockTransferItem = new[] { new { drugUnitId = unitId, quantity } } })).GetProperty("stockTransferId").GetInt32();
-
-        var near = await Insert(nearId, 4);
-        Assert.Equal(HttpStatusCode.BadRequest, (await client.GetAsync($"/StockTransfer/GetExternalTransferById/{near}")).StatusCode);
-        var far = await Insert(farId, 3);
-        Assert.Equal(0, (await client.GetAsync($"/StockTransfer/GetExternalTransferById/{far}").Result.Json()).GetProperty("status").GetInt32());
-        Assert.Equal([3m, 4m, 0m], [await Balance(fromId), await Balance(nearId), await Balance(farId)]);
-        await Send("/StockTransfer/ChangeStockTransferStatus", new { stockTransferId = far, status = 1 });
-        Assert.Equal(HttpStatusCode.BadRequest, await Status("/StockTransfer/ChangeStockTransferStatus", new { stockTransferId = far, status = 2 }));
-        await Send("/StockTransfer/ChangeStockTransferStatus", new { stockTransferId = await Insert(farId, 1), status = 2 });
-        Assert.Equal([3m, 3m], [await Balance(fromId), await Balance(farId)]);
-        Assert.Equal(2, (await Send("/StockTransfer/Search", new { clinicStockId = farId })).GetProperty("total").GetInt32());
+        var (fromId, nearId, farId) = (await Setup(), Stock(), Stock(factory.Add(new ClinicBranch { ClinicId = 1, Name = "far" }).ClinicBranchId));
+        await Insert("stockIncoming", fromId, 10);
+        async Task<int> Transfer(int to, decimal quantity) => (await c.Post("/StockTransfer/insert", new { fromClinicStockId = fromId, toClinicStockId = to,
+            stockTransferItem = new[] { new { drugUnitId = unitId, quantity } } })).Int("stockTransferId");
+        Task<int> Status(int stockTransferId, int status) => c.PostAsJsonAsync("/StockTransfer/ChangeStockTransferStatus", new { stockTransferId, status }).Code();
+        var near = await Transfer(nearId, 4);
+        Assert.Equal(400, await c.GetAsync($"/StockTransfer/GetExternalTransferById/{near}").Code());
+        var far = await Transfer(farId, 3);
+        Assert.Equal(0, (await c.Get($"/StockTransfer/GetExternalTransferById/{far}")).Int("status"));
+        Assert.Equal("3 4 0", $"{await Balance(fromId)} {await Balance(nearId)} {await Balance(farId)}");
+        Assert.Equal("200 400 200", $"{await Status(far, 1)} {await Status(far, 2)} {await Status(await Transfer(farId, 1), 2)}");
+        Assert.Equal("3 3", $"{await Balance(fromId)} {await Balance(farId)}");
+        Assert.Equal(2, (await c.Post("/StockTransfer/Search", new { clinicStockId = farId })).Int("total"));
     }
 
     [Fact]
     public async Task PurchaseInvoicesAndReturns_AddAndTakeStockUpToWhatIsReturnable()
     {
         var stockId = await Setup();
-        var invoice = await Send("/PurchaseInvoice/insert", Doc("purchaseInvoice", stockId, 5));
-        var (id, code) = (invoice.GetProperty("purchaseInvoiceId").GetInt32(), invoice.GetProperty("code").GetInt32());
-        Assert.Equal(code + 1, (await Send("/PurchaseInvoice/insert", Doc("purchaseInvoice", stockId, 1))).GetProperty("code").GetInt32());
-        object Return(decimal quantity) => new { purchaseInvoiceId = id, returnedPurchaseInvoiceItem = new[] { new { purchaseInvoiceItemId = invoice.GetProperty("purchaseInvoiceItem")[0].GetProperty("purchaseInvoiceItemId").GetInt32(), quantity } } };
-
-        var returned = await Send("/ReturnedPurchaseInvoice/insert", Return(2));
-        Assert.Equal([15m, 6m, 4m], [invoice.GetProperty("total").GetDecimal(), returned.GetProperty("total").GetDecimal(), await Balance(stockId)]);
-        Assert.Equal(HttpStatusCode.BadRequest, await Status("/ReturnedPurchaseInvoice/insert", Return(4)));
-        var check = await client.GetAsync($"/ReturnedPurchaseInvoice/CheckReturnedPurchaseInvoice/{code}/1").Result.Json();
-        Assert.Equal(3, check.GetProperty("purchaseInvoiceItem")[0].GetProperty("returnableQuantity").GetDecimal());
-        Assert.Equal(HttpStatusCode.BadRequest, (await client.GetAsync("/ReturnedPurchaseInvoice/CheckReturnedPurchaseInvoice/999999/1")).StatusCode);
-        Assert.Equal(HttpStatusCode.BadRequest, (await client.DeleteAsync($"/PurchaseInvoice/delete/{id}")).StatusCode);
-        Assert.Equal(1, (await Send("/ReturnedPurchaseInvoice/Search", new { clinicStockId = stockId })).GetProperty("total").GetInt32());
-        (await client.DeleteAsync($"/ReturnedPurchaseInvoice/delete/{returned.GetProperty("returnedPurchaseInvoiceId")}")).EnsureSuccessStatusCode();
+        var invoice = await c.Post("/PurchaseInvoice/insert", Doc("purchaseInvoice", stockId, 5));
+        var (id, code) = (invoice.Int("purchaseInvoiceId"), invoice.Int("code"));
+        Assert.Equal(code + 1, (await c.Post("/PurchaseInvoice/insert", Doc("purchaseInvoice", stockId, 1))).Int("code"));
+        object Return(decimal quantity) => new { purchaseInvoiceId = id, returnedPurchaseInvoiceItem = new[] { new { purchaseInvoiceItemId = invoice.GetProperty("purchaseInvoiceItem")[0].Int("purchaseInvoiceItemId"), quantity } } };
+        var returned = await c.Post("/ReturnedPurchaseInvoice/insert", Return(2));
+        Assert.Equal("15 6 4", $"{invoice.Str("total")} {returned.Str("total")} {await Balance(stockId)}");
+        var check = await c.Get($"/ReturnedPurchaseInvoice/CheckReturnedPurchaseInvoice/{code}/1");
+        Assert.Equal("3", check.GetProperty("purchaseInvoiceItem")[0].Str("returnableQuantity"));
+        Assert.Equal("400 400 400", $"{await c.PostAsJsonAsync("/ReturnedPurchaseInvoice/insert", Return(4)).Code()} " +
+            $"{await c.GetAsync("/ReturnedPurchaseInvoice/CheckReturnedPurchaseInvoice/999999/1").Code()} {await c.DeleteAsync($"/PurchaseInvoice/delete/{id}").Code()}");
+        Assert.Equal(1, (await c.Post("/ReturnedPurchaseInvoice/Search", new { clinicStockId = stockId })).Int("total"));
+        await c.DeleteAsync($"/ReturnedPurchaseInvoice/delete/{returned.Int("returnedPurchaseInvoiceId")}");
         Assert.Equal(6, await Balance(stockId));
     }
 
@@ -104,13 +84,11 @@ public class StockTests(ApiFactory factory)
     public async Task Reports_ShowBalancesValueAndTheRunningLog()
     {
         var filter = new { clinicStockId = await Setup() };
-        await Send("/StockIncoming/insert", Doc("stockIncoming", filter.clinicStockId, 10));
-        await Send("/StockOutcoming/insert", Doc("stockOutcoming", filter.clinicStockId, 4));
-        var stock = (await Send("/StockTransactionReport/StocksBalance", filter))[0];
-        Assert.Equal([6m, 12m], [stock.GetProperty("quantity").GetDecimal(), stock.GetProperty("value").GetDecimal()]);
-        var log = await Send("/StockTransactionReport/StockTransactionLog", filter);
-        Assert.Equal([10m, 6m], log.EnumerateArray().Select(m => m.GetProperty("balance").GetDecimal()));
+        await Insert("stockIncoming", filter.clinicStockId, 10);
+        await Insert("stockOutcoming", filter.clinicStockId, 4);
+        Assert.Equal("6 12", (await c.Post("/StockTransactionReport/StocksBalance", filter))[0].Str("quantity", "value"));
+        Assert.Equal([10, 6], (await c.Post("/StockTransactionReport/StockTransactionLog", filter)).EnumerateArray().Select(m => m.GetProperty("balance").GetDecimal()));
         foreach (var report in new[] { "ActualStockDrugReport", "StockTransactionLogReport" })
-            Assert.Contains("Stocked", await (await client.PostAsJsonAsync($"/StockTransactionReport/{report}", filter)).Content.ReadAsStringAsync());
+            Assert.Contains("Stocked", await c.PostAsJsonAsync($"/StockTransactionReport/{report}", filter).Text());
     }
 }

@@ -1,0 +1,41 @@
+using System.Net.Http.Json;
+using System.Text.Json;
+using HealthyPlusCore.Enums;
+using HealthyPlusModel.ClinicSection;
+using Xunit;
+
+namespace ClinicServer.Tests;
+
+/// <summary>A test class signed in as the admin before each test.</summary>
+public abstract class ApiTest(ApiFactory factory) : IAsyncLifetime
+{
+    protected HttpClient c;
+
+    public async Task InitializeAsync() => c = await factory.SignIn();
+    public Task DisposeAsync() => Task.CompletedTask;
+}
+
+/// <summary>Short forms the tests share: JSON answers (success asserted), status codes, fields as text, rows saved directly.</summary>
+public static class Calls
+{
+    public static async Task<JsonElement> Get(this HttpClient c, string url) => await (await c.GetAsync(url)).Json();
+    public static async Task<JsonElement> Post(this HttpClient c, string url, object body) => await (await c.PostAsJsonAsync(url, body)).Json();
+    public static async Task<JsonElement> Put(this HttpClient c, string url, object body) => await (await c.PutAsJsonAsync(url, body)).Json();
+    public static async Task<int> Code(this Task<HttpResponseMessage> call) => (int)(await call).StatusCode;
+    public static async Task<string> Text(this Task<HttpResponseMessage> call) => await (await call).Content.ReadAsStringAsync();
+    public static int Int(this JsonElement e, string name) => e.GetProperty(name).GetInt32();
+    public static JsonElement Row(this JsonElement page) => page.GetProperty("data")[0];
+    public static int[] Ints(this JsonElement list, string name) => list.EnumerateArray().Select(e => e.Int(name)).ToArray();
+
+    public static string Str(this JsonElement e, params string[] names) =>
+        string.Join(" ", names.Select(n => e.GetProperty(n) is var v && v.ValueKind == JsonValueKind.Number ? v.GetDecimal().ToString("0.##") : v.ToString()));
+
+    public static T Add<T>(this ApiFactory factory, T entity) where T : class
+    {
+        factory.Db(db => db.Add(entity).Context.SaveChanges());
+        return entity;
+    }
+
+    public static decimal Cash(this ApiFactory factory, MoneyTransactionTypeEnum type, int sourceId) =>
+        factory.Db(db => db.Set<ClinicMoneyTransaction>().Where(t => t.TransactionType == type && t.SourceId == sourceId).Sum(t => t.Amount));
+}
