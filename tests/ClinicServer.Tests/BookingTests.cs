@@ -1,14 +1,8 @@
-using System.Net.Http.Json;
-using System.Text.Json;
-using HealthyPlusModel.MedicalStaffSection;
-using HealthyPlusModel.OperationRecordSection;
-using HealthyPlusModel.PatientSection;
-using Xunit;
 
 namespace ClinicServer.Tests;
 
 [Collection("api")]
-public class BookingTests(ApiFactory factory) : ApiTest(factory)
+public class BookingTests(ApiFactory fixture) : ApiTest(fixture)
 {
     const string B = "/Booking/";
     readonly DateTime day = DateTime.Today.AddDays(-Random.Shared.Next(9999));

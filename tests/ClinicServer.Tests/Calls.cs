@@ -1,14 +1,19 @@
-using System.Net.Http.Json;
-using System.Text.Json;
+global using System.Net.Http.Json;
+global using System.Text.Json;
+global using HealthyPlusModel.ClinicSection;
+global using HealthyPlusModel.MedicalStaffSection;
+global using HealthyPlusModel.OperationRecordSection;
+global using HealthyPlusModel.OperationSection;
+global using HealthyPlusModel.PatientSection;
+global using Xunit;
 using HealthyPlusCore.Enums;
-using HealthyPlusModel.ClinicSection;
-using Xunit;
 
 namespace ClinicServer.Tests;
 
 /// <summary>A test class signed in as the admin before each test.</summary>
 public abstract class ApiTest(ApiFactory factory) : IAsyncLifetime
 {
+    protected readonly ApiFactory factory = factory;
     protected HttpClient c;
 
     public async Task InitializeAsync() => c = await factory.SignIn();

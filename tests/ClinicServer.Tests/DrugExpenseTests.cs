@@ -1,16 +1,12 @@
-using System.Net.Http.Json;
-using System.Text.Json;
 using HealthyPlusCore.Enums.Table;
-using HealthyPlusModel.ClinicSection;
 using HealthyPlusModel.DrugSection;
 using Microsoft.EntityFrameworkCore;
-using Xunit;
 using static HealthyPlusCore.Enums.MoneyTransactionTypeEnum;
 
 namespace ClinicServer.Tests;
 
 [Collection("api")]
-public class DrugExpenseTests(ApiFactory factory) : ApiTest(factory)
+public class DrugExpenseTests(ApiFactory fixture) : ApiTest(fixture)
 {
     async Task<(JsonElement, int)> NewDrug(string name, string code)
     {

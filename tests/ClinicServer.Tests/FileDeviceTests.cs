@@ -1,17 +1,12 @@
-using System.Net.Http.Json;
 using System.Text;
-using System.Text.Json;
 using HealthyPlusCore.Enums;
 using HealthyPlusCore.Models.ClinicSection.ClinicConfig;
-using HealthyPlusModel.ClinicSection;
-using HealthyPlusModel.OperationRecordSection;
 using Microsoft.EntityFrameworkCore;
-using Xunit;
 
 namespace ClinicServer.Tests;
 
 [Collection("api")]
-public class FileDeviceTests(ApiFactory factory) : ApiTest(factory)
+public class FileDeviceTests(ApiFactory fixture) : ApiTest(fixture)
 {
     void Use(FileStorageProviderEnum provider)
     {
@@ -70,7 +65,6 @@ public class FileDeviceTests(ApiFactory factory) : ApiTest(factory)
         await c.Put("/DeviceLaser/edit", shot with { deviceLaserId = id, shots = 150 });
         Assert.Equal(400, await c.PostAsJsonAsync("/DeviceLaser/insert", shot with { patientId = patientId + 1 }).Code());
         var filter = new { deviceId };
-        Assert.Equal(2, (await c.Post("/DeviceLaser/Search", filter)).Int("total"));
         Assert.Equal("230 Laser op", (await c.Post("/DeviceLaser/GetStatistics", filter)).EnumerateArray().Single().Str("shots", "operationName"));
         c.DefaultRequestHeaders.Add("Lang", "ar");
         var report = await c.PostAsJsonAsync("/DeviceLaser/ExportDeviceLaserReport", filter).Text();

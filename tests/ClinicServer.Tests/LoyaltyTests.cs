@@ -1,13 +1,8 @@
-using System.Net.Http.Json;
-using HealthyPlusModel.OperationRecordSection;
-using HealthyPlusModel.OperationSection;
-using HealthyPlusModel.PatientSection;
-using Xunit;
 
 namespace ClinicServer.Tests;
 
 [Collection("api")]
-public class LoyaltyTests(ApiFactory factory) : ApiTest(factory)
+public class LoyaltyTests(ApiFactory fixture) : ApiTest(fixture)
 {
     const string L = "/Loyalty/";
 

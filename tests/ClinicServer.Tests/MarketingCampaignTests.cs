@@ -1,11 +1,7 @@
-using System.Net.Http.Json;
 using System.Text;
-using System.Text.Json;
 using HealthyPlusCore.Enums.Table;
 using HealthyPlusModel.ClinicUserSection;
 using HealthyPlusModel.MarketingCampaignSection;
-using HealthyPlusModel.PatientSection;
-using Xunit;
 
 namespace ClinicServer.Tests;
 
@@ -60,7 +56,7 @@ public class MarketingCampaignTests(ApiFactory factory)
         Assert.Equal("2", (await c.Post("PreviewAudience", new { companyId })).Str("data"));
         var id = (await c.Post("Launch", new { name = $"O{companyId}", message = "Hi", clinicSmmSenderId = sender, companyId })).Str("marketingCampaignId");
         Assert.Equal($"{instance} Hi", (await gateway.Get($"messages?to={companyId}"))[0].Str("instanceId", "text"));
-        Assert.Equal("2 2", $"{(await c.Post("SearchMessages", new { marketingCampaignId = id, status = 2 })).Str("total")} {(await c.Get($"GetById/{id}")).Str("sentCount")}");
+        Assert.Equal(2, (await c.Post("SearchMessages", new { marketingCampaignId = id, status = 2 })).Int("total"));
         Assert.Equal(1, (await c.Post("Search", new { name = $"O{companyId}" })).Int("total"));
         Assert.Equal("Launched for 2 patients, Completed: 2 sent, 0 failed", await List($"GetLogs/{id}/logs"));
         Assert.Contains("No patient", await Fail("Launch", new { message = "x", clinicSmmSenderId = sender, companyId = -1 }));

@@ -1,11 +1,8 @@
-using System.Net.Http.Json;
-using HealthyPlusModel.MedicalStaffSection;
-using Xunit;
 
 namespace ClinicServer.Tests;
 
 [Collection("api")]
-public class MedicalRepTests(ApiFactory factory) : ApiTest(factory)
+public class MedicalRepTests(ApiFactory fixture) : ApiTest(fixture)
 {
     static readonly DateTime Day = DateTime.Today.AddDays(7);
 

@@ -1,16 +1,10 @@
-using System.Net.Http.Json;
 using HealthyPlusCore.Enums;
-using HealthyPlusModel.MedicalStaffSection;
-using HealthyPlusModel.OperationRecordSection;
-using HealthyPlusModel.OperationSection;
-using HealthyPlusModel.PatientSection;
 using Microsoft.EntityFrameworkCore;
-using Xunit;
 
 namespace ClinicServer.Tests;
 
 [Collection("api")]
-public class OperationRecordTests(ApiFactory factory) : ApiTest(factory)
+public class OperationRecordTests(ApiFactory fixture) : ApiTest(fixture)
 {
     const string R = "/OperationRecord/", Back = "/ReturnedOperationRecordReceipt/GetMaxReturnableAmount/GetMaxReturnableAmount/";
     int patient, op, doctor;

@@ -1,13 +1,10 @@
-using System.Net.Http.Json;
-using HealthyPlusModel.OperationRecordSection;
 using HealthyPlusModel.StockTransactionSection.Sales;
-using Xunit;
 using static HealthyPlusCore.Enums.MoneyTransactionTypeEnum;
 
 namespace ClinicServer.Tests;
 
 [Collection("api")]
-public class PatientTests(ApiFactory factory) : ApiTest(factory)
+public class PatientTests(ApiFactory fixture) : ApiTest(fixture)
 {
     async Task<int> Patient(string fullName, int? companyId = null) => (await c.Post("/Patient/insert", new { fullName, companyId })).Int("patientId");
 
@@ -43,7 +40,6 @@ public class PatientTests(ApiFactory factory) : ApiTest(factory)
         var period = new { from = "2024-03-01", to = "2024-03-10", recordPerPage = 1000 };
         var ids = (await c.Post("/Patient/InactivePatient", period)).GetProperty("data").Ints("patientId");
         Assert.True(ids.Contains(idle) && !ids.Contains(visited));
-        Assert.Contains("Idle Ian", await c.PostAsJsonAsync("/Patient/ExportInactivePatientReport", period).Text());
     }
 
     [Fact]

@@ -1,13 +1,9 @@
-using System.Net.Http.Json;
-using HealthyPlusModel.MedicalStaffSection;
-using HealthyPlusModel.OperationRecordSection;
 using HealthyPlusModel.OperationRecordSection.Prescription;
-using Xunit;
 
 namespace ClinicServer.Tests;
 
 [Collection("api")]
-public class PrescriptionTests(ApiFactory factory) : ApiTest(factory)
+public class PrescriptionTests(ApiFactory fixture) : ApiTest(fixture)
 {
     const string Tpl = "/PrescriptionTemplate/", Rx = "/OperationRecordPrescription/", D = "prescriptionDrugId", T = "prescriptionTemplateId";
 

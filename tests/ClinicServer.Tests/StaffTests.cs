@@ -1,11 +1,8 @@
-using System.Net.Http.Json;
-using HealthyPlusModel.ClinicSection;
-using Xunit;
 
 namespace ClinicServer.Tests;
 
 [Collection("api")]
-public class StaffTests(ApiFactory factory) : ApiTest(factory)
+public class StaffTests(ApiFactory fixture) : ApiTest(fixture)
 {
     async Task<int> Staff(string name, int clinicBranchId = 1, int monthlySalary = 3000) =>
         (await c.Post("/Staff/insert", new { clinicBranchId, name, monthlySalary, startTime = "09:00:00" })).Int("staffId");

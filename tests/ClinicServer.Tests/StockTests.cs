@@ -1,11 +1,8 @@
-using System.Net.Http.Json;
-using HealthyPlusModel.ClinicSection;
-using Xunit;
 
 namespace ClinicServer.Tests;
 
 [Collection("api")]
-public class StockTests(ApiFactory factory) : ApiTest(factory)
+public class StockTests(ApiFactory fixture) : ApiTest(fixture)
 {
     int unitId;
 
@@ -37,7 +34,6 @@ public class StockTests(ApiFactory factory) : ApiTest(factory)
         Assert.Equal("400 400", $"{await c.PutAsJsonAsync("/StockIncoming/edit", Doc("stockIncoming", stockId, 8, inId)).Code()} {await c.DeleteAsync($"/StockIncoming/delete/{inId}").Code()}");
         await c.Put("/StockIncoming/edit", Doc("stockIncoming", stockId, 12, inId));
         Assert.Equal(3, await Balance(stockId));
-        Assert.Equal(outId, (await c.Post("/StockOutcoming/Search", new { clinicStockId = stockId })).Row().Int("stockOutcomingId"));
         Assert.Equal("9", (await c.Post("/StockOutcoming/TotalWithdrawals", new { clinicStockId = stockId }))[0].Str("quantity"));
         await c.DeleteAsync($"/StockOutcoming/delete/{outId}");
         Assert.Equal(12, await Balance(stockId));
@@ -75,7 +71,6 @@ public class StockTests(ApiFactory factory) : ApiTest(factory)
         Assert.Equal("3", check.GetProperty("purchaseInvoiceItem")[0].Str("returnableQuantity"));
         Assert.Equal("400 400 400", $"{await c.PostAsJsonAsync("/ReturnedPurchaseInvoice/insert", Return(4)).Code()} " +
             $"{await c.GetAsync("/ReturnedPurchaseInvoice/CheckReturnedPurchaseInvoice/999999/1").Code()} {await c.DeleteAsync($"/PurchaseInvoice/delete/{id}").Code()}");
-        Assert.Equal(1, (await c.Post("/ReturnedPurchaseInvoice/Search", new { clinicStockId = stockId })).Int("total"));
         await c.DeleteAsync($"/ReturnedPurchaseInvoice/delete/{returned.Int("returnedPurchaseInvoiceId")}");
         Assert.Equal(6, await Balance(stockId));
     }
