@@ -1,4 +1,3 @@
-
 namespace ClinicServer.Tests;
 
 [Collection("api")]

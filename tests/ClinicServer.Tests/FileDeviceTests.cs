@@ -30,8 +30,6 @@ public class FileDeviceTests(ApiFactory fixture) : ApiTest(fixture)
         return c.PostAsync(path, form);
     }
 
-    async Task<string> Twice(string url, string link) => $"{await c.GetStringAsync(url)} {await new HttpClient().GetStringAsync(await c.GetStringAsync(link))}";
-
     [Theory]
     [InlineData(FileStorageProviderEnum.Azure)]
     [InlineData(FileStorageProviderEnum.AWS)]
@@ -45,14 +43,15 @@ public class FileDeviceTests(ApiFactory fixture) : ApiTest(fixture)
         var id = (await c.Post("/PatientFile/Search", new { patientId })).GetProperty("data").EnumerateArray().Single().Int("patientFileId");
         Use(provider == FileStorageProviderEnum.Azure ? FileStorageProviderEnum.AWS : FileStorageProviderEnum.Azure);
         var url = await c.GetStringAsync($"/PatientFile/GetURLByPatientFileId/get-url/{id}");
-        Assert.Equal("200 400 x-ray x-ray", $"{good} {bad} {await Twice($"/PatientFile/GetById/{id}", $"/PatientFile/GetURLByPatientFileId/get-url/{id}")}");
+        Assert.Equal("200 400 x-ray x-ray", $"{good} {bad} {await c.GetStringAsync($"/PatientFile/GetById/{id}")} {await new HttpClient().GetStringAsync(url)}");
         Assert.Equal("200 200 False", $"{await c.PutAsJsonAsync("/PatientFile/edit", new { patientFileId = id, name = "Scan" }).Code()} " +
             $"{await c.DeleteAsync($"/PatientFile/delete/{id}").Code()} {(await new HttpClient().GetAsync(url)).IsSuccessStatusCode}");
 
         Use(provider);
         var logId = (await (await Form("/DeviceDailyLog/InsertOpeningReading", "meter", ("DeviceId", deviceId), ("LogDate", "2026-03-01"), ("Reading", 10))).Json()).Int("deviceDailyLogId");
         var photoId = (await (await Form("/DeviceDailyLog/UploadReadingPhoto", "closing", ("DeviceDailyLogId", logId), ("ReadingTypeId", 1))).Json()).Int("deviceDailyLogAttachmentId");
-        Assert.Equal("closing closing", await Twice($"/DeviceDailyLog/GetAttachment/get-attachment/{photoId}", $"/DeviceDailyLog/GetAttachmentUrl/get-attachment-url/{photoId}"));
+        url = await c.GetStringAsync($"/DeviceDailyLog/GetAttachmentUrl/get-attachment-url/{photoId}");
+        Assert.Equal("closing closing", $"{await c.GetStringAsync($"/DeviceDailyLog/GetAttachment/get-attachment/{photoId}")} {await new HttpClient().GetStringAsync(url)}");
     }
 
     [Fact]

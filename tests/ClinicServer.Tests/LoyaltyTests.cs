@@ -1,4 +1,3 @@
-
 namespace ClinicServer.Tests;
 
 [Collection("api")]
@@ -36,8 +35,8 @@ public class LoyaltyTests(ApiFactory fixture) : ApiTest(fixture)
         Assert.Equal("False", (await c.Post(L + "Redeem", new { patientId = patient.PatientId, points = -5 })).Str("success"));
         Assert.Equal("100", (await c.Post(L + "Redeem", new { patientId = patient.PatientId, points = 30 })).Str("balance"));
         Assert.Equal("130 30 100", (await c.Get(L + "GetPatientSummary" + query)).Str("earned", "redeemed", "balance"));
-        Assert.Equal("-30 50 80 | 50", string.Join(" ", (await c.Get(L + "GetPatientTransactions" + query)).EnumerateArray().Select(t => t.Str("points"))) +
-            " | " + (await c.Get(L + "GetPatientTransactions" + query + "&take=1&skip=1")).EnumerateArray().Single().Str("points"));
+        Assert.Equal("-30 50 80", string.Join(" ", (await c.Get(L + "GetPatientTransactions" + query)).EnumerateArray().Select(t => t.Str("points"))));
+        Assert.Equal("50", (await c.Get(L + "GetPatientTransactions" + query + "&take=1&skip=1")).EnumerateArray().Single().Str("points"));
         factory.CreateUser("loyal-other", "pass", true);
         var other = await factory.SignIn("loyal-other", "pass");
         Assert.Equal("0 False", $"{(await other.Get(L + "GetPatientBalance" + query)).GetDecimal()} {(await other.Post(L + "Redeem", new { patientId = patient.PatientId, points = 1 })).Str("success")}");

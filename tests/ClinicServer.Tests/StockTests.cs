@@ -1,4 +1,3 @@
-
 namespace ClinicServer.Tests;
 
 [Collection("api")]
@@ -34,6 +33,7 @@ public class StockTests(ApiFactory fixture) : ApiTest(fixture)
         Assert.Equal("400 400", $"{await c.PutAsJsonAsync("/StockIncoming/edit", Doc("stockIncoming", stockId, 8, inId)).Code()} {await c.DeleteAsync($"/StockIncoming/delete/{inId}").Code()}");
         await c.Put("/StockIncoming/edit", Doc("stockIncoming", stockId, 12, inId));
         Assert.Equal(3, await Balance(stockId));
+        Assert.Equal(outId, (await c.Post("/StockOutcoming/Search", new { clinicStockId = stockId })).Row().Int("stockOutcomingId"));
         Assert.Equal("9", (await c.Post("/StockOutcoming/TotalWithdrawals", new { clinicStockId = stockId }))[0].Str("quantity"));
         await c.DeleteAsync($"/StockOutcoming/delete/{outId}");
         Assert.Equal(12, await Balance(stockId));
