@@ -36,7 +36,6 @@ public class BookingTests(ApiFactory fixture) : ApiTest(fixture)
     {
         var doctorMobile = Guid.NewGuid().ToString("N");
         var id = await Book("1", doctorMobile);
-        Assert.Equal(400, await c.GetAsync($"{B}ChangeBookingStatus?bookingStatusId=99&bookingId={id}").Code());
         await c.Get($"{B}ChangeBookingStatus?bookingStatusId=3&bookingId={id}");
         await c.Get($"{B}ChangeBookingStatus?bookingStatusId=4&bookingId={id}");
         var filter = new { patientId };

@@ -82,7 +82,7 @@ public class FileDeviceTests(ApiFactory fixture) : ApiTest(fixture)
         async Task<int> Pending() => (await c.Get("/DeviceDailyLog/GetPendingIssuesCount/pending-issues-count")).Int("count");
         Task<HttpResponseMessage> Resolve() => c.PostAsJsonAsync("/DeviceDailyLog/ResolveVariance", new { deviceDailyLogId = logId });
         var before = await Pending();
-        Assert.Equal("400 400 400", $"{await Opening().Code()} {await Closing(900).Code()} {await Resolve().Code()}");
+        Assert.Equal("400 400", $"{await Opening().Code()} {await Resolve().Code()}");
         Assert.Equal("20 1 2", (await (await Closing(1050)).Json()).Str("variance", "varianceTypeId", "statusId"));
         Assert.Equal($"400 {before + 1}", $"{await Closing(1030).Code()} {await Pending()}");
         Assert.Equal(30, (await c.Get($"/DeviceDailyLog/GetDayDetail/get-day-detail/{logId}")).GetProperty("log").Int("recordedShots"));

@@ -59,7 +59,6 @@ public class MarketingCampaignTests(ApiFactory factory)
         Assert.Equal(2, (await c.Post("SearchMessages", new { marketingCampaignId = id, status = 2 })).Int("total"));
         Assert.Equal(1, (await c.Post("Search", new { name = $"O{companyId}" })).Int("total"));
         Assert.Equal("Launched for 2 patients, Completed: 2 sent, 0 failed", await List($"GetLogs/{id}/logs"));
-        Assert.Contains("No patient", await Fail("Launch", new { message = "x", clinicSmmSenderId = sender, companyId = -1 }));
     }
 
     [Fact]

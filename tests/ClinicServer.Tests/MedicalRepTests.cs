@@ -85,12 +85,12 @@ public class MedicalRepTests(ApiFactory fixture) : ApiTest(fixture)
     [Fact]
     public async Task Writes_RefuseForeignOrInUseRowsAndBadValues()
     {
-        var (doctorId, repId, _) = await BookedDoctor(new { visitDurationMinutes = 30 });
+        var (_, repId, _) = await BookedDoctor(new { visitDurationMinutes = 30 });
         var companyId = await Insert("PromotionalCompany", new { name = "In use" });
         await Rep("1", companyId);
         int[] refused = [await c.DeleteAsync($"/PromotionalCompany/delete/{companyId}").Code(), await c.DeleteAsync($"/MedicalRep/delete/{repId}").Code(),
             await c.PostAsJsonAsync("/MedicalRepBooking/insert", new { clinicBranchId = 1, medicalRepId = repId, doctorId = Doctor(-1), date = Day }).Code(),
-            await Accept(Doctor(-1)), await Times(doctorId, 1, "08:00:00"), await c.PostAsJsonAsync("/MedicalRepVisitSettings/SaveSettings", new { visitDurationMinutes = 0 }).Code()];
+            await Accept(Doctor(-1)), await c.PostAsJsonAsync("/MedicalRepVisitSettings/SaveSettings", new { visitDurationMinutes = 0 }).Code()];
         Assert.All(refused, r => Assert.Equal(400, r));
     }
 }

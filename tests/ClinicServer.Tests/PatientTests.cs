@@ -11,7 +11,7 @@ public class PatientTests(ApiFactory fixture) : ApiTest(fixture)
     Task<int> Pay(string action, int patientId, decimal amount, int paymentMethod = 0, int id = 0, int clinicBranchId = 1) => c.SendAsync(new(action == "paymoney" ? HttpMethod.Post : HttpMethod.Put,
         "/PatientMoneyTransaction/" + action) { Content = JsonContent.Create(new { patientMoneyTransactionId = id, patientId, amount, paymentMethod, clinicBranchId, transactionType = 2 }) }).Code();
 
-    void Bill(int patientId, int? companyId = null) => factory.Add(new SalesBill { ClinicId = 1, PatientId = patientId, CompanyId = companyId, Date = new(2024, 3, 10, 15, 0, 0), Total = 100, Discount = 10 });
+    void Bill(int patientId, int? companyId = null) => factory.Add(new SalesBill { ClinicId = 1, ClinicBranchId = 1, ClinicStockId = 1, PatientId = patientId, CompanyId = companyId, Date = new(2024, 3, 10, 15, 0, 0), Total = 100, Discount = 10 });
 
     [Fact]
     public async Task Patients_SearchAndSearchByTerm()

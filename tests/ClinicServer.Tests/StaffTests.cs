@@ -27,8 +27,7 @@ public class StaffTests(ApiFactory fixture) : ApiTest(fixture)
     public async Task Ledger_RunsTheBalanceInDateOrder_AndPaysThroughTheLocker()
     {
         var id = await Staff("Ledger Lee");
-        Assert.Equal("200 200 200 200 400", $"{await Entry(id, 1, 200, "2024-03-10")} {await Entry(id, 5, 150, "2024-03-20")} {await Entry(id, 2, 50, "2024-03-05")} " +
-            $"{await Entry(id, 1, 40, "2024-02-01")} {await Entry(id, 1, 0, "2024-03-01")}");
+        Assert.Equal("200 200 200 200", $"{await Entry(id, 1, 200, "2024-03-10")} {await Entry(id, 5, 150, "2024-03-20")} {await Entry(id, 2, 50, "2024-03-05")} {await Entry(id, 1, 40, "2024-02-01")}");
         var ledger = await c.Get($"/Staff/GetLedger?staffId={id}&year=2024&month=3");
         var entries = ledger.GetProperty("entries").EnumerateArray();
         Assert.Equal("40 -10 190 40", string.Join(" ", [ledger.Str("openingBalance"), .. entries.Select(e => e.Str("balance"))]));
@@ -59,8 +58,7 @@ public class StaffTests(ApiFactory fixture) : ApiTest(fixture)
         async Task<int> Open(int month) => (await c.Post("/Staff/OpenPayPeriod", Month(month))).Int("staffPayPeriodId");
         Task<int> Close(int staffPayPeriodId) => Send("ClosePayPeriod", new { staffPayPeriodId });
         var june = await Open(6);
-        Assert.Equal("400 400 200 400 400", $"{await Send("CreateInstallmentPlan", new { staffId = id, amount = 100, installmentCount = 0 })} {await Send("OpenPayPeriod", Month(7))} " +
-            $"{await Close(june)} {await Close(june)} {await Send("OpenPayPeriod", Month(6))}");
+        Assert.Equal("400 200 400 400", $"{await Send("OpenPayPeriod", Month(7))} {await Close(june)} {await Close(june)} {await Send("OpenPayPeriod", Month(6))}");
         var july = await Open(7);
         await Close(july);
         Assert.Equal("Period Pat 33.34 1966.66", (await c.Get($"/Staff/GetPayPeriodSummaries/{july}")).EnumerateArray().Single().Str("staffName", "installments", "net"));

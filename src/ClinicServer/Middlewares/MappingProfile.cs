@@ -98,6 +98,7 @@ namespace ClinicServer.Middlewares
             CreateMap<ClinicRoom, ClinicRoomViewModel>().ReverseMap();
 
             CreateMap<ClinicMoneyTransactionViewModel, ClinicMoneyTransaction>().ReverseMap();
+            CreateMap<ClinicMoneyTransferViewModel, ClinicMoneyTransfer>().ReverseMap();
 
             CreateMap<ClinicUserConfigViewModel, ClinicUserConfig>().ReverseMap();
 
@@ -299,6 +300,7 @@ namespace ClinicServer.Middlewares
             CreateMap<SalesBillItem, SalesBillItemViewModel>().ReverseMap();
             CreateMap<ReturnedSalesBill, ReturnedSalesBillViewModel>().ReverseMap();
             CreateMap<ReturnedSalesBillItem, ReturnedSalesBillItemViewModel>().ReverseMap();
+            CreateMap<SalesBillReceipt, SalesBillReceiptViewModel>().ReverseMap();
 
             //Invoice
 
