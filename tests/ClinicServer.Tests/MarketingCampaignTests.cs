@@ -58,6 +58,7 @@ public class MarketingCampaignTests(ApiFactory factory)
         Assert.Equal($"{instance} Hi", (await gateway.Get($"messages?to={companyId}"))[0].Str("instanceId", "text"));
         Assert.Equal(2, (await c.Post("SearchMessages", new { marketingCampaignId = id, status = 2 })).Int("total"));
         Assert.Equal(1, (await c.Post("Search", new { name = $"O{companyId}" })).Int("total"));
+        Assert.Equal($"O{companyId}", (await c.Get($"GetById/{id}")).Str("name"));
         Assert.Equal("Launched for 2 patients, Completed: 2 sent, 0 failed", await List($"GetLogs/{id}/logs"));
     }
 

@@ -75,6 +75,7 @@ public class MedicalOperationTests(ApiFactory fixture) : ApiTest(fixture)
         await c.Post(M + "SavePatientInjectionMarks", new { medicalOperationId = id, marks = new[] { mark, mark } });
         await c.Post(M + "SavePatientInjectionMarks", new { medicalOperationId = id, marks = new[] { mark } });
         Assert.Equal(1, (await c.Get($"{M}GetInjectionMarksByMedicalOperation/{id}")).GetArrayLength());
+        Assert.Equal(1, (await c.Post(M + "GetPatientInjectionMarks", new { patientId })).GetArrayLength());
         Assert.Equal(400, await c.PostAsJsonAsync(M + "SavePatientInjectionMarks", new { medicalOperationId = id, marks = new[] { new { bodyZoneId = 999999 } } }).Code());
         await c.Post(M + "SaveDietHistoryBodyZones", new { medicalOperationId = id, bodyZoneIds = new[] { zone, zone } });
         Assert.Equal([zone], (await c.Get($"{M}GetDietHistoryBodyZones/{id}")).Ints("bodyZoneId"));

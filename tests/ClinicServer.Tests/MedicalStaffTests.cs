@@ -38,6 +38,7 @@ public class MedicalStaffTests(ApiFactory fixture) : ApiTest(fixture)
         string Hash() => factory.Db(db => db.Set<Doctor>().Find(id).PasswordHash);
         Task<int> Login(string action, int doctorId) => c.PostAsJsonAsync("/Doctor/" + action, new { doctorId, userName = "dr-login", password = action }).Code();
         Assert.Equal("200 400 200", $"{await Login("SetLoginCreditional", id)} {await Login("SetLoginCreditional", await Doctor("Other"))} {await Login("ChangePassword", id)}");
+        Assert.Contains("dr-login", await c.PostAsJsonAsync("/Doctor/ExportDoctorsLoginCredentials", new { name = "Login Doctor" }).Text());
         await c.GetAsync($"/Doctor/DeleteDoctorUser/{id}");
         Assert.Null(Hash());
     }

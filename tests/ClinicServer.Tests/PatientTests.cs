@@ -40,6 +40,7 @@ public class PatientTests(ApiFactory fixture) : ApiTest(fixture)
         var period = new { from = "2024-03-01", to = "2024-03-10", recordPerPage = 1000 };
         var ids = (await c.Post("/Patient/InactivePatient", period)).GetProperty("data").Ints("patientId");
         Assert.True(ids.Contains(idle) && !ids.Contains(visited));
+        Assert.Contains("Idle Ian", await c.PostAsJsonAsync("/Patient/ExportInactivePatientReport", period).Text());
     }
 
     [Fact]

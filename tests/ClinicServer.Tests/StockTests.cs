@@ -67,6 +67,7 @@ public class StockTests(ApiFactory fixture) : ApiTest(fixture)
         object Return(decimal quantity) => new { purchaseInvoiceId = id, returnedPurchaseInvoiceItem = new[] { new { purchaseInvoiceItemId = invoice.GetProperty("purchaseInvoiceItem")[0].Int("purchaseInvoiceItemId"), quantity } } };
         var returned = await c.Post("/ReturnedPurchaseInvoice/insert", Return(2));
         Assert.Equal("15 6 4", $"{invoice.Str("total")} {returned.Str("total")} {await Balance(stockId)}");
+        Assert.True((await c.Post("/ReturnedPurchaseInvoice/Search", new { clinicStockId = stockId })).Int("total") > 0);
         var check = await c.Get($"/ReturnedPurchaseInvoice/CheckReturnedPurchaseInvoice/{code}/1");
         Assert.Equal("3", check.GetProperty("purchaseInvoiceItem")[0].Str("returnableQuantity"));
         Assert.Equal("400 400 400", $"{await c.PostAsJsonAsync("/ReturnedPurchaseInvoice/insert", Return(4)).Code()} " +
