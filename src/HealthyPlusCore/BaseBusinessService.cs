@@ -112,6 +112,13 @@ namespace HealthyPlusCore
             return new SearchResponseViewModel { Data = mapper.Map<List<TViewModel>>(items), Total = await query.CountAsync() };
         }
 
+        /// <summary>The ids of a comma-separated includeIds; null when one of them is not a number.</summary>
+        protected static List<int> Ids(string includeIds)
+        {
+            var parts = (includeIds ?? "").Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
+            return parts.All(p => int.TryParse(p, out _)) ? parts.Select(int.Parse).ToList() : null;
+        }
+
         protected static void Stamp(EntityEntry entry, string prefix, string clinicUserId)
         {
             if (entry.Metadata.FindProperty(prefix + "Id") != null)

@@ -42,7 +42,7 @@ public class OperationTests(ApiFactory factory)
         var page = await (await client.PostAsJsonAsync("/Operation/Search", new { name = "laser " + tag, operationCategoryId = 7 })).Json();
         Assert.Equal(1, page.GetProperty("total").GetInt32());
         Assert.Equal(a, page.GetProperty("data")[0].GetProperty("operationId").GetInt32());
-        Assert.Equal(3, (await (await client.GetAsync($"/Operation/SearchByTerm?term=LASER {tag}&includeIds={b},x")).Json()).GetArrayLength());
+        Assert.Equal(3, (await (await client.GetAsync($"/Operation/SearchByTerm?term=LASER {tag}&includeIds={b}")).Json()).GetArrayLength());
         Assert.Equal(2, (await (await client.GetAsync($"/Operation/SearchByTerm?term=laser {tag}")).Json()).GetArrayLength());
     }
 

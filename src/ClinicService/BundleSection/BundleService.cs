@@ -35,7 +35,7 @@ public class BundleService(ClinicDbContext db, IMapper mapper) : BaseBusinessSer
 
     public async Task<List<BundleViewModel>> SearchByTerm(string term, string includeIds, bool topLevelOnly, int clinicId, string clinicUserId)
     {
-        var ids = (includeIds ?? "").Split(',').Where(s => int.TryParse(s, out _)).Select(int.Parse).ToList();
+        var ids = Ids(includeIds) ?? [];
         return mapper.Map<List<BundleViewModel>>(await Query(clinicId).Where(b => (term == null || b.Name.ToLower().Contains(term.ToLower()) || ids.Contains(b.BundleId))
             && !(topLevelOnly && db.Set<BundleItem>().Any(i => i.IncludedBundleId == b.BundleId))).OrderBy(b => b.Name).ToListAsync());
     }

@@ -36,8 +36,7 @@ namespace ClinicService.MedicalRepSection
 
         public async Task<List<MedicalRepViewModel>> SearchByTerm(string term, string includeIds, int clinicId, string clinicUserId)
         {
-            var ids = (includeIds ?? "").Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries)
-                .Select(id => int.TryParse(id, out var value) ? value : 0).ToList();
+            var ids = Ids(includeIds) ?? [];
             var matching = Matching(Query(clinicId), term).Select(r => r.MedicalRepId);
             var reps = await Query(clinicId).Where(r => matching.Contains(r.MedicalRepId) || ids.Contains(r.MedicalRepId))
                 .OrderBy(r => r.Name).ToListAsync();

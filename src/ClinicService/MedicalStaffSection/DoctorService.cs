@@ -89,10 +89,9 @@ namespace ClinicService.MedicalStaffSection
 
         public async Task<List<DoctorViewModel>> SearchByTerm(string term, string includeIds, int clinicId, string clinicUserId)
         {
-            var parts = (includeIds ?? "").Split(',', StringSplitOptions.RemoveEmptyEntries);
-            if (!parts.All(p => int.TryParse(p, out _)))
+            var ids = Ids(includeIds);
+            if (ids == null)
                 return null;
-            var ids = parts.Select(int.Parse).ToList();
             return mapper.Map<List<DoctorViewModel>>(await Query(clinicId)
                 .Where(d => (term != null && d.Name.Contains(term)) || ids.Contains(d.DoctorId)).ToListAsync());
         }

@@ -23,10 +23,9 @@ namespace ClinicService.MedicalStaffSection
 
         public async Task<List<NurseViewModel>> SearchByTerm(string term, string includeIds, int clinicId, string clinicUserId)
         {
-            var parts = (includeIds ?? "").Split(',', StringSplitOptions.RemoveEmptyEntries);
-            if (!parts.All(p => int.TryParse(p, out _)))
+            var ids = Ids(includeIds);
+            if (ids == null)
                 return null;
-            var ids = parts.Select(int.Parse).ToList();
             return mapper.Map<List<NurseViewModel>>(await Query(clinicId)
                 .Where(n => (term != null && n.Name.Contains(term)) || ids.Contains(n.NurseId)).ToListAsync());
         }

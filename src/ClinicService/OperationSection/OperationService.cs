@@ -40,8 +40,7 @@ namespace ClinicService.OperationSection
 
         public async Task<List<OperationViewModel>> SearchByTerm(string term, string includeIds, int clinicId, string clinicUserId)
         {
-            var ids = (includeIds ?? "").Split(',', StringSplitOptions.RemoveEmptyEntries)
-                .Select(s => int.TryParse(s, out var id) ? id : 0).Where(id => id > 0).ToList();
+            var ids = Ids(includeIds) ?? [];
             term = (term ?? "").ToLower();
             var items = await base.Query(clinicId)
                 .Where(o => o.Name.ToLower().Contains(term) || ids.Contains(o.OperationId))

@@ -57,7 +57,7 @@ public class PatientService(ClinicDbContext db, IMapper mapper, IFileHelper file
 
     public async Task<List<PatientViewModel>> SearchByTerm(string term, string includeIds, int clinicId, string clinicUserId)
     {
-        var ids = (includeIds ?? "").Split(',', StringSplitOptions.RemoveEmptyEntries).Select(i => int.TryParse(i, out var id) ? id : 0).ToList();
+        var ids = Ids(includeIds) ?? [];
         term = term?.ToLower() ?? "";
         var found = await Query(clinicId).Where(p => p.FullName.ToLower().Contains(term) || p.Mobile.Contains(term)).OrderBy(p => p.FullName).Take(20).ToListAsync();
         var included = await Query(clinicId).Where(p => ids.Contains(p.PatientId)).ToListAsync();

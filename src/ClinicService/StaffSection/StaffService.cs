@@ -46,7 +46,7 @@ namespace ClinicService.StaffSection
 
         public async Task<List<StaffViewModel>> SearchByTerm(string term, string includeIds, int clinicId, string clinicUserId)
         {
-            var ids = (includeIds ?? "").Split(',', StringSplitOptions.RemoveEmptyEntries).Select(i => int.TryParse(i, out var id) ? id : 0).ToList();
+            var ids = Ids(includeIds) ?? [];
             term = (term ?? "").ToLower();
             return mapper.Map<List<StaffViewModel>>(await Query(clinicId).Where(s => s.Name.ToLower().Contains(term) || ids.Contains(s.StaffId)).OrderBy(s => s.Name).ToListAsync());
         }
