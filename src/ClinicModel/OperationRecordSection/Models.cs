@@ -84,17 +84,13 @@ namespace ClinicModel.OperationRecordSection
         public decimal Total { get; set; }
         public object Data { get; set; }
     }
-    public class OperationRecordStatisticsViewModel
+    public class OperationRecordStatisticsViewModel : OperationRecordTotalViewModel
     {
         public string Operation { get; set; }
         public string Doctor { get; set; }
         public int Year { get; set; }
         public int Month { get; set; }
         public int Count { get; set; }
-        public decimal Price { get; set; }
-        public decimal Discount { get; set; }
-        public decimal Paid { get; set; }
-        public decimal Remaining => Price - Discount - Paid;
         public decimal DoctorShare { get; set; }
     }
     public class OperationRecordViewModel

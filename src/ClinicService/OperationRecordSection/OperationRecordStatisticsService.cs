@@ -18,16 +18,16 @@ namespace ClinicService.OperationRecordSection
         public Task<List<OperationRecordStatisticsViewModel>> Search(OperationRecordSearchModel model, int clinicId, string clinicUserId)
         {
             return helper.Filter(db.Set<OperationRecord>().Where(r => r.ClinicId == clinicId), model)
-                .GroupBy(r => new { r.Operation.Name, Doctor = r.Doctor.Name, r.Date.Year, r.Date.Month })
+                .GroupBy(r => new { r.OperationId, r.Operation.Name, r.DoctorId, Doctor = r.Doctor.Name, r.Date.Year, r.Date.Month })
                 .Select(g => new OperationRecordStatisticsViewModel { Operation = g.Key.Name, Doctor = g.Key.Doctor, Year = g.Key.Year, Month = g.Key.Month, Count = g.Count(),
                     Price = g.Sum(r => r.Price), Discount = g.Sum(r => r.Discount), Paid = g.Sum(r => r.Paid), DoctorShare = g.Sum(r => r.DoctorRatio) })
-                .OrderBy(s => s.Year).ThenBy(s => s.Month).ThenBy(s => s.Operation).ThenBy(s => s.Doctor).ToListAsync();
+                .OrderBy(s => s.Year).ThenBy(s => s.Month).ToListAsync();
         }
 
         public async Task<string> ExportOperationRecordStatisticsReport(OperationRecordStatisticsSearchModel model, int clinicId, string clinicUserId, string lang)
         {
-            return await fileHelper.WriteReport("OperationRecordStatistics.xls", ["Operation", "Doctor", "Year", "Month", "Count", "Price", "Discount", "Paid", "Remaining", "Doctor Share"],
-                (await Search(model, clinicId, clinicUserId)).Select(s => new object[] { s.Operation, s.Doctor, s.Year, s.Month, s.Count, s.Price, s.Discount, s.Paid, s.Remaining, s.DoctorShare }));
+            var p = typeof(OperationRecordStatisticsViewModel).GetProperties();
+            return await fileHelper.WriteReport("OperationRecordStatistics.xls", p.Select(x => x.Name), (await Search(model, clinicId, clinicUserId)).Select(s => p.Select(x => x.GetValue(s))));
         }
     }
 }

@@ -9,29 +9,17 @@ using Microsoft.EntityFrameworkCore;
 
 namespace ClinicService.StockTransactionSection
 {
-    /// <summary>
-    /// Drugs used by a parent document (operation record, sales bill): each row leaves its stock on the
-    /// parent's date and is priced at its drug unit's price.
-    /// </summary>
+    /// <summary>Drugs a parent used, out of stock on its date at the unit's price.</summary>
     public abstract class ConsumableService<TEntity, TViewModel, TParent>(ClinicDbContext db, IMapper mapper, IStockTransactionHelper stock, StockTransactionTypeEnum type)
         : StockDocumentService<TEntity, TViewModel, StockSearchModel>(db, mapper, stock, type) where TEntity : Consumable where TViewModel : ConsumableViewModel where TParent : class
     {
         private static readonly string ParentKey = typeof(TParent).Name + "Id";
 
-        protected override IQueryable<TEntity> Query(int clinicId)
-        {
-            return db.Set<TEntity>().Where(e => e.ClinicId == clinicId);
-        }
+        protected override IQueryable<TEntity> Query(int clinicId) => db.Set<TEntity>().Where(e => e.ClinicId == clinicId);
 
-        protected override IEnumerable<(int, StockItemViewModel, bool)> Moves(TViewModel model)
-        {
-            return [(model.ClinicStockId, model, false)];
-        }
+        protected override IEnumerable<(int, StockItemViewModel, bool)> Moves(TViewModel model) => [(model.ClinicStockId, model, false)];
 
-        private IQueryable<TParent> Parent(int id)
-        {
-            return db.Set<TParent>().Where(p => EF.Property<int>(p, ParentKey) == id);
-        }
+        private IQueryable<TParent> Parent(int id) => db.Set<TParent>().Where(p => EF.Property<int>(p, ParentKey) == id);
 
         protected override async Task<bool> Prepare(TViewModel model, int clinicId)
         {
@@ -42,13 +30,7 @@ namespace ClinicService.StockTransactionSection
             return date != null;
         }
 
-        public async Task<bool> UpdatePrices(int id)
-        {
-            if (!await Parent(id).AnyAsync())
-                return false;
-            await db.Set<TEntity>().Where(e => EF.Property<int>(e, ParentKey) == id)
-                .ExecuteUpdateAsync(s => s.SetProperty(e => e.Price, e => db.Set<DrugUnit>().Where(u => u.DrugUnitId == e.DrugUnitId).Select(u => u.Price).First()));
-            return true;
-        }
+        public async Task<bool> UpdatePrices(int id) => await Parent(id).AnyAsync() && await db.Set<TEntity>().Where(e => EF.Property<int>(e, ParentKey) == id)
+            .ExecuteUpdateAsync(s => s.SetProperty(e => e.Price, e => db.Set<DrugUnit>().Where(u => u.DrugUnitId == e.DrugUnitId).Select(u => u.Price).First())) >= 0;
     }
 }
