@@ -1,5 +1,4 @@
 using ClinicModel.OperationRecordSection.Prescription;
-using ClinicModel.StockTransactionSection;
 using HealthyPlusCore.Enums;
 using HealthyPlusCore.Models;
 
@@ -16,7 +15,7 @@ namespace ClinicModel.OperationRecordSection
     {
         public int? OperationRecordId { get; set; }
     }
-    public class OperationRecordConsumableViewModel : ConsumableViewModel
+    public class OperationRecordConsumableViewModel : StockTransactionSection.ConsumableViewModel
     {
         public int OperationRecordConsumableId { get; set; }
         public int OperationRecordId { get; set; }

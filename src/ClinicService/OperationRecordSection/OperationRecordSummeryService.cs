@@ -6,7 +6,6 @@ using HealthyPlusModel.OperationRecordSection;
 using HealthyPlusModel.PatientSection;
 using HealthyPlusModel.PatientSection.PatientBundleSection;
 using HealthyPlusModel.PatientSection.PatientPackageSection;
-using HealthyPlusModel.StockTransactionSection.Sales;
 using Microsoft.EntityFrameworkCore;
 using M = ClinicModel.OperationRecordSection.OperationRecordSummerySearchModel;
 using V = ClinicModel.OperationRecordSection.OperationRecordSummeryViewModel;
@@ -44,7 +43,6 @@ namespace ClinicService.OperationRecordSection
             return new V { Total = list.Sum(r => r.Amount), Data = list.Select(r => r.Item) };
         }
 
-        /// <summary>T's rows in the clinic, each in the branch of its P (same key).</summary>
         private IQueryable<Row<T>> Of<T, P>(int c) where T : class where P : class
         {
             var key = typeof(P).Name + "Id";
@@ -64,12 +62,10 @@ namespace ClinicService.OperationRecordSection
         public Task<V> PatientBundlePaymentSummery(M m, int c, string u) => Sum(m, Of<PatientBundlePayment, PatientBundle>(c));
 
         public Task<V> PatientBundleConsumingSummery(M m, int c, string u) => Sum(m, db.Set<PatientBundleConsuming>()
-            .Join(db.Set<OperationRecord>().Where(r => r.ClinicId == c), x => x.OperationRecordId, r => r.OperationRecordId, 
-            (x, r) => new Row<PatientBundleConsuming> { Item = x, Date = r.Date, Branch = r.ClinicBranchId, Amount = x.Amount })
-            .Concat(db.Set<PatientBundleConsuming>().Join(db.Set<SalesBill>().Where(b => b.ClinicId == c), x => x.SalesBillId, b => b.SalesBillId,
-            (x, b) => new Row<PatientBundleConsuming> { Item = x, Date = b.Date, Branch = b.ClinicBranchId, Amount = x.Amount })));
+            .Join(db.Set<OperationRecord>().Where(r => r.ClinicId == c), x => x.OperationRecordId, r => r.OperationRecordId,
+            (x, r) => new Row<PatientBundleConsuming> { Item = x, Date = r.Date, Branch = r.ClinicBranchId, Amount = x.Amount }));
 
-        public Task<V> OperationRecordsWithNoPayment(M m, int c, string u) => Sum(m, db.Set<OperationRecord>().Where(x => x.ClinicId == c && x.Paid == 0 && x.Price > x.Discount)
+        public Task<V> OperationRecordsWithNoPayment(M m, int c, string u) => Sum(m, db.Set<OperationRecord>().Where(x => x.ClinicId == c && x.Paid == 0)
             .Select(x => new Row<OperationRecord> { Item = x, Date = x.Date, Branch = x.ClinicBranchId, Amount = x.Price - x.Discount }));
 
         public Task<V> ExpensesSummery(M m, int c, string u) => Sum(m, Of<Expense, Expense>(c));

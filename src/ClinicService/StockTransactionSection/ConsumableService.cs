@@ -9,7 +9,6 @@ using Microsoft.EntityFrameworkCore;
 
 namespace ClinicService.StockTransactionSection
 {
-    /// <summary>Drugs a parent used, out of stock on its date at the unit's price.</summary>
     public abstract class ConsumableService<TEntity, TViewModel, TParent>(ClinicDbContext db, IMapper mapper, IStockTransactionHelper stock, StockTransactionTypeEnum type)
         : StockDocumentService<TEntity, TViewModel, StockSearchModel>(db, mapper, stock, type) where TEntity : Consumable where TViewModel : ConsumableViewModel where TParent : class
     {

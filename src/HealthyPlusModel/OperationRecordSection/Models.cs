@@ -3,7 +3,6 @@ using HealthyPlusModel.MedicalStaffSection;
 using HealthyPlusModel.OperationSection;
 using HealthyPlusModel.PatientSection;
 using HealthyPlusModel.PatientSection.Lookup;
-using HealthyPlusModel.StockTransactionSection;
 
 namespace HealthyPlusModel.OperationRecordSection
 {
@@ -33,7 +32,7 @@ namespace HealthyPlusModel.OperationRecordSection
         public List<OperationRecordDrug> OperationRecordDrugs { get; set; } = new();
         public List<OperationRecordReceipt> OperationRecordReceipts { get; set; } = new();
     }
-    public class OperationRecordConsumable : Consumable
+    public class OperationRecordConsumable : StockTransactionSection.Consumable
     {
         public int OperationRecordConsumableId { get; set; }
         public int OperationRecordId { get; set; }
