@@ -277,7 +277,7 @@ namespace ClinicServer.Middlewares
             // CreateClient with exactly this string gets it, and any other name falls back to the
             // default settings. The factory pools and recycles the underlying handlers, so clients
             // taken from it can be created per call without exhausting sockets.
-            services.AddHttpClient("ClinicalNoteAiParser", (provider, client) => client.BaseAddress = new Uri(provider.GetRequiredService<IConfiguration>()["ClinicalNoteAi:BaseUrl"]));
+            services.AddHttpClient("ClinicalNoteAiParser");
             services.AddScoped<IMP_CosmeticProcedureCommonHelper, MP_CosmeticProcedureCommonHelper>();
 
             // DietSection
