@@ -11,12 +11,12 @@ namespace ClinicServer.Tests;
 [Collection("api")]
 public class BundleTests(ApiFactory factory)
 {
-    private HttpClient c;
+    private HttpClient client;
     private string pat, b, pb, i1;
 
     private async Task<string> S(string call, object body = null, string p = "")
     {
-        var r = await c.SendAsync(new(new(call.Split(' ')[0]), call.Split(' ')[1]) { Content = JsonContent.Create(body) });
+        var r = await client.SendAsync(new(new(call.Split(' ')[0]), call.Split(' ')[1]) { Content = JsonContent.Create(body) });
         var s = r.IsSuccessStatusCode ? await r.Content.ReadAsStringAsync() : $"{(int)r.StatusCode}";
         return p == "" ? s : string.Join(" ", p.Split(' ').Select(n => n.Split('.').Aggregate(JsonDocument.Parse(s).RootElement,
             (x, k) => k == "#" ? JsonSerializer.SerializeToElement(x.GetArrayLength()) : int.TryParse(k, out var i) ? x[i] : x.GetProperty(k))));
@@ -26,7 +26,7 @@ public class BundleTests(ApiFactory factory)
 
     private async Task Sell()
     {
-        c = await factory.SignIn();
+        client = await factory.SignIn();
         pat = Add(new Patient { ClinicId = 1 });
         var a = (await S("POST /Bundle/insert", new { name = pat, bundleItems = new[] { new { count = 2, price = 100 }, new { count = 2, price = 50 } } }, "bundleId bundleItems.0.bundleItemId")).Split(' ');
         (b, i1) = (a[0], a[1]);

@@ -14,18 +14,18 @@ namespace ClinicServer.Tests;
 public abstract class ApiTest(ApiFactory factory) : IAsyncLifetime
 {
     protected readonly ApiFactory factory = factory;
-    protected HttpClient c;
+    protected HttpClient client;
 
-    public async Task InitializeAsync() => c = await factory.SignIn();
+    public async Task InitializeAsync() => client = await factory.SignIn();
     public Task DisposeAsync() => Task.CompletedTask;
 }
 
 /// <summary>Short forms the tests share: JSON answers (success asserted), status codes, fields as text, rows saved directly.</summary>
 public static class Calls
 {
-    public static async Task<JsonElement> Get(this HttpClient c, string url) => await (await c.GetAsync(url)).Json();
-    public static async Task<JsonElement> Post(this HttpClient c, string url, object body) => await (await c.PostAsJsonAsync(url, body)).Json();
-    public static async Task<JsonElement> Put(this HttpClient c, string url, object body) => await (await c.PutAsJsonAsync(url, body)).Json();
+    public static async Task<JsonElement> Get(this HttpClient client, string url) => await (await client.GetAsync(url)).Json();
+    public static async Task<JsonElement> Post(this HttpClient client, string url, object body) => await (await client.PostAsJsonAsync(url, body)).Json();
+    public static async Task<JsonElement> Put(this HttpClient client, string url, object body) => await (await client.PutAsJsonAsync(url, body)).Json();
     public static async Task<int> Code(this Task<HttpResponseMessage> call) => (int)(await call).StatusCode;
     public static async Task<string> Text(this Task<HttpResponseMessage> call) => await (await call).Content.ReadAsStringAsync();
     public static int Int(this JsonElement e, string name) => e.GetProperty(name).GetInt32();

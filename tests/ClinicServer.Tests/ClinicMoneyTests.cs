@@ -9,18 +9,18 @@ namespace ClinicServer.Tests;
 public class ClinicMoneyTests(ApiFactory factory)
 {
     private const string M = "/ClinicMoneyTransaction/";
-    private HttpClient c;
+    private HttpClient client;
     private ClinicLocker l;
 
     private async Task<decimal[]> Post(string url, object body, params string[] keys)
     {
-        var e = await (await c.PostAsJsonAsync(url, body)).Json();
+        var e = await (await client.PostAsJsonAsync(url, body)).Json();
         return keys.Select(k => (e.ValueKind == JsonValueKind.Array ? e[0] : e).GetProperty(k).GetDecimal()).ToArray();
     }
 
     private async Task<object> Setup(string date)
     {
-        c = await factory.SignIn();
+        client = await factory.SignIn();
         l = factory.Db(db => db.Set<ClinicLocker>().First());
         foreach (var (type, amount) in new[] { (6, 100), (4, -30) })
             await Post(M + "insert", new { l.ClinicBranchId, l.ClinicLockerId, transactionType = type, amount, date });
@@ -36,7 +36,7 @@ public class ClinicMoneyTests(ApiFactory factory)
         Assert.Equal([100, 50, 0, 50], await Post(M + "ProfitLossNumbers", f, "revenue", "cost", "expenses", "profit"));
         Assert.Equal([50], await Post("/ProfitLossReport/Report", f, "cost"));
         Assert.Equal([-20], await Post(M + "ExpenseSummeryByCategory", f, "net"));
-        (await c.PostAsJsonAsync("/ProfitLossReport/ExportExcel", f)).EnsureSuccessStatusCode();
+        (await client.PostAsJsonAsync("/ProfitLossReport/ExportExcel", f)).EnsureSuccessStatusCode();
     }
 
     [Fact]
@@ -48,13 +48,13 @@ public class ClinicMoneyTests(ApiFactory factory)
         factory.Db(db => db.Add(b).Context.SaveChanges() + db.Add(x = new() { ClinicId = l.ClinicId, ClinicBranchId = b.ClinicBranchId }).Context.SaveChanges());
         var t = new { clinicMoneyTransferId = 0, fromClinicLockerId = l.ClinicLockerId, toClinicLockerId = x.ClinicLockerId, amount = 5 };
         t = t with { clinicMoneyTransferId = (int)(await Post("/ClinicMoneyTransfer/Insert", t, "clinicMoneyTransferId"))[0], amount = 7 };
-        await (await c.PutAsJsonAsync("/ClinicMoneyTransfer/Edit", t)).Json();
+        await (await client.PutAsJsonAsync("/ClinicMoneyTransfer/Edit", t)).Json();
         Assert.Equal([7], await Post(M + "Statistics", new { x.ClinicBranchId }, "net"));
-        await (await c.DeleteAsync($"/ClinicMoneyTransfer/Delete/{t.clinicMoneyTransferId}")).Json();
+        await (await client.DeleteAsync($"/ClinicMoneyTransfer/Delete/{t.clinicMoneyTransferId}")).Json();
 
         await Post(M + "insert", new { b.ClinicBranchId, l.ClinicLockerId, amount = 40 });
         await Post("/BranchMoneyTransaction/SettleTransaction", t with { amount = 15 });
-        var s = await c.GetAsync($"/BranchMoneyTransaction/GetStatics?currentBranchId={b.ClinicBranchId}");
+        var s = await client.GetAsync($"/BranchMoneyTransaction/GetStatics?currentBranchId={b.ClinicBranchId}");
         Assert.Equal(25, (await s.Json())[0].GetProperty("owedToCurrent").GetDecimal());
     }
 }

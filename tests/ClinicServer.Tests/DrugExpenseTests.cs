@@ -10,9 +10,9 @@ public class DrugExpenseTests(ApiFactory fixture) : ApiTest(fixture)
 {
     async Task<(JsonElement, int)> NewDrug(string name, string code)
     {
-        var unitId = (await c.Post("/Unit/insert", new { name = "box" })).Int("unitId");
+        var unitId = (await client.Post("/Unit/insert", new { name = "box" })).Int("unitId");
         var units = new[] { new { unitId, price = 10m, conversionFactor = 1m }, new { unitId, price = 1m, conversionFactor = 10m } };
-        return (await c.Post("/Drug/insert", new { name, code, drugUnit = units }), unitId);
+        return (await client.Post("/Drug/insert", new { name, code, drugUnit = units }), unitId);
     }
 
     static int[] Units(JsonElement drug) => drug.GetProperty("drugUnit").Ints("drugUnitId");
@@ -22,17 +22,17 @@ public class DrugExpenseTests(ApiFactory fixture) : ApiTest(fixture)
     {
         var (drug, unitId) = await NewDrug("Zyrtec-crud", "ZY-7");
         var id = drug.Int("drugId");
-        Assert.Equal(id, (await c.Post("/Drug/Search", new { name = "zyrtec-CRUD" })).Row().Int("drugId"));
-        Assert.Equal([id], (await c.Get("/Drug/SearchByTerm?term=ZY-7")).Ints("drugId"));
+        Assert.Equal(id, (await client.Post("/Drug/Search", new { name = "zyrtec-CRUD" })).Row().Int("drugId"));
+        Assert.Equal([id], (await client.Get("/Drug/SearchByTerm?term=ZY-7")).Ints("drugId"));
         var units = new object[] { new { drugUnitId = Units(drug)[0], unitId, price = 12m }, new { unitId, price = 3m } };
-        await c.Put("/Drug/edit", new { drugId = id, name = "Panadol Extra", drugUnit = units });
-        var after = Units(await c.Get($"/Drug/getbyid/{id}"));
+        await client.Put("/Drug/edit", new { drugId = id, name = "Panadol Extra", drugUnit = units });
+        var after = Units(await client.Get($"/Drug/getbyid/{id}"));
         Assert.True(after.Length == 2 && after[0] == Units(drug)[0] && after[1] != Units(drug)[1]);
         factory.CreateUser("drug-other", "other-pass", true, (PartTypeEnum.DrugPrice, PermissionTypeEnum.ListDrug));
         var other = await factory.SignIn("drug-other", "other-pass");
         Assert.Equal(400, await other.GetAsync($"/Drug/getbyid/{id}").Code());
         Assert.Empty((await other.Get("/DrugPrice/Prices")).Ints("drugUnitId"));
-        await c.DeleteAsync($"/Drug/delete/{id}");
+        await client.DeleteAsync($"/Drug/delete/{id}");
         Assert.False(factory.Db(db => db.Set<DrugUnit>().Any(u => u.DrugId == id)));
     }
 
@@ -41,10 +41,10 @@ public class DrugExpenseTests(ApiFactory fixture) : ApiTest(fixture)
     {
         var id = (await NewDrug("Locked", "LK-123")).Item1.Int("drugId");
         factory.Db(db => db.Set<Drug>().Where(d => d.DrugId == id).ExecuteUpdate(s => s.SetProperty(d => d.IsLocked, true)));
-        await c.GetAsync($"/Drug/RemoveLock/{id}");
+        await client.GetAsync($"/Drug/RemoveLock/{id}");
         Assert.False(factory.Db(db => db.Set<Drug>().Single(d => d.DrugId == id).IsLocked));
-        Assert.Contains("<svg", await c.GetAsync($"/Drug/PrintBarcode/{id}").Text());
-        Assert.Equal("400 400", $"{await c.GetAsync("/Drug/RemoveLock/999999").Code()} {await c.GetAsync("/Drug/PrintBarcode/999999").Code()}");
+        Assert.Contains("<svg", await client.GetAsync($"/Drug/PrintBarcode/{id}").Text());
+        Assert.Equal("400 400", $"{await client.GetAsync("/Drug/RemoveLock/999999").Code()} {await client.GetAsync("/Drug/PrintBarcode/999999").Code()}");
     }
 
     [Theory]
@@ -53,29 +53,29 @@ public class DrugExpenseTests(ApiFactory fixture) : ApiTest(fixture)
     public async Task UpdateUnitPrice_ChangesOnePriceAndRejectsUnknownUnits(string route)
     {
         var unitId = Units((await NewDrug("Priced", "PR")).Item1)[1];
-        await c.PutAsJsonAsync(route, new { drugUnitId = unitId, price = 7.5m });
-        Assert.Equal("7.5", (await c.Get("/DrugPrice/Prices")).EnumerateArray().Single(p => p.Int("drugUnitId") == unitId).Str("price"));
-        var unknown = await c.PutAsJsonAsync(route, new { drugUnitId = 999999, price = 1m });
+        await client.PutAsJsonAsync(route, new { drugUnitId = unitId, price = 7.5m });
+        Assert.Equal("7.5", (await client.Get("/DrugPrice/Prices")).EnumerateArray().Single(p => p.Int("drugUnitId") == unitId).Str("price"));
+        var unknown = await client.PutAsJsonAsync(route, new { drugUnitId = 999999, price = 1m });
         Assert.Equal("BadRequest True", $"{unknown.StatusCode} {(await unknown.Content.ReadAsStringAsync()).Contains("not found")}");
     }
 
     [Fact]
     public async Task Expenses_MoveCashAndSearchAndExport()
     {
-        var categoryId = (await c.Post("/ExpenseCategory/insert", new { name = "Rent" })).Int("expenseCategoryId");
+        var categoryId = (await client.Post("/ExpenseCategory/insert", new { name = "Rent" })).Int("expenseCategoryId");
         var expense = new { expenseId = 0, expenseCategoryId = categoryId, clinicBranchId = 1, amount = 250m, date = new DateTime(2031, 5, 1), note = "May rent" };
-        var id = (await c.Post("/Expense/insert", expense)).Int("expenseId");
+        var id = (await client.Post("/Expense/insert", expense)).Int("expenseId");
         Assert.Equal(-250, factory.Cash(Expense, id));
-        await c.Put("/Expense/edit", expense with { expenseId = id, amount = 300m });
+        await client.Put("/Expense/edit", expense with { expenseId = id, amount = 300m });
         Assert.Equal(-300, factory.Cash(Expense, id));
         var lockerless = factory.Add(new ClinicBranch { ClinicId = 1, Name = "no locker" }).ClinicBranchId;
-        Assert.Equal("400 400", $"{await c.PostAsJsonAsync("/Expense/insert", expense with { expenseCategoryId = 999999 }).Code()} " +
-            $"{await c.PostAsJsonAsync("/Expense/insert", expense with { clinicBranchId = lockerless }).Code()}");
+        Assert.Equal("400 400", $"{await client.PostAsJsonAsync("/Expense/insert", expense with { expenseCategoryId = 999999 }).Code()} " +
+            $"{await client.PostAsJsonAsync("/Expense/insert", expense with { clinicBranchId = lockerless }).Code()}");
         var search = new { expenseCategoryId = categoryId, dateFrom = new DateTime(2031, 1, 1) };
-        Assert.Equal(1, (await c.Post("/Expense/Search", search)).Int("total"));
-        var html = await c.PostAsJsonAsync("/Expense/ExportExpenseReport", search).Text();
+        Assert.Equal(1, (await client.Post("/Expense/Search", search)).Int("total"));
+        var html = await client.PostAsJsonAsync("/Expense/ExportExpenseReport", search).Text();
         Assert.True(html.Contains("المبلغ") && html.Contains("May rent"));
-        await c.DeleteAsync($"/Expense/delete/{id}");
+        await client.DeleteAsync($"/Expense/delete/{id}");
         Assert.Equal(0, factory.Cash(Expense, id));
     }
 }

@@ -18,29 +18,29 @@ public class MedicalOperationTests(ApiFactory fixture) : ApiTest(fixture)
         foreach (var (url, key, view) in new[] { ("/api/MP_AntenatalCare", "mP_AntenatalCareVisitId", ""), ("/api/MP_FollowUpInfertility", "mP_FollowUpInfertilityVisitId", ""),
             ("/api/MP_InfertilitySheet", "mP_InfertilitySheetFolliculometryId", ""), ("/api/MP_DietHistory", "mP_DietHistoryFollowupId", ""), ("/MP_CosmeticProcedures", "mP_CosmeticProcedureFollowupId", "View/") })
         {
-            var page = await c.Post(url + "/Insert", new { medicalOperation = Op(patientId), followup = new[] { visit, visit } });
+            var page = await client.Post(url + "/Insert", new { medicalOperation = Op(patientId), followup = new[] { visit, visit } });
             var (id, visits) = (Id(page), Keys(page, key));
             var kept = new Dictionary<string, object> { [key] = visits[0] };
-            await c.Put(url + "/Edit", new { medicalOperation = Op(patientId, id), followup = new object[] { kept, visit }, followup_Deleted = new[] { visits[1] } });
-            var got = await c.Get($"{url}/{view}{id}");
+            await client.Put(url + "/Edit", new { medicalOperation = Op(patientId, id), followup = new object[] { kept, visit }, followup_Deleted = new[] { visits[1] } });
+            var got = await client.Get($"{url}/{view}{id}");
             var ids = Keys(got, key);
             Assert.True(ids.Length == 2 && ids[0] == visits[0] && ids[1] > visits[1]);
             Assert.True(!url.EndsWith("FollowUpInfertility") || got.GetProperty("followup")[1].GetProperty("techniqueIds")[1].GetInt32() == 7);
             kept[key] = 999999;
-            Assert.Equal("400 400 200 404", $"{await c.PutAsJsonAsync(url + "/Edit", new { medicalOperation = Op(patientId, id), followup = new[] { kept } }).Code()} " +
-                $"{await c.PostAsJsonAsync(url + "/Insert", new { medicalOperation = Op(Patient(2)) }).Code()} {await c.DeleteAsync($"{url}/Delete/{id}").Code()} {await c.GetAsync($"{url}/GetById/{id}").Code()}");
+            Assert.Equal("400 400 200 404", $"{await client.PutAsJsonAsync(url + "/Edit", new { medicalOperation = Op(patientId, id), followup = new[] { kept } }).Code()} " +
+                $"{await client.PostAsJsonAsync(url + "/Insert", new { medicalOperation = Op(Patient(2)) }).Code()} {await client.DeleteAsync($"{url}/Delete/{id}").Code()} {await client.GetAsync($"{url}/GetById/{id}").Code()}");
         }
-        Assert.Contains("MedicalOperation is null", await c.PostAsJsonAsync("/api/MP_DietHistory/Insert", new { }).Text());
+        Assert.Contains("MedicalOperation is null", await client.PostAsJsonAsync("/api/MP_DietHistory/Insert", new { }).Text());
     }
 
     [Fact]
     public async Task LaserSessions_ListByPatient()
     {
         var patientId = Patient();
-        var id = Id(await c.Post("/MP_Laser/insert", new { medicalOperation = Op(patientId), laser = new { area = "Legs" } }));
-        await c.Put("/MP_Laser/edit", new { medicalOperation = Op(patientId, id), laser = new { area = "Arms" } });
-        Assert.Equal("Arms", (await c.Get($"/MP_Laser/getbypatientid/{patientId}")).EnumerateArray().Single().GetProperty("laser").Str("area"));
-        Assert.Equal("200 404", $"{await c.DeleteAsync($"/MP_Laser/delete/{id}").Code()} {await c.GetAsync($"/MP_Laser/getbyid/{id}").Code()}");
+        var id = Id(await client.Post("/MP_Laser/insert", new { medicalOperation = Op(patientId), laser = new { area = "Legs" } }));
+        await client.Put("/MP_Laser/edit", new { medicalOperation = Op(patientId, id), laser = new { area = "Arms" } });
+        Assert.Equal("Arms", (await client.Get($"/MP_Laser/getbypatientid/{patientId}")).EnumerateArray().Single().GetProperty("laser").Str("area"));
+        Assert.Equal("200 404", $"{await client.DeleteAsync($"/MP_Laser/delete/{id}").Code()} {await client.GetAsync($"/MP_Laser/getbyid/{id}").Code()}");
     }
 
     [Fact]
@@ -48,37 +48,37 @@ public class MedicalOperationTests(ApiFactory fixture) : ApiTest(fixture)
     {
         var patientId = Patient();
         var diagnosis = "Anemia " + Guid.NewGuid();
-        await c.Post("/api/MP_AntenatalCare/Insert", new { medicalOperation = Op(patientId, diagnosis: diagnosis) });
-        var last = Id(await c.Post("/api/MP_AntenatalCare/Insert", new { medicalOperation = Op(patientId, diagnosis: diagnosis) }));
-        Assert.Equal(2, (await c.Post(M + "Search", new { patientId, medicalOperationTypeId = 3 })).Int("total"));
-        Assert.Equal(diagnosis, (await c.Post(M + "SuggestByTerm", new { field = "Diagnosis", term = diagnosis.ToUpper() }))[0].GetString());
-        Assert.Equal(400, await c.PostAsJsonAsync(M + "SuggestByTerm", new { field = "CreatedId" }).Code());
-        Assert.Equal(last, (await c.Get($"{M}CheckPreviousMedicalOperation/3/{patientId}")).Int("medicalOperationId"));
-        Assert.Equal(404, await c.GetAsync($"{M}CheckPreviousMedicalOperation/2/{patientId}").Code());
+        await client.Post("/api/MP_AntenatalCare/Insert", new { medicalOperation = Op(patientId, diagnosis: diagnosis) });
+        var last = Id(await client.Post("/api/MP_AntenatalCare/Insert", new { medicalOperation = Op(patientId, diagnosis: diagnosis) }));
+        Assert.Equal(2, (await client.Post(M + "Search", new { patientId, medicalOperationTypeId = 3 })).Int("total"));
+        Assert.Equal(diagnosis, (await client.Post(M + "SuggestByTerm", new { field = "Diagnosis", term = diagnosis.ToUpper() }))[0].GetString());
+        Assert.Equal(400, await client.PostAsJsonAsync(M + "SuggestByTerm", new { field = "CreatedId" }).Code());
+        Assert.Equal(last, (await client.Get($"{M}CheckPreviousMedicalOperation/3/{patientId}")).Int("medicalOperationId"));
+        Assert.Equal(404, await client.GetAsync($"{M}CheckPreviousMedicalOperation/2/{patientId}").Code());
     }
 
     [Fact]
     public async Task ParseClinicalNote_TakesTheAiAnswer_AndPassesItsRefusalOn()
     {
-        var parsed = await c.Post(M + "ParseClinicalNote", new { note = "Anxious. C/O: acne. Dx: acne vulgaris. Plan: peel" });
+        var parsed = await client.Post(M + "ParseClinicalNote", new { note = "Anxious. C/O: acne. Dx: acne vulgaris. Plan: peel" });
         Assert.Equal("acne acne vulgaris peel Anxious", parsed.Str("complaint", "diagnosis", "treatment", "note"));
-        Assert.Equal("{\"message\":\"The clinical note is empty\"}", await c.PostAsJsonAsync(M + "ParseClinicalNote", new { note = " " }).Text());
+        Assert.Equal("{\"message\":\"The clinical note is empty\"}", await client.PostAsJsonAsync(M + "ParseClinicalNote", new { note = " " }).Text());
     }
 
     [Fact]
     public async Task InjectionMap_SavesReplaceMarksAndZones()
     {
         var patientId = Patient();
-        var id = Id(await c.Post("/MP_Laser/insert", new { medicalOperation = Op(patientId) }));
-        var zone = (await c.Get(M + "GetBodyZones"))[0].Int("bodyZoneId");
+        var id = Id(await client.Post("/MP_Laser/insert", new { medicalOperation = Op(patientId) }));
+        var zone = (await client.Get(M + "GetBodyZones"))[0].Int("bodyZoneId");
         var mark = new { bodyZoneId = zone, x = 0.4m, y = 0.2m };
-        await c.Post(M + "SavePatientInjectionMarks", new { medicalOperationId = id, marks = new[] { mark, mark } });
-        await c.Post(M + "SavePatientInjectionMarks", new { medicalOperationId = id, marks = new[] { mark } });
-        Assert.Equal(1, (await c.Get($"{M}GetInjectionMarksByMedicalOperation/{id}")).GetArrayLength());
-        Assert.Equal(1, (await c.Post(M + "GetPatientInjectionMarks", new { patientId })).GetArrayLength());
-        Assert.Equal(400, await c.PostAsJsonAsync(M + "SavePatientInjectionMarks", new { medicalOperationId = id, marks = new[] { new { bodyZoneId = 999999 } } }).Code());
-        await c.Post(M + "SaveDietHistoryBodyZones", new { medicalOperationId = id, bodyZoneIds = new[] { zone, zone } });
-        Assert.Equal([zone], (await c.Get($"{M}GetDietHistoryBodyZones/{id}")).Ints("bodyZoneId"));
+        await client.Post(M + "SavePatientInjectionMarks", new { medicalOperationId = id, marks = new[] { mark, mark } });
+        await client.Post(M + "SavePatientInjectionMarks", new { medicalOperationId = id, marks = new[] { mark } });
+        Assert.Equal(1, (await client.Get($"{M}GetInjectionMarksByMedicalOperation/{id}")).GetArrayLength());
+        Assert.Equal(1, (await client.Post(M + "GetPatientInjectionMarks", new { patientId })).GetArrayLength());
+        Assert.Equal(400, await client.PostAsJsonAsync(M + "SavePatientInjectionMarks", new { medicalOperationId = id, marks = new[] { new { bodyZoneId = 999999 } } }).Code());
+        await client.Post(M + "SaveDietHistoryBodyZones", new { medicalOperationId = id, bodyZoneIds = new[] { zone, zone } });
+        Assert.Equal([zone], (await client.Get($"{M}GetDietHistoryBodyZones/{id}")).Ints("bodyZoneId"));
     }
 
     [Fact]
@@ -87,12 +87,12 @@ public class MedicalOperationTests(ApiFactory fixture) : ApiTest(fixture)
         foreach (var name in new[] { "Technique", "Operation", "TransferType" })
         {
             var (url, key) = ("/MP_FollowUpInfertility" + name, $"mP_FollowUpInfertility{name}Id");
-            var id = (await c.Post(url + "/insert", new { name = "A" })).Int(key);
-            await c.Put(url + "/edit", new Dictionary<string, object> { [key] = id, ["name"] = "B" });
-            Assert.Contains((await c.Get(url + "/getall")).EnumerateArray(), l => l.Str("name") == "B");
+            var id = (await client.Post(url + "/insert", new { name = "A" })).Int(key);
+            await client.Put(url + "/edit", new Dictionary<string, object> { [key] = id, ["name"] = "B" });
+            Assert.Contains((await client.Get(url + "/getall")).EnumerateArray(), l => l.Str("name") == "B");
             if (name != "Technique")
-                await c.Post("/api/MP_FollowUpInfertility/Insert", new { medicalOperation = Op(Patient()), followup = new[] { new Dictionary<string, object> { [key] = id } } });
-            Assert.Equal(name != "Technique" ? 400 : 200, await c.DeleteAsync($"{url}/delete/{id}").Code());
+                await client.Post("/api/MP_FollowUpInfertility/Insert", new { medicalOperation = Op(Patient()), followup = new[] { new Dictionary<string, object> { [key] = id } } });
+            Assert.Equal(name != "Technique" ? 400 : 200, await client.DeleteAsync($"{url}/delete/{id}").Code());
         }
     }
 }

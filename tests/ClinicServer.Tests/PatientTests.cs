@@ -6,9 +6,9 @@ namespace ClinicServer.Tests;
 [Collection("api")]
 public class PatientTests(ApiFactory fixture) : ApiTest(fixture)
 {
-    async Task<int> Patient(string fullName, int? companyId = null) => (await c.Post("/Patient/insert", new { fullName, companyId })).Int("patientId");
+    async Task<int> Patient(string fullName, int? companyId = null) => (await client.Post("/Patient/insert", new { fullName, companyId })).Int("patientId");
 
-    Task<int> Pay(string action, int patientId, decimal amount, int paymentMethod = 0, int id = 0, int clinicBranchId = 1) => c.SendAsync(new(action == "paymoney" ? HttpMethod.Post : HttpMethod.Put,
+    Task<int> Pay(string action, int patientId, decimal amount, int paymentMethod = 0, int id = 0, int clinicBranchId = 1) => client.SendAsync(new(action == "paymoney" ? HttpMethod.Post : HttpMethod.Put,
         "/PatientMoneyTransaction/" + action) { Content = JsonContent.Create(new { patientMoneyTransactionId = id, patientId, amount, paymentMethod, clinicBranchId, transactionType = 2 }) }).Code();
 
     void Bill(int patientId, int? companyId = null) => factory.Add(new SalesBill { ClinicId = 1, ClinicBranchId = 1, ClinicStockId = 1, PatientId = patientId, CompanyId = companyId, Date = new(2024, 3, 10, 15, 0, 0), Total = 100, Discount = 10 });
@@ -18,14 +18,14 @@ public class PatientTests(ApiFactory fixture) : ApiTest(fixture)
     {
         var other = await Patient("Other Omar");
         var id = await Patient("Searchable Sara");
-        Assert.Equal(id, (await c.Post("/Patient/Search", new { fullName = "searchable" })).Row().Int("patientId"));
-        Assert.Equal([other, id], (await c.Get($"/Patient/SearchByTerm?term=SARA&includeIds={other}")).Ints("patientId").Order());
+        Assert.Equal(id, (await client.Post("/Patient/Search", new { fullName = "searchable" })).Row().Int("patientId"));
+        Assert.Equal([other, id], (await client.Get($"/Patient/SearchByTerm?term=SARA&includeIds={other}")).Ints("patientId").Order());
     }
 
     [Fact]
     public async Task UploadPatientFile_InsertsEveryRowAndRefusesOtherFiles()
     {
-        Task<HttpResponseMessage> Upload(string name) => c.PostAsync("/Patient/UploadPatientFile",
+        Task<HttpResponseMessage> Upload(string name) => client.PostAsync("/Patient/UploadPatientFile",
             new MultipartFormDataContent { { new ByteArrayContent(Xlsx.Build(["N", "M", "G", "E", "M2"], ["Ivy", "1001234567", "", "", ""])), "File", name } });
         Assert.Equal("+201001234567", (await (await Upload("p.xlsx")).Json())[0].Str("mobile"));
         Assert.Equal(400, await Upload("p.csv").Code());
@@ -38,9 +38,9 @@ public class PatientTests(ApiFactory fixture) : ApiTest(fixture)
         var idle = await Patient("Idle Ian");
         Bill(visited);
         var period = new { from = "2024-03-01", to = "2024-03-10", recordPerPage = 1000 };
-        var ids = (await c.Post("/Patient/InactivePatient", period)).GetProperty("data").Ints("patientId");
+        var ids = (await client.Post("/Patient/InactivePatient", period)).GetProperty("data").Ints("patientId");
         Assert.True(ids.Contains(idle) && !ids.Contains(visited));
-        Assert.Contains("Idle Ian", await c.PostAsJsonAsync("/Patient/ExportInactivePatientReport", period).Text());
+        Assert.Contains("Idle Ian", await client.PostAsJsonAsync("/Patient/ExportInactivePatientReport", period).Text());
     }
 
     [Fact]
@@ -50,9 +50,9 @@ public class PatientTests(ApiFactory fixture) : ApiTest(fixture)
         Bill(id);
         factory.Add(new OperationRecord { ClinicId = 1, ClinicBranchId = 1, PatientId = id, Operation = new() { ClinicId = 1 }, Price = 40, Discount = 5 });
         Assert.Equal("200 200 200", $"{await Pay("paymoney", id, 50)} {await Pay("paymoney", id, 30, 1)} {await Pay("refund", id, 5)}");
-        var s = await c.Get($"/Patient/Summery/{id}");
+        var s = await client.Get($"/Patient/Summery/{id}");
         Assert.Equal("50 30 125 5 -50 1 1", s.Str("paidCash", "paidVisa", "finalCost", "finalReturned", "money", "numberOfSalesBill", "numberOfOperationRecords"));
-        Assert.Contains("<td>Overdue Receivables</td><td>-50", await c.PostAsJsonAsync("/Patient/PatientsSummeryReport", new { fullName = "summed sam" }).Text());
+        Assert.Contains("<td>Overdue Receivables</td><td>-50", await client.PostAsJsonAsync("/Patient/PatientsSummeryReport", new { fullName = "summed sam" }).Text());
     }
 
     [Fact]
@@ -60,9 +60,9 @@ public class PatientTests(ApiFactory fixture) : ApiTest(fixture)
     {
         var second = await Patient("Login Lana");
         var first = await Patient("Login Lina");
-        Task<int> Login(string action, int patientId) => c.PostAsJsonAsync("/Patient/" + action, new { patientId, userName = "lina", password = "p1" }).Code();
+        Task<int> Login(string action, int patientId) => client.PostAsJsonAsync("/Patient/" + action, new { patientId, userName = "lina", password = "p1" }).Code();
         Assert.Equal("200 400 200", $"{await Login("SetLoginCreditional", first)} {await Login("SetLoginCreditional", second)} {await Login("ChangePassword", first)}");
-        Assert.Equal("200 200", $"{await c.GetAsync($"/Patient/DeletePatientUser/{first}").Code()} {await Login("SetLoginCreditional", second)}");
+        Assert.Equal("200 200", $"{await client.GetAsync($"/Patient/DeletePatientUser/{first}").Code()} {await Login("SetLoginCreditional", second)}");
     }
 
     [Theory]
@@ -71,8 +71,8 @@ public class PatientTests(ApiFactory fixture) : ApiTest(fixture)
     public async Task Notes_GetByPatientIdNamesTheirWriters(string controller)
     {
         var id = await Patient("Noted Nour");
-        await c.Post($"/{controller}/insert", new { patientId = id, note = "first" });
-        Assert.Equal("first Administrator", (await c.Get($"/{controller}/getbypatientid/{id}"))[0].Str("note", "createdName"));
+        await client.Post($"/{controller}/insert", new { patientId = id, note = "first" });
+        Assert.Equal("first Administrator", (await client.Get($"/{controller}/getbypatientid/{id}"))[0].Str("note", "createdName"));
     }
 
     [Fact]
@@ -81,26 +81,26 @@ public class PatientTests(ApiFactory fixture) : ApiTest(fixture)
         var id = await Patient("Paying Pia");
         await Pay("paymoney", id, 40);
         async Task<int> Find(HealthyPlusCore.Enums.MoneyTransactionTypeEnum type) =>
-            (await c.Post("/PatientMoneyTransaction/Search", new { patientId = id, transactionType = type })).Row().Int("patientMoneyTransactionId");
+            (await client.Post("/PatientMoneyTransaction/Search", new { patientId = id, transactionType = type })).Row().Int("patientMoneyTransactionId");
         var pay = await Find(PatientPayment);
         Assert.Equal("200 400 200 400", $"{await Pay("edit", id, 60, id: pay)} {await Pay("refund", id, 61)} {await Pay("refund", id, 60)} {await Pay("paymoney", id, 5, clinicBranchId: 9999)}");
         Assert.Equal("60 -60", $"{factory.Cash(PatientPayment, pay)} {factory.Cash(PatientRefund, await Find(PatientRefund))}");
-        await c.DeleteAsync($"/PatientMoneyTransaction/delete/{pay}");
+        await client.DeleteAsync($"/PatientMoneyTransaction/delete/{pay}");
         Assert.Equal(0, factory.Cash(PatientPayment, pay));
     }
 
     [Fact]
     public async Task Companies_OweWhatIsChargedToThemLessWhatTheyPaid()
     {
-        var company = (await c.Post("/Company/insert", new { name = "Insurer" })).Int("companyId");
+        var company = (await client.Post("/Company/insert", new { name = "Insurer" })).Int("companyId");
         Bill(await Patient("Covered Cora", company), company);
         factory.CreateUser("no-company", "pw");
         Assert.Equal(403, await (await factory.SignIn("no-company", "pw")).GetAsync($"/Company/getbyid/{company}").Code());
-        var paid = (await c.Post("/CompanyMoneyTransaction/insert", new { companyId = company, amount = 70, clinicBranchId = 1 })).Int("companyMoneyTransactionId");
+        var paid = (await client.Post("/CompanyMoneyTransaction/insert", new { companyId = company, amount = 70, clinicBranchId = 1 })).Int("companyMoneyTransactionId");
         Assert.Equal(70, factory.Cash(CompanyPayment, paid));
-        Assert.Equal("1 90 70 20", (await c.Post("/Company/CompaniesStatistics", new { companyId = company })).Row().Str("patientsCount", "owed", "paid", "remaining"));
-        Assert.Equal("90 70", (await c.Post("/CompanyMoneyTransaction/Statistics", new { companyId = company }))[0].Str("owed", "paid"));
-        await c.DeleteAsync($"/CompanyMoneyTransaction/delete/{paid}");
+        Assert.Equal("1 90 70 20", (await client.Post("/Company/CompaniesStatistics", new { companyId = company })).Row().Str("patientsCount", "owed", "paid", "remaining"));
+        Assert.Equal("90 70", (await client.Post("/CompanyMoneyTransaction/Statistics", new { companyId = company }))[0].Str("owed", "paid"));
+        await client.DeleteAsync($"/CompanyMoneyTransaction/delete/{paid}");
         Assert.Equal(0, factory.Cash(CompanyPayment, paid));
     }
 }

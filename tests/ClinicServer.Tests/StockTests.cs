@@ -9,8 +9,8 @@ public class StockTests(ApiFactory fixture) : ApiTest(fixture)
 
     async Task<int> Setup()
     {
-        var id = (await c.Post("/Unit/insert", new { name = "pack" })).Int("unitId");
-        unitId = (await c.Post("/Drug/insert", new { name = "Stocked", drugUnit = new[] { new { unitId = id, price = 2m } } })).GetProperty("drugUnit")[0].Int("drugUnitId");
+        var id = (await client.Post("/Unit/insert", new { name = "pack" })).Int("unitId");
+        unitId = (await client.Post("/Drug/insert", new { name = "Stocked", drugUnit = new[] { new { unitId = id, price = 2m } } })).GetProperty("drugUnit")[0].Int("drugUnitId");
         return Stock();
     }
 
@@ -18,24 +18,24 @@ public class StockTests(ApiFactory fixture) : ApiTest(fixture)
         { [type + "Id"] = id, ["clinicStockId"] = stockId, ["date"] = new DateTime(2032, 1, 1), [type + "Item"] = new[] { new { drugUnitId = unitId, quantity, price = 3m } } };
 
     async Task<int> Insert(string type, int stockId, decimal quantity) =>
-        (await c.Post($"/{char.ToUpper(type[0])}{type[1..]}/insert", Doc(type, stockId, quantity))).Int(type + "Id");
+        (await client.Post($"/{char.ToUpper(type[0])}{type[1..]}/insert", Doc(type, stockId, quantity))).Int(type + "Id");
 
     async Task<decimal> Balance(int stockId) =>
-        (await c.Post("/StockTransactionReport/ActualStockDrug", new { clinicStockId = stockId })).EnumerateArray().Sum(r => r.GetProperty("quantity").GetDecimal());
+        (await client.Post("/StockTransactionReport/ActualStockDrug", new { clinicStockId = stockId })).EnumerateArray().Sum(r => r.GetProperty("quantity").GetDecimal());
 
     [Fact]
     public async Task IncomingAndOutgoing_RefuseGoingBelowZeroAndReverseOnEdit()
     {
         var stockId = await Setup();
         var inId = await Insert("stockIncoming", stockId, 10);
-        Assert.Equal(400, await c.PostAsJsonAsync("/StockOutcoming/insert", Doc("stockOutcoming", stockId, 11)).Code());
+        Assert.Equal(400, await client.PostAsJsonAsync("/StockOutcoming/insert", Doc("stockOutcoming", stockId, 11)).Code());
         var outId = await Insert("stockOutcoming", stockId, 9);
-        Assert.Equal("400 400", $"{await c.PutAsJsonAsync("/StockIncoming/edit", Doc("stockIncoming", stockId, 8, inId)).Code()} {await c.DeleteAsync($"/StockIncoming/delete/{inId}").Code()}");
-        await c.Put("/StockIncoming/edit", Doc("stockIncoming", stockId, 12, inId));
+        Assert.Equal("400 400", $"{await client.PutAsJsonAsync("/StockIncoming/edit", Doc("stockIncoming", stockId, 8, inId)).Code()} {await client.DeleteAsync($"/StockIncoming/delete/{inId}").Code()}");
+        await client.Put("/StockIncoming/edit", Doc("stockIncoming", stockId, 12, inId));
         Assert.Equal(3, await Balance(stockId));
-        Assert.Equal(outId, (await c.Post("/StockOutcoming/Search", new { clinicStockId = stockId })).Row().Int("stockOutcomingId"));
-        Assert.Equal("9", (await c.Post("/StockOutcoming/TotalWithdrawals", new { clinicStockId = stockId }))[0].Str("quantity"));
-        await c.DeleteAsync($"/StockOutcoming/delete/{outId}");
+        Assert.Equal(outId, (await client.Post("/StockOutcoming/Search", new { clinicStockId = stockId })).Row().Int("stockOutcomingId"));
+        Assert.Equal("9", (await client.Post("/StockOutcoming/TotalWithdrawals", new { clinicStockId = stockId }))[0].Str("quantity"));
+        await client.DeleteAsync($"/StockOutcoming/delete/{outId}");
         Assert.Equal(12, await Balance(stockId));
     }
 
@@ -44,35 +44,35 @@ public class StockTests(ApiFactory fixture) : ApiTest(fixture)
     {
         var (fromId, nearId, farId) = (await Setup(), Stock(), Stock(factory.Add(new ClinicBranch { ClinicId = 1, Name = "far" }).ClinicBranchId));
         await Insert("stockIncoming", fromId, 10);
-        async Task<int> Transfer(int to, decimal quantity) => (await c.Post("/StockTransfer/insert", new { fromClinicStockId = fromId, toClinicStockId = to,
+        async Task<int> Transfer(int to, decimal quantity) => (await client.Post("/StockTransfer/insert", new { fromClinicStockId = fromId, toClinicStockId = to,
             stockTransferItem = new[] { new { drugUnitId = unitId, quantity } } })).Int("stockTransferId");
-        Task<int> Status(int stockTransferId, int status) => c.PostAsJsonAsync("/StockTransfer/ChangeStockTransferStatus", new { stockTransferId, status }).Code();
+        Task<int> Status(int stockTransferId, int status) => client.PostAsJsonAsync("/StockTransfer/ChangeStockTransferStatus", new { stockTransferId, status }).Code();
         var near = await Transfer(nearId, 4);
-        Assert.Equal(400, await c.GetAsync($"/StockTransfer/GetExternalTransferById/{near}").Code());
+        Assert.Equal(400, await client.GetAsync($"/StockTransfer/GetExternalTransferById/{near}").Code());
         var far = await Transfer(farId, 3);
-        Assert.Equal(0, (await c.Get($"/StockTransfer/GetExternalTransferById/{far}")).Int("status"));
+        Assert.Equal(0, (await client.Get($"/StockTransfer/GetExternalTransferById/{far}")).Int("status"));
         Assert.Equal("3 4 0", $"{await Balance(fromId)} {await Balance(nearId)} {await Balance(farId)}");
         Assert.Equal("200 400 200", $"{await Status(far, 1)} {await Status(far, 2)} {await Status(await Transfer(farId, 1), 2)}");
         Assert.Equal("3 3", $"{await Balance(fromId)} {await Balance(farId)}");
-        Assert.Equal(2, (await c.Post("/StockTransfer/Search", new { clinicStockId = farId })).Int("total"));
+        Assert.Equal(2, (await client.Post("/StockTransfer/Search", new { clinicStockId = farId })).Int("total"));
     }
 
     [Fact]
     public async Task PurchaseInvoicesAndReturns_AddAndTakeStockUpToWhatIsReturnable()
     {
         var stockId = await Setup();
-        var invoice = await c.Post("/PurchaseInvoice/insert", Doc("purchaseInvoice", stockId, 5));
+        var invoice = await client.Post("/PurchaseInvoice/insert", Doc("purchaseInvoice", stockId, 5));
         var (id, code) = (invoice.Int("purchaseInvoiceId"), invoice.Int("code"));
-        Assert.Equal(code + 1, (await c.Post("/PurchaseInvoice/insert", Doc("purchaseInvoice", stockId, 1))).Int("code"));
+        Assert.Equal(code + 1, (await client.Post("/PurchaseInvoice/insert", Doc("purchaseInvoice", stockId, 1))).Int("code"));
         object Return(decimal quantity) => new { purchaseInvoiceId = id, returnedPurchaseInvoiceItem = new[] { new { purchaseInvoiceItemId = invoice.GetProperty("purchaseInvoiceItem")[0].Int("purchaseInvoiceItemId"), quantity } } };
-        var returned = await c.Post("/ReturnedPurchaseInvoice/insert", Return(2));
+        var returned = await client.Post("/ReturnedPurchaseInvoice/insert", Return(2));
         Assert.Equal("15 6 4", $"{invoice.Str("total")} {returned.Str("total")} {await Balance(stockId)}");
-        Assert.True((await c.Post("/ReturnedPurchaseInvoice/Search", new { clinicStockId = stockId })).Int("total") > 0);
-        var check = await c.Get($"/ReturnedPurchaseInvoice/CheckReturnedPurchaseInvoice/{code}/1");
+        Assert.True((await client.Post("/ReturnedPurchaseInvoice/Search", new { clinicStockId = stockId })).Int("total") > 0);
+        var check = await client.Get($"/ReturnedPurchaseInvoice/CheckReturnedPurchaseInvoice/{code}/1");
         Assert.Equal("3", check.GetProperty("purchaseInvoiceItem")[0].Str("returnableQuantity"));
-        Assert.Equal("400 400 400", $"{await c.PostAsJsonAsync("/ReturnedPurchaseInvoice/insert", Return(4)).Code()} " +
-            $"{await c.GetAsync("/ReturnedPurchaseInvoice/CheckReturnedPurchaseInvoice/999999/1").Code()} {await c.DeleteAsync($"/PurchaseInvoice/delete/{id}").Code()}");
-        await c.DeleteAsync($"/ReturnedPurchaseInvoice/delete/{returned.Int("returnedPurchaseInvoiceId")}");
+        Assert.Equal("400 400 400", $"{await client.PostAsJsonAsync("/ReturnedPurchaseInvoice/insert", Return(4)).Code()} " +
+            $"{await client.GetAsync("/ReturnedPurchaseInvoice/CheckReturnedPurchaseInvoice/999999/1").Code()} {await client.DeleteAsync($"/PurchaseInvoice/delete/{id}").Code()}");
+        await client.DeleteAsync($"/ReturnedPurchaseInvoice/delete/{returned.Int("returnedPurchaseInvoiceId")}");
         Assert.Equal(6, await Balance(stockId));
     }
 
@@ -82,9 +82,9 @@ public class StockTests(ApiFactory fixture) : ApiTest(fixture)
         var filter = new { clinicStockId = await Setup() };
         await Insert("stockIncoming", filter.clinicStockId, 10);
         await Insert("stockOutcoming", filter.clinicStockId, 4);
-        Assert.Equal("6 12", (await c.Post("/StockTransactionReport/StocksBalance", filter))[0].Str("quantity", "value"));
-        Assert.Equal([10, 6], (await c.Post("/StockTransactionReport/StockTransactionLog", filter)).EnumerateArray().Select(m => m.GetProperty("balance").GetDecimal()));
+        Assert.Equal("6 12", (await client.Post("/StockTransactionReport/StocksBalance", filter))[0].Str("quantity", "value"));
+        Assert.Equal([10, 6], (await client.Post("/StockTransactionReport/StockTransactionLog", filter)).EnumerateArray().Select(m => m.GetProperty("balance").GetDecimal()));
         foreach (var report in new[] { "ActualStockDrugReport", "StockTransactionLogReport" })
-            Assert.Contains("Stocked", await c.PostAsJsonAsync($"/StockTransactionReport/{report}", filter).Text());
+            Assert.Contains("Stocked", await client.PostAsJsonAsync($"/StockTransactionReport/{report}", filter).Text());
     }
 }
