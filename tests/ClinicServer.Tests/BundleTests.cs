@@ -86,5 +86,9 @@ public class BundleTests(ApiFactory factory)
         var r = $"{await S("POST /PatientMoneyPackage/PayWithPackage", pay)} {await S("POST /PatientMoneyPackage/PayWithPackage", pay with { amount = 100 })} {await S("POST /PatientMoneyPackage/PayBundleWithPackage", pay with { amount = 150 })}";
         await S("POST /ReturnedPatientMoneyPackage/insert", new { patientMoneyPackageId = pk, amount = 50 });
         Assert.Equal("400 true true 200 100 500", $"{r} {await S($"GET /PatientMoneyPackage/getbyid/{pk}", null, "balance")} {factory.Db(db => db.Set<OperationRecord>().Find(int.Parse(rec)).Paid):0} {Cash(pk, "PatientMoneyPackage")}");
+        var paymentFromPackage = await S($"GET /PatientBundlePayment/GetByPatientBundelPackageId/{pk}", null, "0.patientBundlePaymentId 0.amount");
+        Assert.EndsWith(" 150", paymentFromPackage);
+        await S($"DELETE /PatientMoneyPackage/DeleteBundlePaymentWithPackage/{paymentFromPackage.Split(' ')[0]}");
+        Assert.Equal(350m, decimal.Parse(await S($"GET /PatientMoneyPackage/getbyid/{pk}", null, "balance")));
     }
 }

@@ -37,6 +37,12 @@ public class ClinicMoneyTests(ApiFactory factory)
         Assert.Equal([50], await Post("/ProfitLossReport/Report", f, "cost"));
         Assert.Equal([-20], await Post(M + "ExpenseSummeryByCategory", f, "net"));
         (await client.PostAsJsonAsync("/ProfitLossReport/ExportExcel", f)).EnsureSuccessStatusCode();
+        Assert.Equal(3, (await client.Post(M + "Search", f)).Int("total"));
+        foreach (var by in new[] { "Locker", "Day", "Month", "Year" })
+            Assert.Equal([100, 50, 50], await Post(M + "SummeryBy" + by, f, "in", "out", "net"));
+        Assert.Equal(3, (await client.Post(M + "SummeryByType", f)).GetArrayLength());
+        Assert.Equal(2, (await client.Post("/ProfitLossReport/Detail", new { dateFrom = "2031-05-01", dateTo = "2031-05-01", figure = "Cost" })).GetArrayLength());
+        Assert.Contains((await client.Get("/ProfitLossReport/GetExpenseCategorySettings")).EnumerateArray(), e => e.Str("name", "isOperatingCost") == "2031-05-01 True");
     }
 
     [Fact]
@@ -56,5 +62,8 @@ public class ClinicMoneyTests(ApiFactory factory)
         await Post("/BranchMoneyTransaction/SettleTransaction", t with { amount = 15 });
         var s = await client.GetAsync($"/BranchMoneyTransaction/GetStatics?currentBranchId={b.ClinicBranchId}");
         Assert.Equal(25, (await s.Json())[0].GetProperty("owedToCurrent").GetDecimal());
+        Assert.Equal(2, (await client.Post("/BranchMoneyTransaction/Search", new { b.ClinicBranchId })).Int("total"));
+        Assert.Equal(2, (await client.Get($"/BranchMoneyTransaction/GetFilterLookups?currentBranchId={b.ClinicBranchId}&otherBranchId={l.ClinicBranchId}")).GetArrayLength());
+        Assert.True((await client.Get("/BranchMoneyTransaction/FixBranchOperationBalances")).GetBoolean());
     }
 }

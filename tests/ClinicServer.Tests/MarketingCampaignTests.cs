@@ -39,6 +39,7 @@ public class MarketingCampaignTests(ApiFactory factory)
         Assert.Equal(instance, (await client.Post("relinkWhatsApp", new { clinicSmmSenderId = id })).Str("instanceId"));
         await Gateway($"instances/{instance}/scan", new { phone = "222" });
         Assert.Equal("222", (await client.Post("completeWhatsAppRelink", new { clinicSmmSenderId = id })).Str("mobile"));
+        Assert.Equal("Front desk", (await client.Put("editSmmSender", new { clinicSmmSenderId = id, name = "Front desk", instanceId = instance })).Str("name"));
         Assert.Equal(200, await client.DeleteAsync($"deleteSmmSender/deleteSmmSender/{id}").Code());
         Assert.Contains("Sender not found.", await client.DeleteAsync($"deleteSmmSender/deleteSmmSender/{id}").Text());
     }

@@ -1,4 +1,6 @@
 using HealthyPlusModel.ExpenseSection;
+using HealthyPlusModel.PatientSection.PatientBundleSection;
+using HealthyPlusModel.PatientSection.PatientPackageSection;
 using HealthyPlusModel.StockTransactionSection;
 using HealthyPlusModel.StockTransactionSection.Sales;
 
@@ -24,6 +26,29 @@ public class OperationRecordSummeryTests(ApiFactory fixture) : ApiTest(fixture)
     }
 
     [Fact]
+    public async Task Summaries_TotalEachSourceForTheFilter()
+    {
+        var date = new DateTime(2032, 7, 7);
+        var record = factory.Add(new OperationRecord { ClinicId = 1, ClinicBranchId = 1, Date = date, Price = 100, Paid = 1, Patient = new() { ClinicId = 1 }, Operation = new() });
+        factory.Add(new PatientMoneyTransaction { ClinicId = 1, ClinicBranchId = 1, PatientId = record.PatientId, Amount = 11, Date = date });
+        var package = factory.Add(new PatientMoneyPackage { ClinicId = 1, ClinicBranchId = 1, Amount = 20, Date = date });
+        var bundle = factory.Add(new PatientBundle { ClinicId = 1, ClinicBranchId = 1, Date = date });
+        factory.Db(db =>
+        {
+            db.AddRange(new ReturnedPatientMoneyPackage { ClinicId = 1, PatientMoneyPackageId = package.PatientMoneyPackageId, Amount = 3, Date = date },
+                new PatientBundlePayment { ClinicId = 1, PatientBundleId = bundle.PatientBundleId, Amount = 13, Date = date },
+                new ReturnedPatientBundle { ClinicId = 1, PatientBundleId = bundle.PatientBundleId, Amount = 4, Date = date },
+                new PatientBundleConsuming { OperationRecordId = record.OperationRecordId, Amount = 6 });
+            return db.SaveChanges();
+        });
+        var filter = new { dateFrom = date, dateTo = date };
+        var totals = await Task.WhenAll(("PatientMoneyTransaction PatientMoneyPackage ReturnedPatientMoneyPackage PatientBundlePayment ReturnedPatientBundle PatientBundleConsuming")
+            .Split(' ').Select(async source => (await client.Post($"/OperationRecordSummery/{source}Summery", filter)).Str("total")));
+        Assert.Equal("11 20 3 13 4 6", string.Join(" ", totals));
+        Assert.Equal("100", (await client.Post("/OperationRecordSummery/SimpleSummery", filter)).Str("price"));
+    }
+
+    [Fact]
     public async Task Consumables()
     {
         var u = factory.Add(new StockBalance { ClinicId = 1, ClinicStockId = 1, DrugUnit = new() { Price = 5, Drug = new() { ClinicId = 1 }, Unit = new() }, Quantity = 10 }).DrugUnit;
@@ -34,6 +59,10 @@ public class OperationRecordSummeryTests(ApiFactory fixture) : ApiTest(fixture)
         u.Price = 8;
         factory.Db(db => db.Update(u).Context.SaveChanges());
         Assert.Equal("1 8", $"{(await client.Post(C + "BulkUpdatePrices/bulk-update", new[] { r })).Str("updated")} {(await client.Post(C + "Search", new { operationRecordId = r })).Row().Str("price")}");
+        await client.Put(C + "EditSalesBill/EditSalesBill", new { salesBillConsumableId = sb, salesBillId = b, clinicStockId = 1, u.DrugUnitId, quantity = 3 });
+        Assert.Equal(200, await client.GetAsync($"{C}UpdateSalesBillPrices/UpdateSalesBillPrices/{b}").Code());
+        Assert.Equal("1", (await client.Post(C + "BulkUpdateSalesBillPrices/bulk-update-sales-bill", new[] { b })).Str("updated"));
+        Assert.Equal(3, factory.Db(db => db.Set<StockBalance>().Single(x => x.DrugUnitId == u.DrugUnitId).Quantity));
         await client.DeleteAsync($"{C}DeleteSalesBill/DeleteSalesBill/{sb}");
         Assert.Equal(6, factory.Db(db => db.Set<StockBalance>().Single(x => x.DrugUnitId == u.DrugUnitId).Quantity));
     }

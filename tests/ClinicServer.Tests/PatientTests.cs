@@ -53,6 +53,7 @@ public class PatientTests(ApiFactory fixture) : ApiTest(fixture)
         var s = await client.Get($"/Patient/Summery/{id}");
         Assert.Equal("50 30 125 5 -50 1 1", s.Str("paidCash", "paidVisa", "finalCost", "finalReturned", "money", "numberOfSalesBill", "numberOfOperationRecords"));
         Assert.Contains("<td>Overdue Receivables</td><td>-50", await client.PostAsJsonAsync("/Patient/PatientsSummeryReport", new { fullName = "summed sam" }).Text());
+        Assert.Equal("-50", (await client.Post("/Patient/AllPatientsSummery", new { fullName = "summed sam" })).Row().Str("money"));
     }
 
     [Fact]
