@@ -1,79 +1,89 @@
 using AutoMapper;
 using ClinicModel.ClinicSection;
 using HealthyPlusCore;
+using HealthyPlusCore.Enums;
 using HealthyPlusCore.Models;
 using HealthyPlusModel;
 using HealthyPlusModel.ClinicSection;
 using HealthyPlusModel.ExpenseSection;
 using Microsoft.EntityFrameworkCore;
-using MT = HealthyPlusCore.Enums.MoneyTransactionTypeEnum;
-using S = ClinicModel.ClinicSection.ClinicMoneyTransactionSearchModel;
-using Rows = System.Threading.Tasks.Task<System.Collections.Generic.List<ClinicModel.ClinicSection.MoneySummeryViewModel>>;
 
 namespace ClinicService.ClinicSection;
 
 public interface IClinicMoneyTransactionService : IBaseBusinessService<ClinicMoneyTransaction, ClinicMoneyTransactionViewModel>
 {
-    Task<SearchResponseViewModel> Search(S m, int c, string u);
-    Rows SummeryByLocker(S m, int c, string u);
-    Rows SummeryByType(S m, int c, string u);
-    Rows SummeryByDay(S m, int c, string u);
-    Rows SummeryByMonth(S m, int c, string u);
-    Rows SummeryByYear(S m, int c, string u);
-    Rows Statistics(S m, int c, string u);
-    Rows ExpenseSummeryByCategory(S m, int c, string u);
-    Task<ProfitLossViewModel> ProfitLossNumbers(S m, int c, string u);
+    Task<SearchResponseViewModel> Search(ClinicMoneyTransactionSearchModel model, int clinicId, string clinicUserId);
+    Task<List<MoneySummeryViewModel>> SummeryByLocker(ClinicMoneyTransactionSearchModel model, int clinicId, string clinicUserId);
+    Task<List<MoneySummeryViewModel>> SummeryByType(ClinicMoneyTransactionSearchModel model, int clinicId, string clinicUserId);
+    Task<List<MoneySummeryViewModel>> SummeryByDay(ClinicMoneyTransactionSearchModel model, int clinicId, string clinicUserId);
+    Task<List<MoneySummeryViewModel>> SummeryByMonth(ClinicMoneyTransactionSearchModel model, int clinicId, string clinicUserId);
+    Task<List<MoneySummeryViewModel>> SummeryByYear(ClinicMoneyTransactionSearchModel model, int clinicId, string clinicUserId);
+    Task<List<MoneySummeryViewModel>> Statistics(ClinicMoneyTransactionSearchModel model, int clinicId, string clinicUserId);
+    Task<List<MoneySummeryViewModel>> ExpenseSummeryByCategory(ClinicMoneyTransactionSearchModel model, int clinicId, string clinicUserId);
+    Task<ProfitLossViewModel> ProfitLossNumbers(ClinicMoneyTransactionSearchModel model, int clinicId, string clinicUserId);
 }
 
 public class ClinicMoneyTransactionService(ClinicDbContext db, IMapper mapper)
     : BaseBusinessService<ClinicMoneyTransaction, ClinicMoneyTransactionViewModel>(db, mapper), IClinicMoneyTransactionService
 {
-    private IQueryable<ClinicMoneyTransaction> Filter(S m, int c) =>
-        Query(c).Where(t => t.ClinicBranchId == (m.ClinicBranchId ?? t.ClinicBranchId) && t.TransactionType == (m.TransactionType ?? t.TransactionType) && t.Date >= (m.DateFrom ?? t.Date) && (m.DateTo == null || t.Date < m.DateTo.Value.AddDays(1)));
+    private IQueryable<ClinicMoneyTransaction> Filter(ClinicMoneyTransactionSearchModel model, int clinicId) =>
+        Query(clinicId).Where(t => t.ClinicBranchId == (model.ClinicBranchId ?? t.ClinicBranchId)
+            && t.TransactionType == (model.TransactionType ?? t.TransactionType) && t.Date >= (model.DateFrom ?? t.Date)
+            && (model.DateTo == null || t.Date < model.DateTo.Value.AddDays(1)));
 
-    private async Rows Summery(S m, int c, Func<ClinicMoneyTransaction, object> key) =>
-        (await Filter(m, c).Include(t => t.ClinicLocker).ToListAsync()).GroupBy(key).OrderBy(g => g.Key)
+    private async Task<List<MoneySummeryViewModel>> Summery(ClinicMoneyTransactionSearchModel model, int clinicId, Func<ClinicMoneyTransaction, object> key) =>
+        (await Filter(model, clinicId).Include(t => t.ClinicLocker).ToListAsync()).GroupBy(key).OrderBy(g => g.Key)
             .Select(g => new MoneySummeryViewModel(g.Key, g.Sum(t => Math.Max(t.Amount, 0)), -g.Sum(t => Math.Min(t.Amount, 0)), g.Sum(t => t.Amount))).ToList();
 
-    public Task<SearchResponseViewModel> Search(S m, int c, string u) => Page(Filter(m, c).OrderByDescending(t => t.Date), m);
+    public Task<SearchResponseViewModel> Search(ClinicMoneyTransactionSearchModel model, int clinicId, string clinicUserId) =>
+        Page(Filter(model, clinicId).OrderByDescending(t => t.Date), model);
 
-    public Rows SummeryByLocker(S m, int c, string u) => Summery(m, c, t => t.ClinicLocker.Name);
+    public Task<List<MoneySummeryViewModel>> SummeryByLocker(ClinicMoneyTransactionSearchModel model, int clinicId, string clinicUserId) =>
+        Summery(model, clinicId, t => t.ClinicLocker.Name);
 
-    public Rows SummeryByType(S m, int c, string u) => Summery(m, c, t => t.TransactionType);
+    public Task<List<MoneySummeryViewModel>> SummeryByType(ClinicMoneyTransactionSearchModel model, int clinicId, string clinicUserId) =>
+        Summery(model, clinicId, t => t.TransactionType);
 
-    public Rows SummeryByDay(S m, int c, string u) => Summery(m, c, t => t.Date.ToString("yyyy-MM-dd"));
+    public Task<List<MoneySummeryViewModel>> SummeryByDay(ClinicMoneyTransactionSearchModel model, int clinicId, string clinicUserId) =>
+        Summery(model, clinicId, t => t.Date.ToString("yyyy-MM-dd"));
 
-    public Rows SummeryByMonth(S m, int c, string u) => Summery(m, c, t => t.Date.ToString("yyyy-MM"));
+    public Task<List<MoneySummeryViewModel>> SummeryByMonth(ClinicMoneyTransactionSearchModel model, int clinicId, string clinicUserId) =>
+        Summery(model, clinicId, t => t.Date.ToString("yyyy-MM"));
 
-    public Rows SummeryByYear(S m, int c, string u) => Summery(m, c, t => t.Date.Year);
+    public Task<List<MoneySummeryViewModel>> SummeryByYear(ClinicMoneyTransactionSearchModel model, int clinicId, string clinicUserId) =>
+        Summery(model, clinicId, t => t.Date.Year);
 
-    public Rows Statistics(S m, int c, string u) => Summery(m, c, t => t.PaymentMethod);
+    public Task<List<MoneySummeryViewModel>> Statistics(ClinicMoneyTransactionSearchModel model, int clinicId, string clinicUserId) =>
+        Summery(model, clinicId, t => t.PaymentMethod);
 
-    public async Rows ExpenseSummeryByCategory(S m, int c, string u)
+    public async Task<List<MoneySummeryViewModel>> ExpenseSummeryByCategory(ClinicMoneyTransactionSearchModel model, int clinicId, string clinicUserId)
     {
-        var categories = await Categories(c);
-        m.TransactionType = MT.Expense;
-        return await Summery(m, c, t => categories.GetValueOrDefault(t.SourceId)?.Name);
+        var categories = await Categories(clinicId);
+        model.TransactionType = MoneyTransactionTypeEnum.Expense;
+        return await Summery(model, clinicId, t => categories.GetValueOrDefault(t.SourceId)?.Name);
     }
 
-    public async Task<ProfitLossViewModel> ProfitLossNumbers(S m, int c, string u) => (await ProfitLoss(m, c, t => null)).FirstOrDefault() ?? new(null, 0, 0, 0, 0);
+    public async Task<ProfitLossViewModel> ProfitLossNumbers(ClinicMoneyTransactionSearchModel model, int clinicId, string clinicUserId) =>
+        (await ProfitLoss(model, clinicId, t => null)).FirstOrDefault() ?? new(null, 0, 0, 0, 0);
 
-    private Task<Dictionary<int?, ExpenseCategory>> Categories(int c) =>
-        db.Set<Expense>().Where(e => e.ClinicId == c).Include(e => e.ExpenseCategory).ToDictionaryAsync(e => (int?)e.ExpenseId, e => e.ExpenseCategory);
+    private Task<Dictionary<int?, ExpenseCategory>> Categories(int clinicId) =>
+        db.Set<Expense>().Where(e => e.ClinicId == clinicId).Include(e => e.ExpenseCategory)
+            .ToDictionaryAsync(e => (int?)e.ExpenseId, e => e.ExpenseCategory);
 
-    protected async Task<List<(ClinicMoneyTransaction t, string figure)>> Lines(S m, int c)
+    protected async Task<List<(ClinicMoneyTransaction transaction, string figure)>> Lines(ClinicMoneyTransactionSearchModel model, int clinicId)
     {
-        var categories = await Categories(c);
-        return (await Filter(m, c).ToListAsync()).Select(t => (t, t.TransactionType switch
+        var categories = await Categories(clinicId);
+        return (await Filter(model, clinicId).ToListAsync()).Select(t => (t, t.TransactionType switch
         {
-            MT.Manual or MT.ClinicMoneyTransfer => null,
-            MT.DoctorPayment or MT.StaffPayment => "Cost",
-            MT.Expense => categories.GetValueOrDefault(t.SourceId)?.IsOperatingCost == true ? "Cost" : "Expenses",
+            MoneyTransactionTypeEnum.Manual or MoneyTransactionTypeEnum.ClinicMoneyTransfer => null,
+            MoneyTransactionTypeEnum.DoctorPayment or MoneyTransactionTypeEnum.StaffPayment => "Cost",
+            MoneyTransactionTypeEnum.Expense => categories.GetValueOrDefault(t.SourceId)?.IsOperatingCost == true ? "Cost" : "Expenses",
             _ => "Revenue"
         })).Where(l => l.Item2 != null).ToList();
     }
 
-    protected async Task<List<ProfitLossViewModel>> ProfitLoss(S m, int c, Func<ClinicMoneyTransaction, string> period) =>
-        (await Lines(m, c)).GroupBy(l => period(l.t)).OrderBy(g => g.Key).Select(g => new ProfitLossViewModel(g.Key, g.Sum(l => l.figure == "Revenue" ? l.t.Amount : 0),
-            -g.Sum(l => l.figure == "Cost" ? l.t.Amount : 0), -g.Sum(l => l.figure == "Expenses" ? l.t.Amount : 0), g.Sum(l => l.t.Amount))).ToList();
+    protected async Task<List<ProfitLossViewModel>> ProfitLoss(ClinicMoneyTransactionSearchModel model, int clinicId, Func<ClinicMoneyTransaction, string> period) =>
+        (await Lines(model, clinicId)).GroupBy(l => period(l.transaction)).OrderBy(g => g.Key).Select(g => new ProfitLossViewModel(g.Key,
+            g.Sum(l => l.figure == "Revenue" ? l.transaction.Amount : 0), -g.Sum(l => l.figure == "Cost" ? l.transaction.Amount : 0),
+            -g.Sum(l => l.figure == "Expenses" ? l.transaction.Amount : 0), g.Sum(l => l.transaction.Amount))).ToList();
 }

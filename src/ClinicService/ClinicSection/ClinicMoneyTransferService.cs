@@ -1,47 +1,52 @@
 using AutoMapper;
+using ClinicModel.ClinicSection;
 using ClinicService.ClinicSection.Helper;
 using HealthyPlusCore;
 using HealthyPlusCore.Enums;
 using HealthyPlusModel;
 using HealthyPlusModel.ClinicSection;
 using Microsoft.EntityFrameworkCore;
-using Transfer = ClinicModel.ClinicSection.ClinicMoneyTransferViewModel;
 
 namespace ClinicService.ClinicSection;
 
 public interface IClinicMoneyTransferService
 {
-    Task<Transfer> Insert(Transfer m, int c, string u);
-    Task<Transfer> Edit(Transfer m, int c, string u);
-    Task<bool?> Delete(int id, int c, string u);
+    Task<ClinicMoneyTransferViewModel> Insert(ClinicMoneyTransferViewModel model, int clinicId, string clinicUserId);
+    Task<ClinicMoneyTransferViewModel> Edit(ClinicMoneyTransferViewModel model, int clinicId, string clinicUserId);
+    Task<bool?> Delete(int id, int clinicId, string clinicUserId);
 }
 
 public class ClinicMoneyTransferService(ClinicDbContext db, IMapper mapper, IMoneyTransactionHelper money, IBranchOperationBalanceHelper balance)
-    : BaseBusinessService<ClinicMoneyTransfer, Transfer>(db, mapper), IClinicMoneyTransferService
+    : BaseBusinessService<ClinicMoneyTransfer, ClinicMoneyTransferViewModel>(db, mapper), IClinicMoneyTransferService
 {
-    public override Task<Transfer> Insert(Transfer m, int c, string u) => Save(m, c, u, () => base.Insert(m, c, u));
+    public override Task<ClinicMoneyTransferViewModel> Insert(ClinicMoneyTransferViewModel model, int clinicId, string clinicUserId) =>
+        Save(model, clinicId, clinicUserId, () => base.Insert(model, clinicId, clinicUserId));
 
-    public override Task<Transfer> Edit(Transfer m, int c, string u) => Save(m, c, u, () => base.Edit(m, c, u));
+    public override Task<ClinicMoneyTransferViewModel> Edit(ClinicMoneyTransferViewModel model, int clinicId, string clinicUserId) =>
+        Save(model, clinicId, clinicUserId, () => base.Edit(model, clinicId, clinicUserId));
 
-    public new async Task<bool?> Delete(int id, int c, string u) => await base.Delete(id, c, u) ? await Clear(id, c) : null;
+    public new async Task<bool?> Delete(int id, int clinicId, string clinicUserId) =>
+        await base.Delete(id, clinicId, clinicUserId) ? await Clear(id, clinicId) : null;
 
-    private async Task<bool> Clear(int id, int c)
+    private async Task<bool> Clear(int id, int clinicId)
     {
-        await money.Remove(MoneyTransactionTypeEnum.ClinicMoneyTransfer, id, c);
-        return await balance.Fix(c);
+        await money.Remove(MoneyTransactionTypeEnum.ClinicMoneyTransfer, id, clinicId);
+        return await balance.Fix(clinicId);
     }
 
-    private async Task<Transfer> Save(Transfer m, int c, string u, Func<Task<Transfer>> save)
+    private async Task<ClinicMoneyTransferViewModel> Save(ClinicMoneyTransferViewModel model, int clinicId, string clinicUserId,
+        Func<Task<ClinicMoneyTransferViewModel>> save)
     {
-        var branch = await db.Set<ClinicLocker>().Where(l => l.ClinicId == c).ToDictionaryAsync(l => l.ClinicLockerId, l => l.ClinicBranchId);
-        if (!branch.ContainsKey(m.FromClinicLockerId) || !branch.ContainsKey(m.ToClinicLockerId))
+        var branch = await db.Set<ClinicLocker>().Where(l => l.ClinicId == clinicId).ToDictionaryAsync(l => l.ClinicLockerId, l => l.ClinicBranchId);
+        if (!branch.ContainsKey(model.FromClinicLockerId) || !branch.ContainsKey(model.ToClinicLockerId))
             return null;
-        var t = await save();
-        if (t == null)
+        var transfer = await save();
+        if (transfer == null)
             return null;
-        await Clear(t.ClinicMoneyTransferId, c);
-        foreach (var (locker, amount) in new[] { (t.FromClinicLockerId, -t.Amount), (t.ToClinicLockerId, t.Amount) })
-            await money.Add(MoneyTransactionTypeEnum.ClinicMoneyTransfer, t.ClinicMoneyTransferId, amount, PaymentMethodEnum.Cash, branch[locker], locker, t.Date, c, u);
-        return t;
+        await Clear(transfer.ClinicMoneyTransferId, clinicId);
+        foreach (var (locker, amount) in new[] { (transfer.FromClinicLockerId, -transfer.Amount), (transfer.ToClinicLockerId, transfer.Amount) })
+            await money.Add(MoneyTransactionTypeEnum.ClinicMoneyTransfer, transfer.ClinicMoneyTransferId, amount, PaymentMethodEnum.Cash, branch[locker], locker,
+                transfer.Date, clinicId, clinicUserId);
+        return transfer;
     }
 }

@@ -6,8 +6,6 @@ using HealthyPlusCore.Models;
 using HealthyPlusModel;
 using HealthyPlusModel.DeviceSection;
 using Microsoft.EntityFrameworkCore;
-using S = HealthyPlusCore.Enums.DeviceDailyLogStatusEnum;
-using V = HealthyPlusCore.Enums.DeviceDailyLogVarianceTypeEnum;
 
 namespace ClinicService.DeviceSection
 {
@@ -59,7 +57,7 @@ namespace ClinicService.DeviceSection
             };
         }
 
-        public Task<int> GetPendingIssuesCount(int clinicId) => Query(clinicId).CountAsync(l => l.StatusId == S.PendingReview);
+        public Task<int> GetPendingIssuesCount(int clinicId) => Query(clinicId).CountAsync(l => l.StatusId == DeviceDailyLogStatusEnum.PendingReview);
 
         public async Task<DeviceDailyLogViewModel> InsertOpeningReading(int deviceId, DateTime logDate, long reading, bool isLate, bool isInferred, string notes, int clinicId, string clinicUserId)
         {
@@ -67,29 +65,35 @@ namespace ClinicService.DeviceSection
             if (!await db.Set<Device>().AnyAsync(d => d.DeviceId == deviceId && d.ClinicId == clinicId)
                 || await Query(clinicId).AnyAsync(l => l.DeviceId == deviceId && l.LogDate == day))
                 return null;
-            var log = new DeviceDailyLog { ClinicId = clinicId, DeviceId = deviceId, LogDate = day, OpeningReading = reading, IsLate = isLate, IsInferred = isInferred, OpeningNotes = notes, StatusId = S.Open };
+            var log = new DeviceDailyLog
+            {
+                ClinicId = clinicId, DeviceId = deviceId, LogDate = day, OpeningReading = reading, IsLate = isLate, IsInferred = isInferred, OpeningNotes = notes,
+                StatusId = DeviceDailyLogStatusEnum.Open
+            };
             Stamp(db.Add(log), "Created", clinicUserId);
             await db.SaveChangesAsync();
             return mapper.Map<DeviceDailyLogViewModel>(log);
         }
 
         public Task<DeviceDailyLogViewModel> InsertClosingReading(int deviceDailyLogId, long reading, string notes, int clinicId, string clinicUserId) =>
-            Update(deviceDailyLogId, S.Open, clinicId, clinicUserId, async log =>
+            Update(deviceDailyLogId, DeviceDailyLogStatusEnum.Open, clinicId, clinicUserId, async log =>
             {
                 (log.RecordedShots, log.ClosingReading, log.ClosingNotes) = (await Lasers(log).SumAsync(l => (long)l.Shots), reading, notes);
                 log.Variance = reading - log.OpeningReading - log.RecordedShots;
-                log.VarianceTypeId = log.Variance == 0 ? V.None : log.Variance > 0 ? V.MeterAhead : V.MeterBehind;
-                log.StatusId = log.Variance == 0 ? S.Closed : S.PendingReview;
+                log.VarianceTypeId = log.Variance == 0 ? DeviceDailyLogVarianceTypeEnum.None
+                    : log.Variance > 0 ? DeviceDailyLogVarianceTypeEnum.MeterAhead : DeviceDailyLogVarianceTypeEnum.MeterBehind;
+                log.StatusId = log.Variance == 0 ? DeviceDailyLogStatusEnum.Closed : DeviceDailyLogStatusEnum.PendingReview;
             });
 
         public Task<DeviceDailyLogViewModel> ResolveVariance(ResolveVarianceModel model, int clinicId, string clinicUserId) =>
-            Update(model.DeviceDailyLogId, S.PendingReview, clinicId, clinicUserId, log =>
+            Update(model.DeviceDailyLogId, DeviceDailyLogStatusEnum.PendingReview, clinicId, clinicUserId, log =>
             {
-                (log.StatusId, log.ResolutionNotes) = (S.Resolved, model.ResolutionNotes);
+                (log.StatusId, log.ResolutionNotes) = (DeviceDailyLogStatusEnum.Resolved, model.ResolutionNotes);
                 return Task.CompletedTask;
             });
 
-        private async Task<DeviceDailyLogViewModel> Update(int id, S status, int clinicId, string clinicUserId, Func<DeviceDailyLog, Task> change)
+        private async Task<DeviceDailyLogViewModel> Update(int id, DeviceDailyLogStatusEnum status, int clinicId, string clinicUserId,
+            Func<DeviceDailyLog, Task> change)
         {
             var log = await Find(id, clinicId);
             if (log?.StatusId != status)

@@ -8,8 +8,6 @@ using HealthyPlusModel.MarketingCampaignSection;
 using HealthyPlusModel.OperationRecordSection;
 using HealthyPlusModel.PatientSection;
 using Microsoft.EntityFrameworkCore;
-using CS = HealthyPlusModel.MarketingCampaignSection.MarketingCampaignStatusEnum;
-using MS = HealthyPlusModel.MarketingCampaignSection.MarketingCampaignMessageStatusEnum;
 
 namespace ClinicService.MarketingCampaignSection
 {
@@ -42,21 +40,26 @@ namespace ClinicService.MarketingCampaignSection
             if (!await db.Set<ClinicSmmSender>().AnyAsync(s => s.ClinicSmmSenderId == model.ClinicSmmSenderId && s.ClinicId == clinicId))
                 return null;
             var campaign = mapper.Map<MarketingCampaign>(model);
-            (campaign.ClinicId, campaign.Status, campaign.CreatedId, campaign.CreatedDate) = (clinicId, CS.Running, clinicUserId, DateTime.Now);
+            (campaign.ClinicId, campaign.Status, campaign.CreatedId, campaign.CreatedDate) =
+                (clinicId, MarketingCampaignStatusEnum.Running, clinicUserId, DateTime.Now);
             var patients = await Audience(model, clinicId).Select(p => new { p.PatientId, p.Mobile }).ToListAsync();
             campaign.TotalCount = patients.Count;
-            db.AddRange(patients.Select(p => new MarketingCampaignMessage { ClinicId = clinicId, MarketingCampaign = campaign, PatientId = p.PatientId, Mobile = p.Mobile, Status = MS.Pending }));
+            db.AddRange(patients.Select(p => new MarketingCampaignMessage
+            {
+                ClinicId = clinicId, MarketingCampaign = campaign, PatientId = p.PatientId, Mobile = p.Mobile, Status = MarketingCampaignMessageStatusEnum.Pending
+            }));
             await db.SaveChangesAsync();
             await Log(campaign.MarketingCampaignId, clinicId, clinicUserId, $"Launched for {patients.Count} patients");
             await Send(campaign, clinicUserId);
             return mapper.Map<MarketingCampaignViewModel>(campaign);
         }
 
-        public Task<bool> Pause(int id, int clinicId, string clinicUserId) => Change(id, clinicId, clinicUserId, CS.Paused, "Paused", CS.Running);
+        public Task<bool> Pause(int id, int clinicId, string clinicUserId) =>
+            Change(id, clinicId, clinicUserId, MarketingCampaignStatusEnum.Paused, "Paused", MarketingCampaignStatusEnum.Running);
 
         public async Task<bool> Resume(int id, int clinicId, string clinicUserId)
         {
-            if (!await Change(id, clinicId, clinicUserId, CS.Running, "Resumed", CS.Paused))
+            if (!await Change(id, clinicId, clinicUserId, MarketingCampaignStatusEnum.Running, "Resumed", MarketingCampaignStatusEnum.Paused))
                 return false;
             await Send(await Find(id, clinicId), clinicUserId);
             return true;
@@ -64,10 +67,11 @@ namespace ClinicService.MarketingCampaignSection
 
         public async Task<bool> Cancel(int id, int clinicId, string clinicUserId)
         {
-            if (!await Change(id, clinicId, clinicUserId, CS.Cancelled, "Cancelled", CS.Running, CS.Paused))
+            if (!await Change(id, clinicId, clinicUserId, MarketingCampaignStatusEnum.Cancelled, "Cancelled",
+                    MarketingCampaignStatusEnum.Running, MarketingCampaignStatusEnum.Paused))
                 return false;
-            await db.Set<MarketingCampaignMessage>().Where(m => m.MarketingCampaignId == id && m.Status == MS.Pending)
-                .ExecuteUpdateAsync(s => s.SetProperty(m => m.Status, MS.Cancelled));
+            await db.Set<MarketingCampaignMessage>().Where(m => m.MarketingCampaignId == id && m.Status == MarketingCampaignMessageStatusEnum.Pending)
+                .ExecuteUpdateAsync(s => s.SetProperty(m => m.Status, MarketingCampaignMessageStatusEnum.Cancelled));
             return true;
         }
 
@@ -96,31 +100,34 @@ namespace ClinicService.MarketingCampaignSection
         {
             var id = campaign.MarketingCampaignId;
             var instanceId = await db.Set<ClinicSmmSender>().Where(s => s.ClinicSmmSenderId == campaign.ClinicSmmSenderId).Select(s => s.InstanceId).FirstOrDefaultAsync();
-            foreach (var message in await db.Set<MarketingCampaignMessage>().Where(m => m.MarketingCampaignId == id && m.Status == MS.Pending)
+            foreach (var message in await db.Set<MarketingCampaignMessage>()
+                .Where(m => m.MarketingCampaignId == id && m.Status == MarketingCampaignMessageStatusEnum.Pending)
                 .OrderBy(m => m.MarketingCampaignMessageId).ToListAsync())
             {
-                if (await db.Set<MarketingCampaign>().Where(c => c.MarketingCampaignId == id).Select(c => c.Status).FirstAsync() != CS.Running)
+                if (await db.Set<MarketingCampaign>().Where(c => c.MarketingCampaignId == id).Select(c => c.Status).FirstAsync()
+                    != MarketingCampaignStatusEnum.Running)
                     break;
                 try
                 {
                     await messageHelper.Send(message.Mobile, campaign.Message, instanceId);
-                    (message.Status, message.SentDate) = (MS.Sent, DateTime.Now);
+                    (message.Status, message.SentDate) = (MarketingCampaignMessageStatusEnum.Sent, DateTime.Now);
                     campaign.SentCount++;
                 }
                 catch (Exception ex) when (ex is InvalidOperationException or HttpRequestException)
                 {
-                    (message.Status, message.Error) = (MS.Failed, ex.Message);
+                    (message.Status, message.Error) = (MarketingCampaignMessageStatusEnum.Failed, ex.Message);
                     campaign.FailedCount++;
                 }
                 await db.SaveChangesAsync();
             }
-            if (await db.Set<MarketingCampaign>().Where(c => c.MarketingCampaignId == id && c.Status == CS.Running)
-                .ExecuteUpdateAsync(s => s.SetProperty(c => c.Status, CS.Completed)) > 0)
+            if (await db.Set<MarketingCampaign>().Where(c => c.MarketingCampaignId == id && c.Status == MarketingCampaignStatusEnum.Running)
+                .ExecuteUpdateAsync(s => s.SetProperty(c => c.Status, MarketingCampaignStatusEnum.Completed)) > 0)
                 await Log(id, campaign.ClinicId, clinicUserId, $"Completed: {campaign.SentCount} sent, {campaign.FailedCount} failed");
             await db.Entry(campaign).ReloadAsync();
         }
 
-        private async Task<bool> Change(int id, int clinicId, string clinicUserId, CS status, string text, params CS[] from)
+        private async Task<bool> Change(int id, int clinicId, string clinicUserId, MarketingCampaignStatusEnum status, string text,
+            params MarketingCampaignStatusEnum[] from)
         {
             if (await Query(clinicId).Where(c => c.MarketingCampaignId == id && from.Contains(c.Status))
                 .ExecuteUpdateAsync(s => s.SetProperty(c => c.Status, status).SetProperty(c => c.ModifiedId, clinicUserId).SetProperty(c => c.ModifiedDate, DateTime.Now)) == 0)

@@ -8,7 +8,6 @@ using HealthyPlusModel;
 using HealthyPlusModel.ClinicSection;
 using HealthyPlusModel.StaffSection;
 using Microsoft.EntityFrameworkCore;
-using E = HealthyPlusModel.StaffSection.StaffLedgerEntryTypeEnum;
 
 namespace ClinicService.StaffSection
 {
@@ -30,7 +29,8 @@ namespace ClinicService.StaffSection
 
     public class StaffService(ClinicDbContext db, IMapper mapper, IMoneyTransactionHelper money) : BaseBusinessService<Staff, StaffViewModel>(db, mapper), IStaffService
     {
-        private static decimal Signed(StaffLedgerEntry e) => e.EntryType is E.Salary or E.Bonus or E.Advance ? e.Amount : -e.Amount;
+        private static decimal Signed(StaffLedgerEntry e) =>
+            e.EntryType is StaffLedgerEntryTypeEnum.Salary or StaffLedgerEntryTypeEnum.Bonus or StaffLedgerEntryTypeEnum.Advance ? e.Amount : -e.Amount;
 
         private Task<bool> BranchOfClinic(int clinicBranchId, int clinicId) => db.Set<ClinicBranch>().AnyAsync(b => b.ClinicBranchId == clinicBranchId && b.ClinicId == clinicId);
 
@@ -70,7 +70,8 @@ namespace ClinicService.StaffSection
             return ledger;
         }
 
-        private StaffLedgerEntry Post(Staff staff, E type, decimal amount, DateTime date, string note, string clinicUserId, int? planId = null) =>
+        private StaffLedgerEntry Post(Staff staff, StaffLedgerEntryTypeEnum type, decimal amount, DateTime date, string note, string clinicUserId,
+            int? planId = null) =>
             db.Add(new StaffLedgerEntry { ClinicId = staff.ClinicId, StaffId = staff.StaffId, EntryType = type, Amount = amount, Date = date, Note = note, StaffInstallmentPlanId = planId, CreatedId = clinicUserId, CreatedDate = DateTime.Now }).Entity;
 
         public async Task<StaffLedgerEntryViewModel> AddLedgerEntry(StaffAddLedgerEntryModel model, int clinicId, string clinicUserId)
@@ -81,8 +82,9 @@ namespace ClinicService.StaffSection
             using var transaction = await db.Database.BeginTransactionAsync();
             var entry = Post(staff, model.EntryType, model.Amount, model.Date ?? DateTime.Now, model.Note, clinicUserId);
             await db.SaveChangesAsync();
-            if (entry.EntryType == E.Payment && await money.Add(MoneyTransactionTypeEnum.StaffPayment, entry.StaffLedgerEntryId, -entry.Amount,
-                    model.PaymentMethod, staff.ClinicBranchId, model.ClinicLockerId, entry.Date, clinicId, clinicUserId, entry.Note) == null)
+            if (entry.EntryType == StaffLedgerEntryTypeEnum.Payment
+                && await money.Add(MoneyTransactionTypeEnum.StaffPayment, entry.StaffLedgerEntryId, -entry.Amount, model.PaymentMethod, staff.ClinicBranchId,
+                    model.ClinicLockerId, entry.Date, clinicId, clinicUserId, entry.Note) == null)
                 return null;
             await transaction.CommitAsync();
             return mapper.Map<StaffLedgerEntryViewModel>(entry);
@@ -92,28 +94,30 @@ namespace ClinicService.StaffSection
         {
             var to = from.AddMonths(1);
             if (postBy != null)
-                Post(staff, E.Salary, staff.MonthlySalary, to.AddDays(-1), $"{from:yyyy-MM}", postBy);
+                Post(staff, StaffLedgerEntryTypeEnum.Salary, staff.MonthlySalary, to.AddDays(-1), $"{from:yyyy-MM}", postBy);
             var days = await db.Set<StaffAttendance>().Where(a => a.StaffId == staff.StaffId && a.Date >= from && a.Date < to).ToListAsync();
             var entries = await db.Set<StaffLedgerEntry>().Where(e => e.StaffId == staff.StaffId).ToListAsync();
             var month = entries.Where(e => e.Date >= from && e.Date < to).ToList();
-            decimal Sum(E type) => month.Where(e => e.EntryType == type).Sum(e => e.Amount);
-            var due = month.Where(e => e.EntryType == E.Installment && e.StaffInstallmentPlanId != null).Sum(e => e.Amount);
+            decimal Sum(StaffLedgerEntryTypeEnum type) => month.Where(e => e.EntryType == type).Sum(e => e.Amount);
+            var due = month.Where(e => e.EntryType == StaffLedgerEntryTypeEnum.Installment && e.StaffInstallmentPlanId != null).Sum(e => e.Amount);
             foreach (var plan in await db.Set<StaffInstallmentPlan>().Where(p => p.StaffId == staff.StaffId && p.StartMonth < to).ToListAsync())
             {
-                var paid = entries.Where(e => e.StaffInstallmentPlanId == plan.StaffInstallmentPlanId && e.EntryType == E.Installment).ToList();
+                var paid = entries.Where(e => e.StaffInstallmentPlanId == plan.StaffInstallmentPlanId && e.EntryType == StaffLedgerEntryTypeEnum.Installment)
+                    .ToList();
                 var left = Math.Min(plan.InstallmentAmount, plan.Amount - paid.Sum(e => e.Amount));
                 if (paid.All(e => e.Date < from || e.Date >= to) && left > 0)
                 {
                     due += left;
                     if (postBy != null)
-                        Post(staff, E.Installment, left, to.AddDays(-1), plan.Note, postBy, plan.StaffInstallmentPlanId);
+                        Post(staff, StaffLedgerEntryTypeEnum.Installment, left, to.AddDays(-1), plan.Note, postBy, plan.StaffInstallmentPlanId);
                 }
             }
             var summary = new StaffPayPeriodSummary
             {
                 ClinicId = staff.ClinicId, StaffId = staff.StaffId, Staff = staff, DaysWorked = days.Count(d => d.CheckIn != null), DaysAbsent = days.Count(d => d.CheckIn == null), DaysLate = days.Count(d => d.CheckIn > staff.StartTime),
-                Earnings = (month.Any(e => e.EntryType == E.Salary) ? Sum(E.Salary) : staff.MonthlySalary) + Sum(E.Bonus),
-                Deductions = Sum(E.Deduction),
+                Earnings = (month.Any(e => e.EntryType == StaffLedgerEntryTypeEnum.Salary) ? Sum(StaffLedgerEntryTypeEnum.Salary) : staff.MonthlySalary)
+                    + Sum(StaffLedgerEntryTypeEnum.Bonus),
+                Deductions = Sum(StaffLedgerEntryTypeEnum.Deduction),
                 Installments = due
             };
             summary.Net = summary.Earnings - summary.Deductions - summary.Installments;
@@ -201,7 +205,7 @@ namespace ClinicService.StaffSection
             };
             db.Add(plan);
             await db.SaveChangesAsync();
-            Post(staff, E.Advance, plan.Amount, date, plan.Note, clinicUserId, plan.StaffInstallmentPlanId);
+            Post(staff, StaffLedgerEntryTypeEnum.Advance, plan.Amount, date, plan.Note, clinicUserId, plan.StaffInstallmentPlanId);
             await db.SaveChangesAsync();
             var vm = mapper.Map<StaffInstallmentPlanViewModel>(plan);
             vm.Remaining = plan.Amount;
@@ -210,7 +214,8 @@ namespace ClinicService.StaffSection
 
         public async Task<List<StaffInstallmentPlanViewModel>> GetInstallmentPlans(int staffId, int clinicId, string clinicUserId)
         {
-            var paid = await db.Set<StaffLedgerEntry>().Where(e => e.StaffId == staffId && e.EntryType == E.Installment && e.StaffInstallmentPlanId != null)
+            var paid = await db.Set<StaffLedgerEntry>()
+                .Where(e => e.StaffId == staffId && e.EntryType == StaffLedgerEntryTypeEnum.Installment && e.StaffInstallmentPlanId != null)
                 .GroupBy(e => e.StaffInstallmentPlanId).ToDictionaryAsync(g => g.Key.Value, g => g.Sum(e => e.Amount));
             var plans = mapper.Map<List<StaffInstallmentPlanViewModel>>(await db.Set<StaffInstallmentPlan>().Where(p => p.StaffId == staffId && p.ClinicId == clinicId).OrderBy(p => p.Date).ToListAsync());
             foreach (var plan in plans)
