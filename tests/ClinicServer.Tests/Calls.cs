@@ -28,12 +28,12 @@ public static class Calls
     public static async Task<JsonElement> Put(this HttpClient client, string url, object body) => await (await client.PutAsJsonAsync(url, body)).Json();
     public static async Task<int> Code(this Task<HttpResponseMessage> call) => (int)(await call).StatusCode;
     public static async Task<string> Text(this Task<HttpResponseMessage> call) => await (await call).Content.ReadAsStringAsync();
-    public static int Int(this JsonElement e, string name) => e.GetProperty(name).GetInt32();
+    public static int Int(this JsonElement element, string name) => element.GetProperty(name).GetInt32();
     public static JsonElement Row(this JsonElement page) => page.GetProperty("data")[0];
     public static int[] Ints(this JsonElement list, string name) => list.EnumerateArray().Select(e => e.Int(name)).ToArray();
 
-    public static string Str(this JsonElement e, params string[] names) =>
-        string.Join(" ", names.Select(n => e.GetProperty(n) is var v && v.ValueKind == JsonValueKind.Number ? v.GetDecimal().ToString("0.##") : v.ToString()));
+    public static string Str(this JsonElement element, params string[] names) => string.Join(" ", names.Select(name =>
+        element.GetProperty(name) is var value && value.ValueKind == JsonValueKind.Number ? value.GetDecimal().ToString("0.##") : value.ToString()));
 
     public static T Add<T>(this ApiFactory factory, T entity) where T : class
     {

@@ -84,8 +84,8 @@ public class MarketingCampaignTests(ApiFactory factory)
         var userId = factory.CreateUser(user, "Pw@12345", true, (PartTypeEnum.MarketingCampaign, PermissionTypeEnum.ViewDetails));
         await SignIn(user, "Pw@12345");
         var clinicId = factory.Db(db => db.Set<ClinicUser>().Find(userId).ClinicId);
-        foreach (var (score, i) in new[] { 5, 2, 5, 1 }.Select((n, i) => (n, i)))
-            factory.Add(new ClinicRating { ClinicId = i < 3 ? clinicId : 1, Score = score, Date = DateTime.Today.AddDays(i) });
+        foreach (var (score, index) in new[] { 5, 2, 5, 1 }.Select((n, i) => (n, i)))
+            factory.Add(new ClinicRating { ClinicId = index < 3 ? clinicId : 1, Score = score, Date = DateTime.Today.AddDays(index) });
         var stats = await client.Get("getRatingStats");
         Assert.Equal("3 4 2", $"{stats.Str("count", "average")} {stats.GetProperty("byScore").Str("5")}");
         Assert.Equal("5, 2, 5", await List("getRatings", "score"));

@@ -3,11 +3,11 @@ namespace ClinicServer.Tests;
 [Collection("api")]
 public class MedicalOperationTests(ApiFactory fixture) : ApiTest(fixture)
 {
-    const string M = "/MedicalOperation/";
+    const string MedicalOperationRoute = "/MedicalOperation/";
 
     int Patient(int clinicId = 1) => factory.Add(new Patient { ClinicId = clinicId }).PatientId;
-    static object Op(int patientId, int id = 0, string diagnosis = null) => new { medicalOperationId = id, patientId, diagnosis };
-    static int Id(JsonElement page) => page.GetProperty("medicalOperation").Int("medicalOperationId");
+    static object MedicalOperation(int patientId, int id = 0, string diagnosis = null) => new { medicalOperationId = id, patientId, diagnosis };
+    static int MedicalOperationId(JsonElement page) => page.GetProperty("medicalOperation").Int("medicalOperationId");
     static int[] Keys(JsonElement page, string key) => page.GetProperty("followup").Ints(key);
 
     [Fact]
@@ -18,17 +18,20 @@ public class MedicalOperationTests(ApiFactory fixture) : ApiTest(fixture)
         foreach (var (url, key, view) in new[] { ("/api/MP_AntenatalCare", "mP_AntenatalCareVisitId", ""), ("/api/MP_FollowUpInfertility", "mP_FollowUpInfertilityVisitId", ""),
             ("/api/MP_InfertilitySheet", "mP_InfertilitySheetFolliculometryId", ""), ("/api/MP_DietHistory", "mP_DietHistoryFollowupId", ""), ("/MP_CosmeticProcedures", "mP_CosmeticProcedureFollowupId", "View/") })
         {
-            var page = await client.Post(url + "/Insert", new { medicalOperation = Op(patientId), followup = new[] { visit, visit } });
-            var (id, visits) = (Id(page), Keys(page, key));
+            var page = await client.Post(url + "/Insert", new { medicalOperation = MedicalOperation(patientId), followup = new[] { visit, visit } });
+            var (id, visits) = (MedicalOperationId(page), Keys(page, key));
             var kept = new Dictionary<string, object> { [key] = visits[0] };
-            await client.Put(url + "/Edit", new { medicalOperation = Op(patientId, id), followup = new object[] { kept, visit }, followup_Deleted = new[] { visits[1] } });
+            await client.Put(url + "/Edit", new { medicalOperation = MedicalOperation(patientId, id), followup = new object[] { kept, visit },
+                followup_Deleted = new[] { visits[1] } });
             var got = await client.Get($"{url}/{view}{id}");
             var ids = Keys(got, key);
             Assert.True(ids.Length == 2 && ids[0] == visits[0] && ids[1] > visits[1]);
             Assert.True(!url.EndsWith("FollowUpInfertility") || got.GetProperty("followup")[1].GetProperty("techniqueIds")[1].GetInt32() == 7);
             kept[key] = 999999;
-            Assert.Equal("400 400 200 404", $"{await client.PutAsJsonAsync(url + "/Edit", new { medicalOperation = Op(patientId, id), followup = new[] { kept } }).Code()} " +
-                $"{await client.PostAsJsonAsync(url + "/Insert", new { medicalOperation = Op(Patient(2)) }).Code()} {await client.DeleteAsync($"{url}/Delete/{id}").Code()} {await client.GetAsync($"{url}/GetById/{id}").Code()}");
+            Assert.Equal("400 400 200 404",
+                $"{await client.PutAsJsonAsync(url + "/Edit", new { medicalOperation = MedicalOperation(patientId, id), followup = new[] { kept } }).Code()} " +
+                $"{await client.PostAsJsonAsync(url + "/Insert", new { medicalOperation = MedicalOperation(Patient(2)) }).Code()} " +
+                $"{await client.DeleteAsync($"{url}/Delete/{id}").Code()} {await client.GetAsync($"{url}/GetById/{id}").Code()}");
         }
         Assert.Contains("MedicalOperation is null", await client.PostAsJsonAsync("/api/MP_DietHistory/Insert", new { }).Text());
     }
@@ -37,8 +40,8 @@ public class MedicalOperationTests(ApiFactory fixture) : ApiTest(fixture)
     public async Task LaserSessions_ListByPatient()
     {
         var patientId = Patient();
-        var id = Id(await client.Post("/MP_Laser/insert", new { medicalOperation = Op(patientId), laser = new { area = "Legs" } }));
-        await client.Put("/MP_Laser/edit", new { medicalOperation = Op(patientId, id), laser = new { area = "Arms" } });
+        var id = MedicalOperationId(await client.Post("/MP_Laser/insert", new { medicalOperation = MedicalOperation(patientId), laser = new { area = "Legs" } }));
+        await client.Put("/MP_Laser/edit", new { medicalOperation = MedicalOperation(patientId, id), laser = new { area = "Arms" } });
         Assert.Equal("Arms", (await client.Get($"/MP_Laser/getbypatientid/{patientId}")).EnumerateArray().Single().GetProperty("laser").Str("area"));
         Assert.Equal("200 404", $"{await client.DeleteAsync($"/MP_Laser/delete/{id}").Code()} {await client.GetAsync($"/MP_Laser/getbyid/{id}").Code()}");
     }
@@ -48,37 +51,40 @@ public class MedicalOperationTests(ApiFactory fixture) : ApiTest(fixture)
     {
         var patientId = Patient();
         var diagnosis = "Anemia " + Guid.NewGuid();
-        await client.Post("/api/MP_AntenatalCare/Insert", new { medicalOperation = Op(patientId, diagnosis: diagnosis) });
-        var last = Id(await client.Post("/api/MP_AntenatalCare/Insert", new { medicalOperation = Op(patientId, diagnosis: diagnosis) }));
-        Assert.Equal(2, (await client.Post(M + "Search", new { patientId, medicalOperationTypeId = 3 })).Int("total"));
-        Assert.Equal(diagnosis, (await client.Post(M + "SuggestByTerm", new { field = "Diagnosis", term = diagnosis.ToUpper() }))[0].GetString());
-        Assert.Equal(400, await client.PostAsJsonAsync(M + "SuggestByTerm", new { field = "CreatedId" }).Code());
-        Assert.Equal(last, (await client.Get($"{M}CheckPreviousMedicalOperation/3/{patientId}")).Int("medicalOperationId"));
-        Assert.Equal(404, await client.GetAsync($"{M}CheckPreviousMedicalOperation/2/{patientId}").Code());
+        await client.Post("/api/MP_AntenatalCare/Insert", new { medicalOperation = MedicalOperation(patientId, diagnosis: diagnosis) });
+        var last = MedicalOperationId(await client.Post("/api/MP_AntenatalCare/Insert",
+            new { medicalOperation = MedicalOperation(patientId, diagnosis: diagnosis) }));
+        Assert.Equal(2, (await client.Post(MedicalOperationRoute + "Search", new { patientId, medicalOperationTypeId = 3 })).Int("total"));
+        Assert.Equal(diagnosis, (await client.Post(MedicalOperationRoute + "SuggestByTerm", new { field = "Diagnosis", term = diagnosis.ToUpper() }))[0].GetString());
+        Assert.Equal(400, await client.PostAsJsonAsync(MedicalOperationRoute + "SuggestByTerm", new { field = "CreatedId" }).Code());
+        Assert.Equal(last, (await client.Get($"{MedicalOperationRoute}CheckPreviousMedicalOperation/3/{patientId}")).Int("medicalOperationId"));
+        Assert.Equal(404, await client.GetAsync($"{MedicalOperationRoute}CheckPreviousMedicalOperation/2/{patientId}").Code());
     }
 
     [Fact]
     public async Task ParseClinicalNote_TakesTheAiAnswer_AndPassesItsRefusalOn()
     {
-        var parsed = await client.Post(M + "ParseClinicalNote", new { note = "Anxious. C/O: acne. Dx: acne vulgaris. Plan: peel" });
+        var parsed = await client.Post(MedicalOperationRoute + "ParseClinicalNote", new { note = "Anxious. C/O: acne. Dx: acne vulgaris. Plan: peel" });
         Assert.Equal("acne acne vulgaris peel Anxious", parsed.Str("complaint", "diagnosis", "treatment", "note"));
-        Assert.Equal("{\"message\":\"The clinical note is empty\"}", await client.PostAsJsonAsync(M + "ParseClinicalNote", new { note = " " }).Text());
+        Assert.Equal("{\"message\":\"The clinical note is empty\"}", await client.PostAsJsonAsync(MedicalOperationRoute + "ParseClinicalNote",
+            new { note = " " }).Text());
     }
 
     [Fact]
     public async Task InjectionMap_SavesReplaceMarksAndZones()
     {
         var patientId = Patient();
-        var id = Id(await client.Post("/MP_Laser/insert", new { medicalOperation = Op(patientId) }));
-        var zone = (await client.Get(M + "GetBodyZones"))[0].Int("bodyZoneId");
+        var id = MedicalOperationId(await client.Post("/MP_Laser/insert", new { medicalOperation = MedicalOperation(patientId) }));
+        var zone = (await client.Get(MedicalOperationRoute + "GetBodyZones"))[0].Int("bodyZoneId");
         var mark = new { bodyZoneId = zone, x = 0.4m, y = 0.2m };
-        await client.Post(M + "SavePatientInjectionMarks", new { medicalOperationId = id, marks = new[] { mark, mark } });
-        await client.Post(M + "SavePatientInjectionMarks", new { medicalOperationId = id, marks = new[] { mark } });
-        Assert.Equal(1, (await client.Get($"{M}GetInjectionMarksByMedicalOperation/{id}")).GetArrayLength());
-        Assert.Equal(1, (await client.Post(M + "GetPatientInjectionMarks", new { patientId })).GetArrayLength());
-        Assert.Equal(400, await client.PostAsJsonAsync(M + "SavePatientInjectionMarks", new { medicalOperationId = id, marks = new[] { new { bodyZoneId = 999999 } } }).Code());
-        await client.Post(M + "SaveDietHistoryBodyZones", new { medicalOperationId = id, bodyZoneIds = new[] { zone, zone } });
-        Assert.Equal([zone], (await client.Get($"{M}GetDietHistoryBodyZones/{id}")).Ints("bodyZoneId"));
+        await client.Post(MedicalOperationRoute + "SavePatientInjectionMarks", new { medicalOperationId = id, marks = new[] { mark, mark } });
+        await client.Post(MedicalOperationRoute + "SavePatientInjectionMarks", new { medicalOperationId = id, marks = new[] { mark } });
+        Assert.Equal(1, (await client.Get($"{MedicalOperationRoute}GetInjectionMarksByMedicalOperation/{id}")).GetArrayLength());
+        Assert.Equal(1, (await client.Post(MedicalOperationRoute + "GetPatientInjectionMarks", new { patientId })).GetArrayLength());
+        Assert.Equal(400, await client.PostAsJsonAsync(MedicalOperationRoute + "SavePatientInjectionMarks", new { medicalOperationId = id,
+            marks = new[] { new { bodyZoneId = 999999 } } }).Code());
+        await client.Post(MedicalOperationRoute + "SaveDietHistoryBodyZones", new { medicalOperationId = id, bodyZoneIds = new[] { zone, zone } });
+        Assert.Equal([zone], (await client.Get($"{MedicalOperationRoute}GetDietHistoryBodyZones/{id}")).Ints("bodyZoneId"));
     }
 
     [Fact]
@@ -91,7 +97,8 @@ public class MedicalOperationTests(ApiFactory fixture) : ApiTest(fixture)
             await client.Put(url + "/edit", new Dictionary<string, object> { [key] = id, ["name"] = "B" });
             Assert.Contains((await client.Get(url + "/getall")).EnumerateArray(), l => l.Str("name") == "B");
             if (name != "Technique")
-                await client.Post("/api/MP_FollowUpInfertility/Insert", new { medicalOperation = Op(Patient()), followup = new[] { new Dictionary<string, object> { [key] = id } } });
+                await client.Post("/api/MP_FollowUpInfertility/Insert", new { medicalOperation = MedicalOperation(Patient()),
+                    followup = new[] { new Dictionary<string, object> { [key] = id } } });
             Assert.Equal(name != "Technique" ? 400 : 200, await client.DeleteAsync($"{url}/delete/{id}").Code());
         }
     }

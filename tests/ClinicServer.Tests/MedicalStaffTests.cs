@@ -6,7 +6,7 @@ namespace ClinicServer.Tests;
 public class MedicalStaffTests(ApiFactory fixture) : ApiTest(fixture)
 {
     async Task<int> Doctor(string name) => (await client.Post("/Doctor/insert", new { name })).Int("doctorId");
-    Operation Op(int duration, int categoryId = 0) => factory.Add(new Operation { ClinicId = 1, Name = "op", DefaultDuration = duration,
+    Operation NewOperation(int duration, int categoryId = 0) => factory.Add(new Operation { ClinicId = 1, Name = "op", DefaultDuration = duration,
         OperationCategoryId = categoryId > 0 ? categoryId : factory.Add(new OperationCategory { ClinicId = 1, Name = "cat" }).OperationCategoryId });
     int Record(int doctorId, int operationId) => factory.Add(new OperationRecord { ClinicId = 1, ClinicBranchId = 1, Patient = new() { ClinicId = 1 },
         OperationId = operationId, DoctorId = doctorId, Price = 200, Discount = 50 }).OperationRecordId;
@@ -65,7 +65,7 @@ public class MedicalStaffTests(ApiFactory fixture) : ApiTest(fixture)
     public async Task OperationTimes_DoctorTimeElseDefault()
     {
         var doctorId = await Doctor("Timed Doctor");
-        var (own, fallback) = (Op(30).OperationId, Op(45).OperationId);
+        var (own, fallback) = (NewOperation(30).OperationId, NewOperation(45).OperationId);
         await client.Post("/DoctorOperationTime/insert", new { doctorId, operationId = own, time = 20 });
         Assert.Equal(20, (await client.Get($"/DoctorOperationTime/CalculateDoctorOperationTime/{own}/{doctorId}")).GetInt32());
         Assert.Equal(65, (await client.Post($"/DoctorOperationTime/CalculateDoctorOperationTime/{doctorId}", new[] { own, fallback })).GetInt32());
@@ -76,12 +76,12 @@ public class MedicalStaffTests(ApiFactory fixture) : ApiTest(fixture)
     public async Task Ratios_OperationBeforeCategory_ThenPaymentsAndStatistics()
     {
         var doctorId = await Doctor("Ratio Doctor");
-        var operation = Op(0);
+        var operation = NewOperation(0);
         await client.Post("/DoctorOperationRatio/insert", new { doctorId, operation.OperationCategoryId, ratio = 7 });
         await client.Post("/DoctorOperationRatio/insert", new { doctorId, operation.OperationId, isPercentage = true, ratio = 10 });
         Assert.Equal(["cat", "op"], (await client.Post("/DoctorOperationRatio/Search", new { doctorId })).GetProperty("data").EnumerateArray()
             .Select(r => r.GetProperty("opCategoryName").GetString() ?? r.GetProperty("opName").GetString()));
-        var (first, second) = (Record(doctorId, operation.OperationId), Record(doctorId, Op(0, operation.OperationCategoryId).OperationId));
+        var (first, second) = (Record(doctorId, operation.OperationId), Record(doctorId, NewOperation(0, operation.OperationCategoryId).OperationId));
         await client.GetAsync($"/DoctorOperationRatio/UpdateDoctorRatio/{first}");
         Assert.Equal(1, (await client.Post("/DoctorOperationRatio/BulkUpdateDoctorRatios/bulk-update", new[] { second, 0 })).Int("updated"));
 

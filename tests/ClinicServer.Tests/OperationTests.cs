@@ -35,14 +35,14 @@ public class OperationTests(ApiFactory factory)
     {
         var client = await factory.SignIn();
         var tag = Guid.NewGuid().ToString("N")[..8];
-        var a = await Insert(client, new { name = "Laser " + tag, operationCategoryId = 7 });
+        var laserId = await Insert(client, new { name = "Laser " + tag, operationCategoryId = 7 });
         await Insert(client, new { name = "Laser " + tag + " face", operationCategoryId = 8 });
-        var b = await Insert(client, new { name = "Other" + tag, operationCategoryId = 7 });
+        var otherId = await Insert(client, new { name = "Other" + tag, operationCategoryId = 7 });
 
         var page = await (await client.PostAsJsonAsync("/Operation/Search", new { name = "laser " + tag, operationCategoryId = 7 })).Json();
         Assert.Equal(1, page.GetProperty("total").GetInt32());
-        Assert.Equal(a, page.GetProperty("data")[0].GetProperty("operationId").GetInt32());
-        Assert.Equal(3, (await (await client.GetAsync($"/Operation/SearchByTerm?term=LASER {tag}&includeIds={b}")).Json()).GetArrayLength());
+        Assert.Equal(laserId, page.GetProperty("data")[0].GetProperty("operationId").GetInt32());
+        Assert.Equal(3, (await (await client.GetAsync($"/Operation/SearchByTerm?term=LASER {tag}&includeIds={otherId}")).Json()).GetArrayLength());
         Assert.Equal(2, (await (await client.GetAsync($"/Operation/SearchByTerm?term=laser {tag}")).Json()).GetArrayLength());
     }
 

@@ -50,8 +50,9 @@ public class PatientTests(ApiFactory fixture) : ApiTest(fixture)
         Bill(id);
         factory.Add(new OperationRecord { ClinicId = 1, ClinicBranchId = 1, PatientId = id, Operation = new() { ClinicId = 1 }, Price = 40, Discount = 5 });
         Assert.Equal("200 200 200", $"{await Pay("paymoney", id, 50)} {await Pay("paymoney", id, 30, 1)} {await Pay("refund", id, 5)}");
-        var s = await client.Get($"/Patient/Summery/{id}");
-        Assert.Equal("50 30 125 5 -50 1 1", s.Str("paidCash", "paidVisa", "finalCost", "finalReturned", "money", "numberOfSalesBill", "numberOfOperationRecords"));
+        var summery = await client.Get($"/Patient/Summery/{id}");
+        Assert.Equal("50 30 125 5 -50 1 1", summery.Str("paidCash", "paidVisa", "finalCost", "finalReturned",
+            "money", "numberOfSalesBill", "numberOfOperationRecords"));
         Assert.Contains("<td>Overdue Receivables</td><td>-50", await client.PostAsJsonAsync("/Patient/PatientsSummeryReport", new { fullName = "summed sam" }).Text());
         Assert.Equal("-50", (await client.Post("/Patient/AllPatientsSummery", new { fullName = "summed sam" })).Row().Str("money"));
     }

@@ -62,12 +62,12 @@ public class SalesBillTests(ApiFactory factory)
         var bill = await Setup();
         var id = bill.GetProperty("salesBillId").GetInt32();
         var check = await client.GetAsync($"/ReturnedSalesBill/CheckReturnedSalesBill/{bill.GetProperty("code")}/1").Result.Json();
-        object Return(decimal quantity, int rid = 0) => new { returnedSalesBillId = rid, salesBillId = id,
+        object Return(decimal quantity, int returnId = 0) => new { returnedSalesBillId = returnId, salesBillId = id,
             returnedSalesBillItem = new[] { new { salesBillItemId = check.GetProperty("salesBillItem")[0].GetProperty("salesBillItemId").GetInt32(), quantity } } };
-        var rid = (await Send("/ReturnedSalesBill/insert", Return(2))).GetProperty("returnedSalesBillId").GetInt32();
-        Assert.Equal(400, (int)(await client.PutAsJsonAsync("/ReturnedSalesBill/edit", Return(5, rid))).StatusCode);
-        await Send("/ReturnedSalesBill/edit", Return(1, rid), true);
-        Assert.Equal([7m, -5m], Now(MoneyTransactionTypeEnum.ReturnedSalesBill, rid));
+        var returnId = (await Send("/ReturnedSalesBill/insert", Return(2))).GetProperty("returnedSalesBillId").GetInt32();
+        Assert.Equal(400, (int)(await client.PutAsJsonAsync("/ReturnedSalesBill/edit", Return(5, returnId))).StatusCode);
+        await Send("/ReturnedSalesBill/edit", Return(1, returnId), true);
+        Assert.Equal([7m, -5m], Now(MoneyTransactionTypeEnum.ReturnedSalesBill, returnId));
         Assert.Equal(400, (int)(await client.DeleteAsync($"/SalesBill/delete/{id}")).StatusCode);
         Assert.Equal(1, (await Send("/ReturnedSalesBill/Search", new { clinicStockId = stockId })).GetProperty("total").GetInt32());
 
@@ -77,7 +77,7 @@ public class SalesBillTests(ApiFactory factory)
             .Append((await Send("/SalesBillRecordReport/SearchRecordReportTotal", filter)).GetProperty("remaining").GetDecimal()));
         Assert.Equal(3, (await client.GetAsync($"/SalesBillRecordReport/GetReportItemLines/ReportItemLines/{id}").Result.Json())[0].GetProperty("returnableQuantity").GetDecimal());
         Assert.Contains("Buyer", await (await client.PostAsJsonAsync("/SalesBillRecordReport/SalesBillReport", filter)).Content.ReadAsStringAsync());
-        (await client.DeleteAsync($"/ReturnedSalesBill/delete/{rid}")).EnsureSuccessStatusCode();
-        Assert.Equal([6m, 0m], Now(MoneyTransactionTypeEnum.ReturnedSalesBill, rid));
+        (await client.DeleteAsync($"/ReturnedSalesBill/delete/{returnId}")).EnsureSuccessStatusCode();
+        Assert.Equal([6m, 0m], Now(MoneyTransactionTypeEnum.ReturnedSalesBill, returnId));
     }
 }

@@ -14,11 +14,11 @@ public class StockTests(ApiFactory fixture) : ApiTest(fixture)
         return Stock();
     }
 
-    Dictionary<string, object> Doc(string type, int stockId, decimal quantity, int id = 0) => new()
+    Dictionary<string, object> Document(string type, int stockId, decimal quantity, int id = 0) => new()
         { [type + "Id"] = id, ["clinicStockId"] = stockId, ["date"] = new DateTime(2032, 1, 1), [type + "Item"] = new[] { new { drugUnitId = unitId, quantity, price = 3m } } };
 
     async Task<int> Insert(string type, int stockId, decimal quantity) =>
-        (await client.Post($"/{char.ToUpper(type[0])}{type[1..]}/insert", Doc(type, stockId, quantity))).Int(type + "Id");
+        (await client.Post($"/{char.ToUpper(type[0])}{type[1..]}/insert", Document(type, stockId, quantity))).Int(type + "Id");
 
     async Task<decimal> Balance(int stockId) =>
         (await client.Post("/StockTransactionReport/ActualStockDrug", new { clinicStockId = stockId })).EnumerateArray().Sum(r => r.GetProperty("quantity").GetDecimal());
@@ -27,15 +27,16 @@ public class StockTests(ApiFactory fixture) : ApiTest(fixture)
     public async Task IncomingAndOutgoing_RefuseGoingBelowZeroAndReverseOnEdit()
     {
         var stockId = await Setup();
-        var inId = await Insert("stockIncoming", stockId, 10);
-        Assert.Equal(400, await client.PostAsJsonAsync("/StockOutcoming/insert", Doc("stockOutcoming", stockId, 11)).Code());
-        var outId = await Insert("stockOutcoming", stockId, 9);
-        Assert.Equal("400 400", $"{await client.PutAsJsonAsync("/StockIncoming/edit", Doc("stockIncoming", stockId, 8, inId)).Code()} {await client.DeleteAsync($"/StockIncoming/delete/{inId}").Code()}");
-        await client.Put("/StockIncoming/edit", Doc("stockIncoming", stockId, 12, inId));
+        var incomingId = await Insert("stockIncoming", stockId, 10);
+        Assert.Equal(400, await client.PostAsJsonAsync("/StockOutcoming/insert", Document("stockOutcoming", stockId, 11)).Code());
+        var outcomingId = await Insert("stockOutcoming", stockId, 9);
+        Assert.Equal("400 400", $"{await client.PutAsJsonAsync("/StockIncoming/edit", Document("stockIncoming", stockId, 8, incomingId)).Code()} " +
+            $"{await client.DeleteAsync($"/StockIncoming/delete/{incomingId}").Code()}");
+        await client.Put("/StockIncoming/edit", Document("stockIncoming", stockId, 12, incomingId));
         Assert.Equal(3, await Balance(stockId));
-        Assert.Equal(outId, (await client.Post("/StockOutcoming/Search", new { clinicStockId = stockId })).Row().Int("stockOutcomingId"));
+        Assert.Equal(outcomingId, (await client.Post("/StockOutcoming/Search", new { clinicStockId = stockId })).Row().Int("stockOutcomingId"));
         Assert.Equal("9", (await client.Post("/StockOutcoming/TotalWithdrawals", new { clinicStockId = stockId }))[0].Str("quantity"));
-        await client.DeleteAsync($"/StockOutcoming/delete/{outId}");
+        await client.DeleteAsync($"/StockOutcoming/delete/{outcomingId}");
         Assert.Equal(12, await Balance(stockId));
     }
 
@@ -61,9 +62,9 @@ public class StockTests(ApiFactory fixture) : ApiTest(fixture)
     public async Task PurchaseInvoicesAndReturns_AddAndTakeStockUpToWhatIsReturnable()
     {
         var stockId = await Setup();
-        var invoice = await client.Post("/PurchaseInvoice/insert", Doc("purchaseInvoice", stockId, 5));
+        var invoice = await client.Post("/PurchaseInvoice/insert", Document("purchaseInvoice", stockId, 5));
         var (id, code) = (invoice.Int("purchaseInvoiceId"), invoice.Int("code"));
-        Assert.Equal(code + 1, (await client.Post("/PurchaseInvoice/insert", Doc("purchaseInvoice", stockId, 1))).Int("code"));
+        Assert.Equal(code + 1, (await client.Post("/PurchaseInvoice/insert", Document("purchaseInvoice", stockId, 1))).Int("code"));
         object Return(decimal quantity) => new { purchaseInvoiceId = id, returnedPurchaseInvoiceItem = new[] { new { purchaseInvoiceItemId = invoice.GetProperty("purchaseInvoiceItem")[0].Int("purchaseInvoiceItemId"), quantity } } };
         var returned = await client.Post("/ReturnedPurchaseInvoice/insert", Return(2));
         Assert.Equal("15 6 4", $"{invoice.Str("total")} {returned.Str("total")} {await Balance(stockId)}");
