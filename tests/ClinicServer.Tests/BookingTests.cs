@@ -61,11 +61,13 @@ public class BookingTests(ApiFactory fixture) : ApiTest(fixture)
         await client.Get($"{BookingRoute}SendBookingConfirmMessage/{id}");
         var link = new Uri((await Sent(mobile))[0].Str("text").Split(' ')[^1]);
         var anonymous = factory.CreateClient();
-        Assert.Equal(200, await anonymous.GetAsync(link.PathAndQuery).Code());
+        Assert.Equal("200 200", $"{await anonymous.GetAsync(link.PathAndQuery).Code()} {await anonymous.GetAsync(link.PathAndQuery).Code()}");
         Assert.Equal(2, (await client.Get($"{BookingRoute}getbyid/{id}")).Int("bookingStatusId"));
         Assert.Equal(400, await anonymous.GetAsync($"{BookingRoute}Confirm/{Guid.NewGuid()}").Code());
         Assert.Contains("no mobile", await client.GetAsync($"{BookingRoute}SendBookingConfirmMessage/{await Book(null, null, 10)}").Text());
-        Assert.Equal("1 False", (await client.Get($"{BookingRoute}SendBookingConfirmMessageList/{day:yyyy-MM-dd}")).Str("sentCount", "success"));
-        Assert.Equal(2, (await Sent(mobile)).GetArrayLength());
+        Assert.Equal("0 False", (await client.Get($"{BookingRoute}SendBookingConfirmMessageList/{day:yyyy-MM-dd}")).Str("sentCount", "success"));
+        Assert.Equal(1, (await Sent(mobile)).GetArrayLength());
+        await client.Get($"{BookingRoute}ChangeBookingStatus?bookingStatusId=5&bookingId={id}");
+        Assert.Equal(400, await anonymous.GetAsync(link.PathAndQuery).Code());
     }
 }

@@ -62,8 +62,8 @@ public class BundleTests(ApiFactory factory)
     {
         await Sell();
         var id = await Call("POST /PatientBundlePayment/insert", new { patientBundleId, amount = 250 }, "patientBundlePaymentId");
-        Assert.Equal("1 50.0 250",
-            $"{await Call($"GET /PatientBundle/FixPaymentAllocation/{patientBundleId}", null, "items.0.remaining items.1.paid")} {Cash(id, "PatientBundlePayment")}");
+        Assert.Equal("1 50.0 400 250", $"{await Call($"GET /PatientBundle/FixPaymentAllocation/{patientBundleId}", null, "items.0.remaining items.1.paid")} " +
+            $"{await Call($"DELETE /PatientMoneyPackage/DeleteBundlePaymentWithPackage/{id}")} {Cash(id, "PatientBundlePayment")}");
     }
 
     [Fact]

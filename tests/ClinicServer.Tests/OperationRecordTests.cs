@@ -72,21 +72,40 @@ public class OperationRecordTests(ApiFactory fixture) : ApiTest(fixture)
     }
 
     [Fact]
-    public async Task FollowUp_TemplatesScheduleAndCancel()
+    public async Task Delete_RefusesAnOperationOrExpenseCategoryStillInUse()
+    {
+        await Insert(0);
+        operationId = (await client.Post("/Operation/insert", new { name = "In use" })).Int("operationId");
+        var id = (await client.Post(RecordRoute + "insert", Record(100, new { amount = 40 }))).Int("operationRecordId");
+        var categoryId = (await client.Post("/ExpenseCategory/insert", new { name = "In use" })).Int("expenseCategoryId");
+        var expense = (await client.Post("/Expense/insert", new { expenseCategoryId = categoryId, clinicBranchId = 1, amount = 20, date = "2001-01-01" })).Int("expenseId");
+        Assert.Equal("400 400 200 200 40 -20", $"{await client.DeleteAsync($"/Operation/delete/{operationId}").Code()} " +
+            $"{await client.DeleteAsync($"/ExpenseCategory/delete/{categoryId}").Code()} {await client.GetAsync($"{RecordRoute}getbyid/{id}").Code()} " +
+            $"{await client.GetAsync($"/Expense/getbyid/{expense}").Code()} {Cash(Receipt(id))} {Cash(expense, MoneyTransactionTypeEnum.Expense)}");
+    }
+
+    [Fact]
+    public async Task FollowUp_TemplatesScheduleSendWhenDueAndCancel()
     {
         var id = await Insert(100);
+        var text = $"Hi {Guid.NewGuid():N}";
         var template = (await client.Post(RecordRoute + "InsertFollowUpTemplate/FollowUpTemplate/Insert", new { operationId, text = "How are you?" }))
             .Int("operationFollowUpMessageTemplateId");
         await client.PutAsJsonAsync(RecordRoute + "EditFollowUpTemplate/FollowUpTemplate/Edit",
-            new { operationFollowUpMessageTemplateId = template, operationId, text = "Hi", daysAfter = 7 });
-        Assert.Equal("Hi", (await client.Get($"{RecordRoute}GetFollowUpTemplatesForOperation/FollowUpTemplate/ForOperation/{operationId}"))[0].Str("text"));
+            new { operationFollowUpMessageTemplateId = template, operationId, text, daysAfter = 7 });
+        Assert.Equal(text, (await client.Get($"{RecordRoute}GetFollowUpTemplatesForOperation/FollowUpTemplate/ForOperation/{operationId}"))[0].Str("text"));
         var scheduleRoute = RecordRoute + "ScheduleFollowUpMessage/ScheduleFollowUpMessage";
         var message = await client.Post(scheduleRoute, new { operationRecordId = id, operationFollowUpMessageTemplateId = template });
-        Assert.Equal("Hi +2010 2024-03-08T10:00:00", message.Str("message", "mobile", "sendDate"));
+        Assert.Equal($"{text} +2010 2024-03-08T10:00:00", message.Str("message", "mobile", "sendDate"));
         Assert.Equal(400, await client.PostAsJsonAsync(scheduleRoute, new { operationRecordId = id }).Code());
+        var later = await client.Post(scheduleRoute, new { operationRecordId = id, message = "Later", sendDate = "2099-01-01" });
+        async Task<bool> Sent() => (await new HttpClient().Get("http://127.0.0.1:5091/messages?to=%2B2010")).EnumerateArray().Any(m => m.Str("text") == text);
+        for (var i = 0; i < 50 && !await Sent(); i++)
+            await Task.Delay(200);
         var active = $"{RecordRoute}GetScheduledFollowUpMessage/ScheduledFollowUpMessage/Active/{id}";
-        var cancel = $"{RecordRoute}CancelScheduledFollowUpMessage/ScheduledFollowUpMessage/Cancel/{message.Int("operationRecordScheduledMessageId")}";
-        Assert.Equal("1 200 400 0", $"{(await client.Get(active)).GetArrayLength()} {await client.PostAsync(cancel, null).Code()} {await client.PostAsync(cancel, null).Code()} {(await client.Get(active)).GetArrayLength()}");
+        Task<int> Cancel(JsonElement m) => client.PostAsync($"{RecordRoute}CancelScheduledFollowUpMessage/ScheduledFollowUpMessage/Cancel/{m.Int("operationRecordScheduledMessageId")}", null).Code();
+        Assert.Equal("True Later 400 200 400 0", $"{await Sent()} {(await client.Get(active))[0].Str("message")} {await Cancel(message)} {await Cancel(later)} " +
+            $"{await Cancel(later)} {(await client.Get(active)).GetArrayLength()}");
         Assert.Equal(200, await client.DeleteAsync($"{RecordRoute}DeleteFollowUpTemplate/FollowUpTemplate/Delete/{template}").Code());
     }
 }

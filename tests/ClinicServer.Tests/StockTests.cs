@@ -54,6 +54,8 @@ public class StockTests(ApiFactory fixture) : ApiTest(fixture)
         Assert.Equal(0, (await client.Get($"/StockTransfer/GetExternalTransferById/{far}")).Int("status"));
         Assert.Equal("3 4 0", $"{await Balance(fromId)} {await Balance(nearId)} {await Balance(farId)}");
         Assert.Equal("200 400 200", $"{await Status(far, 1)} {await Status(far, 2)} {await Status(await Transfer(farId, 1), 2)}");
+        var settled = new { stockTransferId = far, fromClinicStockId = fromId, toClinicStockId = farId, stockTransferItem = new[] { new { drugUnitId = unitId, quantity = 3m } } };
+        Assert.Equal("400 400", $"{await client.PutAsJsonAsync("/StockTransfer/edit", settled).Code()} {await client.DeleteAsync($"/StockTransfer/delete/{far}").Code()}");
         Assert.Equal("3 3", $"{await Balance(fromId)} {await Balance(farId)}");
         Assert.Equal(2, (await client.Post("/StockTransfer/Search", new { clinicStockId = farId })).Int("total"));
     }

@@ -157,6 +157,7 @@ namespace ClinicServer.Middlewares
             // OperationRecordSection
             services.AddScoped<IOperationRecordService, OperationRecordService>();
             services.AddScoped<IOperationRecordScheduledMessageService, OperationRecordScheduledMessageService>();
+            services.AddHostedService<OperationRecordScheduledMessageSender>();
             services.AddScoped<IOperationFollowUpMessageTemplateService, OperationFollowUpMessageTemplateService>();
 
             // MarketingCampaignSection

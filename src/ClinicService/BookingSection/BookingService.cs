@@ -116,12 +116,12 @@ namespace ClinicService.BookingSection
         }
 
         public async Task<WhatsAppSendResultViewModel> SendBookingConfirmMessage(DateTime date, int clinicId, string clinicUserId, bool throwOnError) =>
-            await Send(await Confirmations(Query(clinicId).Where(b => b.Date >= date.Date && b.Date < date.Date.AddDays(1)).OrderBy(b => b.Date)));
+            await Send(await Confirmations(Query(clinicId).Where(b => b.Date >= date.Date && b.Date < date.Date.AddDays(1) && b.BookingStatusId == (int)BookingStatusEnum.Booked).OrderBy(b => b.Date)));
 
         public async Task<bool> Confirm(string id)
         {
             var booking = Guid.TryParse(id, out var code) ? await db.Set<Booking>().FirstOrDefaultAsync(b => b.ConfirmCode == code) : null;
-            if (booking == null)
+            if (booking == null || booking.BookingStatusId > (int)BookingStatusEnum.Confirmed)
                 return false;
             await SetStatus(booking, (int)BookingStatusEnum.Confirmed, null);
             return true;

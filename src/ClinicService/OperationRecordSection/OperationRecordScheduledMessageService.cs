@@ -1,9 +1,13 @@
 using AutoMapper;
 using ClinicModel.OperationRecordSection;
+using DraleTecCommonHelper;
 using HealthyPlusCore;
 using HealthyPlusModel;
 using HealthyPlusModel.OperationRecordSection;
 using Microsoft.EntityFrameworkCore;
+using Microsoft.Extensions.Configuration;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Hosting;
 
 namespace ClinicService.OperationRecordSection
 {
@@ -39,7 +43,7 @@ namespace ClinicService.OperationRecordSection
         public async Task<bool> Cancel(int id, int clinicId, string clinicUserId)
         {
             var message = await Find(id, clinicId);
-            if (message == null || message.IsCancelled)
+            if (message == null || message.IsCancelled || message.SentDate != null)
                 return false;
             message.IsCancelled = true;
             await db.SaveChangesAsync();
@@ -49,7 +53,40 @@ namespace ClinicService.OperationRecordSection
         public async Task<List<OperationRecordScheduledMessageViewModel>> GetActiveForOperationRecord(int operationRecordId, int clinicId, string clinicUserId)
         {
             return mapper.Map<List<OperationRecordScheduledMessageViewModel>>(await Query(clinicId)
-                .Where(m => m.OperationRecordId == operationRecordId && !m.IsCancelled).OrderBy(m => m.SendDate).ToListAsync());
+                .Where(m => m.OperationRecordId == operationRecordId && !m.IsCancelled && m.SentDate == null).OrderBy(m => m.SendDate).ToListAsync());
+        }
+    }
+
+    /// <summary>
+    /// Every FollowUpMessages:IntervalSeconds, sends through the messaging gateway each follow-up message whose send date
+    /// has come and that is neither cancelled nor sent, and marks it sent; one the gateway refuses waits for the next round.
+    /// </summary>
+    public class OperationRecordScheduledMessageSender(IServiceScopeFactory scopes, IConfiguration configuration) : BackgroundService
+    {
+        protected override async Task ExecuteAsync(CancellationToken stoppingToken)
+        {
+            while (!stoppingToken.IsCancellationRequested)
+            {
+                using (var scope = scopes.CreateScope())
+                {
+                    var db = scope.ServiceProvider.GetRequiredService<ClinicDbContext>();
+                    var messageHelper = scope.ServiceProvider.GetRequiredService<IMessageHelper>();
+                    foreach (var message in await db.Set<OperationRecordScheduledMessage>()
+                        .Where(m => !m.IsCancelled && m.SentDate == null && m.SendDate <= DateTime.Now).ToListAsync(stoppingToken))
+                    {
+                        try
+                        {
+                            await messageHelper.Send(message.Mobile, message.Message);
+                            message.SentDate = DateTime.Now;
+                            await db.SaveChangesAsync(stoppingToken);
+                        }
+                        catch (Exception ex) when (ex is InvalidOperationException or HttpRequestException)
+                        {
+                        }
+                    }
+                }
+                await Task.Delay(TimeSpan.FromSeconds(configuration.GetValue("FollowUpMessages:IntervalSeconds", 5)), stoppingToken);
+            }
         }
     }
 }

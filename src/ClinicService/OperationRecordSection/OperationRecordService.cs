@@ -122,7 +122,8 @@ namespace ClinicService.OperationRecordSection
         public async Task<string> ExportOperationRecordReport(OperationRecordSearchModel model, int clinicId, string clinicUserId, string lang)
         {
             var records = mapper.Map<List<OperationRecordViewModel>>(await searchHelper.Filter(Query(clinicId), model).OrderBy(r => r.Date).ToListAsync());
-            return await fileHelper.WriteReport("OperationRecords.xls", ["No.", "Date", "Patient", "Operation", "Doctor", "Price", "Discount", "Paid", "Remaining"],
+            return await fileHelper.WriteReport("OperationRecords.xls", lang == "ar" ? ["رقم", "التاريخ", "المريض", "العملية", "الطبيب", "السعر", "الخصم", "المدفوع", "المتبقي"]
+                : ["No.", "Date", "Patient", "Operation", "Doctor", "Price", "Discount", "Paid", "Remaining"],
                 records.Select(r => new object[] { r.OperationRecordId, r.Date, r.PatientFullName, r.OperationName, r.DoctorName, r.Price, r.Discount, r.Paid, r.Remaining }));
         }
 

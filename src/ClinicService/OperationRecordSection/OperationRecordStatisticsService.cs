@@ -27,7 +27,8 @@ namespace ClinicService.OperationRecordSection
         public async Task<string> ExportOperationRecordStatisticsReport(OperationRecordStatisticsSearchModel model, int clinicId, string clinicUserId, string lang)
         {
             var p = typeof(OperationRecordStatisticsViewModel).GetProperties();
-            return await fileHelper.WriteReport("OperationRecordStatistics.xls", p.Select(x => x.Name), (await Search(model, clinicId, clinicUserId)).Select(s => p.Select(x => x.GetValue(s))));
+            return await fileHelper.WriteReport("OperationRecordStatistics.xls", lang == "ar"
+                ? ["العملية", "الطبيب", "السنة", "الشهر", "العدد", "حصة الطبيب", "السعر", "الخصم", "المدفوع", "المتبقي"] : p.Select(x => x.Name), (await Search(model, clinicId, clinicUserId)).Select(s => p.Select(x => x.GetValue(s))));
         }
     }
 }

@@ -82,7 +82,8 @@ public class PatientService(ClinicDbContext db, IMapper mapper, IFileHelper file
     public async Task<string> ExportInactivePatientReport(InactivePatientSearchModel model, int clinicId, string clinicUserId, string lang)
     {
         var patients = await Inactive(model, clinicId).ToListAsync();
-        return await fileHelper.WriteReport("InactivePatients.xls", ["Patient Name", "Mobile", "Email"], patients.Select(p => new object[] { p.FullName, p.Mobile, p.Email }));
+        return await fileHelper.WriteReport("InactivePatients.xls", lang == "ar" ? ["اسم المريض", "الموبايل", "البريد الإلكتروني"] : ["Patient Name", "Mobile", "Email"],
+            patients.Select(p => new object[] { p.FullName, p.Mobile, p.Email }));
     }
 
     public async Task<PatientSummaryViewModel> PatientSummary(int patientId, int clinicId, string clinicUserId)

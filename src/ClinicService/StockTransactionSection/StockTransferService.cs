@@ -44,11 +44,21 @@ namespace ClinicService.StockTransactionSection
         {
             var branches = await db.Set<ClinicStock>().Where(s => s.ClinicId == clinicId && (s.ClinicStockId == model.FromClinicStockId || s.ClinicStockId == model.ToClinicStockId))
                 .Select(s => s.ClinicBranchId).ToListAsync();
-            if (branches.Count != 2)
+            if (branches.Count != 2 || await Settled(model.StockTransferId))
                 return false;
             model.IsExternal = branches[0] != branches[1];
             model.Status = model.IsExternal ? StockTransferStatusEnum.Pending : StockTransferStatusEnum.Accepted;
             return true;
+        }
+
+        public override async Task<bool> Delete(int id, int clinicId, string clinicUserId)
+        {
+            return !await Settled(id) && await base.Delete(id, clinicId, clinicUserId);
+        }
+
+        private Task<bool> Settled(int id)
+        {
+            return db.Set<StockTransfer>().AnyAsync(t => t.StockTransferId == id && t.IsExternal && t.Status != StockTransferStatusEnum.Pending);
         }
 
         protected override Expression<Func<StockTransfer, bool>> AtStock(int clinicStockId)

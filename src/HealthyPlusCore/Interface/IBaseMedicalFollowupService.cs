@@ -1,6 +1,7 @@
 using AutoMapper;
 using HealthyPlusCore.Enums;
 using HealthyPlusCore.Models.MedicalOperationSection;
+using HealthyPlusCore.Models.PatientSection;
 using HealthyPlusModel;
 using HealthyPlusModel.MedicalOperationSection;
 using HealthyPlusModel.OperationRecordSection;
@@ -124,7 +125,11 @@ public class BaseMedicalFollowupService<TEntity, TVisitEntity, TVisit, TPage>(Cl
     private Task<List<TVisitEntity>> Visits(int medicalOperationId) =>
         db.Set<TVisitEntity>().Where(v => v.MedicalOperationId == medicalOperationId).OrderBy(v => EF.Property<int>(v, VisitKey)).ToListAsync();
 
-    protected override async Task Load(TPage page) => page.Followup = mapper.Map<List<TVisit>>(await Visits(page.MedicalOperation.MedicalOperationId));
+    protected override async Task Load(TPage page)
+    {
+        page.Followup = mapper.Map<List<TVisit>>(await Visits(page.MedicalOperation.MedicalOperationId));
+        page.PatientFiles = mapper.Map<List<PatientFileViewModel>>(await db.Set<PatientFile>().Where(f => f.PatientId == page.MedicalOperation.PatientId).ToListAsync());
+    }
 
     protected override async Task<bool> SaveVisits(TPage model, MedicalOperation operation, bool insert, string clinicUserId)
     {

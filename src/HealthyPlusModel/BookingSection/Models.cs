@@ -12,6 +12,7 @@ namespace HealthyPlusModel.BookingSection
         public int ClinicId { get; set; }
         public int ClinicBranchId { get; set; }
         public int ClinicRoomId { get; set; }
+        [DeleteBehavior(DeleteBehavior.Restrict)]
         public ClinicRoom ClinicRoom { get; set; }
         public int PatientId { get; set; }
         [DeleteBehavior(DeleteBehavior.Restrict)]
@@ -22,6 +23,7 @@ namespace HealthyPlusModel.BookingSection
         public DateTime Date { get; set; }
         public int ReservationNumber { get; set; }
         public int BookingStatusId { get; set; }
+        [DeleteBehavior(DeleteBehavior.Restrict)]
         public BookingStatus BookingStatus { get; set; }
         public int? OperationRecordId { get; set; }
         [DeleteBehavior(DeleteBehavior.SetNull)]

@@ -1,4 +1,5 @@
 using HealthyPlusCore.Enums;
+using Microsoft.EntityFrameworkCore;
 
 namespace HealthyPlusModel.ClinicSection
 {
@@ -40,8 +41,10 @@ namespace HealthyPlusModel.ClinicSection
         public int ClinicMoneyTransferId { get; set; }
         public int ClinicId { get; set; }
         public int FromClinicLockerId { get; set; }
+        [DeleteBehavior(DeleteBehavior.Restrict)]
         public ClinicLocker FromClinicLocker { get; set; }
         public int ToClinicLockerId { get; set; }
+        [DeleteBehavior(DeleteBehavior.Restrict)]
         public ClinicLocker ToClinicLocker { get; set; }
         public decimal Amount { get; set; }
         public DateTime Date { get; set; }
@@ -57,6 +60,7 @@ namespace HealthyPlusModel.ClinicSection
         public int ClinicId { get; set; }
         public int ClinicBranchId { get; set; }
         public int ClinicLockerId { get; set; }
+        [DeleteBehavior(DeleteBehavior.Restrict)]
         public ClinicLocker ClinicLocker { get; set; }
         public MoneyTransactionTypeEnum TransactionType { get; set; }
         public int? SourceId { get; set; }

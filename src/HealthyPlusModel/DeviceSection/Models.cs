@@ -1,6 +1,7 @@
 using HealthyPlusCore.Enums;
 using HealthyPlusModel.OperationRecordSection;
 using HealthyPlusModel.PatientSection;
+using Microsoft.EntityFrameworkCore;
 
 namespace HealthyPlusModel.DeviceSection
 {
@@ -15,6 +16,7 @@ namespace HealthyPlusModel.DeviceSection
         public int DeviceDailyLogId { get; set; }
         public int ClinicId { get; set; }
         public int DeviceId { get; set; }
+        [DeleteBehavior(DeleteBehavior.Restrict)]
         public Device Device { get; set; }
         public DateTime LogDate { get; set; }
         public long OpeningReading { get; set; }
@@ -53,10 +55,13 @@ namespace HealthyPlusModel.DeviceSection
         public int DeviceLaserId { get; set; }
         public int ClinicId { get; set; }
         public int DeviceId { get; set; }
+        [DeleteBehavior(DeleteBehavior.Restrict)]
         public Device Device { get; set; }
         public int OperationRecordId { get; set; }
+        [DeleteBehavior(DeleteBehavior.Restrict)]
         public OperationRecord OperationRecord { get; set; }
         public int PatientId { get; set; }
+        [DeleteBehavior(DeleteBehavior.Restrict)]
         public Patient Patient { get; set; }
         public DateTime Date { get; set; }
         public int Shots { get; set; }

@@ -1,3 +1,5 @@
+using Microsoft.EntityFrameworkCore;
+
 namespace HealthyPlusModel.DrugSection
 {
     public class Drug
@@ -35,6 +37,7 @@ namespace HealthyPlusModel.DrugSection
         public int DrugId { get; set; }
         public Drug Drug { get; set; }
         public int UnitId { get; set; }
+        [DeleteBehavior(DeleteBehavior.Restrict)]
         public Unit Unit { get; set; }
         public decimal Price { get; set; }
         public decimal ConversionFactor { get; set; } = 1;

@@ -1,4 +1,5 @@
 using HealthyPlusModel.ClinicSection;
+using Microsoft.EntityFrameworkCore;
 
 namespace HealthyPlusModel.ExpenseSection
 {
@@ -7,8 +8,10 @@ namespace HealthyPlusModel.ExpenseSection
         public int ExpenseId { get; set; }
         public int ClinicId { get; set; }
         public int ExpenseCategoryId { get; set; }
+        [DeleteBehavior(DeleteBehavior.Restrict)]
         public ExpenseCategory ExpenseCategory { get; set; }
         public int ClinicBranchId { get; set; }
+        [DeleteBehavior(DeleteBehavior.Restrict)]
         public ClinicBranch ClinicBranch { get; set; }
         public int? ClinicLockerId { get; set; }
         public decimal Amount { get; set; }

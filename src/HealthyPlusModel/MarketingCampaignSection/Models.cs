@@ -73,6 +73,7 @@ namespace HealthyPlusModel.MarketingCampaignSection
         public int MarketingCampaignId { get; set; }
         public MarketingCampaign MarketingCampaign { get; set; }
         public int PatientId { get; set; }
+        [DeleteBehavior(DeleteBehavior.Restrict)]
         public Patient Patient { get; set; }
         public string Mobile { get; set; }
         public MarketingCampaignMessageStatusEnum Status { get; set; }

@@ -1,5 +1,6 @@
 using HealthyPlusCore.Enums;
 using HealthyPlusModel.OperationSection;
+using Microsoft.EntityFrameworkCore;
 
 namespace HealthyPlusModel.MedicalStaffSection
 {
@@ -31,6 +32,7 @@ namespace HealthyPlusModel.MedicalStaffSection
         public int ClinicBranchId { get; set; }
         public int? ClinicLockerId { get; set; }
         public int DoctorId { get; set; }
+        [DeleteBehavior(DeleteBehavior.Restrict)]
         public Doctor Doctor { get; set; }
         public decimal Amount { get; set; }
         public PaymentMethodEnum PaymentMethod { get; set; }

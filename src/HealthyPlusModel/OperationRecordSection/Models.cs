@@ -3,6 +3,7 @@ using HealthyPlusModel.MedicalStaffSection;
 using HealthyPlusModel.OperationSection;
 using HealthyPlusModel.PatientSection;
 using HealthyPlusModel.PatientSection.Lookup;
+using Microsoft.EntityFrameworkCore;
 
 namespace HealthyPlusModel.OperationRecordSection
 {
@@ -12,8 +13,10 @@ namespace HealthyPlusModel.OperationRecordSection
         public int ClinicId { get; set; }
         public int ClinicBranchId { get; set; }
         public int PatientId { get; set; }
+        [DeleteBehavior(DeleteBehavior.Restrict)]
         public Patient Patient { get; set; }
         public int OperationId { get; set; }
+        [DeleteBehavior(DeleteBehavior.Restrict)]
         public Operation Operation { get; set; }
         public int? DoctorId { get; set; }
         public Doctor Doctor { get; set; }
@@ -91,6 +94,7 @@ namespace HealthyPlusModel.OperationRecordSection
         public string Message { get; set; }
         public string Mobile { get; set; }
         public DateTime SendDate { get; set; }
+        public DateTime? SentDate { get; set; }
         public bool IsCancelled { get; set; }
     }
 }

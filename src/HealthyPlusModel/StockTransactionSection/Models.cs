@@ -70,8 +70,10 @@ namespace HealthyPlusModel.StockTransactionSection
         public int StockBalanceId { get; set; }
         public int ClinicId { get; set; }
         public int ClinicStockId { get; set; }
+        [DeleteBehavior(DeleteBehavior.Restrict)]
         public ClinicStock ClinicStock { get; set; }
         public int DrugUnitId { get; set; }
+        [DeleteBehavior(DeleteBehavior.Restrict)]
         public DrugUnit DrugUnit { get; set; }
         public decimal Quantity { get; set; }
     }
@@ -84,6 +86,7 @@ namespace HealthyPlusModel.StockTransactionSection
         public StockTransactionTypeEnum TransactionType { get; set; }
         public int SourceId { get; set; }
         public int ClinicStockId { get; set; }
+        [DeleteBehavior(DeleteBehavior.Restrict)]
         public ClinicStock ClinicStock { get; set; }
         public int DrugUnitId { get; set; }
         [DeleteBehavior(DeleteBehavior.Restrict)]

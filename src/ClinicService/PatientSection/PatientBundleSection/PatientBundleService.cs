@@ -6,6 +6,7 @@ using HealthyPlusCore;
 using HealthyPlusCore.Models;
 using HealthyPlusModel;
 using HealthyPlusModel.BundleSection;
+using HealthyPlusModel.PatientSection;
 using HealthyPlusModel.PatientSection.PatientBundleSection;
 using Microsoft.EntityFrameworkCore;
 
@@ -37,8 +38,10 @@ public class PatientBundleService(ClinicDbContext db, IMapper mapper, IPatientBu
         Query(clinicId).Where(p => (model.PatientId == null || p.PatientId == model.PatientId) && (model.IsExpired == null || p.IsExpired == model.IsExpired));
 
     public async Task<string> ExportPatientBundleReport(PatientBundleSearchModel model, int clinicId, string clinicUserId, string lang) =>
-        await fileHelper.WriteReport("PatientBundles.xls", ["Date", "Patient", "Bundle", "Price", "Discount", "Paid", "Expiry"],
-            (await Filter(model, clinicId).OrderBy(p => p.Date).ToListAsync()).Select(p => new object[] { p.Date, p.PatientId, p.BundleId, p.Price, p.Discount, p.Paid, p.ExpiryDate }));
+        await fileHelper.WriteReport("PatientBundles.xls", lang == "ar" ? ["التاريخ", "المريض", "الباقة", "السعر", "الخصم", "المدفوع", "تاريخ الانتهاء"]
+            : ["Date", "Patient", "Bundle", "Price", "Discount", "Paid", "Expiry"], await (from p in Filter(model, clinicId)
+                join patient in db.Set<Patient>() on p.PatientId equals patient.PatientId join bundle in db.Set<Bundle>() on p.BundleId equals bundle.BundleId
+                orderby p.Date select new object[] { p.Date, patient.FullName, bundle.Name, p.Price, p.Discount, p.Paid, p.ExpiryDate }).ToListAsync());
 
     public Task SetExpiredBundles(int clinicId) => Query(clinicId).Where(p => p.ExpiryDate < DateTime.Now).ExecuteUpdateAsync(s => s.SetProperty(p => p.IsExpired, true));
 }

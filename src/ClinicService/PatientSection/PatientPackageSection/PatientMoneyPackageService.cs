@@ -55,5 +55,6 @@ public class PatientMoneyPackageService(ClinicDbContext db, IMapper mapper, IMon
     public async Task<bool> PayBundleWithPackage(PayWithPackageViewModel m, int clinicId, string clinicUserId) => await paymentService.Insert(new()
         { PatientBundleId = m.PatientBundleId, PatientMoneyPackageId = m.PatientMoneyPackageId, Amount = m.Amount, Date = m.Date }, clinicId, clinicUserId) != null;
 
-    public Task<bool> DeleteBundlePaymentWithPackage(int id, int clinicId, string clinicUserId) => paymentService.Delete(id, clinicId, clinicUserId);
+    public async Task<bool> DeleteBundlePaymentWithPackage(int id, int clinicId, string clinicUserId) =>
+        await db.Set<PatientBundlePayment>().AnyAsync(p => p.PatientBundlePaymentId == id && p.PatientMoneyPackageId != null) && await paymentService.Delete(id, clinicId, clinicUserId);
 }

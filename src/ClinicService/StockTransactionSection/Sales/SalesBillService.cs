@@ -144,7 +144,8 @@ namespace ClinicService.StockTransactionSection.Sales
 
         public async Task<string> ExportSalesBillReport(SalesBillSearchModel model, int clinicId, string clinicUserId, string lang)
         {
-            string[] headers = ["Code", "Date", "Patient", "Total", "Discount", "Company Share", "Paid", "Returned", "Remaining"];
+            string[] headers = lang == "ar" ? ["الكود", "التاريخ", "المريض", "الإجمالي", "الخصم", "حصة الشركة", "المدفوع", "المرتجع", "المتبقي"]
+                : ["Code", "Date", "Patient", "Total", "Discount", "Company Share", "Paid", "Returned", "Remaining"];
             var rows = (await Records(model, clinicId).ToListAsync())
                 .Select(r => new object[] { r.Code, r.Date.ToString("yyyy-MM-dd"), r.Patient, r.Total, r.Discount, r.CompanyShare, r.Paid, r.Returned, r.Remaining });
             return await fileHelper.WriteReport("SalesBillReport.xls", headers, rows);

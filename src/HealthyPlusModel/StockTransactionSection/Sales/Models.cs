@@ -41,7 +41,9 @@ namespace HealthyPlusModel.StockTransactionSection.Sales
         public Patient Patient { get; set; }
         public Company Company { get; set; }
         public Doctor Doctor { get; set; }
+        [DeleteBehavior(DeleteBehavior.Restrict)]
         public ClinicStock ClinicStock { get; set; }
+        [DeleteBehavior(DeleteBehavior.Restrict)]
         public ClinicBranch ClinicBranch { get; set; }
         public List<SalesBillItem> SalesBillItem { get; set; }
         public List<SalesBillReceipt> SalesBillReceipt { get; set; }
