@@ -66,7 +66,7 @@ namespace HealthyPlusCore
             entry.Property("ClinicId").CurrentValue = clinicId;
             Stamp(entry, "Created", clinicUserId);
             db.Add(entity);
-            return await TrySave() ? mapper.Map<TViewModel>(entity) : default;
+            return await db.TrySaveChangesAsync() ? mapper.Map<TViewModel>(entity) : default;
         }
 
         public virtual async Task<TViewModel> Edit(TViewModel model, int clinicId, string clinicUserId)
@@ -83,7 +83,7 @@ namespace HealthyPlusCore
                     entry.Property(name).CurrentValue = entry.Property(name).OriginalValue;
             }
             Stamp(entry, "Modified", clinicUserId);
-            return await TrySave() ? mapper.Map<TViewModel>(entity) : default;
+            return await db.TrySaveChangesAsync() ? mapper.Map<TViewModel>(entity) : default;
         }
 
         public virtual async Task<bool> Delete(int id, int clinicId, string clinicUserId)
@@ -92,21 +92,7 @@ namespace HealthyPlusCore
             if (entity == null)
                 return false;
             db.Remove(entity);
-            return await TrySave();
-        }
-
-        /// <summary>Saves the changes; false when the database refuses them, e.g. for an unknown or still used id.</summary>
-        protected async Task<bool> TrySave()
-        {
-            try
-            {
-                await db.SaveChangesAsync();
-            }
-            catch (DbUpdateException)
-            {
-                return false;
-            }
-            return true;
+            return await db.TrySaveChangesAsync();
         }
 
         protected async Task<SearchResponseViewModel> Page(IQueryable<TEntity> query, BaseSearchModel model)

@@ -28,6 +28,20 @@ namespace HealthyPlusModel
             }
         }
 
+        /// <summary>Saves the changes; false when the database refuses them, e.g. for an unknown or still used id.</summary>
+        public async Task<bool> TrySaveChangesAsync()
+        {
+            try
+            {
+                await SaveChangesAsync();
+            }
+            catch (DbUpdateException)
+            {
+                return false;
+            }
+            return true;
+        }
+
         public void Seed(IConfiguration configuration)
         {
             if (Set<Clinic>().Any())

@@ -44,7 +44,8 @@ namespace ClinicService.BookingSection
             if (!await Valid(model, clinicId))
                 return null;
             var result = await base.Insert(model, clinicId, clinicUserId);
-            await AddStatus(result.BookingId, result.BookingStatusId, clinicId, clinicUserId);
+            if (result != null)
+                await AddStatus(result.BookingId, result.BookingStatusId, clinicId, clinicUserId);
             return result;
         }
 
@@ -54,7 +55,7 @@ namespace ClinicService.BookingSection
             if (status == null || !await Valid(model, clinicId))
                 return null;
             var result = await base.Edit(model, clinicId, clinicUserId);
-            if (result.BookingStatusId != status)
+            if (result != null && result.BookingStatusId != status)
                 await AddStatus(result.BookingId, result.BookingStatusId, clinicId, clinicUserId);
             return result;
         }
@@ -99,9 +100,8 @@ namespace ClinicService.BookingSection
         public async Task<BookingViewModel> ChangeBookingStatus(int bookingStatusId, int bookingId, int clinicId, string clinicUserId)
         {
             var booking = await Find(bookingId, clinicId);
-            if (booking == null)
+            if (booking == null || !await SetStatus(booking, bookingStatusId, clinicUserId))
                 return null;
-            await SetStatus(booking, bookingStatusId, clinicUserId);
             return mapper.Map<BookingViewModel>(booking);
         }
 
@@ -155,18 +155,18 @@ namespace ClinicService.BookingSection
 
         private static List<T> Slice<T>(List<T> rows, BaseSearchModel model) => rows.Skip((Math.Max(model.Page, 1) - 1) * model.RecordPerPage).Take(model.RecordPerPage).ToList();
 
-        private async Task SetStatus(Booking booking, int bookingStatusId, string clinicUserId)
+        private async Task<bool> SetStatus(Booking booking, int bookingStatusId, string clinicUserId)
         {
             if (booking.BookingStatusId == bookingStatusId)
-                return;
+                return true;
             booking.BookingStatusId = bookingStatusId;
-            await AddStatus(booking.BookingId, bookingStatusId, booking.ClinicId, clinicUserId);
+            return await AddStatus(booking.BookingId, bookingStatusId, booking.ClinicId, clinicUserId);
         }
 
-        private async Task AddStatus(int bookingId, int bookingStatusId, int clinicId, string clinicUserId)
+        private async Task<bool> AddStatus(int bookingId, int bookingStatusId, int clinicId, string clinicUserId)
         {
             db.Add(new BookingStatusHistory { BookingId = bookingId, BookingStatusId = bookingStatusId, ClinicId = clinicId, CreatedId = clinicUserId, Date = DateTime.Now });
-            await db.SaveChangesAsync();
+            return await db.TrySaveChangesAsync();
         }
 
         private IQueryable<Booking> SameRoomAndDay(int clinicRoomId, DateTime date, int clinicId) =>

@@ -24,7 +24,7 @@ namespace ClinicService.MedicalStaffSection
         {
             await using var transaction = await db.Database.BeginTransactionAsync();
             var result = await base.Insert(model, clinicId, clinicUserId);
-            if (!await Move(result, clinicId, clinicUserId))
+            if (result == null || !await Move(result, clinicId, clinicUserId))
                 return null;
             await transaction.CommitAsync();
             return result;

@@ -91,9 +91,8 @@ public class BaseMedicalPageService<TEntity, TVisit, TPage>(ClinicDbContext db, 
         Own(entity, operation, clinicUserId);
         if (insert)
             db.Add(entity);
-        if (!await SaveVisits(model, operation, insert, clinicUserId))
+        if (!await SaveVisits(model, operation, insert, clinicUserId) || !await db.TrySaveChangesAsync())
             return null;
-        await db.SaveChangesAsync();
         return await GetById(operation.MedicalOperationId, clinicId, clinicUserId);
     }
 
