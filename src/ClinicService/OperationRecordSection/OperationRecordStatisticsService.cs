@@ -28,7 +28,8 @@ namespace ClinicService.OperationRecordSection
         {
             var p = typeof(OperationRecordStatisticsViewModel).GetProperties();
             return await fileHelper.WriteReport("OperationRecordStatistics.xls", lang == "ar"
-                ? ["العملية", "الطبيب", "السنة", "الشهر", "العدد", "حصة الطبيب", "السعر", "الخصم", "المدفوع", "المتبقي"] : p.Select(x => x.Name), (await Search(model, clinicId, clinicUserId)).Select(s => p.Select(x => x.GetValue(s))));
+                ? ["العملية", "الطبيب", "السنة", "الشهر", "العدد", "حصة الطبيب", "السعر", "الخصم", "المدفوع", "المتبقي"] : p.Select(x => x.Name),
+                (await Search(model, clinicId, clinicUserId)).Select(s => p.Select(x => x.GetValue(s))));
         }
     }
 }
