@@ -33,15 +33,7 @@ public class InjectionMapCommonHelper(ClinicDbContext db, IMapper mapper) : IInj
     {
         db.RemoveRange(db.Set<T>().Where(r => EF.Property<int>(r, "MedicalOperationId") == medicalOperationId));
         db.AddRange(rows);
-        try
-        {
-            await db.SaveChangesAsync();
-        }
-        catch (DbUpdateException)
-        {
-            return false;
-        }
-        return true;
+        return await db.TrySaveChangesAsync();
     }
 
     private async Task<List<PatientInjectionMarkViewModel>> Marks(Func<IQueryable<PatientInjectionMark>, IQueryable<PatientInjectionMark>> filter, int clinicId)
