@@ -32,12 +32,8 @@ public class ClinicMoneyTransferController : ApiBaseController
         return Ok(data);
     }
 
-    /// <summary>
-    /// Edit is gated by Add, not a separate edit permission, so anyone who can insert a transfer
-    /// can also change one.
-    /// </summary>
     [HttpPut]
-    [Authorization(PermissionTypeEnum.Add)]
+    [Authorization(PermissionTypeEnum.Edit)]
     public async Task<IActionResult> Edit(ClinicMoneyTransferViewModel model)
     {
         var data = await ser.Edit(model, ClinicId, ClinicUserId);

@@ -283,9 +283,7 @@ namespace ClinicServer.Controllers.DeviceSection
             {
                 return BadRequest();
             }
-            // The file name is percent-encoded so non-ASCII names do not break the response
-            // header.
-            return File(fileDownloadResult.Stream, fileDownloadResult.ContentType, Uri.EscapeDataString(fileDownloadResult.FileDownloadName));
+            return File(fileDownloadResult.Stream, fileDownloadResult.ContentType, fileDownloadResult.FileDownloadName);
         }
 
         [HttpGet]

@@ -1,12 +1,13 @@
 using ClinicModel.LoyaltySection;
+using ClinicServer.Middlewares;
 using ClinicService.LoyaltySection;
+using HealthyPlusCore.Enums.Table;
 using Microsoft.AspNetCore.Mvc;
 
 namespace ClinicServer.Controllers.LoyaltySection;
 
 /// <summary>
-/// Loyalty actions carry no Authorization attribute; only the base controller's handling applies to
-/// them.
+/// Reading loyalty data carries no Authorization attribute; changing rates and redeeming points do.
 /// </summary>
 public class LoyaltyController : ApiBaseController
 {
@@ -24,6 +25,7 @@ public class LoyaltyController : ApiBaseController
     }
 
     [HttpPost]
+    [Authorization(PermissionTypeEnum.Update)]
     public async Task<IActionResult> UpsertRate([FromBody] LoyaltyOperationCategoryRateViewModel model)
     {
         var result = await _service.UpsertRate(model, ClinicId, ClinicUserId);
@@ -60,6 +62,7 @@ public class LoyaltyController : ApiBaseController
     /// check the result.
     /// </summary>
     [HttpPost]
+    [Authorization(PermissionTypeEnum.Update)]
     public async Task<IActionResult> Redeem([FromBody] RedeemLoyaltyViewModel model)
     {
         var result = await _service.Redeem(model, ClinicId, ClinicUserId);

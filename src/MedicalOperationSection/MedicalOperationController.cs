@@ -75,6 +75,7 @@ public class MedicalOperationController : ApiBaseController
     /// </summary>
     [HttpGet]
     [Route("{type}/{patientId}")]
+    [Authorization(PermissionTypeEnum.MedicalOperation)]
     public async Task<IActionResult> CheckPreviousMedicalOperation(int type, int patientId)
     {
         var response = await service.CheckPreviousMedicalOperation(type, patientId, ClinicId, ClinicUserId);

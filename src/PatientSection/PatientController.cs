@@ -93,7 +93,7 @@ public class PatientController : ApiBaseBusinessController<Patient, PatientViewM
                             var emailValue = row.ItemArray[3]?.ToString();
                             p.Email = !string.IsNullOrEmpty(emailValue) ? emailValue : null;
 
-                            var mobile2Value = row.ItemArray[4]?.ToString();
+                            var mobile2Value = row.ItemArray.Length > 4 ? row.ItemArray[4]?.ToString() : null;
                             p.Mobile2 = !string.IsNullOrEmpty(mobile2Value) ? "+20" + mobile2Value : null;
                             if (row.ItemArray.Length > 5)
                             {

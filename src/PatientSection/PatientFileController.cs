@@ -73,9 +73,7 @@ namespace ClinicServer.Controllers.PatientSection
                 return BadRequest();
             }
 
-            // The name is percent-escaped so non-ASCII or reserved characters survive in the
-            // Content-Disposition header.
-            return File(file.Stream, file.ContentType, Uri.EscapeDataString(file.FileDownloadName));
+            return File(file.Stream, file.ContentType, file.FileDownloadName);
         }
 
         [HttpPost, Authorization(PermissionTypeEnum.View)]
@@ -201,7 +199,7 @@ namespace ClinicServer.Controllers.PatientSection
         /// Only the display name can change; the record is reloaded so path, provider and patient
         /// stay as stored.
         /// </summary>
-        [HttpPut, ActionName("edit"), Authorization(PermissionTypeEnum.Edit, PermissionTypeEnum.CreditNote)]
+        [HttpPut, ActionName("edit"), Authorization(PermissionTypeEnum.Edit)]
         public async Task<IActionResult> Edit(PatientFileViewModel model)
         {
             if (!model.PatientFileId.HasValue)

@@ -92,6 +92,7 @@ namespace ClinicServer.Controllers.StockTransactionSection
         }
 
         [HttpPost]
+        [Authorization(PermissionTypeEnum.Edit, PermissionTypeEnum.EditReceipt)]
         public async Task<IActionResult> ChangeStockTransferStatus(StockTransferViewModel model)
         {
             var res = await ser.ChangeStockTransferStatus<dynamic>(model, ClinicId, ClinicUserId);

@@ -47,6 +47,14 @@ public class ApiFactory : WebApplicationFactory<Program>
         return client;
     }
 
+    /// <summary>Signs in a new user of the first clinic holding only the given permissions.</summary>
+    public Task<HttpClient> SignInWith(params (PartTypeEnum, PermissionTypeEnum)[] permissions)
+    {
+        var userName = Guid.NewGuid().ToString();
+        CreateUser(userName, "pass", false, permissions);
+        return SignIn(userName, "pass");
+    }
+
     public static string Claim(string token, string type) => new JwtSecurityTokenHandler().ReadJwtToken(token).Claims.First(c => c.Type == type).Value;
 
     /// <summary>Adds a user (in a new clinic when asked) holding only the given permissions.</summary>

@@ -1,5 +1,6 @@
 global using System.Net.Http.Json;
 global using System.Text.Json;
+global using HealthyPlusCore.Enums.Table;
 global using HealthyPlusModel.ClinicSection;
 global using HealthyPlusModel.MedicalStaffSection;
 global using HealthyPlusModel.OperationRecordSection;

@@ -56,6 +56,7 @@ public class ClinicMoneyTests(ApiFactory factory)
         var transfer = new { clinicMoneyTransferId = 0, fromClinicLockerId = locker.ClinicLockerId, toClinicLockerId = otherLocker.ClinicLockerId, amount = 5 };
         transfer = transfer with { clinicMoneyTransferId = (int)(await Post("/ClinicMoneyTransfer/Insert", transfer, "clinicMoneyTransferId"))[0], amount = 7 };
         await (await client.PutAsJsonAsync("/ClinicMoneyTransfer/Edit", transfer)).Json();
+        Assert.Equal(403, await (await factory.SignInWith((PartTypeEnum.ClinicMoneyTransfer, PermissionTypeEnum.Add))).PutAsJsonAsync("/ClinicMoneyTransfer/Edit", transfer).Code());
         Assert.Equal([7], await Post(MoneyRoute + "Statistics", new { otherLocker.ClinicBranchId }, "net"));
         await (await client.DeleteAsync($"/ClinicMoneyTransfer/Delete/{transfer.clinicMoneyTransferId}")).Json();
 

@@ -44,6 +44,7 @@ public class FileDeviceTests(ApiFactory fixture) : ApiTest(fixture)
         Use(provider == FileStorageProviderEnum.Azure ? FileStorageProviderEnum.AWS : FileStorageProviderEnum.Azure);
         var url = await client.GetStringAsync($"/PatientFile/GetURLByPatientFileId/get-url/{id}");
         Assert.Equal("200 400 x-ray x-ray", $"{good} {bad} {await client.GetStringAsync($"/PatientFile/GetById/{id}")} {await new HttpClient().GetStringAsync(url)}");
+        Assert.Equal(403, await (await factory.SignInWith((PartTypeEnum.PatientFile, PermissionTypeEnum.CreditNote))).PutAsJsonAsync("/PatientFile/edit", new { patientFileId = id }).Code());
         Assert.Equal("200 200 False", $"{await client.PutAsJsonAsync("/PatientFile/edit", new { patientFileId = id, name = "Scan" }).Code()} " +
             $"{await client.DeleteAsync($"/PatientFile/delete/{id}").Code()} {(await new HttpClient().GetAsync(url)).IsSuccessStatusCode}");
 

@@ -16,7 +16,8 @@ public class LoyaltyTests(ApiFactory fixture) : ApiTest(fixture)
             .Int("loyaltyOperationCategoryRateId"));
         Assert.Equal("2", (await client.Get(LoyaltyRoute + "GetRates")).EnumerateArray().Single(r => r.Int("operationCategoryId") == category)
             .Str("pointsPerUnit"));
-        factory.CreateUser("loyal-foreign", "pass", true);
+        Assert.Equal(403, await (await factory.SignInWith()).PostAsJsonAsync(LoyaltyRoute + "UpsertRate", new { operationCategoryId = category, pointsPerUnit = 5 }).Code());
+        factory.CreateUser("loyal-foreign", "pass", true, (PartTypeEnum.Loyalty, PermissionTypeEnum.Update));
         Assert.Equal(204, await (await factory.SignIn("loyal-foreign", "pass")).PostAsJsonAsync(LoyaltyRoute + "UpsertRate",
             new { operationCategoryId = category, pointsPerUnit = 5 }).Code());
     }
@@ -41,7 +42,8 @@ public class LoyaltyTests(ApiFactory fixture) : ApiTest(fixture)
         Assert.Equal("-30 50 80", string.Join(" ", (await client.Get(LoyaltyRoute + "GetPatientTransactions" + query))
             .EnumerateArray().Select(t => t.Str("points"))));
         Assert.Equal("50", (await client.Get(LoyaltyRoute + "GetPatientTransactions" + query + "&take=1&skip=1")).EnumerateArray().Single().Str("points"));
-        factory.CreateUser("loyal-other", "pass", true);
+        Assert.Equal(403, await (await factory.SignInWith()).PostAsJsonAsync(LoyaltyRoute + "Redeem", new { patientId = patient.PatientId, points = 1 }).Code());
+        factory.CreateUser("loyal-other", "pass", true, (PartTypeEnum.Loyalty, PermissionTypeEnum.Update));
         var other = await factory.SignIn("loyal-other", "pass");
         Assert.Equal("0 False", $"{(await other.Get(LoyaltyRoute + "GetPatientBalance" + query)).GetDecimal()} " +
             $"{(await other.Post(LoyaltyRoute + "Redeem", new { patientId = patient.PatientId, points = 1 })).Str("success")}");

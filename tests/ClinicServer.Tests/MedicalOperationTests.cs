@@ -43,6 +43,7 @@ public class MedicalOperationTests(ApiFactory fixture) : ApiTest(fixture)
         var id = MedicalOperationId(await client.Post("/MP_Laser/insert", new { medicalOperation = MedicalOperation(patientId), laser = new { area = "Legs" } }));
         await client.Put("/MP_Laser/edit", new { medicalOperation = MedicalOperation(patientId, id), laser = new { area = "Arms" } });
         Assert.Equal("Arms", (await client.Get($"/MP_Laser/getbypatientid/{patientId}")).EnumerateArray().Single().GetProperty("laser").Str("area"));
+        Assert.Equal(403, await (await factory.SignInWith()).GetAsync($"/MP_Laser/getbyid/{id}").Code());
         Assert.Equal("200 404", $"{await client.DeleteAsync($"/MP_Laser/delete/{id}").Code()} {await client.GetAsync($"/MP_Laser/getbyid/{id}").Code()}");
     }
 
@@ -59,6 +60,7 @@ public class MedicalOperationTests(ApiFactory fixture) : ApiTest(fixture)
         Assert.Equal(400, await client.PostAsJsonAsync(MedicalOperationRoute + "SuggestByTerm", new { field = "CreatedId" }).Code());
         Assert.Equal(last, (await client.Get($"{MedicalOperationRoute}CheckPreviousMedicalOperation/3/{patientId}")).Int("medicalOperationId"));
         Assert.Equal(404, await client.GetAsync($"{MedicalOperationRoute}CheckPreviousMedicalOperation/2/{patientId}").Code());
+        Assert.Equal(403, await (await factory.SignInWith()).GetAsync($"{MedicalOperationRoute}CheckPreviousMedicalOperation/3/{patientId}").Code());
     }
 
     [Fact]

@@ -58,6 +58,7 @@ public class StockTests(ApiFactory fixture) : ApiTest(fixture)
         Assert.Equal("400 400", $"{await client.PutAsJsonAsync("/StockTransfer/edit", settled).Code()} {await client.DeleteAsync($"/StockTransfer/delete/{far}").Code()}");
         Assert.Equal("3 3", $"{await Balance(fromId)} {await Balance(farId)}");
         Assert.Equal(2, (await client.Post("/StockTransfer/Search", new { clinicStockId = farId })).Int("total"));
+        Assert.Equal(403, await (await factory.SignInWith()).PostAsJsonAsync("/StockTransfer/ChangeStockTransferStatus", new { stockTransferId = far, status = 1 }).Code());
     }
 
     [Fact]

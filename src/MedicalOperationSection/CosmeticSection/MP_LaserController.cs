@@ -8,8 +8,8 @@ using Microsoft.AspNetCore.Mvc;
 namespace ClinicServer.Controllers.MedicalOperationSection.CosmeticSection;
 
 /// <summary>
-/// Laser follow-ups; only View and GetByPatientId check permissions, while GetById, Insert, Edit
-/// and Delete have none.
+/// Laser follow-ups; View, GetById and GetByPatientId check permissions, while Insert, Edit and
+/// Delete have none.
 /// </summary>
 public class MP_LaserController : ApiBaseController
 {
@@ -43,6 +43,7 @@ public class MP_LaserController : ApiBaseController
     [HttpGet]
     [ActionName("getbyid")]
     [Route("{id}")]
+    [Authorization(PermissionTypeEnum.LaserSectionRead)]
     public virtual async Task<IActionResult> GetById(int id)
     {
         var response = await service.GetById(id, ClinicId, ClinicUserId);

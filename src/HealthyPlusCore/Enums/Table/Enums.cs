@@ -61,7 +61,8 @@ namespace HealthyPlusCore.Enums.Table
         StockOutcoming,
         StockTransactionReport,
         StockTransfer,
-        Unit
+        Unit,
+        Loyalty
     }
 
     public enum PermissionTypeEnum
