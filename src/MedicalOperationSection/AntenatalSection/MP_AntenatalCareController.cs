@@ -74,8 +74,7 @@ namespace ClinicServer.Controllers.MedicalOperationSection.AntenatalSection
         [HttpDelete("Delete/{id}")]
         public async Task<IActionResult> Delete(int id)
         {
-            // The cast selects Delete on the generic follow-up interface with antenatal types.
-            var result = await ((HealthyPlusCore.Interface.IBaseMedicalFollowupService<MP_AntenatalCare, MP_AntenatalCareVisitViewModel, HealthyPlusCore.Models.MedicalOperationSection.AntenatalSection.MP_AntenatalCarePageModel>)_service).Delete(id, ClinicId, ClinicUserId);
+            var result = await _service.Delete(id, ClinicId, ClinicUserId);
             if (!result)
             {
                 return BadRequest();

@@ -88,7 +88,6 @@ namespace ClinicServer.Controllers.MedicalOperationSection.DietSection
         [HttpDelete("Delete/{id}")]
         public async Task<IActionResult> Delete(int id)
         {
-            // This Delete is called on IMP_DietHistoryService directly, with no cast.
             var result = await _service.Delete(id, ClinicId, ClinicUserId);
             if (!result)
             {

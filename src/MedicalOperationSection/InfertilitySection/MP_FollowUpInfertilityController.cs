@@ -77,9 +77,7 @@ namespace ClinicServer.Controllers.MedicalOperationSection.InfertilitySection
         [HttpDelete("Delete/{id}")]
         public async Task<IActionResult> Delete(int id)
         {
-            // The cast selects the Delete on the generic follow-up service interface, which the
-            // page-model service type also has to implement.
-            var result = await ((HealthyPlusCore.Interface.IBaseMedicalFollowupService<MP_FollowUpInfertility, MP_FollowUpInfertilityVisitViewModel, HealthyPlusCore.Models.MedicalOperationSection.InfertilitySection.MP_FollowUpInfertilityPageModel>)_service).Delete(id, ClinicId, ClinicUserId);
+            var result = await _service.Delete(id, ClinicId, ClinicUserId);
             // Delete only reports true or false, so every failure comes back as a bare 400.
             if (!result)
             {

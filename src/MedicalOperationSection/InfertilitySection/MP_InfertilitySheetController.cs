@@ -77,9 +77,7 @@ namespace ClinicServer.Controllers.MedicalOperationSection.InfertilitySection
         [HttpDelete("Delete/{id}")]
         public async Task<IActionResult> Delete(int id)
         {
-            // The cast picks the Delete that the generic follow-up interface declares, typed with
-            // sheet and folliculometry models.
-            var result = await ((HealthyPlusCore.Interface.IBaseMedicalFollowupService<MP_InfertilitySheet, MP_InfertilitySheetFolliculometryViewModel, HealthyPlusCore.Models.MedicalOperationSection.InfertilitySection.MP_InfertilitySheetPageModel>)_service).Delete(id, ClinicId, ClinicUserId);
+            var result = await _service.Delete(id, ClinicId, ClinicUserId);
             if (!result)
             {
                 return BadRequest();

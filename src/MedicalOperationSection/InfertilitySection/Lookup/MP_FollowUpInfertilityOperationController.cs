@@ -32,9 +32,8 @@ namespace ClinicServer.Controllers.MedicalOperationSection.InfertilitySection.Lo
         [ActionName("getall")]
         public async Task<IActionResult> GetAll()
         {
-            // The cast reaches GetAll on the generic business interface; an empty list is still
-            // 200, only null is 400.
-            var data = await ((IBaseBusinessService<MP_FollowUpInfertilityOperation, MP_FollowUpInfertilityOperationViewModel>)_service).GetAll(ClinicId, ClinicUserId);
+            // An empty list is still 200, only null is 400.
+            var data = await _service.GetAll(ClinicId, ClinicUserId);
             if (data == null)
             {
                 return BadRequest();
@@ -51,7 +50,7 @@ namespace ClinicServer.Controllers.MedicalOperationSection.InfertilitySection.Lo
         {
             // The model is passed on without a ModelState check, so an invalid body goes straight
             // to the service.
-            var data = await ((IBaseBusinessService<MP_FollowUpInfertilityOperation, MP_FollowUpInfertilityOperationViewModel>)_service).Insert(model, ClinicId, ClinicUserId);
+            var data = await _service.Insert(model, ClinicId, ClinicUserId);
             if (data == null)
             {
                 return BadRequest();
@@ -67,7 +66,7 @@ namespace ClinicServer.Controllers.MedicalOperationSection.InfertilitySection.Lo
         public async Task<IActionResult> Edit([FromBody] MP_FollowUpInfertilityOperationViewModel model)
         {
             // A null from Edit becomes 400 whether the row was missing or the update failed.
-            var data = await ((IBaseBusinessService<MP_FollowUpInfertilityOperation, MP_FollowUpInfertilityOperationViewModel>)_service).Edit(model, ClinicId, ClinicUserId);
+            var data = await _service.Edit(model, ClinicId, ClinicUserId);
             if (data == null)
             {
                 return BadRequest();
@@ -88,7 +87,7 @@ namespace ClinicServer.Controllers.MedicalOperationSection.InfertilitySection.Lo
         public async Task<IActionResult> Delete(int id)
         {
             // A false result becomes a bare 400 with no body.
-            var data = await ((IBaseBusinessService<MP_FollowUpInfertilityOperation, MP_FollowUpInfertilityOperationViewModel>)_service).Delete(id, ClinicId, ClinicUserId);
+            var data = await _service.Delete(id, ClinicId, ClinicUserId);
             if (!data)
             {
                 return BadRequest();

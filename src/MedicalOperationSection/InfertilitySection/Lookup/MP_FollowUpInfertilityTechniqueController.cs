@@ -32,7 +32,7 @@ namespace ClinicServer.Controllers.MedicalOperationSection.InfertilitySection.Lo
         public async Task<IActionResult> GetAll()
         {
             // Only null is an error; an empty list comes back as 200.
-            var data = await ((IBaseBusinessService<MP_FollowUpInfertilityTechnique, MP_FollowUpInfertilityTechniqueViewModel>)_service).GetAll(ClinicId, ClinicUserId);
+            var data = await _service.GetAll(ClinicId, ClinicUserId);
             if (data == null)
             {
                 return BadRequest();
@@ -48,7 +48,7 @@ namespace ClinicServer.Controllers.MedicalOperationSection.InfertilitySection.Lo
         public async Task<IActionResult> Insert([FromBody] MP_FollowUpInfertilityTechniqueViewModel model)
         {
             // No ModelState check comes before this call, so validation is left to the service.
-            var data = await ((IBaseBusinessService<MP_FollowUpInfertilityTechnique, MP_FollowUpInfertilityTechniqueViewModel>)_service).Insert(model, ClinicId, ClinicUserId);
+            var data = await _service.Insert(model, ClinicId, ClinicUserId);
             if (data == null)
             {
                 return BadRequest();
@@ -64,7 +64,7 @@ namespace ClinicServer.Controllers.MedicalOperationSection.InfertilitySection.Lo
         public async Task<IActionResult> Edit([FromBody] MP_FollowUpInfertilityTechniqueViewModel model)
         {
             // Missing and failed edits both give 400.
-            var data = await ((IBaseBusinessService<MP_FollowUpInfertilityTechnique, MP_FollowUpInfertilityTechniqueViewModel>)_service).Edit(model, ClinicId, ClinicUserId);
+            var data = await _service.Edit(model, ClinicId, ClinicUserId);
             if (data == null)
             {
                 return BadRequest();
@@ -83,8 +83,7 @@ namespace ClinicServer.Controllers.MedicalOperationSection.InfertilitySection.Lo
         [Route("{id}")]
         public async Task<IActionResult> Delete(int id)
         {
-            // The cast targets Delete on the generic business interface; false means 400.
-            var data = await ((IBaseBusinessService<MP_FollowUpInfertilityTechnique, MP_FollowUpInfertilityTechniqueViewModel>)_service).Delete(id, ClinicId, ClinicUserId);
+            var data = await _service.Delete(id, ClinicId, ClinicUserId);
             if (!data)
             {
                 return BadRequest();

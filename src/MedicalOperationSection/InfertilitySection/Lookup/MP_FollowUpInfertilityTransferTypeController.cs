@@ -32,7 +32,7 @@ namespace ClinicServer.Controllers.MedicalOperationSection.InfertilitySection.Lo
         public async Task<IActionResult> GetAll()
         {
             // An empty list is a normal 200 reply; only a null from the service gives 400.
-            var data = await ((IBaseBusinessService<MP_FollowUpInfertilityTransferType, MP_FollowUpInfertilityTransferTypeViewModel>)_service).GetAll(ClinicId, ClinicUserId);
+            var data = await _service.GetAll(ClinicId, ClinicUserId);
             if (data == null)
             {
                 return BadRequest();
@@ -48,7 +48,7 @@ namespace ClinicServer.Controllers.MedicalOperationSection.InfertilitySection.Lo
         public async Task<IActionResult> Insert([FromBody] MP_FollowUpInfertilityTransferTypeViewModel model)
         {
             // The body reaches the service without a ModelState check.
-            var data = await ((IBaseBusinessService<MP_FollowUpInfertilityTransferType, MP_FollowUpInfertilityTransferTypeViewModel>)_service).Insert(model, ClinicId, ClinicUserId);
+            var data = await _service.Insert(model, ClinicId, ClinicUserId);
             if (data == null)
             {
                 return BadRequest();
@@ -64,7 +64,7 @@ namespace ClinicServer.Controllers.MedicalOperationSection.InfertilitySection.Lo
         public async Task<IActionResult> Edit([FromBody] MP_FollowUpInfertilityTransferTypeViewModel model)
         {
             // A null comes back as 400, whether the row was not found or the save failed.
-            var data = await ((IBaseBusinessService<MP_FollowUpInfertilityTransferType, MP_FollowUpInfertilityTransferTypeViewModel>)_service).Edit(model, ClinicId, ClinicUserId);
+            var data = await _service.Edit(model, ClinicId, ClinicUserId);
             if (data == null)
             {
                 return BadRequest();
@@ -84,7 +84,7 @@ namespace ClinicServer.Controllers.MedicalOperationSection.InfertilitySection.Lo
         public async Task<IActionResult> Delete(int id)
         {
             // A false result from the generic Delete gives a bare 400.
-            var data = await ((IBaseBusinessService<MP_FollowUpInfertilityTransferType, MP_FollowUpInfertilityTransferTypeViewModel>)_service).Delete(id, ClinicId, ClinicUserId);
+            var data = await _service.Delete(id, ClinicId, ClinicUserId);
             if (!data)
             {
                 return BadRequest();
