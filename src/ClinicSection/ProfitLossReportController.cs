@@ -68,7 +68,6 @@ public class ProfitLossReportController : ApiBaseController
         }
         // The service returns a file reference rather than bytes; the helper builds the HTTP
         // download from it.
-        var fileDownloadResult = await fileService.DownloadFileURL(data);
-        return fileDownloadResult;
+        return await fileService.DownloadFileURL(data);
     }
 }

@@ -264,7 +264,7 @@ namespace ClinicServer.Controllers.DeviceSection
             {
                 return BadRequest();
             }
-            var fileDownloadResult = (DraleTecCommonHelper.DraleTecFile.Models.FileDownloadResult)null;
+            DraleTecCommonHelper.DraleTecFile.Models.FileDownloadResult fileDownloadResult = null;
             // Each provider is tried only when a BackupPath exists; any other provider or an empty
             // path falls through to 400.
             if (result.FileStorageProviderId == FileStorageProviderEnum.Azure && !string.IsNullOrEmpty(result.BackupPath))
@@ -303,7 +303,7 @@ namespace ClinicServer.Controllers.DeviceSection
                 PatientId = result.DeviceDailyLogId,
                 FileStorageProviderId = result.FileStorageProviderId
             };
-            var url = (string)null;
+            string url = null;
             if (result.FileStorageProviderId == FileStorageProviderEnum.Azure && !string.IsNullOrEmpty(result.BackupPath))
             {
                 url = await azureService.GetURLByFileID(patientFileViewModel, Request, partType, ClinicId);
@@ -365,9 +365,8 @@ namespace ClinicServer.Controllers.DeviceSection
                     return null;
                 }
                 // Both the primary path and the backup path are stored; downloads read BackupPath.
-                var attachment = await ser.AddAttachment(deviceDailyLogId, readingType, result.Path, result.BackupPath, (FileStorageProviderEnum)generalConfig.StorageProvider,
+                return await ser.AddAttachment(deviceDailyLogId, readingType, result.Path, result.BackupPath, (FileStorageProviderEnum)generalConfig.StorageProvider,
                     file.FileName, file.Length, ClinicId, ClinicUserId);
-                return attachment;
             }
         }
     }

@@ -57,8 +57,7 @@ namespace ClinicServer.Controllers.DeviceSection
                 return BadRequest();
             }
             // The file helper builds the download response from the path.
-            var result = await fileHelper.DownloadFileURL(reportPath);
-            return result;
+            return await fileHelper.DownloadFileURL(reportPath);
         }
     }
 }

@@ -117,7 +117,6 @@ public class DrugController : ApiBaseBusinessController<Drug, DrugViewModel, IDr
         }
 
         // The file helper builds the response itself, so its result is returned as is.
-        var file = await this.fileHelper.DownloadFileURL(filePath);
-        return file;
+        return await this.fileHelper.DownloadFileURL(filePath);
     }
 }

@@ -46,7 +46,6 @@ public class ExpenseController : ApiBaseBusinessController<Expense,
 
         // The export service returns a reference that DownloadFileURL resolves into the response;
         // a null reference gives a 400 before any download is tried.
-        var file = await fileHelper.DownloadFileURL(result);
-        return file;
+        return await fileHelper.DownloadFileURL(result);
     }
 }

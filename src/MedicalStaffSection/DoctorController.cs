@@ -132,8 +132,7 @@ namespace ClinicServer.Controllers.MedicalStaffSection
         [Authorization(PermissionTypeEnum.Select)]
         public async Task<IActionResult> Search(DoctorSearchModel model)
         {
-            var result = await ser.Search(model, ClinicId, ClinicUserId);
-            SearchResponseViewModel viewModel = result;
+            var viewModel = await ser.Search(model, ClinicId, ClinicUserId);
             if (viewModel == null)
                 return BadRequest();
             return Ok(viewModel);
@@ -200,8 +199,7 @@ namespace ClinicServer.Controllers.MedicalStaffSection
             var result = await ser.ExportDoctorsLoginCredentials(model, ClinicId, ClinicUserId,"ar");
             if (result is null)
                 return BadRequest();
-            var downloadResult = await fileHelper.DownloadFileURL(result);
-            return downloadResult;
+            return await fileHelper.DownloadFileURL(result);
         }
     }
 }

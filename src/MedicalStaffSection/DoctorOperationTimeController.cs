@@ -23,8 +23,7 @@ namespace ClinicServer.Controllers.MedicalStaffSection
         [Authorization(PermissionTypeEnum.Select)]
         public async Task<IActionResult> Search(DoctorOperationTimeSearchModel model)
         {
-            var result = await ser.Search(model, ClinicId, ClinicUserId);
-            SearchResponseViewModel viewModel = result;
+            var viewModel = await ser.Search(model, ClinicId, ClinicUserId);
             if (viewModel == null)
                 return BadRequest();
             return Ok(viewModel);

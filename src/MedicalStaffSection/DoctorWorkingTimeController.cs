@@ -24,8 +24,7 @@ namespace ClinicServer.Controllers.MedicalStaffSection
         public async Task<IActionResult> Search(DoctorWorkingTimeSearchModel model)
         {
             // The filter is applied per clinic; a null response is 400, an empty page is 200.
-            var result = await ser.Search(model, ClinicId, ClinicUserId);
-            SearchResponseViewModel viewModel = result;
+            var viewModel = await ser.Search(model, ClinicId, ClinicUserId);
             if (viewModel == null)
                 return BadRequest();
             return Ok(viewModel);

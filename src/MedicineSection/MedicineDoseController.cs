@@ -22,8 +22,7 @@ namespace ClinicServer.Controllers.MedicineSection
         public async Task<IActionResult> Search([FromQuery] string q)
         {
             // Search is scoped by clinic and user, like the other Search endpoints.
-            var result = await ser.Search(q, ClinicId, ClinicUserId);
-            List<MedicineDoseViewModel> model = result;
+            var model = await ser.Search(q, ClinicId, ClinicUserId);
             // Only a null result becomes 400; no matches give an empty 200 list.
             if (model == null)
                 return BadRequest();

@@ -121,8 +121,7 @@ namespace ClinicServer.Controllers.OperationRecordSection
 
             // The service only returns a file path. The file helper turns that path into the
             // downloadable response.
-            var file = await fileHelper.DownloadFileURL(filePath);
-            return file;
+            return await fileHelper.DownloadFileURL(filePath);
         }
 
         /// <summary>
@@ -138,8 +137,7 @@ namespace ClinicServer.Controllers.OperationRecordSection
             if (filePath == null)
                 return BadRequest();
 
-            var file = await fileHelper.DownloadFileURL(filePath);
-            return file;
+            return await fileHelper.DownloadFileURL(filePath);
         }
 
         [HttpGet]
@@ -151,8 +149,7 @@ namespace ClinicServer.Controllers.OperationRecordSection
             if (filePath == null)
                 return BadRequest();
 
-            var file = await fileHelper.DownloadFileURL(filePath);
-            return file;
+            return await fileHelper.DownloadFileURL(filePath);
         }
 
         [HttpGet]
@@ -164,8 +161,7 @@ namespace ClinicServer.Controllers.OperationRecordSection
             if (filePath == null)
                 return BadRequest();
 
-            var file = await fileHelper.DownloadFileURL(filePath);
-            return file;
+            return await fileHelper.DownloadFileURL(filePath);
         }
 
         /// <summary>

@@ -45,8 +45,7 @@ namespace ClinicServer.Controllers.OperationRecordSection
             if (filePath == null)
                 return BadRequest();
             
-            var file = await fileHelper.DownloadFileURL(filePath);
-            return file;
+            return await fileHelper.DownloadFileURL(filePath);
         }
     }
 }

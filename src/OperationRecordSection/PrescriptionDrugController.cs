@@ -24,8 +24,7 @@ namespace ClinicServer.Controllers.OperationRecordSection
         {
             // Results are scoped by the caller's ClinicId and ClinicUserId, so the same term can
             // return different lists per clinic.
-            var result = await ser.Search(q, ClinicId, ClinicUserId);
-            List<PrescriptionDrugViewModel> model = result;
+            var model = await ser.Search(q, ClinicId, ClinicUserId);
             // A null list from the service becomes 400; an empty list is still returned as 200.
             if (model == null)
                 return BadRequest();

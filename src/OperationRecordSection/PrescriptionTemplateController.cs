@@ -26,8 +26,7 @@ namespace ClinicServer.Controllers.OperationRecordSection
         [Authorization(PermissionTypeEnum.Select, PermissionTypeEnum.Prescribe)]
         public async Task<IActionResult> Search([FromQuery] string q)
         {
-            var result = await service.Search(q, ClinicId, ClinicUserId);
-            List<PrescriptionTemplateViewModel> model = result;
+            var model = await service.Search(q, ClinicId, ClinicUserId);
             if (model == null)
                 return BadRequest();
             return Ok(model);
@@ -40,8 +39,7 @@ namespace ClinicServer.Controllers.OperationRecordSection
         [Authorization(PermissionTypeEnum.Prescribe, PermissionTypeEnum.Select)]
         public async Task<IActionResult> GetById(int id)
         {
-            var result = await service.GetById(id, ClinicId,ClinicUserId);
-            PrescriptionTemplateViewModel model = result;
+            var model = await service.GetById(id, ClinicId,ClinicUserId);
             if (model is null)
                 return BadRequest();
             return Ok(model);

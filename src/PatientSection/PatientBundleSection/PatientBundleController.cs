@@ -48,9 +48,7 @@ namespace ClinicServer.Controllers.PatientSection.PatientBundleSection
 
             // The service returns a file reference and the file helper turns it into the download
             // response.
-            var fileRes = await fileHelper.DownloadFileURL(res);
-
-            return fileRes;
+            return await fileHelper.DownloadFileURL(res);
         }
 
         /// <summary>

@@ -66,8 +66,7 @@ namespace ClinicServer.Controllers.StockTransactionSection.Sales
             {
                 return BadRequest();
             }
-            var res = await fileHelper.DownloadFileURL(filePath);
-            return res;
+            return await fileHelper.DownloadFileURL(filePath);
         }
 
         #endregion Post
