@@ -8,15 +8,15 @@ using HealthyPlusCore.Enums.Table;
 namespace ClinicServer.Controllers.MedicineSection
 {
     /// <summary>
-    /// Medicine lookup used by pickers; the service field is named sd.
+    /// Medicine lookup used by pickers.
     /// </summary>
     public class MedicineController : ApiBaseController
     {
-        IMedicineService sd;
+        IMedicineService service;
 
         public MedicineController(IMedicineService service)
         {
-            sd = service;
+            this.service = service;
         }
 
         /// <summary>
@@ -25,7 +25,7 @@ namespace ClinicServer.Controllers.MedicineSection
         [HttpGet]
         public async Task<IActionResult> SearchByTerm(string term, string includeIds)
         {
-            var medicines = await sd.SearchByTerm(term, includeIds, ClinicId, ClinicUserId);
+            var medicines = await service.SearchByTerm(term, includeIds, ClinicId, ClinicUserId);
 
             // Null from the service is a 400; callers must handle that rather than an empty array.
             if (medicines is null)

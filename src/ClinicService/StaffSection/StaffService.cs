@@ -97,9 +97,9 @@ namespace ClinicService.StaffSection
                 Post(staff, StaffLedgerEntryTypeEnum.Salary, staff.MonthlySalary, to.AddDays(-1), $"{from:yyyy-MM}", postBy);
             var days = await db.Set<StaffAttendance>().Where(a => a.StaffId == staff.StaffId && a.Date >= from && a.Date < to).ToListAsync();
             var entries = await db.Set<StaffLedgerEntry>().Where(e => e.StaffId == staff.StaffId).ToListAsync();
-            var month = entries.Where(e => e.Date >= from && e.Date < to).ToList();
-            decimal Sum(StaffLedgerEntryTypeEnum type) => month.Where(e => e.EntryType == type).Sum(e => e.Amount);
-            var due = month.Where(e => e.EntryType == StaffLedgerEntryTypeEnum.Installment && e.StaffInstallmentPlanId != null).Sum(e => e.Amount);
+            var monthEntries = entries.Where(e => e.Date >= from && e.Date < to).ToList();
+            decimal Sum(StaffLedgerEntryTypeEnum type) => monthEntries.Where(e => e.EntryType == type).Sum(e => e.Amount);
+            var due = monthEntries.Where(e => e.EntryType == StaffLedgerEntryTypeEnum.Installment && e.StaffInstallmentPlanId != null).Sum(e => e.Amount);
             foreach (var plan in await db.Set<StaffInstallmentPlan>().Where(p => p.StaffId == staff.StaffId && p.StartMonth < to).ToListAsync())
             {
                 var paid = entries.Where(e => e.StaffInstallmentPlanId == plan.StaffInstallmentPlanId && e.EntryType == StaffLedgerEntryTypeEnum.Installment)
@@ -115,7 +115,7 @@ namespace ClinicService.StaffSection
             var summary = new StaffPayPeriodSummary
             {
                 ClinicId = staff.ClinicId, StaffId = staff.StaffId, Staff = staff, DaysWorked = days.Count(d => d.CheckIn != null), DaysAbsent = days.Count(d => d.CheckIn == null), DaysLate = days.Count(d => d.CheckIn > staff.StartTime),
-                Earnings = (month.Any(e => e.EntryType == StaffLedgerEntryTypeEnum.Salary) ? Sum(StaffLedgerEntryTypeEnum.Salary) : staff.MonthlySalary)
+                Earnings = (monthEntries.Any(e => e.EntryType == StaffLedgerEntryTypeEnum.Salary) ? Sum(StaffLedgerEntryTypeEnum.Salary) : staff.MonthlySalary)
                     + Sum(StaffLedgerEntryTypeEnum.Bonus),
                 Deductions = Sum(StaffLedgerEntryTypeEnum.Deduction),
                 Installments = due
@@ -133,12 +133,12 @@ namespace ClinicService.StaffSection
         public async Task<StaffAttendanceImportViewModel> ImportAttendance(StaffAttendanceImportModel model, int clinicId, string clinicUserId)
         {
             var result = new StaffAttendanceImportViewModel();
-            var staff = await Query(clinicId).Select(s => s.StaffId).ToListAsync();
+            var staffIds = await Query(clinicId).Select(s => s.StaffId).ToListAsync();
             var seen = new HashSet<(int, DateTime)>();
             for (var i = 0; i < model.Rows.Count; i++)
             {
                 var row = model.Rows[i];
-                var reason = !staff.Contains(row.StaffId) ? "unknown staff member"
+                var reason = !staffIds.Contains(row.StaffId) ? "unknown staff member"
                     : row.CheckIn == null && row.CheckOut != null ? "check-out without check-in"
                     : row.CheckOut < row.CheckIn ? "check-out before check-in"
                     : !seen.Add((row.StaffId, row.Date.Date)) || await db.Set<StaffAttendance>().AnyAsync(a => a.StaffId == row.StaffId && a.Date == row.Date.Date) ? "day already imported"
